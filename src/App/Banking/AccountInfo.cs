@@ -1,0 +1,162 @@
+using System;
+
+namespace App.Banking {
+	internal sealed class AccountInfo : OfxFieldHelpers {
+		/* Read mandatory account information and optional name from the input node. */
+		public void ReadAccountInfo(OfxReader node) {
+			tag.c(node.m());
+			OfxFieldHelpers.ReadField(node, "DESC", description, false);
+			OfxFieldHelpers.ReadField(node, "PHONE", phone, false);
+
+			if(node.i("BANKACCTINFO")) {
+				serviceType.c("BANKING");
+
+				node.TM("BANKACCTINFO");
+
+				OfxFieldHelpers.ReadRequiredField(node, "XFERDEST", transferDestination);
+				OfxFieldHelpers.ReadRequiredField(node, "XFERSRC", transferSource);
+				OfxFieldHelpers.ReadRequiredField(node, "SUPTXDL", supportsTxDownload);
+				OfxFieldHelpers.ReadRequiredField(node, "SVCSTATUS", serviceStatus);
+				node.TM("");
+				OfxFieldHelpers.ReadRequiredField(node, "ACCTTYPE", accountType);
+				OfxFieldHelpers.ReadRequiredField(node, "BANKID", bankId);
+				OfxFieldHelpers.ReadField(node, "BRANCHID", branchId, false);
+				OfxFieldHelpers.ReadRequiredField(node, "ACCTID", accountId);
+				OfxFieldHelpers.ReadField(node, "ACCTKEY", accountKey, false);
+
+				node.TM("..");
+			} else if(node.i("CCACCTINFO")) {
+				accountType.c("CREDITCARD");
+				serviceType.c("CREDITCARD");
+
+				node.TM("CCACCTINFO");
+
+				OfxFieldHelpers.ReadRequiredField(node, "XFERDEST", transferDestination);
+				OfxFieldHelpers.ReadRequiredField(node, "XFERSRC", transferSource);
+				OfxFieldHelpers.ReadRequiredField(node, "SUPTXDL", supportsTxDownload);
+				OfxFieldHelpers.ReadRequiredField(node, "SVCSTATUS", serviceStatus);
+				node.TM("");
+
+				OfxFieldHelpers.ReadRequiredField(node, "ACCTID", accountId);
+				OfxFieldHelpers.ReadField(node, "ACCTKEY", accountKey, false);
+
+				node.TM("..");
+			} else if(node.i("INVACCTINFO")) {
+				serviceType.c("INVESTMENT");
+
+				node.TM("INVACCTINFO");
+				OfxFieldHelpers.ReadField(node, "INVACCTTYPE", accountType, false);
+				OfxFieldHelpers.ReadRequiredField(node, "CHECKING", checking);
+				OfxFieldHelpers.ReadRequiredField(node, "SVCSTATUS", serviceStatus);
+				OfxFieldHelpers.ReadRequiredField(node, "USPRODUCTTYPE", productType);
+				node.TM("");
+
+				OfxFieldHelpers.ReadRequiredField(node, "ACCTID", accountId);
+				OfxFieldHelpers.ReadRequiredField(node, "BROKERID", bankId);
+
+				node.TM("..");
+			} else if(node.i("BPACCTINFO")) {
+			serviceType.c("PAYMENT");
+
+			node.TM("BPACCTINFO");
+			OfxFieldHelpers.ReadRequiredField(node, "SVCSTATUS", serviceStatus);
+			}
+
+			node.TM("..");
+		}
+
+		/* Get the tag. */
+		public String GetTag() {
+			return tag.T();
+		}
+
+		/* Get the account type. */
+		public String GetAccountKind() {
+			return accountType.T();
+		}
+
+		/* Get the bank ID. */
+		public String GetBankId() {
+			return bankId.T();
+		}
+
+		/* Get the branch ID. */
+		public String GetBranchId() {
+			return branchId.T();
+		}
+
+		/* Get the description. */
+		public String GetDescription() {
+			return description.T();
+		}
+
+		/* Get the account ID. */
+		public String GetAccountId() {
+			return accountId.T();
+		}
+
+		/* Get the account key. */
+		public String GetAccountKey() {
+			return accountKey.T();
+		}
+
+		/* Get the phone number. */
+		public String GetPhone() {
+			return phone.T();
+		}
+
+		/* Get the service type. */
+		public String GetServiceType() {
+			return serviceType.T();
+		}
+
+		/* Get the service status. */
+		public String GetServiceStatus() {
+			return serviceStatus.T();
+		}
+
+		/* Get the product type. */
+		public String GetProductType() {
+			return productType.T();
+		}
+
+		/* Check if money market checking account. */
+		public bool IsChecking() {
+			return checking.W("Y");
+		}
+
+		/* Check if funds transfer destination account. */
+		public bool IsTransferDestination() {
+			return transferDestination.W("Y");
+		}
+
+		/* Check if funds transfer source account. */
+		public bool IsTransferSource() {
+			return transferSource.W("Y");
+		}
+
+		/* Check if supports transaction download. */
+		public bool SupportsTxDownload() {
+			return supportsTxDownload.W("Y");
+		}
+
+		// Data
+
+		private TextBuffer tag = new TextBuffer();
+		private TextBuffer accountType = new TextBuffer();
+		private TextBuffer bankId = new TextBuffer();
+		private TextBuffer branchId = new TextBuffer();
+		private TextBuffer checking = new TextBuffer();
+		private TextBuffer description = new TextBuffer();
+		private TextBuffer accountId = new TextBuffer();
+		private TextBuffer transferDestination = new TextBuffer();
+		private TextBuffer transferSource = new TextBuffer();
+		private TextBuffer accountKey = new TextBuffer();
+		private TextBuffer phone = new TextBuffer();
+		private TextBuffer serviceType = new TextBuffer();
+		private TextBuffer serviceStatus = new TextBuffer();
+		private TextBuffer supportsTxDownload = new TextBuffer();
+		private TextBuffer productType = new TextBuffer();
+
+	}
+}

@@ -1,0 +1,310 @@
+namespace App.Banking {
+    
+    /// <summary>
+    /// The CreditBalance XML element.
+    /// </summary>
+    internal sealed class AccountInfo2 : OfxFieldHelpers  {
+        
+        internal static byte[] CachedBytes;
+        
+        private TextBuffer recordTag = new TextBuffer();
+        
+        private TextBuffer fitId = new TextBuffer();
+        
+        private TextBuffer openDate = new TextBuffer();
+        
+        private TextBuffer openDateText = new TextBuffer();
+        
+        private TextBuffer closeDate = new TextBuffer();
+        
+        private TextBuffer closeDateText = new TextBuffer();
+        
+        private TextBuffer nextDate = new TextBuffer();
+        
+        private TextBuffer nextDateText = new TextBuffer();
+        
+        private TextBuffer openBalance = new TextBuffer();
+        
+        private TextBuffer closeBalance = new TextBuffer();
+        
+        private TextBuffer financeCharges = new TextBuffer();
+        
+        private TextBuffer paymentsCredits = new TextBuffer();
+        
+        private TextBuffer purchasesAdvances = new TextBuffer();
+        
+        private TextBuffer imageRef = new TextBuffer();
+        
+        private TextBuffer imageRefType = new TextBuffer();
+        
+        private TextBuffer postStart = new TextBuffer();
+        
+        private TextBuffer postStartText = new TextBuffer();
+        
+        private TextBuffer postEnd = new TextBuffer();
+        
+        private TextBuffer postEndText = new TextBuffer();
+        
+        private TextBuffer dueDate = new TextBuffer();
+        
+        private TextBuffer dueDateText = new TextBuffer();
+        
+        private TextBuffer minimumDue = new TextBuffer();
+        
+        private TextBuffer debitAdjustment = new TextBuffer();
+        
+        private TextBuffer creditLimit = new TextBuffer();
+        
+        private TextBuffer loanInterest = new TextBuffer();
+        
+        private TextBuffer loanRate = new TextBuffer();
+        
+        private TextBuffer rateType = new TextBuffer();
+        
+        private OfxConnection connection = null;
+        
+        /// <summary>
+        /// Creates a new AccountInfo2.
+        /// </summary>
+        public AccountInfo2() {
+        }
+        
+        /// <summary>
+        /// Reads the closing statement values from the reader.
+        /// </summary>
+        public void ReadAccount(OfxReader reader, OfxConnection owner) {
+            this.connection = owner;
+            this.recordTag.c(reader.m());
+            OfxFieldHelpers.ReadRequiredField(reader, "FITID", this.fitId);
+            OfxFieldHelpers.ReadField(reader, "DTOPEN", this.openDate, false);
+            OfxFieldHelpers.ReadField(reader, "DTCLOSE", this.closeDate, false);
+            OfxFieldHelpers.ReadField(reader, "DTNEXT", this.nextDate, false);
+            OfxFieldHelpers.ReadField(reader, "BALOPEN", this.openBalance, false);
+            OfxFieldHelpers.ReadField(reader, "BALCLOSE", this.closeBalance, false);
+            OfxFieldHelpers.ReadField(reader, "DTPOSTSTART", this.postStart, false);
+            OfxFieldHelpers.ReadField(reader, "DTPOSTEND", this.postEnd, false);
+            bool skip = !reader.i("IMAGEDATA");
+            if (!skip) {
+                reader.TM("IMAGEDATA");
+                OfxFieldHelpers.ReadField(reader, "IMAGEREF", this.imageRef, false);
+                OfxFieldHelpers.ReadField(reader, "IMAGEREFTYPE", this.imageRefType, false);
+                reader.TM("..");
+            }
+            else {
+                this.imageRef.c("");
+                this.imageRefType.c("");
+            }
+            OfxFieldHelpers.ReadField(reader, "FINCHG", this.financeCharges, false);
+            skip = !(GetTextLength(this.financeCharges.T()) == 0);
+            if (!skip) {
+                OfxFieldHelpers.ReadField(reader, "TOTALFEES", this.financeCharges, false);
+            }
+            OfxFieldHelpers.ReadField(reader, "PAYANDCREDIT", this.paymentsCredits, false);
+            skip = !(GetTextLength(this.paymentsCredits.T()) == 0);
+            if (!skip) {
+                OfxFieldHelpers.ReadField(reader, "DEPANDCREDIT", this.paymentsCredits, false);
+            }
+            OfxFieldHelpers.ReadField(reader, "PURANDADV", this.purchasesAdvances, false);
+            skip = !(GetTextLength(this.purchasesAdvances.T()) == 0);
+            if (!skip) {
+                OfxFieldHelpers.ReadField(reader, "CHKANDDEB", this.purchasesAdvances, false);
+            }
+            OfxFieldHelpers.ReadField(reader, "DTPMTDUE", this.dueDate, false);
+            OfxFieldHelpers.ReadField(reader, "MINPMTDUE", this.minimumDue, false);
+            OfxFieldHelpers.ReadField(reader, "DEBADJ", this.debitAdjustment, false);
+            OfxFieldHelpers.ReadField(reader, "CREDITLIMIT", this.creditLimit, false);
+            skip = !reader.i("LOANINT");
+            if (!skip) {
+                OfxFieldHelpers.ReadField(reader, "LOANINT/LOANINTYTD", this.loanInterest, false);
+                reader.TM("..");
+            }
+            else {
+                OfxFieldHelpers.ReadField(reader, "TOTALINT", this.loanInterest, false);
+            }
+            skip = !reader.i("LOANIRATE");
+            if (!skip) {
+                OfxFieldHelpers.ReadField(reader, "LOANIRATE/LOANINTRATE", this.loanRate, true);
+                OfxFieldHelpers.ReadField(reader, "../RATETYPE", this.rateType, false);
+                reader.TM("..");
+            }
+            skip = !reader.i("LOANPMT");
+            if (!skip) {
+                OfxFieldHelpers.ReadField(reader, "LOANPMT/PMTAMT", this.minimumDue, true);
+                OfxFieldHelpers.ReadField(reader, "../DTPMTDUE", this.dueDate, true);
+                reader.TM("..");
+            }
+        }
+        
+        /// <summary>
+        /// The name of the element the values were read from.
+        /// </summary>
+        public string GetAccountKey() {
+            return this.recordTag.T();
+        }
+        
+        /// <summary>
+        /// The transaction ID.
+        /// </summary>
+        public string GetFitId() {
+            return this.fitId.T();
+        }
+        
+        /// <summary>
+        /// The name of the image for a particular statement.
+        /// </summary>
+        public string GetImageRef() {
+            return this.imageRef.T();
+        }
+        
+        /// <summary>
+        /// The type of reference given in ImageReference.
+        /// </summary>
+        public string GetImageRefType() {
+            return this.imageRefType.T();
+        }
+        
+        /// <summary>
+        /// The loan interest rate.
+        /// </summary>
+        public string GetLoanRate() {
+            return this.loanRate.T();
+        }
+        
+        /// <summary>
+        /// The interest rate.
+        /// </summary>
+        public string GetLoanRateValue() {
+            return this.loanRate.T();
+        }
+        
+        /// <summary>
+        /// The balance (begining balance) as of OpenBalanceDate.
+        /// </summary>
+        public string GetOpenBalanceText() {
+            if ((this.connection == null)) {
+                return "";
+            }
+            return this.connection.FormatAmount(this.openBalance.T());
+        }
+        
+        /// <summary>
+        /// The ending balance as of CloseBalanceDate
+        /// </summary>
+        public string GetCloseBalanceText() {
+            if ((this.connection == null)) {
+                return "";
+            }
+            return this.connection.FormatAmount(this.closeBalance.T());
+        }
+        
+        /// <summary>
+        /// The total finance charges, either calculated or stated.
+        /// </summary>
+        public string GetFinanceChargesText() {
+            if ((this.connection == null)) {
+                return "";
+            }
+            return this.connection.FormatAmount(this.financeCharges.T());
+        }
+        
+        /// <summary>
+        /// The total interest, year-to-date where given.
+        /// </summary>
+        public string GetLoanInterestText() {
+            if ((this.connection == null)) {
+                return "";
+            }
+            return this.connection.FormatAmount(this.loanInterest.T());
+        }
+        
+        /// <summary>
+        /// The total amount of payments and credits.
+        /// </summary>
+        public string GetPaymentsCreditsText() {
+            if ((this.connection == null)) {
+                return "";
+            }
+            return this.connection.FormatAmount(this.paymentsCredits.T());
+        }
+        
+        /// <summary>
+        /// The total amount of purchases and advances.
+        /// </summary>
+        public string GetPurchasesAdvancesText() {
+            if ((this.connection == null)) {
+                return "";
+            }
+            return this.connection.FormatAmount(this.purchasesAdvances.T());
+        }
+        
+        /// <summary>
+        /// The opening date of the statement.
+        /// </summary>
+        public string GetOpenDateText() {
+            if ((this.connection == null)) {
+                return "";
+            }
+            return this.connection.FormatDateText(this.openDateText, this.openDate.T());
+        }
+        
+        /// <summary>
+        /// The closing date of the statement, as interpreted by the financial institution.
+        /// </summary>
+        public string GetCloseDateText() {
+            if ((this.connection == null)) {
+                return "";
+            }
+            return this.connection.FormatDateText(this.closeDateText, this.closeDate.T());
+        }
+        
+        /// <summary>
+        /// The start date for the posted transactions.
+        /// </summary>
+        public string GetPostStartText() {
+            if ((this.connection == null)) {
+                return "";
+            }
+            return this.connection.FormatDateText(this.postStartText, this.postStart.T());
+        }
+        
+        /// <summary>
+        /// The end date for the posted transactions.
+        /// </summary>
+        public string GetPostEndText() {
+            if ((this.connection == null)) {
+                return "";
+            }
+            return this.connection.FormatDateText(this.postEndText, this.postEnd.T());
+        }
+        
+        /// <summary>
+        /// The minimum amount due for the next payment period.
+        /// </summary>
+        public string GetMinimumDueText() {
+            if ((this.connection == null)) {
+                return "";
+            }
+            return this.connection.FormatAmount(this.minimumDue.T());
+        }
+        
+        /// <summary>
+        /// The amount of the maximum balance that the financial institution allows on the account.
+        /// </summary>
+        public string GetCreditLimitText() {
+            if ((this.connection == null)) {
+                return "";
+            }
+            return this.connection.FormatAmount(this.creditLimit.T());
+        }
+        
+        /// <summary>
+        /// The date payment is due for the next payment period.
+        /// </summary>
+        public string GetDueDateText() {
+            if ((this.connection == null)) {
+                return "";
+            }
+            return this.connection.FormatDateText(this.dueDateText, this.dueDate.T());
+        }
+    }
+}

@@ -1,0 +1,2151 @@
+using System;
+using System.IO;
+using System.Globalization;
+using nsoftware.InEBank;
+
+namespace App.Banking
+{
+	internal class OfxConnection : Pj
+	{
+		public OfxTagWriter Document;
+
+		public OfxConnection(object component, object context) : base(component, context)
+		{
+			Document = new OfxTagWriter(null, context);
+			if (component is Fs)
+			{
+				owner = (Fs) component;
+			}
+			SetOfxDateFormat("YYYYMMddHHmmss.xxx[G:Z]");
+			@as(0L);
+			debugTrace = false;
+			try
+			{
+				this.Initialize();
+			}
+			catch (EngineException ex)
+			{
+				T(ex);
+			}
+		}
+
+		private static string[] requestTypes = new string[] { "ACCTINFO", "STMT", "INTRA", "CCSTMT", "LOANSTMT", "INVSTMT", "INTER", "BILLPAY", "PROF" };
+
+		private static string[] messageSetNames = { "SIGNUP", "BANK", "BANK", "CREDITCARD", "LOAN", "INVSTMT", "BANK", "BILLPAY", "PROF" };
+
+		private EscapedTemplate headerTemplate = new EscapedTemplate();
+
+		private EscapedTemplate signonTemplate = new EscapedTemplate();
+
+		private EscapedTemplate passwordChangeTemplate = new EscapedTemplate();
+
+		private EscapedTemplate challengeTemplate = new EscapedTemplate();
+
+		internal StatementRequest2 CurrentTransaction = new StatementRequest2();
+
+		internal MfaPhrase CurrentChallenge = new MfaPhrase();
+
+		private EscapedTemplate imageTemplate = new EscapedTemplate();
+
+		private Fs owner = null;
+
+		public TextBuffer OfxVersion = new TextBuffer();
+
+		private TextBuffer ofxDateFormat = new TextBuffer();
+
+		public TextBuffer DateFormat = new TextBuffer();
+
+		private TextBuffer currencyFormat = new TextBuffer();
+
+		private TextBuffer requestUrl = new TextBuffer();
+
+		private TextBuffer userId = new TextBuffer();
+
+		private TextBuffer userPass = new TextBuffer();
+
+		private TextBuffer fiOrganization = new TextBuffer();
+
+		private TextBuffer fiId = new TextBuffer();
+
+		private TextBuffer appId = new TextBuffer();
+
+		private TextBuffer appVersion = new TextBuffer();
+
+		private TextBuffer clientReference = new TextBuffer();
+
+		private TextBuffer ofxLogPath = new TextBuffer();
+
+		private TextBuffer oldFileUid = new TextBuffer();
+
+		private TextBuffer newFileUid = new TextBuffer();
+
+		private TextBuffer sessionCookie = new TextBuffer();
+
+		private TextBuffer clientUid = new TextBuffer();
+
+		private TextBuffer userCred1 = new TextBuffer();
+
+		private TextBuffer userCred2 = new TextBuffer();
+
+		private TextBuffer accessKey = new TextBuffer();
+
+		private TextBuffer authToken = new TextBuffer();
+
+		private TextBuffer newPassword = new TextBuffer();
+
+		public TextBuffer pendingText = new TextBuffer();
+
+		private TextBuffer responseVar = new TextBuffer();
+
+		public TextBuffer RandomNonce = new TextBuffer();
+
+		public TextBuffer RequestBody = new TextBuffer();
+
+		private static System.Globalization.DateTimeFormatInfo dateFormatInfo = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat;
+
+		private static System.Globalization.DateTimeStyles dateStyles = System.Globalization.DateTimeStyles.AllowWhiteSpaces;
+
+		private int statementType = 0;
+
+		internal TextBuffer DownloadBuffer = new TextBuffer();
+
+		private ItemList transactions = new ItemList();
+
+		public ItemList ChallengeAnswers = new ItemList();
+
+		public bool IncludeImages = false;
+
+		public bool Overwrite = false;
+
+		public bool MfaRequired = false;
+
+		public bool UseMfaAnswers = false;
+
+		public TextBuffer ResponseBody = new TextBuffer();
+
+		public TextBuffer ServerMessages = new TextBuffer();
+
+		public TextBuffer ImageReference = new TextBuffer();
+
+		private static object sequenceLock = new object();
+
+		public static long SequenceNumber = GetTimestamp();
+
+		private bool debugTrace = false;
+
+		private static char[] hexDigits = new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'a', 'b', 'c', 'd', 'e', 'f' };
+
+		internal static long GetTimestamp()
+		{
+			return sq.J();
+		}
+
+		private static long NextSequence()
+		{
+			object monitorTarget;
+			System.Threading.Monitor.Enter(monitorTarget = sequenceLock);
+			try
+			{
+				return SequenceNumber = SequenceNumber + 1L;
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit(monitorTarget);
+			}
+		}
+
+		public string GetRequestUrl()
+		{
+			return requestUrl.T();
+		}
+
+		public string GetFiOrganization()
+		{
+			return fiOrganization.T();
+		}
+
+		public string GetFiId()
+		{
+			return fiId.T();
+		}
+
+		public string GetAppId()
+		{
+			return appId.T();
+		}
+
+		public string GetAppVersion()
+		{
+			return appVersion.T();
+		}
+
+		public string GetOfxVersion()
+		{
+			return OfxVersion.T();
+		}
+
+		public string GetUserId()
+		{
+			return userId.T();
+		}
+
+		public string GetUserPass()
+		{
+			return userPass.T();
+		}
+
+		public string GetSessionCookie()
+		{
+			return sessionCookie.T();
+		}
+
+		public string GetClientUid()
+		{
+			return clientUid.T();
+		}
+
+		public string GetUserCred1()
+		{
+			return userCred1.T();
+		}
+
+		public string GetUserCred2()
+		{
+			return userCred2.T();
+		}
+
+		public string GetAccessKey()
+		{
+			return accessKey.T();
+		}
+
+		public string GetAuthToken()
+		{
+			return authToken.T();
+		}
+
+		public string GetNewPassword()
+		{
+			return newPassword.T();
+		}
+
+		public string GetPendingText()
+		{
+			return pendingText.T();
+		}
+
+		public int GetStatementType()
+		{
+			return statementType;
+		}
+
+		public bool IsIncludeImages()
+		{
+			return IncludeImages;
+		}
+
+		public ItemList GetTransactions()
+		{
+			return transactions;
+		}
+
+		public string GetServerMessages()
+		{
+			return ServerMessages.T();
+		}
+
+		public string GetDateFormat()
+		{
+			return DateFormat.T();
+		}
+
+		public string GetOfxDateFormat()
+		{
+			return ofxDateFormat.T();
+		}
+
+		public string GetCurrencyFormat()
+		{
+			return currencyFormat.T();
+		}
+
+		public string GetResponseBody()
+		{
+			return ResponseBody.T();
+		}
+
+		public string GetRequestBody()
+		{
+			RequestBody.c();
+			WriteRequestTransactions(RequestBody, false);
+			return RequestBody.T();
+		}
+
+		public int SetRequestUrl(string value)
+		{
+			return requestUrl.c(value);
+		}
+
+		public int SetFiOrganization(string value)
+		{
+			return fiOrganization.c(value);
+		}
+
+		public int SetFiId(string value)
+		{
+			return fiId.c(value);
+		}
+
+		public int SetAppId(string value)
+		{
+			return appId.c(value);
+		}
+
+		public int SetAppVersion(string value)
+		{
+			return appVersion.c(value);
+		}
+
+		public int SetOfxVersion(string value)
+		{
+			return OfxVersion.c(value);
+		}
+
+		public int SetUserId(string value)
+		{
+			return userId.c(value);
+		}
+
+		public int SetUserPass(string value)
+		{
+			return userPass.c(value);
+		}
+
+		public int SetClientReference(string value)
+		{
+			return clientReference.c(value);
+		}
+
+		public int SetEncoding(string value)
+		{
+			return this.oldFileUid.c(value);
+		}
+
+		public int SetCompression(string value)
+		{
+			return newFileUid.c(value);
+		}
+
+		public int SetSessionCookie(string value)
+		{
+			return sessionCookie.c(value);
+		}
+
+		public int SetClientUid(string value)
+		{
+			return clientUid.c(value);
+		}
+
+		public int SetUserCred1(string value)
+		{
+			return userCred1.c(value);
+		}
+
+		public int SetUserCred2(string value)
+		{
+			return userCred2.c(value);
+		}
+
+		public int SetAccessKey(string value)
+		{
+			return accessKey.c(value);
+		}
+
+		public int SetAuthToken(string value)
+		{
+			return authToken.c(value);
+		}
+
+		public int SetNewPassword(string value)
+		{
+			return newPassword.c(value);
+		}
+
+		public int SetImageReference(string value)
+		{
+			return ImageReference.c(value);
+		}
+
+		public int SetPendingText(string value)
+		{
+			return pendingText.c(value);
+		}
+
+		public int SetIncludeImages(bool value)
+		{
+			IncludeImages = value;
+			return 0;
+		}
+
+		public void SetStatementType(int value)
+		{
+			if (!(value < 0 ? false : value < 2))
+			{
+				throw new EngineException(202, "Statement type is invalid.");
+			}
+			statementType = value;
+		}
+
+		public int ReceiveResponse(string response)
+		{
+			ResetFields();
+			if (((IEngineAccess)this).g(response) == 0)
+			{
+				throw new EngineException(508, "No response available from the server.");
+			}
+			ProcessResponseBody(response);
+			ResponseBody.c(response);
+			return 0;
+		}
+
+		public void SetDateFormat(string value)
+		{
+			DateFormat.c(value);
+		}
+
+		public void SetOfxDateFormat(string value)
+		{
+			ofxDateFormat.c(value);
+		}
+
+		public void SetCurrencyFormat(string value)
+		{
+			currencyFormat.c(value);
+		}
+
+		private int Initialize()
+		{
+			this.CurrentTransaction = new StatementRequest2();
+			bool skip = !OfxVersion.d("1");
+			if (!skip)
+			{
+				headerTemplate.Load("OFXHEADER:100\r\nDATA:OFXSGML\r\nVERSION:~0~\r\nSECURITY:NONE\r\nENCODING:USASCII\r\nCHARSET:1252\r\nCOMPRESSION:NONE\r\nOLDFILEUID:~1~\r\nNEWFILEUID:~2~\r\n\r\n");
+				signonTemplate.Load("<SIGNONMSGSRQV1>\r\n<SONRQ>\r\n<DTCLIENT>~6~\r\n<USERID>~0~\r\n<USERPASS>~1~\r\n<LANGUAGE>ENG\r\n<FI>\r\n<ORG>~2~\r\n~3~</FI>\r\n~7~<APPID>~4~\r\n<APPVER>~5~\r\n~8~~9~~10~~11~~12~~13~</SONRQ>\r\n~14~~15~</SIGNONMSGSRQV1>\r\n");
+				challengeTemplate.Load("<MFACHALLENGETRNRQ>\r\n<TRNUID>~0~\r\n<MFACHALLENGERQ>\r\n<DTCLIENT>~1~\r\n</MFACHALLENGERQ>\r\n</MFACHALLENGETRNRQ>\r\n");
+			}
+			else
+			{
+				skip = !OfxVersion.d("2");
+				if (!skip)
+				{
+					headerTemplate.Load("<?OFX OFXHEADER=\"200\" VERSION=\"~0~\" SECURITY=\"NONE\" OLDFILEUID=\"NONE\" NEWFILEUID=\"NONE\"?>\r\n");
+					signonTemplate.Load("<SIGNONMSGSRQV1>\r\n<SONRQ>\r\n<DTCLIENT>~6~</DTCLIENT>\r\n<USERID>~0~</USERID>\r\n<USERPASS>~1~</USERPASS>\r\n<LANGUAGE>ENG</LANGUAGE>\r\n<FI>\r\n<ORG>~2~</ORG>\r\n~3~</FI>\r\n~7~<APPID>~4~</APPID>\r\n<APPVER>~5~</APPVER>\r\n~8~~9~~10~~11~~12~~13~</SONRQ>\r\n~14~~15~</SIGNONMSGSRQV1>\r\n");
+					challengeTemplate.Load("<MFACHALLENGETRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<MFACHALLENGERQ>\r\n<DTCLIENT>~1~</DTCLIENT>\r\n</MFACHALLENGERQ>\r\n</MFACHALLENGETRNRQ>\r\n");
+					skip = !(p(OfxVersion.T(), "211") == 0);
+					if (!skip)
+					{
+						imageTemplate.Load("<IMAGEMSGSRQV1>\r\n<IMAGETRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<IMAGERQ>\r\n<IMAGEREF>~1~</IMAGEREF>\r\n</IMAGERQ>\r\n</IMAGETRNRQ>\r\n</IMAGEMSGSRQV1>\r\n");
+					}
+				}
+			}
+			passwordChangeTemplate.Load("");
+			SetCurrencyFormat("G");
+			Document.RegisterKnownTags();
+			ResetFields();
+			return 0;
+		}
+
+		private int ResetFields()
+		{
+			Document.StartDocument();
+			Document.l(true);
+			Document.b(true);
+			Document.Y(true);
+			SetRequestUrl("");
+			this.SetUserId("");
+			SetUserPass("");
+			SetFiOrganization("");
+			SetFiId("");
+			SetAppId("");
+			SetOfxVersion("102");
+			SetAppVersion("");
+			SetClientReference("");
+			SetEncoding("NONE");
+			SetCompression("NONE");
+			SetSessionCookie("");
+			SetNewPassword("");
+			SetIncludeImages(false);
+			SetStatementType(0);
+			MfaRequired = false;
+			UseMfaAnswers = false;
+			return 0;
+		}
+
+		private void AddExtraTags(string tags)
+		{
+			object[] parts = tags.Split(",".ToCharArray());
+			for (int index = 0; index < parts.Length; index++)
+			{
+				Document.RegisterTag(parts[index].ToString());
+			}
+		}
+
+		protected internal override string HandleProperty(RequestContext property)
+		{
+			bool skip = !property.w("Overwrite");
+			if (!skip)
+			{
+				skip = !property.i();
+				if (!skip)
+				{
+					return Overwrite ? "True" : "False";
+				}
+				Overwrite = property.X();
+			}
+			else
+			{
+				skip = !property.w("OFXLog");
+				if (!skip)
+				{
+					skip = !property.i();
+					if (!skip)
+					{
+						return ofxLogPath.T();
+					}
+					ofxLogPath.c(property.D());
+				}
+				else
+				{
+					skip = !property.w("DebugTrace");
+					if (!skip)
+					{
+						skip = !property.i();
+						if (!skip)
+						{
+							return debugTrace ? "True" : "False";
+						}
+						debugTrace = property.X();
+					}
+					else
+					{
+						skip = !property.w("IncludeImages");
+						if (!skip)
+						{
+							skip = !property.i();
+							if (!skip)
+							{
+								return IncludeImages ? "True" : "False";
+							}
+							IncludeImages = property.X();
+						}
+						else
+						{
+							skip = !property.w("DateFormat");
+							if (!skip)
+							{
+								skip = !property.i();
+								if (!skip)
+								{
+									return GetDateFormat();
+								}
+								SetDateFormat(property.D());
+							}
+							else
+							{
+								skip = !property.w("OFXDateFormat");
+								if (!skip)
+								{
+									skip = !property.i();
+									if (!skip)
+									{
+										return GetOfxDateFormat();
+									}
+									SetOfxDateFormat(property.D());
+								}
+								else
+								{
+									skip = !property.w("CurrencyFormat");
+									if (!skip)
+									{
+										skip = !property.i();
+										if (!skip)
+										{
+											return GetCurrencyFormat();
+										}
+										SetCurrencyFormat(property.D());
+									}
+									else
+									{
+										skip = !property.w("OFXData");
+										if (!skip)
+										{
+											skip = !property.i();
+											if (!skip)
+											{
+												return CertificateConverter.Z(base.lI());
+											}
+											ProcessOfxData(property.D());
+										}
+										else
+										{
+											skip = !property.w("ExtraTags");
+											if (!skip)
+											{
+												skip = !property.i();
+												if (!skip)
+												{
+													return Document.GetTagList();
+												}
+												AddExtraTags(property.D());
+											}
+											else
+											{
+												skip = !property.w("NewPassword");
+												if (!skip)
+												{
+													skip = !property.i();
+													if (!skip)
+													{
+														return GetNewPassword();
+													}
+													SetNewPassword(property.D());
+												}
+												else
+												{
+													skip = !property.w("ClientUId");
+													if (!skip)
+													{
+														skip = !property.i();
+														if (!skip)
+														{
+															return GetClientUid();
+														}
+														SetClientUid(property.D());
+													}
+													else
+													{
+														skip = !property.w("UserCred1A");
+														if (!skip)
+														{
+															skip = !property.i();
+															if (!skip)
+															{
+																return GetUserCred1();
+															}
+															SetUserCred1(property.D());
+														}
+														else
+														{
+															skip = !property.w("UserCred2A");
+															if (!skip)
+															{
+																skip = !property.i();
+																if (!skip)
+																{
+																	return this.GetUserCred2();
+																}
+																SetUserCred2(property.D());
+															}
+															else
+															{
+																skip = !property.w("AuthToken");
+																if (!skip)
+																{
+																	skip = !property.i();
+																	if (!skip)
+																	{
+																		return GetAuthToken();
+																	}
+																	SetAuthToken(property.D());
+																}
+																else
+																{
+																	skip = !property.w("ServerMessage");
+																	if (!skip)
+																	{
+																		skip = !property.i();
+																		if (!skip)
+																		{
+																			return GetServerMessages();
+																		}
+																		return "";
+																	}
+																	skip = !property.w("SESSCOOKIE");
+																	if (!skip)
+																	{
+																		skip = !property.i();
+																		if (!skip)
+																		{
+																			return this.GetSessionCookie();
+																		}
+																		SetSessionCookie(property.D());
+																	}
+																	else
+																	{
+																		skip = !property.w("GuiAvailable");
+																		if (!skip)
+																		{
+																			skip = Document == null;
+																			if (!skip)
+																				Document.W(property);
+																			return base.HandleProperty(property);
+																		}
+																		skip = !property.w("GetResponseVar") || property.i();
+																		if (!skip)
+																		{
+																			CopyResponseValue(responseVar, (OfxReader)Document, property.D(), false);
+																			return responseVar.T();
+																		}
+																		return base.HandleProperty(property);
+																	}
+																}
+															}
+														}
+													}
+												}
+											}
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			return "";
+		}
+
+		public string FormatAmount(string amount)
+		{
+			bool skip = currencyFormat.S() <= 0;
+			if (!skip)
+			{
+				skip = amount.Length <= 0;
+				if (!skip)
+				{
+					try
+					{
+						amount = decimal.Parse(amount).ToString(currencyFormat.T());
+					}
+					catch (System.Exception)
+					{
+					}
+				}
+			}
+			return amount;
+		}
+
+		public static OfxDateTime ParseFieldPath(OfxDateTime date, TextBuffer text, bool[] hasOffset)
+		{
+			hasOffset[0] = false;
+			TextBuffer field;
+			int position, part, width;
+			bool skip = !(text.S() == 0);
+			if (!skip) return null;
+			skip = !(date == null);
+			if (!skip) date = new OfxDateTime();
+			field = new TextBuffer();
+			position = 0;
+			part = 0;
+			width = 4;
+			while (position < text.S())
+			{
+				while (field.S() < width)
+				{
+					skip = !(position == text.S());
+					if (!skip) return null;
+					field.n(text.X(position++));
+				}
+				switch (part)
+				{
+					case 0:
+						date.SetYear(field.O());
+						width = 2;
+						break;
+					case 1:
+						date.SetMonth(field.O());
+						break;
+					case 2:
+						date.SetDay(field.O());
+						break;
+					case 3:
+						date.SetHour24(field.O());
+						break;
+					case 4:
+						date.SetMinute(field.O());
+						break;
+					case 5:
+						date.SetSecond(field.O());
+						skip = position >= text.S();
+						if (!skip)
+						{
+							switch (text.X(position))
+							{
+								case '.':
+									position++;
+									width = 3;
+									break;
+								case '[':
+									part++;
+									position++;
+									width = 0;
+									break;
+							}
+						}
+						break;
+					case 6:
+						date.SetMillisecond(field.O());
+						skip = position >= text.S() || !(text.X(position) == '[');
+						if (!skip) position++;
+						width = 0;
+						break;
+					case 7:
+						while (position < text.S() && text.X(position) != ':' && text.X(position) != ']')
+						{
+							field.n(text.X(position++));
+						}
+						skip = position >= text.S() || !(text.X(position) == ':');
+						if (!skip) position++;
+						date.SetOffsetHours(field.g("00") ? field.O() / 100 : field.O());
+						hasOffset[0] = true;
+						break;
+				}
+				if (part == 7) break;
+				part++;
+				field.c();
+			}
+			return date;
+		}
+
+		public string FormatDate(TextBuffer output, TextBuffer value)
+		{
+			return FormatDateText(output, value.T());
+		}
+
+		public string FormatDateText(TextBuffer output, string value)
+		{
+			if (DateFormat.S() == 0)
+			{
+				DateFormat.c("MM/dd/yyyy HH:mm:ss");
+			}
+			ConvertDate(output, value, DateFormat);
+			return output.T();
+		}
+
+		public int ConvertDate(TextBuffer output, string value, TextBuffer format)
+		{
+			output.c();
+			TextBuffer input = new TextBuffer();
+			input.c(value);
+			OfxDateTime date;
+			bool[] hasOffset;
+			System.DateTime localTime;
+			bool skip = !(input.S() == 0);
+			if (!skip)
+			{
+				return 0;
+			}
+			else
+			{
+				skip = !(p(format.T(), "OFXDATE") == 0);
+				if (!skip)
+				{
+					return output.c(value);
+				}
+				else
+				{
+					date = new OfxDateTime();
+					bool[] flags = new bool[1];
+					hasOffset = flags;
+					skip = !(ParseFieldPath(date, input, hasOffset) == null);
+					if (!skip)
+					{
+						return output.c(value);
+					}
+					else
+					{
+						skip = hasOffset[0];
+						if (!skip)
+						{
+							try
+							{
+								date.ComputeOffset();
+							}
+							catch (System.Exception)
+							{
+							}
+						}
+						try
+						{
+							localTime = date.ToLocalDateTime();
+							output.c(localTime.ToString(format.T()));
+						}
+						catch (System.Exception)
+						{
+							return output.c(value);
+						}
+						return 0;
+					}
+				}
+			}
+		}
+
+		public int ParseDate(TextBuffer output, string value)
+		{
+			TextBuffer input = new TextBuffer();
+			input.c(value);
+			output.c();
+			OfxDateTime date;
+			bool skip = !(input.S() == 0);
+			if (!skip) return 0;
+			else
+			{
+				date = new OfxDateTime();
+				try
+				{
+					skip = !(p(DateFormat.T(), "OFXDATE") == 0);
+					if (!skip)
+					{
+						return output.c(value);
+					}
+					skip = !(DateFormat.S() == 0);
+					if (!skip) date = new OfxDateTime(System.DateTime.Parse(value)); else date = new OfxDateTime(System.DateTime.ParseExact(value, DateFormat.T(), dateFormatInfo, dateStyles));
+					output.c();
+					date.Format(output, ofxDateFormat.T());
+				}
+				catch
+				{
+					throw new EngineException(676, "Cannot parse date.");
+				}
+				return 0;
+			}
+		}
+
+		public void WriteOfxFile(string path)
+		{
+			IO file = null;
+			try
+			{
+				file = new IO(path, false);
+				file.G(base.lI());
+			}
+			catch (System.IO.IOException)
+			{
+				throw new EngineException(306, "Cannot create OFX data file.");
+			}
+			finally
+			{
+				try
+				{
+					if (file != null)
+						file.v();
+				}
+				catch (System.IO.IOException)
+				{
+				}
+			}
+		}
+
+		public void ProcessRawResponse(string response)
+		{
+			try
+			{
+				this.ClearRequest();
+				Document.a(response);
+				ProcessResponseBody(Document.m());
+				ResponseBody.c(Document.m());
+			}
+			catch (EngineException ex)
+			{
+				bool skip = !(ex.x() == 207);
+				if (!skip)
+				{
+					throw new EngineException(ex, 2002, "Invalid OFX response.");
+				}
+				skip = !(ex.x() == 201);
+				if (!skip)
+				{
+					throw new EngineException(ex, 2003, "OFX response contains unknown element tags.");
+				}
+				throw new EngineException(ex);
+			}
+		}
+
+		private void WriteRequestLog()
+		{
+			TextBuffer request = new TextBuffer();
+			BuildOfxRequest(request, false);
+			System.IO.TextWriter writer = null;
+			try
+			{
+				writer = ThreadWaiter.V(new IO(ofxLogPath.T(), false));
+				writer.Write("================= BEGIN OFX REQUEST =================\r\n\r\n");
+				writer.Write(request.T());
+				writer.Write("\r\n\r\n================== END OFX REQUEST ==================\r\n\r\n");
+			}
+			catch (System.IO.IOException)
+			{
+				throw new EngineException(306, "Cannot create OFX log file.");
+			}
+			finally
+			{
+				try
+				{
+					if (writer != null)
+					{
+						writer.Close();
+					}
+				}
+				catch (System.IO.IOException)
+				{
+				}
+			}
+		}
+
+		private void WriteResponseLog()
+		{
+			System.IO.TextWriter writer = null;
+			try
+			{
+				writer = ThreadWaiter.V(new IO(ofxLogPath.T(), true));
+				writer.Write("\r\n\r\n================ BEGIN OFX RESPONSE =================\r\n\r\n");
+				writer.Write(ReadResponseText());
+				writer.Write("\r\n\r\n================= END OFX RESPONSE ==================");
+			}
+			catch (System.IO.IOException)
+			{
+				throw new EngineException(304, "Cannot append to OFX log file.");
+			}
+			finally
+			{
+				try
+				{
+					if (writer != null)
+					{
+						writer.Close();
+					}
+				}
+				catch (System.IO.IOException)
+				{
+				}
+			}
+		}
+
+		public virtual void Reset()
+		{
+			ResetFields();
+			CurrentChallenge.ClearPhrase();
+			aE(4);
+		}
+
+		public virtual int ClearRequest()
+		{
+			Document.StartDocument();
+			Document.l(true);
+			Document.b(true);
+			Document.Y(true);
+			ServerMessages.c();
+			RequestBody.c();
+			ResponseBody.c();
+			return 0;
+		}
+
+		public int GenerateUuid(TextBuffer output)
+		{
+			int result = 0;
+			output.c();
+			System.Random random = new System.Random((int)NextSequence());
+			AppendHex(output, random.Next(int.MaxValue), 4);
+			output.n('-');
+			AppendHex(output, random.Next(32767), 2);
+			output.n('-');
+			AppendHex(output, random.Next(32767), 2);
+			output.n('-');
+			AppendHex(output, random.Next(32767), 2);
+			output.n('-');
+			AppendHex(output, random.Next(32767), 2);
+			AppendHex(output, random.Next(int.MaxValue), 4);
+			return result;
+		}
+
+		public static int AppendHex(TextBuffer output, int value, int byteCount)
+		{
+			for (int index = 0; index < byteCount; index++, value >>= 8)
+			{
+				output.n(hexDigits[(value >> 4) & 15]);
+				output.n(hexDigits[value & 15]);
+			}
+			return 0;
+		}
+
+		private void ValidateRequest()
+		{
+			bool skip = !(((IEngineAccess)this).g(GetUserId()) == 0);
+			if (!skip) throw new EngineException(2000, "Missing required field: OFX User Id is missing in the request.");
+			skip = !(((IEngineAccess)this).g(GetUserPass()) == 0);
+			if (!skip) throw new EngineException(2000, "Missing required field: OFX Password is missing in the request.");
+			skip = !(((IEngineAccess)this).g(GetAppId()) == 0);
+			if (!skip) throw new EngineException(2000, "Missing required field: OFX Application Id is missing in the request.");
+			skip = !(((IEngineAccess)this).g(GetAppVersion()) == 0);
+			if (!skip) throw new EngineException(2000, "Missing required field: OFX Application Version is missing in the request.");
+			skip = !(((IEngineAccess)this).g(GetFiOrganization()) == 0);
+			if (!skip) throw new EngineException(2000, "Missing required field: FI Organization Name is missing in the request.");
+			skip = !(((IEngineAccess)this).g(GetUserId()) == 0);
+			if (!skip) throw new EngineException(2000, "Missing required field: OFX User Id is missing in the request.");
+			skip = !IsIncludeImages() || !OfxVersion.d("1");
+			if (!skip) throw new EngineException(202, "Transaction Images are not available for OFX Version(s) 1.x.");
+		}
+
+		public void WriteMfaAnswers(TextBuffer output)
+		{
+			MfaPhrase answer = null;
+			for (int index = 0; index < ChallengeAnswers.a(); index++)
+			{
+				answer = (MfaPhrase)ChallengeAnswers.a(index);
+				output.u("<MFACHALLENGEANSWER>\r\n");
+				output.u("<MFAPHRASEID>");
+				output.u(answer.GetPhraseId());
+				bool skip = !OfxVersion.d("2");
+				if (!skip)
+				{
+					output.u("</MFAPHRASEID>");
+				}
+				output.u("\r\n");
+				output.u("<MFAPHRASEA>");
+				output.u(answer.GetPhraseValue());
+				skip = !OfxVersion.d("2");
+				if (!skip)
+				{
+					output.u("</MFAPHRASEA>");
+				}
+				output.u("\r\n");
+				output.u("</MFACHALLENGEANSWER>\r\n");
+			}
+		}
+
+		public void BuildOfxRequest(TextBuffer output, bool includeCredentials)
+		{
+			string[] headerValues, signonValues, passwordValues, challengeValues, imageValues;
+			TextBuffer fiIdText, clientUidText, cred1Text, cred2Text, authTokenText, accessKeyText, mfaText, clientDate, sessionCookieText, imageText, passwordText, challengeText;
+			bool skip = !OfxVersion.d("1");
+			if (!skip)
+			{
+				headerTemplate.Load("OFXHEADER:100\r\nDATA:OFXSGML\r\nVERSION:~0~\r\nSECURITY:NONE\r\nENCODING:USASCII\r\nCHARSET:1252\r\nCOMPRESSION:NONE\r\nOLDFILEUID:~1~\r\nNEWFILEUID:~2~\r\n\r\n");
+				signonTemplate.Load("<SIGNONMSGSRQV1>\r\n<SONRQ>\r\n<DTCLIENT>~6~\r\n<USERID>~0~\r\n<USERPASS>~1~\r\n<LANGUAGE>ENG\r\n<FI>\r\n<ORG>~2~\r\n~3~</FI>\r\n~7~<APPID>~4~\r\n<APPVER>~5~\r\n~8~~9~~10~~11~~12~~13~</SONRQ>\r\n~14~~15~</SIGNONMSGSRQV1>\r\n");
+				challengeTemplate.Load("<MFACHALLENGETRNRQ>\r\n<TRNUID>~0~\r\n<MFACHALLENGERQ>\r\n<DTCLIENT>~1~\r\n</MFACHALLENGERQ>\r\n</MFACHALLENGETRNRQ>\r\n");
+			}
+			else
+			{
+				skip = !OfxVersion.d("2");
+				if (!skip)
+				{
+					headerTemplate.Load("<?OFX OFXHEADER=\"200\" VERSION=\"~0~\" SECURITY=\"NONE\" OLDFILEUID=\"NONE\" NEWFILEUID=\"NONE\"?>\r\n");
+					signonTemplate.Load("<SIGNONMSGSRQV1>\r\n<SONRQ>\r\n<DTCLIENT>~6~</DTCLIENT>\r\n<USERID>~0~</USERID>\r\n<USERPASS>~1~</USERPASS>\r\n<LANGUAGE>ENG</LANGUAGE>\r\n<FI>\r\n<ORG>~2~</ORG>\r\n~3~</FI>\r\n~7~<APPID>~4~</APPID>\r\n<APPVER>~5~</APPVER>\r\n~8~~9~~10~~11~~12~~13~</SONRQ>\r\n~14~~15~</SIGNONMSGSRQV1>\r\n");
+					challengeTemplate.Load("<MFACHALLENGETRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<MFACHALLENGERQ>\r\n<DTCLIENT>~1~</DTCLIENT>\r\n</MFACHALLENGERQ>\r\n</MFACHALLENGETRNRQ>\r\n");
+					skip = !(p(OfxVersion.T(), "211") == 0);
+					if (!skip)
+					{
+						imageTemplate.Load("<IMAGEMSGSRQV1>\r\n<IMAGETRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<IMAGERQ>\r\n<IMAGEREF>~1~</IMAGEREF>\r\n</IMAGERQ>\r\n</IMAGETRNRQ>\r\n</IMAGEMSGSRQV1>\r\n");
+					}
+				}
+			}
+			headerValues = new string[3];
+			signonValues = new string[16];
+			passwordValues = new string[3];
+			challengeValues = new string[2];
+			imageValues = new string[2];
+			headerValues[0] = GetOfxVersion();
+			headerValues[1] = this.oldFileUid.T();
+			headerValues[2] = newFileUid.T();
+			skip = !includeCredentials;
+			if (!skip)
+			{
+				signonValues[0] = GetUserId();
+				signonValues[1] = this.GetUserPass();
+			}
+			else
+			{
+				signonValues[0] = "******anon";
+				signonValues[1] = "******anon";
+			}
+			signonValues[2] = GetFiOrganization();
+			fiIdText = new TextBuffer();
+			skip = fiId.S() <= 0;
+			if (!skip)
+			{
+				fiIdText.c("<FID>");
+				fiIdText.u(fiId.T());
+				skip = !OfxVersion.d("2");
+				if (!skip)
+				{
+					fiIdText.u("</FID>");
+				}
+				fiIdText.u("\r\n");
+			}
+			signonValues[3] = fiIdText.T();
+			signonValues[4] = GetAppId();
+			signonValues[5] = GetAppVersion();
+			clientUidText = new TextBuffer();
+			skip = clientUid.S() <= 0;
+			if (!skip)
+			{
+				clientUidText.c("<CLIENTUID>");
+				clientUidText.u(clientUid.T());
+				skip = !OfxVersion.d("2");
+				if (!skip)
+				{
+					clientUidText.u("</CLIENTUID>");
+				}
+				clientUidText.u("\r\n");
+			}
+			signonValues[8] = clientUidText.T();
+			cred1Text = new TextBuffer();
+			skip = userCred1.S() <= 0;
+			if (!skip)
+			{
+				cred1Text.c("<USERCRED1>");
+				cred1Text.u(userCred1.T());
+				skip = !OfxVersion.d("2");
+				if (!skip)
+				{
+					cred1Text.u("</USERCRED1>");
+				}
+				cred1Text.u("\r\n");
+			}
+			signonValues[9] = cred1Text.T();
+			cred2Text = new TextBuffer();
+			skip = userCred2.S() <= 0;
+			if (!skip)
+			{
+				cred2Text.c("<USERCRED2>");
+				cred2Text.u(userCred2.T());
+				skip = !OfxVersion.d("2");
+				if (!skip)
+				{
+					cred2Text.u("</USERCRED2>");
+				}
+				cred2Text.u("\r\n");
+			}
+			signonValues[10] = cred2Text.T();
+			authTokenText = new TextBuffer();
+			skip = authToken.S() <= 0;
+			if (!skip)
+			{
+				authTokenText.c("<AUTHTOKEN>");
+				authTokenText.u(authToken.T());
+				skip = !OfxVersion.d("2");
+				if (!skip)
+				{
+					authTokenText.u("</AUTHTOKEN>");
+				}
+				authTokenText.u("\r\n");
+			}
+			signonValues[11] = authTokenText.T();
+			accessKeyText = new TextBuffer();
+			skip = accessKey.S() <= 0;
+			if (!skip)
+			{
+				accessKeyText.c("<ACCESSKEY>");
+				accessKeyText.u(accessKey.T());
+				skip = !OfxVersion.d("2");
+				if (!skip)
+				{
+					accessKeyText.u("</ACCESSKEY>");
+				}
+				accessKeyText.u("\r\n");
+			}
+			signonValues[12] = accessKeyText.T();
+			mfaText = new TextBuffer();
+			skip = !UseMfaAnswers || !(ChallengeAnswers.a() > 0);
+			if (!skip)
+			{
+				WriteMfaAnswers(mfaText);
+			}
+			signonValues[13] = mfaText.T();
+			clientDate = new TextBuffer();
+			OfxDateTime.FormatWith(clientDate, ofxDateFormat.T());
+			signonValues[6] = clientDate.T();
+			sessionCookieText = new TextBuffer();
+			skip = sessionCookie.S() <= 0;
+			if (!skip)
+			{
+				sessionCookieText.c("<SESSCOOKIE>");
+				sessionCookieText.u(sessionCookie.T());
+				skip = !OfxVersion.d("2");
+				if (!skip)
+				{
+					sessionCookieText.u("</SESSCOOKIE>");
+				}
+				sessionCookieText.u("\r\n");
+			}
+			signonValues[7] = sessionCookieText.T();
+			imageText = new TextBuffer();
+			skip = ImageReference.S() <= 0;
+			if (!skip)
+			{
+				GenerateUuid(RandomNonce);
+				imageValues[0] = RandomNonce.T();
+				imageValues[1] = ImageReference.T();
+				imageTemplate.Expand(imageText, imageValues, 2, true);
+			}
+			passwordText = new TextBuffer();
+			skip = newPassword.S() <= 0;
+			if (!skip)
+			{
+				GenerateUuid(RandomNonce);
+				passwordValues[0] = RandomNonce.T();
+				passwordValues[1] = signonValues[0];
+				skip = !includeCredentials;
+				if (!skip)
+					passwordValues[2] = GetNewPassword();
+				else
+					passwordValues[2] = signonValues[1];
+				passwordChangeTemplate.Expand(passwordText, passwordValues, 3, true);
+			}
+			signonValues[14] = passwordText.T();
+			challengeText = new TextBuffer();
+			skip = !MfaRequired;
+			if (!skip)
+			{
+				GenerateUuid(RandomNonce);
+				challengeValues[0] = RandomNonce.T();
+				challengeValues[1] = clientDate.T();
+				challengeTemplate.Expand(challengeText, challengeValues, 2, false);
+			}
+			signonValues[15] = challengeText.T();
+			headerTemplate.Expand(output, headerValues, 3, true);
+			output.u("<OFX>\r\n");
+			signonTemplate.Expand(output, signonValues, 16, false);
+			skip = ImageReference.S() <= 0;
+			if (!skip)
+			{
+				output.u(imageText.T());
+			}
+			else
+			{
+				skip = MfaRequired;
+				if (!skip)
+				{
+					WriteRequestTransactions(output, true);
+				}
+			}
+			output.u("</OFX>");
+		}
+
+		public void SaveDownload(string fileName, TextBuffer data)
+		{
+			byte[] bytes = data.f();
+			sn file;
+			EngineException error;
+			bool exists;
+			bool skip = fileName.Length != 0 && bytes != null;
+			if (!skip) return;
+			file = null;
+			error = null;
+			exists = new se(fileName).q();
+			skip = Overwrite || !exists;
+			if (!skip)
+			{
+				throw new EngineException(8, "File \"" + fileName + "\" exists and Overwrite is set to false.");
+			}
+			try
+			{
+				file = new IO(fileName);
+			}
+			catch (System.IO.IOException)
+			{
+				skip = !exists;
+				if (!skip) error = new EngineException(303, "Cannot open file \"" + fileName + "\"."); else error = new EngineException(306, "Cannot create file \"" + fileName + "\".");
+			}
+			skip = !(error == null);
+			if (!skip)
+			{
+				try
+				{
+					file.G(bytes);
+				}
+				catch (System.IO.IOException)
+				{
+					error = new EngineException(304, "Cannot write to file \"" + fileName + "\".");
+				}
+			}
+			skip = file == null;
+			if (!skip)
+			{
+				try
+				{
+					file.v();
+				}
+				catch (System.IO.IOException)
+				{
+				}
+			}
+			file = null;
+			skip = error == null;
+			if (!skip) throw new EngineException(error);
+		}
+
+		public virtual void WriteRequestTransactions(TextBuffer output, bool forSending)
+		{
+			for (int typeIndex = 0; typeIndex < 9; typeIndex++)
+			{
+				bool found = false;
+				StatementRequest2 request = null;
+				for (int index = 0; index < transactions.a(); index++)
+				{
+					request = (StatementRequest2)transactions.a(index);
+					if (p(request.GetTransactionId(), requestTypes[typeIndex]) == 0)
+					{
+						found = true;
+						break;
+					}
+				}
+				if (!found)
+				{
+					continue;
+				}
+				output.u("<");
+				output.u(messageSetNames[typeIndex]);
+				output.u("");
+				output.u(">\r\n");
+				for (int index = 0; index < transactions.a(); index++)
+				{
+					request = (StatementRequest2)transactions.a(index);
+					bool skip = !(((IEngineAccess)this).g(request.GetStatementId()) == 0);
+					if (!skip)
+					{
+						throw new EngineException(2000, "Missing required field: OFXRequest must contain a valid transaction id (TRNUID).");
+					}
+					skip = !(p(request.GetTransactionId(), requestTypes[typeIndex]) == 0);
+					if (!skip)
+					{
+						output.u(request.GetAccountInfo());
+					}
+				}
+				output.u("</");
+				output.u(messageSetNames[typeIndex]);
+				output.u("");
+				output.u(">\r\n");
+			}
+		}
+
+		public void ProcessOfxData(string data)
+		{
+			try
+			{
+				this.ClearRequest();
+				ProcessResponseBody(data);
+				ResponseBody.c(data);
+			}
+			catch (EngineException ex)
+			{
+				int code = ex.x();
+				bool skip = !(code == 207);
+				if (!skip)
+				{
+					throw new EngineException(2002, "Invalid OFX response.");
+				}
+				skip = !(code == 201);
+				if (!skip)
+				{
+					throw new EngineException(2003, "OFX response contains unknown element tags.");
+				}
+				throw ex;
+			}
+		}
+
+		public int SubmitChallenge()
+		{
+			MfaRequired = true;
+			this.ValidateRequest();
+			return SendRequest();
+		}
+
+		public byte[] DownloadImage(string imageRef, string imageType)
+		{
+			DownloadBuffer.c("");
+			TextBuffer fileName = new TextBuffer();
+			fileName.c(GetPendingText());
+			SetOfxVersion("211");
+			SetImageReference(imageRef);
+			this.ValidateRequest();
+			int code;
+			TextBuffer message;
+			bool skip = !(((IEngineAccess)this).g(imageType) == 0);
+			if (!skip) imageType = "OPAQUE";
+			skip = !(p(imageType, "OPAQUE") == 0);
+			if (!skip)
+			{
+				SendRequest();
+				DownloadBuffer.a(base.lI());
+				skip = p(base.lO(), "application/x-ofx") == 0;
+				if (!skip)
+				{
+					skip = !(fileName.S() > 0);
+					if (!skip)
+					{
+						skip = !(p(base.lO(), "image/jpeg") == 0);
+						if (!skip) fileName.u(".jpeg"); else
+						{
+							skip = !(p(base.lO(), "image/tiff") == 0);
+							if (!skip) fileName.u(".tiff"); else
+							{
+								skip = !(p(base.lO(), "image/png") == 0);
+								if (!skip) fileName.u(".png"); else
+								{
+									skip = !(p(base.lO(), "Application/pdf") == 0);
+									if (!skip) fileName.u(".pdf");
+								}
+							}
+						}
+						this.SaveDownload(fileName.T(), DownloadBuffer);
+					}
+				}
+				else
+				{
+					code = 2001;
+					message = new TextBuffer();
+					skip = !(p(DownloadBuffer.T(), "OFX-STATUS=15000") == 0);
+					if (!skip)
+					{
+						code = 15000;
+						message.c("Must change USERPASS.");
+					}
+					else
+					{
+						skip = !(p(DownloadBuffer.T(), "OFX-STATUS=15500") == 0);
+						if (!skip)
+						{
+							code = 15500;
+							message.c("Signon Invalid.");
+						}
+						else
+						{
+							skip = !(p(DownloadBuffer.T(), "OFX-STATUS=15502") == 0);
+							if (!skip)
+							{
+								code = 15502;
+								message.c("USERPASS Lockout.");
+							}
+							else
+							{
+								skip = !(p(DownloadBuffer.T(), "OFX-STATUS=16510") == 0);
+								if (!skip)
+								{
+									code = 16510;
+									message.c("Image not available yet. Try again later.");
+								}
+								else
+								{
+									skip = !(p(DownloadBuffer.T(), "OFX-STATUS=16511") == 0);
+									if (!skip)
+									{
+										code = 16511;
+										message.c("Image expired.");
+									}
+									else
+									{
+										skip = !(p(DownloadBuffer.T(), "OFX-STATUS=16512") == 0);
+										if (!skip)
+										{
+											code = 16512;
+											message.c("Image Reference Identifier not found.");
+										}
+										else
+										{
+											skip = !(p(DownloadBuffer.T(), "OFX-STATUS=16513") == 0);
+											if (!skip)
+											{
+												code = 16513;
+												message.c("Image server is not available. Try again later.");
+											}
+										}
+									}
+								}
+							}
+						}
+					}
+					throw new EngineException(code, message.T());
+				}
+			}
+			return DownloadBuffer.f();
+		}
+
+		public int SendRequest()
+		{
+			TextBuffer request = new TextBuffer();
+			aN("application/x-ofx");
+			this.ClearRequest();
+			BuildOfxRequest(request, true);
+			TextBuffer traceRequest = new TextBuffer();
+			EngineException error;
+			string response;
+			int status;
+			bool skip = !debugTrace;
+			if (!skip)
+			{
+				BuildOfxRequest(traceRequest, false);
+				RaiseConnectionStatus("REQUEST", 0, traceRequest.T());
+			}
+			Document.StartDocument();
+			Document.l(true);
+			Document.b(true);
+			Document.Y(true);
+			skip = !debugTrace;
+			if (!skip)
+			{
+				RaiseConnectionStatus("REQUEST", 0, traceRequest.T());
+			}
+			SendBytes(request);
+			RequestBody.c(request.T());
+			skip = ofxLogPath.S() <= 0;
+			if (!skip)
+			{
+				WriteRequestLog();
+			}
+			this.ValidateRequest();
+			try
+			{
+				((HI)this).K(GetRequestUrl());
+			}
+			finally
+			{
+				skip = ofxLogPath.S() <= 0;
+				if (!skip)
+				{
+					this.WriteResponseLog();
+				}
+			}
+			response = ReadResponseText();
+			skip = !debugTrace;
+			if (!skip)
+			{
+				RaiseConnectionStatus("RESPONSE", 0, response);
+			}
+			status = 0;
+			try
+			{
+				ProcessResponseBody(response);
+				ResponseBody.c(response);
+				qx(false);
+			}
+			catch (EngineException ex)
+			{
+				error = ex;
+				status = error.x();
+				skip = !(status == 207);
+				if (!skip)
+					throw new EngineException(2002, "Invalid OFX response.");
+				skip = !(status == 201);
+				if (!skip)
+					throw new EngineException(2003, "OFX response contains unknown element tags.");
+				throw error;
+			}
+			return status;
+		}
+
+		public virtual int CollectInvestmentLists()
+		{
+			TextBuffer securityList = new TextBuffer();
+			TextBuffer combined = new TextBuffer();
+			TextBuffer transactionUid, elementName;
+			bool found;
+			StatementRequest2 request;
+			StatementRequest2 added;
+			bool skip = !Document.i("");
+			if (!skip)
+			{
+				Document.TM("");
+				securityList.c(Document.m());
+				Document.TM("..");
+			}
+			transactionUid = new TextBuffer();
+			elementName = new TextBuffer();
+			for (int messageIndex = 1; messageIndex <= Document.le(); messageIndex++)
+			{
+				elementName.c("[");
+				elementName.r(messageIndex);
+				elementName.u("]");
+				Document.TM(elementName.T());
+				elementName.c(Document.ll());
+				for (int typeIndex = 0; typeIndex < 9; typeIndex++)
+				{
+					skip = !elementName.d(messageSetNames[typeIndex]);
+					if (skip)
+					{
+						continue;
+					}
+					for (int responseIndex = 1; responseIndex <= Document.le(); responseIndex++)
+					{
+						elementName.c("[");
+						elementName.r(responseIndex);
+						elementName.u("]");
+						Document.TM(elementName.T());
+						elementName.c(Document.ll());
+						skip = !elementName.d(requestTypes[typeIndex]) && !elementName.d("INTRA") && !elementName.d("INTER");
+						if (!skip)
+						{
+							Document.TM("TRNUID");
+							transactionUid.c(Document.lA());
+							Document.TM("..");
+							found = false;
+							request = null;
+							for (int index = 0; index < transactions.a() && !found; index++)
+							{
+								request = (StatementRequest2)transactions.a(index);
+								found = p(transactionUid.T(), request.GetStatementId()) == 0;
+							}
+							skip = found;
+							if (!skip)
+							{
+								added = new StatementRequest2();
+								transactions.Add(added);
+								request = (StatementRequest2)transactions.J();
+							}
+							request.SetBankId(Document.m());
+							request.SetStatementId(transactionUid.T());
+							Document.TM("..");
+							skip = !elementName.d("");
+							if (!skip)
+							{
+								combined.c("<INVSECLIST>");
+								combined.u(request.GetBankId());
+								combined.u(securityList.T());
+								combined.u("</INVSECLIST>");
+								request.SetBankId(combined.T());
+								request.SetTag(securityList.T());
+							}
+						}
+					}
+				}
+				Document.TM("../");
+			}
+			return 0;
+		}
+
+		public int ProcessResponseBody(string response)
+		{
+			Document.StartDocument();
+			Document.l(true);
+			Document.b(true);
+			Document.Y(true);
+			Document.RegisterKnownTags();
+			((OfxReader)Document).g(response);
+			Document.TM("/");
+			TextBuffer element;
+			MfaPhrase phrase, challenge;
+			bool skip = !Document.i("");
+			if (!skip)
+			{
+				ProcessStatus("", true);
+				CopyResponseValue(fiOrganization, (OfxReader)Document, "SIGNONMSGSRSV1/SONRS/FI/ORG", false);
+				CopyResponseValue(fiId, (OfxReader)Document, "../FID", false);
+				skip = fiOrganization.S() <= 0 && !(fiId.S() > 0);
+				if (!skip)
+				{
+					Document.TM("/OFX");
+				}
+				skip = !Document.i("");
+				if (!skip)
+				{
+					CopyResponseValue(sessionCookie, (OfxReader)Document, "SIGNONMSGSRSV1/SONRS/SESSCOOKIE", false);
+					Document.TM("/OFX");
+				}
+				CopyResponseValue(accessKey, (OfxReader)Document, "SIGNONMSGSRSV1/SONRS/ACCESSKEY", false);
+				skip = accessKey.S() <= 0;
+				if (!skip)
+				{
+					Document.TM("/OFX");
+				}
+			}
+			skip = !Document.i("");
+			if (!skip)
+			{
+				MfaRequired = true;
+				Document.TM("");
+				ProcessStatus("", true);
+				Document.TM("");
+				element = new TextBuffer();
+				while (true)
+				{
+					element.c("[");
+					element.r(ChallengeAnswers.a() + 1);
+					element.u("]");
+					skip = !Document.i(element.T());
+					if (skip)
+					{
+						break;
+					}
+					phrase = new MfaPhrase();
+					ChallengeAnswers.Add(phrase);
+					challenge = (MfaPhrase)ChallengeAnswers.J();
+					Document.TM(element.T());
+					challenge.ReadMfaPhrase((OfxReader)Document);
+					Document.TM("..");
+				}
+			}
+			skip = !MfaRequired;
+			if (!skip) return 0; else return CollectInvestmentLists();
+		}
+
+		public void SendBytes(TextBuffer request)
+		{
+			ar(request.f());
+		}
+
+		public int CheckStatus(string path)
+		{
+			return ProcessStatus(path, false);
+		}
+
+		public int ProcessStatus(string path, bool keepPosition)
+		{
+			TextBuffer previousPath = new TextBuffer();
+			previousPath.c(Document.lb());
+			int code;
+			string message;
+			TextBuffer severity, text;
+			bool skip = ((IEngineAccess)this).g(path) <= 0;
+			if (!skip)
+			{
+				Document.TM(path);
+			}
+			skip = keepPosition;
+			if (!skip)
+			{
+				previousPath.c(Document.lb());
+			}
+			code = 0;
+			message = "";
+			severity = new TextBuffer();
+			text = new TextBuffer();
+			skip = !Document.i("STATUS/CODE");
+			if (!skip)
+			{
+				Document.TM("STATUS/CODE");
+				code = ((IEngineAccess)this).r(Document.lA());
+			}
+			skip = !Document.i("../SEVERITY");
+			if (!skip)
+			{
+				Document.TM("../SEVERITY");
+				severity.u(Document.lA());
+			}
+			skip = !Document.i("../MESSAGE");
+			if (!skip)
+			{
+				Document.TM("../MESSAGE");
+				message = Document.lA();
+			}
+			else
+			{
+				message = DescribeStatusCode(code);
+			}
+			skip = !(code == 3000);
+			if (!skip)
+			{
+				MfaRequired = true;
+			}
+			skip = code == 0;
+			if (!skip)
+			{
+				skip = p(severity.T(), "INFO") != 0 && p(severity.T(), "WARN") != 0;
+				if (!skip)
+				{
+					text.u(severity.T());
+					text.u(": ");
+					text.u(message);
+					this.RaiseError(code, text.T());
+					ServerMessages.Y(text);
+				}
+				else
+				{
+					text.u("OFX server error (");
+					text.r(code);
+					text.u("): ");
+					text.u(message);
+					throw new EngineException(2001, text.T());
+				}
+			}
+			Document.TM(previousPath.T());
+			return 0;
+		}
+
+		public void CopyResponseValue(TextBuffer target, OfxReader reader, string path, bool required)
+		{
+			bool skip = !reader.i(path);
+			if (!skip)
+			{
+				reader.TM(path);
+				target.c(reader.lA());
+			}
+			else
+			{
+				skip = !required;
+				if (!skip)
+				{
+					throw new EngineException(2000, "Expected element missing from server response.");
+				}
+				target.c("");
+			}
+		}
+
+		public int FindResponseIndex(OfxReader reader, string path, string name)
+		{
+			int found = 0;
+			int count = 0;
+			try
+			{
+				reader.TM(path);
+				count = reader.le();
+				for (int index = 1; index <= count; index++)
+				{
+					string element = "[" + index + "]";
+					reader.TM(element);
+					bool skip = !(p(reader.ll(), name) == 0);
+					if (!skip)
+					{
+						found = index;
+						reader.TM("..");
+						break;
+					}
+					reader.TM("..");
+				}
+				return found;
+			}
+			catch (EngineException)
+			{
+				return 0;
+			}
+		}
+
+		private static string DescribeStatusCode(int code)
+		{
+			switch (code)
+			{
+				case 1:
+					return "Client is up-to-date .";
+				case 2000:
+					return "General error";
+				case 2001:
+					return "Invalid account";
+				case 2002:
+					return "General account error";
+				case 2003:
+					return "Account not found";
+				case 2004:
+					return "Account closed";
+				case 2005:
+					return "Account not authorized";
+				case 2006:
+					return "Source account not found";
+				case 2007:
+					return "Source account closed";
+				case 2008:
+					return "Source account not authorized";
+				case 2009:
+					return "Destination account not found";
+				case 2010:
+					return "Destination account closed";
+				case 2011:
+					return "Destination account not authorized";
+				case 2012:
+					return "Invalid amount";
+				case 2014:
+					return "Date too soon";
+				case 2015:
+					return "Date too far in future";
+				case 2016:
+					return "Already committed";
+				case 2017:
+					return "Already canceled";
+				case 2018:
+					return "Unknown server ID";
+				case 2019:
+					return "Duplicate request";
+				case 2020:
+					return "Invalid date";
+				case 2021:
+					return "Unsupported version";
+				case 2022:
+					return "Invalid TAN";
+				case 2023:
+					return "Unknown FITID. BILLID not found in the billing message sets.";
+				case 2025:
+					return "Branch ID missing. This is required for this country system.";
+				case 2026:
+					return "Bank name does not match Bank ID.";
+				case 2027:
+					return "Invalid date range.";
+				case 2028:
+					return "Requested element unknown (WARNING). One or more elements of the request were not recognized by the server or the server (as noted in the FI Profile) does not support the elements. The server executed the element transactions it understood and supported.";
+				case 3000:
+					return "MFA Challenge authentication required. User credentials are correct, but further authentication is required by your FI. Please call RequestChallengeQuestions method in FIProfile component.";
+				case 3001:
+					return "MFA Challenge answers contain invalid information.";
+				case 6500:
+					return "<REJECTIFMISSING>Y invalid without <TOKEN>.";
+				case 6501:
+					return "Embedded transactions in request failed to process: Out of date (WARNING). <REJECTIFMISSING>Y and embedded transactions appeared in the request sync wrapper and the provided <TOKEN> was out of date.";
+				case 6502:
+					return "Unable to process embedded transaction due to out-of-date Token.";
+				case 10000:
+					return "Stop check in process (INFO).";
+				case 10500:
+					return "Too many checks to process";
+				case 10501:
+					return "Invalid payee";
+				case 10502:
+					return "Invalid payee address";
+				case 10503:
+					return "Invalid payee account number";
+				case 10504:
+					return "Insufficient funds";
+				case 10505:
+					return "Cannot modify element";
+				case 10506:
+					return "Cannot modify source account";
+				case 10507:
+					return "Cannot modify destination account";
+				case 10508:
+					return "Invalid frequency";
+				case 10509:
+					return "Model already canceled";
+				case 10510:
+					return "Invalid payee ID";
+				case 10511:
+					return "Invalid payee city";
+				case 10512:
+					return "Invalid payee state";
+				case 10513:
+					return "Invalid payee postal code";
+				case 10514:
+					return "Bank payment already processed";
+				case 10515:
+					return "Payee not modifiable by client";
+				case 10516:
+					return "Wire beneficiary invalid";
+				case 10517:
+					return "Invalid payee name";
+				case 10518:
+					return "Unknown model ID";
+				case 10519:
+					return "Invalid payee list ID";
+				case 10600:
+					return "Table type not found. The specified table type is not recognized or does not exist.";
+				case 12250:
+					return "Investment transaction download not supported";
+				case 12251:
+					return "Investment position download not supported";
+				case 12252:
+					return "Investment positions for specified date not available";
+				case 12253:
+					return "Investment open order download not supported";
+				case 12254:
+					return "Investment balances download not supported";
+				case 12255:
+					return "401(k) not available for this account.";
+				case 12500:
+					return "One or more securities not found";
+				case 13000:
+					return "User ID & password will be sent out-of-band (INFO)";
+				case 13500:
+					return "Unable to enroll user";
+				case 13501:
+					return "User already enrolled";
+				case 13502:
+					return "Invalid service";
+				case 13503:
+					return "Cannot change user information";
+				case 13504:
+					return "FI information is missing or invalid in <SONRQ>.";
+				case 14500:
+					return "1099 forms not available for the tax year requested.";
+				case 14501:
+					return "1099 forms not available for user ID.";
+				case 14600:
+					return "W2 forms not available for the tax year requested.";
+				case 14601:
+					return "W2 forms not available for user ID.";
+				case 14700:
+					return "1098 forms not available for the tax year requested.";
+				case 14701:
+					return "1098 forms not available for user ID.";
+				case 15000:
+					return "Must change user password";
+				case 15500:
+					return "Signon (user ID or password) invalid";
+				case 15501:
+					return "Customer account already in use";
+				case 15502:
+					return "USERPASS lockout";
+				case 15503:
+					return "Could not change password";
+				case 15504:
+					return "Could not provide random data";
+				case 15505:
+					return "Server does not support the country specified in the <COUNTRY> field of the <SONRQ> aggregate.";
+				case 15506:
+					return "Empty signon transaction not supported.";
+				case 15507:
+					return "Signon invalid without supporting pin change request.";
+				case 15508:
+					return "Transaction not authorized.";
+				case 15509:
+					return "Multiple accounts not supported . 1-Way server does not support returning multiple accounts in response.";
+				case 15510:
+					return "CLIENTUID error.";
+				case 15511:
+					return "User should contact financial institution.";
+				case 15512:
+					return "OFX server requires AUTHTOKEN in signon during the next session.";
+				case 15513:
+					return "AUTHTOKEN invalid.";
+				case 16500:
+					return "HTML not allowed";
+				case 16501:
+					return "Unknown mail To:";
+				case 16502:
+					return "Invalid URL";
+				case 16503:
+					return "Unable to get URL";
+				case 16510:
+					return "Image not available yet. Try again later.";
+				case 16511:
+					return "Image expired and is no longer available.";
+				case 16512:
+					return "Image Reference Identifier not found.";
+				case 16513:
+					return "Image server not available. Try again later.";
+				default:
+					return "Unknown server error.";
+			}
+		}
+
+		public string ReadResponseText()
+		{
+			return B.m(base.lI());
+		}
+
+		public override void OnConnectionStatus(string eventName, int code, string description, string extra)
+		{
+			if (owner != null)
+			{
+				owner.FireConnectionStatus(eventName, code, description);
+			}
+		}
+
+		public virtual void RaiseError(int code, string message)
+		{
+			if (owner != null)
+			{
+				owner.FireError(code, message);
+			}
+		}
+
+		public void RaiseConnectionStatus(string eventName, int code, string description)
+		{
+			OnConnectionStatus(eventName, code, description, "");
+		}
+	}
+}

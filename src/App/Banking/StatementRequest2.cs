@@ -1,0 +1,103 @@
+using System;
+
+namespace App.Banking
+{
+	internal sealed class StatementRequest2 : OfxFieldHelpers, ICloneable
+	{
+		private TextBuffer _accountInfo = new TextBuffer();
+		private TextBuffer _transactionId = new TextBuffer();
+		private TextBuffer _statementId = new TextBuffer();
+		private TextBuffer _bankId = new TextBuffer();
+		private TextBuffer _tag = new TextBuffer();
+		private OfxTagWriter _tagWriter = new OfxTagWriter(null, new object());
+
+		public StatementRequest2()
+		{
+			int index = 0;
+			_messageTypes[index++] = "ACCTINFO";
+			_messageTypes[index++] = "STMT";
+			_messageTypes[index++] = "INTRA";
+			_messageTypes[index++] = "CCSTMT";
+			_messageTypes[index++] = "LOANSTMT";
+			_messageTypes[index++] = "INVSTMT";
+			_messageTypes[index++] = "INTER";
+			_messageTypes[index++] = "BILLPAY";
+			_messageTypes[index++] = "PROF";
+
+			_accountInfo.c();
+			_transactionId.c();
+			_statementId.c();
+			_bankId.c();
+			_tag.c();
+			_tagWriter.n();
+
+			_tagWriter.l(true);
+			_tagWriter.b(true);
+			_tagWriter.Y(true);
+			_tagWriter.RegisterKnownTags();
+		}
+
+		public string GetAccountInfo()
+		{
+			return _accountInfo.T();
+		}
+
+		public string GetTransactionId()
+		{
+			return _transactionId.T();
+		}
+
+		public string GetStatementId()
+		{
+			return _statementId.T();
+		}
+
+		public string GetBankId()
+		{
+			return _bankId.T();
+		}
+
+		public int ProcessResponse(string response)
+		{
+			if (GetTextLength(response) == 0) return 0;
+
+			_tagWriter.l(true);
+			_tagWriter.b(true);
+			_tagWriter.Y(true);
+
+			TextBuffer buffer = new TextBuffer();
+			_accountInfo.c(response);
+			((OfxReader)_tagWriter).g(response);
+			_tagWriter.TM("/");
+			buffer.c(_tagWriter.ll());
+			for (int index = 0; index < 9; index++)
+			{
+				if (buffer.d(_messageTypes[index]))
+				{
+					_tagWriter.TM("TRNUID");
+					_statementId.c(_tagWriter.lA());
+					_transactionId.c(_messageTypes[index]);
+				}
+			}
+
+			return 0;
+		}
+
+		public void SetStatementId(string text)
+		{
+			_statementId.c(text);
+		}
+
+		public void SetBankId(string text)
+		{
+			_bankId.c(text);
+		}
+
+		public void SetTag(string text)
+		{
+			_tag.c(text);
+		}
+
+		static private string[] _messageTypes = new string [9];
+	}
+}

@@ -1,0 +1,525 @@
+namespace App.Banking {
+    using System;
+    
+    /// <summary>
+    /// The OFX Download component.
+    /// </summary>
+    internal sealed class StatementRequest3 : OfxConnection  {
+        
+        private int statementIndex;
+        
+        private int statementCount;
+        
+        private EscapedTemplate template = new EscapedTemplate();
+        
+        private TextBuffer accountId = new TextBuffer();
+        
+        private TextBuffer startDate = new TextBuffer();
+        
+        private TextBuffer startDateText = new TextBuffer();
+        
+        private TextBuffer endDate = new TextBuffer();
+        
+        private TextBuffer endDateText = new TextBuffer();
+        
+        private TextBuffer availableBalance = new TextBuffer();
+        
+        private TextBuffer availableBalanceDate = new TextBuffer();
+        
+        private TextBuffer availableBalanceDateText = new TextBuffer();
+        
+        private TextBuffer ledgerBalance = new TextBuffer();
+        
+        private TextBuffer ledgerBalanceDate = new TextBuffer();
+        
+        private TextBuffer ledgerBalanceDateText = new TextBuffer();
+        
+        private TextBuffer currency = new TextBuffer();
+        
+        internal AccountInfo2 AccountInfo = new AccountInfo2();
+        
+        private IComponentBase component = null;
+        
+        private ItemList transactions = new ItemList();
+        
+        private ItemList closings = new ItemList();
+        
+        /// <summary>
+        /// Creates a new StatementRequest3.
+        /// </summary>
+        public StatementRequest3(object owner, object context) : base(owner, context) {
+            if ((owner is IComponentBase)) {
+                component = ((IComponentBase)(owner));
+            }
+            try {
+                this.Initialize();
+            }
+            catch (EngineException ex) {
+                this.T(ex);
+            }
+        }
+
+        /// <summary>
+        /// The account to request statements for.
+        /// </summary>
+        public void SetClientReference(string value) {
+            this.accountId.c(value);
+        }
+        
+        /// <summary>
+        /// The end range for the transaction list.
+        /// </summary>
+        public int ValidateEndDate(string value) {
+            return this.ParseDate(this.endDate, value);
+        }
+        
+        /// <summary>
+        /// The start range for the transaction list.
+        /// </summary>
+        public int ValidateStartDate(string value) {
+            return this.ParseDate(this.startDate, value);
+        }
+        
+        public void SetStatementIndex(int index) {
+            if ((index < 0)) {
+                throw new EngineException(432, "Statement index is invalid.");
+            }
+            this.statementIndex = index;
+        }
+        
+        /// <summary>
+        /// The index of the current statement.
+        /// </summary>
+        public int GetClientUid() {
+            return this.statementIndex;
+        }
+        
+        public int GetStatementCount() {
+            return this.statementCount;
+        }
+        
+        /// <summary>
+        /// The AccountId of the account.
+        /// </summary>
+        public string GetFiOrganization() {
+            return this.accountId.T();
+        }
+        
+        /// <summary>
+        /// Requested start date.
+        /// </summary>
+        public string GetStartDateText() {
+            return this.FormatDate(this.startDateText, this.startDate);
+        }
+        
+        /// <summary>
+        /// Requested end date.
+        /// </summary>
+        public string GetOfxVersion() {
+            return this.FormatDate(this.endDateText, this.endDate);
+        }
+        
+        /// <summary>
+        /// ISO 4217 code for the three-letter currency symbol.
+        /// </summary>
+        public string GetRequestUrl() {
+            return this.currency.T();
+        }
+        
+        /// <summary>
+        /// Amount available for withdrawal (includes available credit with loans).
+        /// </summary>
+        public string GetAvailableBalance() {
+            return this.FormatAmount(this.availableBalance.T());
+        }
+        
+        /// <summary>
+        /// Balance representing money actually on deposit at the financial institution.
+        /// </summary>
+        public string GetSessionCookie() {
+            return this.FormatAmount(this.ledgerBalance.T());
+        }
+        
+        /// <summary>
+        /// "As-of" date for available funds balance.
+        /// </summary>
+        public string GetTimestamp() {
+            return this.FormatDate(this.availableBalanceDateText, this.availableBalanceDate);
+        }
+        
+        /// <summary>
+        /// "As-of" date for ledger balance.
+        /// </summary>
+        public string GetLedgerBalanceDate() {
+            return this.FormatDate(this.ledgerBalanceDateText, this.ledgerBalanceDate);
+        }
+        
+        /// <summary>
+        /// The list of transactions in the current statement.
+        /// </summary>
+        public ItemList GetFiId() {
+            return this.transactions;
+        }
+
+        /// <summary>
+        /// The list of closing statements.
+        /// </summary>
+        public ItemList GetAccessKey() {
+            return this.closings;
+        }
+        
+        private void Initialize() {
+            this.ResetState();
+        }
+        
+        private int LoadTemplate() {
+            bool skip = !OfxVersion.d("1");
+            if (!skip) {
+                skip = !(this.GetStatementType() == 0);
+                if (!skip) {
+                    this.template.Load("");
+                }
+                else {
+                    skip = !(this.GetStatementType() == 1);
+                    if (!skip) {
+                        this.template.Load("");
+                    }
+                }
+            }
+            else {
+                skip = !OfxVersion.d("2");
+                if (!skip) {
+                    skip = !(this.GetStatementType() == 0);
+                    if (!skip) {
+                        this.template.Load("");
+                    }
+                    else {
+                        skip = !(this.GetStatementType() == 1);
+                        if (!skip) {
+                            this.template.Load("");
+                        }
+                    }
+                }
+            }
+            return 0;
+        }
+        
+        private int ResetState() {
+            this.statementCount = 0;
+            this.SetClientReference(System.Convert.ToString(""));
+            this.ValidateEndDate(System.Convert.ToString(""));
+            this.ValidateStartDate(System.Convert.ToString(""));
+            this.SetStatementIndex(0);
+            this.ClearRequest();
+            return 0;
+        }
+        
+        public override int ClearRequest() {
+            this.availableBalance.c("0");
+            this.availableBalanceDate.c("");
+            this.ledgerBalance.c("0");
+            this.ledgerBalanceDate.c("");
+            this.currency.c("");
+            this.transactions.Clear();
+            this.closings.Clear();
+            return base.ClearRequest();
+        }
+        
+        public override void Reset() {
+            this.ResetState();
+            base.Reset();
+        }
+        
+        private void ValidateRequest() {
+            bool skip = !(((IEngineAccess)(this)).g(this.GetFiOrganization()) == 0);
+            if (!skip) {
+                throw new EngineException(2000, "Missing required field: CC Account Number is missing in the request.");
+            }
+            skip = !(this.IsIncludeImages() && (this.GetStatementType() == 0));
+            if (!skip) {
+                throw new EngineException(202, "Transaction Images are not available for Credit Card statements.");
+            }
+        }
+        
+        public override void WriteRequestTransactions(TextBuffer output, bool wrap) {
+            this.LoadTemplate();
+            string[] parts = new string[5];
+            this.GenerateUuid(this.RandomNonce);
+            parts[0] = this.RandomNonce.T();
+            parts[1] = this.GetFiOrganization();
+            TextBuffer startElement = new TextBuffer();
+            bool skip = (this.startDate.S() <= 0);
+            if (!skip) {
+                startElement.c("<DTSTART>");
+                startElement.u(this.startDate.T());
+                skip = !OfxVersion.d("2");
+                if (!skip) {
+                    startElement.u("</DTSTART>");
+                }
+                startElement.u("\r\n");
+            }
+            parts[2] = startElement.T();
+            TextBuffer endElement = new TextBuffer();
+            skip = (this.endDate.S() <= 0);
+            if (!skip) {
+                endElement.c("<DTEND>");
+                endElement.u(this.endDate.T());
+                skip = !OfxVersion.d("2");
+                if (!skip) {
+                    endElement.u("</DTEND>");
+                }
+                endElement.u("\r\n");
+            }
+            parts[3] = endElement.T();
+            TextBuffer imagesElement = new TextBuffer();
+            skip = !(this.IsIncludeImages() && (this.GetStatementType() == 1));
+            if (!skip) {
+                imagesElement.c("<INCIMAGES>Y");
+            }
+            parts[4] = imagesElement.T();
+            skip = !wrap;
+            if (!skip) {
+                output.u("");
+            }
+            this.template.Expand(output, parts, 5, false);
+            skip = !wrap;
+            if (!skip) {
+                output.u("");
+            }
+        }
+        
+        /// <summary>
+        /// Sends a request to retrieve credit card statements.
+        /// </summary>
+        public int ProcessStatementRequest() {
+            this.SetStatementType(0);
+            this.ValidateRequest();
+            return this.SendRequest();
+        }
+        
+        public int ProcessStatementEndRequest() {
+            this.SetStatementType(1);
+            this.ValidateRequest();
+            return this.SendRequest();
+        }
+        
+        public override int CollectInvestmentLists() {
+            int result = 0;
+            TextBuffer path = new TextBuffer();
+            this.statementCount = 0;
+            bool skip = !Document.i("");
+            if (!skip) {
+                Document.TM("");
+            }
+            skip = !Document.i("");
+            if (!skip) {
+                this.SetStatementType(0);
+                this.CountStatements();
+                skip = !(this.GetClientUid() > 0);
+                if (!skip) {
+                    path.c("[");
+                    path.r((this.GetClientUid() + 1));
+                    path.u("]");
+                    try {
+                        Document.TM(path.T());
+                    }
+                    catch (EngineException ex) {
+                        result = ex.x();
+                        skip = !(result == 207);
+                        if (!skip) {
+                            throw new EngineException(432, "Invalid StatementIndex.");
+                        }
+                        throw new EngineException(ex);
+                    }
+                }
+            }
+            else {
+                skip = !Document.i("");
+                if (!skip) {
+                    this.SetStatementType(1);
+                }
+            }
+            skip = !(this.GetStatementType() == 0);
+            if (!skip) {
+                skip = !(this.p(Document.ll(), "") == 0);
+                if (!skip) {
+                    this.CheckStatus("");
+                    skip = !(this.GetClientUid() > 0);
+                    if (!skip) {
+                        Document.TM("..");
+                        path.c("[");
+                        path.r((this.GetClientUid() + 1));
+                        path.u("]");
+                        Document.TM(path.T());
+                    }
+                }
+                else {
+                    this.CheckStatus("");
+                }
+                this.CopyResponseValue(this.currency, Document, "CCSTMTRS/CURDEF", true);
+                this.CopyResponseValue(this.accountId, Document, "../CCACCTFROM/ACCTID", true);
+                this.CopyResponseValue(this.ledgerBalance, Document, "../../LEDGERBAL/BALAMT", true);
+                this.CopyResponseValue(this.ledgerBalanceDate, Document, "../DTASOF", true);
+                skip = !Document.i("../../AVAILBAL/");
+                if (!skip) {
+                    this.CopyResponseValue(this.availableBalance, Document, "../../AVAILBAL/BALAMT", true);
+                    this.CopyResponseValue(this.availableBalanceDate, Document, "../DTASOF", true);
+                }
+                else {
+                    this.availableBalance.c("");
+                    this.availableBalanceDate.c("");
+                }
+                skip = !Document.i("../../BANKTRANLIST");
+                if (!skip) {
+                    Document.TM("../../BANKTRANLIST");
+                    this.CopyResponseValue(this.startDate, Document, "DTSTART", false);
+                    skip = (this.startDate.S() <= 0);
+                    if (!skip) {
+                        this.CopyResponseValue(this.endDate, Document, "../DTEND", false);
+                    }
+                    else {
+                        this.CopyResponseValue(this.endDate, Document, "DTEND", false);
+                    }
+                    skip = ((this.startDate.S() <= 0) && !(this.endDate.S() > 0));
+                    if (!skip) {
+                        Document.TM("..");
+                    }
+                    while (true) {
+                        path.c("");
+                        path.r((this.transactions.a() + 1));
+                        path.u("]");
+                        skip = !Document.i(path.T());
+                        if (skip) {
+                            break;
+                        }
+                        StatementTransaction added = new StatementTransaction();
+                        this.transactions.Add(added);
+                        StatementTransaction transaction = ((StatementTransaction)(this.transactions.J()));
+                        Document.TM(path.T());
+                        transaction.Load(Document, this);
+                        Document.TM("..");
+                    }
+                }
+                skip = !(this.GetStatementCount() == 0);
+                if (!skip) {
+                    while (!Document.i("")) {
+                        skip = !Document.i("..");
+                        if (skip) {
+                            break;
+                        }
+                        Document.TM("..");
+                    }
+                    this.CountStatements();
+                }
+            }
+            else {
+                skip = !(this.GetStatementType() == 1);
+                if (!skip) {
+                    skip = !(this.p(Document.ll(), "") == 0);
+                    if (!skip) {
+                        this.CheckStatus("");
+                    }
+                    else {
+                        this.CheckStatus("");
+                    }
+                    this.CopyResponseValue(this.currency, Document, "CCSTMTENDRS/CURDEF", true);
+                    Document.TM("..");
+                    while (true) {
+                        path.c("CCCLOSING[");
+                        path.r((this.closings.a() + 1));
+                        path.u("]");
+                        skip = !Document.i(path.T());
+                        if (skip) {
+                            break;
+                        }
+                        AccountInfo2 added = new AccountInfo2();
+                        this.closings.Add(added);
+                        AccountInfo2 closing = ((AccountInfo2)(this.closings.J()));
+                        Document.TM(path.T());
+                        closing.ReadAccount(Document, this);
+                        Document.TM("..");
+                    }
+                }
+            }
+            return result;
+        }
+        
+        private void CountStatements() {
+            int count = 0;
+            TextBuffer path = new TextBuffer();
+            path.c("");
+            path.r((count + 1));
+            path.u("]");
+            while (Document.i(path.T())) {
+                count = (count + 1);
+                path.c("");
+                path.r((count + 1));
+                path.u("]");
+            }
+            this.statementCount = count;
+        }
+        
+        /// <summary>
+        /// Reads or writes a named property value.
+        /// </summary>
+        protected internal override string HandleProperty(RequestContext property) {
+            bool skip = !property.w("StatementIndex");
+            if (!skip) {
+                skip = !(property.i() == true);
+                if (!skip) {
+                    return ("" + this.statementIndex);
+                }
+                this.statementIndex = property.c();
+            }
+            else {
+                skip = !property.w("StatementCount");
+                if (!skip) {
+                    skip = !(property.i() == true);
+                    if (!skip) {
+                        return ("" + this.GetStatementCount());
+                    }
+                }
+                else {
+                    skip = !property.w("CorrectFITID");
+                    if (!skip) {
+                        skip = !(property.i() == true);
+                        if (!skip) {
+                            return ((StatementTransaction)(this.transactions.a(property.E()))).GetCorrectFitId();
+                        }
+                    }
+                    else {
+                        skip = !property.w("CorrectAction");
+                        if (!skip) {
+                            skip = !(property.i() == true);
+                            if (!skip) {
+                                return ((StatementTransaction)(this.transactions.a(property.E()))).GetCorrectAction();
+                            }
+                        }
+                        else {
+                            return base.HandleProperty(property);
+                        }
+                    }
+                }
+            }
+            return "";
+        }
+        
+        /// <summary>
+        /// Fires an event reporting the progress of a connection to or disconnection from the remote host.
+        /// </summary>
+        public override void OnConnectionStatus(string status, int code, string description, string detail) {
+            if ((this.component != null)) {
+                this.component.FireConnectionStatus(status, code, description);
+            }
+        }
+        
+        /// <summary>
+        /// Information about errors during data delivery.
+        /// </summary>
+        public override void RaiseError(int code, string message) {
+            if ((this.component != null)) {
+                this.component.FireError(code, message);
+            }
+        }
+    }
+}

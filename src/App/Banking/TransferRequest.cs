@@ -1,0 +1,451 @@
+namespace App.Banking {
+using System;
+internal sealed class TransferRequest : OfxFieldHelpers, System.ICloneable {
+  public static int ParseAccountType(string value) {
+TextBuffer text;
+bool notMatched;
+text=new TextBuffer();
+text.c(value);
+notMatched=!text.W("CHECKING");
+if(!(notMatched)){
+  return 0;
+  }
+notMatched=!text.W("SAVINGS");
+if(!(notMatched)){
+  return 1;
+  }
+notMatched=!text.W("MONEYMRKT");
+if(!(notMatched)){
+  return 2;
+  }
+notMatched=!text.W("CREDITLINE");
+if(!(notMatched)){
+  return 3;
+  }
+notMatched=!text.W("CREDITCARD");
+if(!(notMatched)){
+  return 4;
+  }
+  return 0;
+}
+public TransferRequest() {
+transactionId.c();
+amount.c();
+currency.c();
+sourceBankId.c();
+sourceBranchId.c();
+sourceAccountId.c();
+sourceAccountKey.c();
+
+originAccountType=0;
+originBankId.c();
+originBranchId.c();
+originAccountId.c();
+originAccountKey.c();
+
+destinationAccountType=1;
+serverTransactionId.c();
+transferProcessCode.c();
+dueDate.c();
+dueDateBuffer.c();
+postedDate.c();
+postedDateBuffer.c();
+transferDate.c();
+transferDateBuffer.c();
+processDate.c();
+processDateBuffer.c();
+actionCode.c();
+}
+public void ReadTransfer(OfxReader reader, OfxConnection owner) {
+bool notFound;
+connection=owner;
+transactionId.c(reader.m());
+notFound=!reader.i("INTRARS") && !reader.i("INTRAMODRS") && !reader.i("INTERRS") && !reader.i("INTERMODRS");
+if(!(notFound)){
+  notFound=!reader.i("INTRARS") && !reader.i("INTERRS");
+  if(!(notFound)){
+    notFound=!reader.i("INTRARS");
+    if(!(notFound)){
+      reader.TM("INTRARS");
+      }
+    else {
+      reader.TM("INTERRS");
+      }
+    actionCode.c("ADDED");
+    }
+  else {
+    notFound=!reader.i("INTRAMODRS");
+    if(!(notFound)){
+      reader.TM("INTRAMODRS");
+      }
+    else {
+      reader.TM("INTERMODRS");
+      }
+    actionCode.c("MODIFIED");
+    }
+  OfxFieldHelpers.ReadRequiredField(reader, "SRVRTID", serverTransactionId);
+  OfxFieldHelpers.ReadField(reader, "DTPOSTED", postedDate, false);
+  OfxFieldHelpers.ReadField(reader, "DTXFERPRJ", transferDate, false);
+  OfxFieldHelpers.ReadField(reader, "CURDEF", currency, false);
+  reader.TM("XFERINFO");
+  OfxFieldHelpers.ReadRequiredField(reader, "TRNAMT", amount);
+  OfxFieldHelpers.ReadField(reader, "DTDUE", dueDate, false);
+  dueDate.c(connection.FormatDate(dueDateBuffer, dueDate));
+  notFound=!reader.i("BANKACCTTO");
+  if(!(notFound)){
+    reader.TM("BANKACCTTO");
+    OfxFieldHelpers.ReadRequiredField(reader, "BANKID", originBankId);
+    OfxFieldHelpers.ReadField(reader, "BRANCHID", originBranchId, false);
+    OfxFieldHelpers.ReadRequiredField(reader, "ACCTTYPE", accountTypeText);
+
+    destinationAccountType=TransferRequest.ParseAccountType(accountTypeText.T());
+    }
+  else {
+    reader.TM("CCACCTTO");
+    }
+  OfxFieldHelpers.ReadRequiredField(reader, "ACCTID", originAccountId);
+  OfxFieldHelpers.ReadField(reader, "ACCTKEY", originAccountKey, false);
+  reader.TM("..");
+  notFound=!reader.i("");
+  if(!(notFound)){
+    reader.TM("");
+    OfxFieldHelpers.ReadRequiredField(reader, "BANKID", sourceBankId);
+    OfxFieldHelpers.ReadField(reader, "BRANCHID", sourceBranchId, false);
+    OfxFieldHelpers.ReadRequiredField(reader, "ACCTTYPE", accountTypeText);
+
+    originAccountType=TransferRequest.ParseAccountType(accountTypeText.T());
+    }
+  else {
+    reader.TM("");
+    }
+  OfxFieldHelpers.ReadRequiredField(reader, "ACCTID", sourceAccountId);
+  OfxFieldHelpers.ReadField(reader, "ACCTKEY", sourceAccountKey, false);
+  reader.TM("../..");
+  notFound=!reader.i("");
+  if(!(notFound)){
+    reader.TM("");
+    OfxFieldHelpers.ReadField(reader, "XFERPRCCODE", transferProcessCode, false);
+    OfxFieldHelpers.ReadField(reader, "DTXFERPRC", processDate, false);
+    reader.TM("..");
+    }
+  }
+else {
+  notFound=!reader.i("INTRACANRS") && !reader.i("INTERCANRS");
+  if(!(notFound)){
+    notFound=!reader.i("INTRACANRS");
+    if(!(notFound)){
+      reader.TM("INTRACANRS");
+      }
+    else {
+      reader.TM("INTERCANRS");
+      }
+    actionCode.c("CANCELLED");
+    transferProcessCode.c("CANCELLED");
+    OfxFieldHelpers.ReadRequiredField(reader, "SRVRTID", serverTransactionId);
+    reader.TM("..");
+    }
+  }
+reader.TM("..");
+return;
+}
+private OfxConnection connection=null;
+private TextBuffer sourceBankId=new TextBuffer();
+private TextBuffer sourceBranchId=new TextBuffer();
+private TextBuffer sourceAccountId=new TextBuffer();
+private TextBuffer sourceAccountKey=new TextBuffer();
+private TextBuffer originBankId=new TextBuffer();
+private TextBuffer originBranchId=new TextBuffer();
+private TextBuffer originAccountId=new TextBuffer();
+private TextBuffer originAccountKey=new TextBuffer();
+private TextBuffer amount=new TextBuffer();
+private TextBuffer dueDate=new TextBuffer();
+private TextBuffer dueDateBuffer=new TextBuffer();
+private TextBuffer postedDate=new TextBuffer();
+private TextBuffer postedDateBuffer=new TextBuffer();
+private TextBuffer transferDate=new TextBuffer();
+private TextBuffer transferDateBuffer=new TextBuffer();
+private TextBuffer processDate=new TextBuffer();
+private TextBuffer processDateBuffer=new TextBuffer();
+private TextBuffer transactionId=new TextBuffer();
+private TextBuffer currency=new TextBuffer();
+private TextBuffer serverTransactionId=new TextBuffer();
+private TextBuffer transferProcessCode=new TextBuffer();
+private TextBuffer actionCode=new TextBuffer();
+private int originAccountType;
+private TextBuffer accountTypeText=new TextBuffer();
+private int destinationAccountType;
+public TransferRequest(string serverTransactionId) {
+this.SetServerTransactionId(serverTransactionId);
+}
+public TransferRequest(string sourceBankId, string sourceAccountId, int originAccountType) {
+SetSourceBankId(sourceBankId);
+SetSourceAccountId(sourceAccountId);
+SetOriginAccountType(originAccountType);
+return;
+}
+public TransferRequest(string sourceBankId, string sourceBranchId, string sourceAccountId, int originAccountType, string sourceAccountKey, string originBankId, string originBranchId, string originAccountId, int destinationAccountType, string originAccountKey, string amount, string dueDate) {
+SetSourceBankId(sourceBankId);
+SetSourceBranchId(sourceBranchId);
+SetSourceAccountId(sourceAccountId);
+SetOriginAccountType(originAccountType);
+SetSourceAccountKey(sourceAccountKey);
+SetOriginBankId(originBankId);
+GetTextLength(originBranchId);
+SetOriginAccountId(originAccountId);
+SetDestinationAccountType(destinationAccountType);
+SetOriginAccountKey(originAccountKey);
+SetAmount(amount);
+SetDueDate(dueDate);
+return;
+}
+public TransferRequest(string sourceBankId, string sourceBranchId, string sourceAccountId, int originAccountType, string sourceAccountKey, string originBankId, string originBranchId, string originAccountId, int destinationAccountType, string originAccountKey, string amount) {
+SetSourceBankId(sourceBankId);
+SetSourceBranchId(sourceBranchId);
+SetSourceAccountId(sourceAccountId);
+SetOriginAccountType(originAccountType);
+SetSourceAccountKey(sourceAccountKey);
+SetOriginBankId(originBankId);
+GetTextLength(originBranchId);
+SetOriginAccountId(originAccountId);
+SetDestinationAccountType(destinationAccountType);
+SetOriginAccountKey(originAccountKey);
+SetAmount(amount);
+return;
+}
+public TransferRequest(string serverTransactionId, string sourceBankId, string sourceAccountId, int originAccountType, string originBankId, string originAccountId, int destinationAccountType, string amount, string dueDate) {
+SetServerTransactionId(serverTransactionId);
+SetSourceBankId(sourceBankId);
+SetSourceAccountId(sourceAccountId);
+SetOriginAccountType(originAccountType);
+SetOriginBankId(originBankId);
+SetOriginAccountId(originAccountId);
+SetDestinationAccountType(destinationAccountType);
+SetAmount(amount);
+SetDueDate(dueDate);
+return;
+}
+public TransferRequest(string serverTransactionId, string sourceBankId, string sourceAccountId, int originAccountType, string originAccountId, int destinationAccountType, string amount, string dueDate) {
+SetServerTransactionId(serverTransactionId);
+SetSourceBankId(sourceBankId);
+SetSourceAccountId(sourceAccountId);
+SetOriginAccountType(originAccountType);
+SetOriginAccountId(originAccountId);
+SetDestinationAccountType(destinationAccountType);
+SetAmount(amount);
+SetDueDate(dueDate);
+return;
+}
+public TransferRequest(string sourceBankId, string sourceAccountId, int originAccountType, string originBankId, string originAccountId, int destinationAccountType, string amount, string dueDate) {
+SetSourceBankId(sourceBankId);
+SetSourceAccountId(sourceAccountId);
+SetOriginAccountType(originAccountType);
+SetOriginBankId(originBankId);
+SetOriginAccountId(originAccountId);
+SetDestinationAccountType(destinationAccountType);
+SetAmount(amount);
+SetDueDate(dueDate);
+return;
+}
+public TransferRequest(string sourceBankId, string sourceAccountId, int originAccountType, string originAccountId, int destinationAccountType, string amount, string dueDate) {
+SetSourceBankId(sourceBankId);
+SetSourceAccountId(sourceAccountId);
+SetOriginAccountType(originAccountType);
+SetOriginAccountId(originAccountId);
+SetDestinationAccountType(destinationAccountType);
+SetAmount(amount);
+SetDueDate(dueDate);
+return;
+}
+public TransferRequest(string sourceBankId, string sourceAccountId, int originAccountType, string originBankId, string originAccountId, int destinationAccountType, string amount) {
+SetSourceBankId(sourceBankId);
+SetSourceAccountId(sourceAccountId);
+SetOriginAccountType(originAccountType);
+SetOriginBankId(originBankId);
+SetOriginAccountId(originAccountId);
+SetDestinationAccountType(destinationAccountType);
+SetAmount(amount);
+return;
+}
+public TransferRequest(string sourceBankId, string sourceAccountId, int originAccountType, string originAccountId, int destinationAccountType, string amount) {
+SetSourceBankId(sourceBankId);
+SetSourceAccountId(sourceAccountId);
+SetOriginAccountType(originAccountType);
+SetOriginAccountId(originAccountId);
+SetDestinationAccountType(destinationAccountType);
+SetAmount(amount);
+return;
+}
+public int SetSourceBankId(string value) {
+
+sourceBankId.c(value);
+return 0;
+}
+public int SetSourceBranchId(string value) {
+
+sourceBranchId.c(value);
+return 0;
+}
+public int SetSourceAccountId(string value) {
+
+sourceAccountId.c(value);
+return 0;
+}
+public int SetSourceAccountKey(string value) {
+
+sourceAccountKey.c(value);
+return 0;
+}
+public int SetOriginBankId(string value) {
+
+originBankId.c(value);
+return 0;
+}
+public int GetTextLength(string value) {
+
+originBranchId.c(value);
+return 0;
+}
+public int SetOriginAccountId(string value) {
+
+originAccountId.c(value);
+return 0;
+}
+public int SetOriginAccountKey(string value) {
+
+originAccountKey.c(value);
+return 0;
+}
+public int SetAmount(string value) {
+
+amount.c(value);
+return 0;
+}
+public int SetDueDate(string value) {
+
+dueDate.c(value);
+return 0;
+}
+public int SetServerTransactionId(string value) {
+
+serverTransactionId.c(value);
+return 0;
+}
+public void SetOriginAccountType(int value) {
+bool invalid;
+invalid=!(value >= 0 && value < 5);
+if(!(invalid)){
+  originAccountType=value;
+  }
+else {
+  throw new EngineException(202, "Origin AccountType is invalid.");
+  }
+return;
+}
+public void SetDestinationAccountType(int value) {
+bool invalid;
+invalid=!(value >= 0 && value < 5);
+if(!(invalid)){
+  destinationAccountType=value;
+  }
+else {
+  throw new EngineException(202, "Destination AccountType is invalid.");
+  }
+return;
+}
+public string GetSourceBankId() {
+
+return sourceBankId.T();
+}
+public string GetSourceBranchId() {
+
+return sourceBranchId.T();
+}
+public string GetSourceAccountId() {
+
+return sourceAccountId.T();
+}
+public int GetOriginAccountType() {
+
+return originAccountType;
+}
+public string GetSourceAccountKey() {
+
+return sourceAccountKey.T();
+}
+public string GetOriginBankId() {
+
+return originBankId.T();
+}
+public string GetOriginBranchId() {
+
+return originBranchId.T();
+}
+public string GetOriginAccountId() {
+
+return originAccountId.T();
+}
+public int GetDestinationAccountType() {
+
+return destinationAccountType;
+}
+public string GetOriginAccountKey() {
+
+return originAccountKey.T();
+}
+public string GetAmount() {
+
+return amount.T();
+}
+public string GetCurrency() {
+
+return currency.T();
+}
+public string GetTransactionId() {
+
+return transactionId.T();
+}
+public string GetServerTransactionId() {
+
+return serverTransactionId.T();
+}
+public string GetTransferProcessCode() {
+
+return transferProcessCode.T();
+}
+public string GetActionCode() {
+
+return actionCode.T();
+}
+public string GetDueDate() {
+
+return dueDate.T();
+}
+public string GetPostedDateText() {
+string text;
+
+if(connection==null){
+  return "";
+  }
+text=connection.FormatDate(postedDateBuffer, postedDate);
+return text;
+}
+public string GetProcessDateText() {
+string text;
+
+if(connection==null){
+  return "";
+  }
+text=connection.FormatDate(processDateBuffer, processDate);
+return text;
+}
+public string GetTransferDateText() {
+string text;
+
+if(connection==null){
+  return "";
+  }
+text=connection.FormatDate(transferDateBuffer, transferDate);
+return text;
+}
+}
+}
