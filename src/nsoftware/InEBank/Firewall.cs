@@ -9,7 +9,6 @@ namespace nsoftware.InEBank {
   [Category("Firewall")]
   [Description("The Firewall type.")]
   [TypeConverter(typeof(nsoftware.InEBank.FirewallFieldConverter))]
-  [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
   [ParenthesizePropertyName(true)]
   public class Firewall {
 	private App.Banking.FirewallSettings objFirewall;

@@ -1,0 +1,21 @@
+using System.Collections;
+
+namespace App.Banking {
+	/* The list the engines keep their records in. */
+	internal sealed class ItemList {
+		private ArrayList items = new ArrayList();
+
+		public int Add(object item) { return items.Add(item); }
+		public void Clear() { items.Clear(); }
+
+		public int a() { return items.Count; }
+		public int GetCount() { return a(); }
+
+		public object a(int index) { return items[index]; }
+		public object GetItem(int index) { return a(index); }
+
+		/* The last item, or null when the list is empty. */
+		public object J() { return items.Count == 0 ? null : items[items.Count - 1]; }
+		public object GetLast() { return J(); }
+	}
+}

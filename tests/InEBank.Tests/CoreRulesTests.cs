@@ -1,0 +1,56 @@
+using App.Banking;
+using Xunit;
+
+namespace InEBank.Tests {
+	public class OfxDateTimeTests {
+		private static OfxDateTime Date(int hour, int offset) {
+			OfxDateTime date = new OfxDateTime();
+			date.SetYear(2026); date.SetMonth(1); date.SetDay(2);
+			date.SetHour24(hour); date.SetMinute(4); date.SetSecond(5); date.SetMillisecond(6);
+			date.SetOffsetHours(offset);
+			return date;
+		}
+
+		private static string Format(OfxDateTime date, string pattern) {
+			TextBuffer output = new TextBuffer();
+			date.Format(output, pattern);
+			return output.T();
+		}
+
+		[Fact]
+		public void FormatsAnOfxDateWithItsTimeZone() {
+			Assert.Equal("20260102150405.006[-5:EST]", Format(Date(15, -5), "YYYYMMddHHmmss.xxx[G:Z]"));
+			Assert.Equal("20260102030405.006[+0:GMT]", Format(Date(3, 0), "YYYYMMddHHmmss.xxx[G:Z]"));
+		}
+
+		[Fact]
+		public void FormatsWithoutATimeZone() {
+			Assert.Equal("01/02/2026 15:04:05", Format(Date(15, -5), "MM/dd/yyyy HH:mm:ss"));
+			Assert.Equal("3:04 PM, Jan 26", Format(Date(15, 0), "h:mm AA, MMM yy"));
+			Assert.Equal("12 AM at 00", Format(Date(0, 0), "hh AA 'at' HH"));
+		}
+	}
+
+	public class EscapedTemplateTests {
+		[Fact]
+		public void ExpandsNumberedFieldsAndEscapedMarkers() {
+			EscapedTemplate template = new EscapedTemplate();
+			template.Load("<TRNUID>~0~\r\n<ACCTID>~1~ ~~ ~0~\r\n");
+			TextBuffer output = new TextBuffer();
+			output.c("kept ");
+			template.Expand(output, new string[] { "42", "1001" }, 2, false);
+			Assert.Equal("kept <TRNUID>42\r\n<ACCTID>1001 ~ 42\r\n", output.T());
+			template.Expand(output, new string[] { "7", "8" }, 2, true);
+			Assert.Equal("<TRNUID>7\r\n<ACCTID>8 ~ 7\r\n", output.T());
+		}
+
+		[Fact]
+		public void LeavesAnUnclosedFieldAsItsName() {
+			EscapedTemplate template = new EscapedTemplate();
+			template.Load("<A>~0");
+			TextBuffer output = new TextBuffer();
+			template.Expand(output, new string[] { "x" }, 1, true);
+			Assert.Equal("<A>0", output.T());
+		}
+	}
+}
