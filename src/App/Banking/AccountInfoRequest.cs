@@ -249,7 +249,7 @@ namespace App.Banking {
 
 		/* Process inside the error. */
 		public override void RaiseError(int errorCode, string description) {
-			if(hh == null && listener != null) {
+			if(listener != null) {
 				listener.FireError(errorCode, description);
 			}
 		}

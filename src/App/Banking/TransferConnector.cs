@@ -904,7 +904,7 @@ namespace App.Banking
 
 		public void RaiseSyncTransfers(string bb, string by, string ca, string cd, string cf, string cl, string @do, string eo)
 		{
-			if (callback != null || eventSink == null) return;
+			if (eventSink == null) return;
 			eventSink.FireSyncTransfers(bb, by, ca, cd, cf, cl, @do, eo);
 		}
 

@@ -19,4 +19,13 @@ namespace nsoftware.InEBank {
 		}
 	}
 	#endregion
+
+	#region AboutCcstatementTypeEditor
+	[System.Runtime.InteropServices.ComVisible(false)]
+	public class AboutCcstatementTypeEditor : ComponentTypeEditor {
+		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
+			return ShowAbout(12, context, provider, value);
+		}
+	}
+	#endregion
 }

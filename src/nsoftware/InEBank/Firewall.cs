@@ -32,7 +32,7 @@ namespace nsoftware.InEBank {
 	/// A null argument gets fresh engine settings, so objFirewall is never null after construction.
 	/// A non-null argument is shared, not copied.
 	/// </summary>
-	public Firewall(App.Banking.FirewallSettings obj){
+	internal Firewall(App.Banking.FirewallSettings obj){
 	  objFirewall = obj;
       if (obj == null) objFirewall = new App.Banking.FirewallSettings();
 

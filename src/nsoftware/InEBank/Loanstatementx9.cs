@@ -73,4 +73,23 @@ using System.Security;
     object value) { return base.ShowAbout(14, context, provider, value); } 
   } //end AboutLoanstatementTypeEditor
 
+  // ******************************************************************************
+  // LoanstatementAccountTypes enum
+  // ******************************************************************************
+
+  /// <summary>
+  /// The types of loan account, in the order of the engine's loan account type names.
+  /// </summary>
+  public enum LoanstatementAccountTypes {
+    atAuto = 0,
+    atConsumer,
+    atMortgage,
+    atCommercial,
+    atStudent,
+    atMilitary,
+    atSmallBusiness,
+    atConstruction,
+    atHomeEquity
+  }
+
 } // end namespace

@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Security.Cryptography.X509Certificates;
+
+namespace App.Banking {
+	/*
+	 * Opens a certificate store (store types as CertificateHandle's: 0 user store, 1 system store,
+	 * 2 PFX file) and enumerates its store names or its certificates through an ICertificateCallback.
+	 */
+	internal class CertificateSource {
+		/* The standard store names, as a system lists them. */
+		private static readonly string[] storeNames = { "My", "AddressBook", "AuthRoot", "CA", "Disallowed", "Root", "TrustedPeople", "TrustedPublisher" };
+
+		private ICertificateCallback callback;
+		private object owner;
+		private int storeType;
+		private byte[] store;
+		private string storePassword = "";
+		private X509Certificate2Collection certificates = new X509Certificate2Collection();
+
+		public CertificateSource(ICertificateCallback callback, object owner) {
+			this.callback = callback;
+			this.owner = owner;
+		}
+
+		public int V() { return storeType; }
+		public void V(int storeType) { this.storeType = storeType; }
+		public byte[] E() { return store; }
+		public string a() { return storePassword; }
+		public void m(string storePassword) { this.storePassword = storePassword ?? ""; }
+
+		/* Opens the store and reads its certificates; a missing store or a wrong password throws. */
+		public void p(byte[] store) {
+			this.store = store;
+			string location = CertificateConverter.Z(store);
+			X509Certificate2Collection found = new X509Certificate2Collection();
+			try {
+				switch (storeType) {
+				case 0:
+				case 1:
+					X509Store x509Store = new X509Store(location, storeType == 0 ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
+					x509Store.Open(OpenFlags.ReadOnly);
+					try {
+						found.AddRange(x509Store.Certificates);
+					} finally {
+						x509Store.Close();
+					}
+					break;
+				case 2:
+					found.Import(File.ReadAllBytes(location), storePassword, X509KeyStorageFlags.Exportable);
+					break;
+				default:
+					throw new EngineException(280, "Unknown certificate store type: " + storeType);
+				}
+			} catch (EngineException) {
+				throw;
+			} catch (Exception ex) {
+				certificates = new X509Certificate2Collection();
+				throw new EngineException(280, "Cannot open certificate store '" + location + "': " + ex.Message, ex);
+			}
+			certificates = found;
+		}
+
+		/* The user's store names. */
+		public void EV() { ListStores(); }
+		/* The system's store names. */
+		public void EE() { ListStores(); }
+
+		private void ListStores() {
+			foreach (string name in storeNames) callback.s(name);
+		}
+
+		/* Each certificate of the open store. */
+		public void EG() {
+			foreach (X509Certificate2 certificate in certificates) {
+				callback.s(certificate.RawData, certificate.Subject, certificate.Issuer, certificate.SerialNumber, certificate.HasPrivateKey);
+			}
+		}
+
+		/* The pick: the source now stands where the picked certificate lives. */
+		public void i(CertificateHandle picked) {
+			if (picked == null) return;
+			storeType = picked.V();
+			store = picked.O();
+			storePassword = picked.p();
+		}
+	}
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Drawing;
+using System.Resources;
+using System.Windows.Forms;
+
+namespace App.Banking {
+	/* Asks for the user account (name and password) whose stores the selector lists. */
+	internal class UserAccountDialog : Form {
+		protected Label UserLabel;
+		protected TextBox UserText;
+		protected Label PasswordLabel;
+		protected TextBox PasswordText;
+		protected Button OkBtn;
+		protected Button CancelBtn;
+		private ResourceManager resources;
+
+		public UserAccountDialog() {
+			UserLabel = new Label();
+			UserText = new TextBox();
+			PasswordLabel = new Label();
+			PasswordText = new TextBox();
+			OkBtn = new Button();
+			CancelBtn = new Button();
+			SuspendLayout();
+			UserLabel.Location = new Point( 12, 15 );
+			UserLabel.Size = new Size( 80, 18 );
+			UserLabel.Text = "User:";
+			UserText.Location = new Point( 96, 12 );
+			UserText.Size = new Size( 192, 20 );
+			UserText.TabIndex = 0;
+			PasswordLabel.Location = new Point( 12, 41 );
+			PasswordLabel.Size = new Size( 80, 18 );
+			PasswordLabel.Text = "Password:";
+			PasswordText.Location = new Point( 96, 38 );
+			PasswordText.Size = new Size( 192, 20 );
+			PasswordText.UseSystemPasswordChar = true;
+			PasswordText.TabIndex = 1;
+			OkBtn.DialogResult = DialogResult.OK;
+			OkBtn.Location = new Point( 132, 68 );
+			OkBtn.Size = new Size( 75, 23 );
+			OkBtn.Text = "OK";
+			OkBtn.TabIndex = 2;
+			CancelBtn.DialogResult = DialogResult.Cancel;
+			CancelBtn.Location = new Point( 213, 68 );
+			CancelBtn.Size = new Size( 75, 23 );
+			CancelBtn.Text = "Cancel";
+			CancelBtn.TabIndex = 3;
+			AcceptButton = OkBtn;
+			CancelButton = CancelBtn;
+			ClientSize = new Size( 300, 102 );
+			Controls.Add( UserLabel );
+			Controls.Add( UserText );
+			Controls.Add( PasswordLabel );
+			Controls.Add( PasswordText );
+			Controls.Add( OkBtn );
+			Controls.Add( CancelBtn );
+			FormBorderStyle = FormBorderStyle.FixedDialog;
+			MaximizeBox = false;
+			MinimizeBox = false;
+			ShowInTaskbar = false;
+			StartPosition = FormStartPosition.CenterParent;
+			Name = "UserAccountDialog";
+			Text = "User Account";
+			ResumeLayout( false );
+			PerformLayout();
+		}
+
+		/* The selector's resources, kept with the dialog. */
+		public void S( ResourceManager resources ) {
+			this.resources = resources;
+		}
+
+		/* The user entered. */
+		public string E() {
+			return UserText.Text;
+		}
+
+		/* The password entered. */
+		public string p() {
+			return PasswordText.Text;
+		}
+	}
+}

@@ -1,0 +1,53 @@
+using System;
+
+namespace nsoftware.InEBank {
+/// <summary>
+/// All fields stay at their initial null or 0 until the dispatcher fills them; handlers can only
+/// read.
+/// </summary>
+public class FiprofileConnectionStatusEventArgs : EventArgs {
+  public string ConnectionEvent {
+    get { return _ConnectionEvent; }
+  }
+  internal string _ConnectionEvent = null;
+  public int StatusCode {
+    get { return _StatusCode; }
+  }
+  internal int _StatusCode = 0;
+  public string Description {
+    get { return _Description; }
+  }
+  internal string _Description = null;
+  /// <summary>
+  /// Internal only; not exposed to handlers.
+  /// </summary>
+  internal string Charset = null;
+}
+
+/// <summary>
+/// ErrorCode is 0 and Description null until the dispatcher fills them.
+/// </summary>
+public class FiprofileErrorEventArgs : EventArgs {
+  public int ErrorCode {
+    get { return _ErrorCode; }
+  }
+  internal int _ErrorCode = 0;
+  public string Description {
+    get { return _Description; }
+  }
+  internal string _Description = null;
+  internal string Charset = null;
+}
+
+/// <summary>
+/// Status messages about the secure connection, given read-only to handlers.
+/// </summary>
+public class FiprofileSSLStatusEventArgs : EventArgs {
+  public string Message {
+    get { return _Message; }
+  }
+  internal string _Message = null;
+  internal string Charset = null;
+}
+
+}
