@@ -413,7 +413,7 @@ namespace App.Banking {
 			FireSslStatus("Server certificate received: " + certificate.Subject);
 			if (acceptServerCert != null && TextBuffer.Latin1.GetString(acceptServerCert.u()) == Convert.ToBase64String(encoded)) return true;
 			bool[] accept = new bool[] { errors == SslPolicyErrors.None };
-			if (owner != null) owner.FireSSLServerAuthentication(encoded, certificate.Subject, certificate.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
+			if (owner != null) owner.FireSSLServerAuthentication(serverCert.u(), certificate.Subject, certificate.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
 			return accept[0] && reported == null;
 		}
 
