@@ -259,6 +259,7 @@ namespace App.Banking
 			positions.Clear();
 			securities.Clear();
 			transactions.Clear();
+			closingEntries.Clear();
 			return base.ClearRequest();
 		}
 		public override void Reset()
@@ -368,6 +369,7 @@ namespace App.Banking
 		}
 		public int SubmitRequest()
 		{
+			this.SetStatementType(0);
 			ValidateRequest();
 			return SendRequest();
 		}

@@ -22,7 +22,7 @@ namespace App.Banking
 		private TextBuffer principalLtd = new TextBuffer();
 		private TextBuffer marketingInfo = new TextBuffer();
 		private TextBuffer currency = new TextBuffer();
-		private static string[] accountTypeNames = new string[]{"AUTO","CONSUMER","MORTGAGE","COMMERCIAL","STUDENT","MILITARY","SMB","CONSTR ","HOMEEQUITY"};
+		private static string[] accountTypeNames = new string[]{"AUTO","CONSUMER","MORTGAGE","COMMERCIAL","STUDENT","MILITARY","SMB","CONSTR","HOMEEQUITY"};
 		#endregion
 		#region Facade/StatementServer Propertie and Variables
 		private IComponentLicense listener = null;
@@ -164,6 +164,7 @@ namespace App.Banking
 			marketingInfo.SetText("");
 			currency.SetText("");
 			this.transactions.Clear();
+			this.closings.Clear();
 			return base.ClearRequest();
 		}
 		public override void Reset()
@@ -366,7 +367,7 @@ namespace App.Banking
 					this.CopyResponseValue(currency, Document, "LOANSTMTENDRS/CURDEF", true);
 					this.CopyResponseValue(accountTypeText, Document, "../LOANACCTFROM/LOANACCTTYPE", true);
 					this.CopyResponseValue(accountId, Document, "../LOANACCTID", true);
-					Document.MoveTo("..");
+					Document.MoveTo("../..");
 					while(true)
 					{
 						path.SetText("LOANCLOSING[");

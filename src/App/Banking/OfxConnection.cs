@@ -1476,7 +1476,7 @@ namespace App.Banking
 			skip = !(p(imageType, "OPAQUE") == 0);
 			if (!skip)
 			{
-				SendRequest();
+				try { SendRequest(); } finally { SetImageReference(""); }
 				DownloadBuffer.a(base.lI());
 				skip = p(base.lO(), "application/x-ofx") == 0;
 				if (!skip)
@@ -1625,7 +1625,8 @@ namespace App.Banking
 			status = 0;
 			try
 			{
-				ProcessResponseBody(response);
+				/* The answer to an image request is the image (or OFX-STATUS=code), read by DownloadImage, not OFX. */
+				if (ImageReference.S() <= 0) ProcessResponseBody(response);
 				ResponseBody.c(response);
 				qx(false);
 			}

@@ -80,7 +80,7 @@ namespace App.Banking {
 			header.Length = 0;
 		}
 
-		/* Parse a text as a new document; the current element is then its root. a is the same. */
+		/* Parse a text as a new document; the current element is then its root. */
 		public void g(string value) {
 			StartDocument();
 			if (value != null) {
@@ -88,7 +88,8 @@ namespace App.Banking {
 			}
 			EndDocument();
 		}
-		public void a(string value) { g(value); }
+		/* Parse the file of that name (ReadOFXDataFile) as a new document. */
+		public void a(string fileName) { g(B.m(System.IO.File.ReadAllBytes(fileName))); }
 
 		/* Begin a new document. */
 		public virtual void StartDocument() {

@@ -61,6 +61,7 @@ internal sealed class OfxTagWriter : OfxReader{
 	public override void StartDocument() {
 		this.mode = 0;
 		currentTag.c();
+		pendingTag.c();
 		base.StartDocument();
 		base.X("ISO-8859-1");
 	}

@@ -75,6 +75,7 @@ namespace App.Banking {
 		/* Whether the setting is read (no "="). */
 		public bool i() { return value == null; }
 		public bool IsGet() { return i(); }
+		public bool IsIndexed() { return i(); }
 
 		/* The value, as text, as a number and as a boolean. */
 		public string D() { return value ?? ""; }
@@ -92,7 +93,6 @@ namespace App.Banking {
 		/* The index in brackets; -1 for none. */
 		public int E() { return index; }
 		public int GetIndex() { return E(); }
-		public bool IsIndexed() { return index >= 0; }
 	}
 
 	/* The firewall a connection goes through. FirewallType: "0" none (direct), "1" an HTTP tunnel (CONNECT),

@@ -180,6 +180,7 @@ namespace App.Banking {
 			ledgerBalanceDate.c("");
 			currency.c("");
 			transactions.Clear();
+			closings.Clear();
 
 			return base.ClearRequest();
 		}

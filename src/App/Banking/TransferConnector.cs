@@ -840,6 +840,7 @@ namespace App.Banking
 			} else if (GetAppId() == 4) {
 				TextBuffer ca;
 				ca = new TextBuffer();
+				syncedTransfers.Clear();
 				if (Document.HasNode("") == true) {
 					Document.MoveTo("");
 				}

@@ -142,7 +142,6 @@ else {
     actionCode.c("CANCELLED");
     transferProcessCode.c("CANCELLED");
     OfxFieldHelpers.ReadRequiredField(reader, "SRVRTID", serverTransactionId);
-    reader.TM("..");
     }
   }
 reader.TM("..");
