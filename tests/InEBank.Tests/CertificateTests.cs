@@ -11,18 +11,16 @@ using nsoftware.InEBank;
 using Xunit;
 
 namespace InEBank.Tests {
-	/* A PFX file holding a client certificate with its key, made with openssl. */
-	public class PfxFixture : IDisposable {
-		public const string Password = "pfx-secret";
-		public const string ClientSubject = "CN=InEBank Test Client";
+	/* A PFX file holding a certificate with its key, made with openssl. */
+	public abstract class PfxFile : IDisposable {
 		public readonly string Dir = Path.Combine(Path.GetTempPath(), "inebank-cert-" + Guid.NewGuid().ToString("N"));
-		public string Pfx { get { return Path.Combine(Dir, "client.pfx"); } }
+		public string Pfx { get { return Path.Combine(Dir, "cert.pfx"); } }
 
-		public PfxFixture() {
+		protected PfxFile(string subject, string password) {
 			Directory.CreateDirectory(Dir);
-			OpenSsl("req -x509 -newkey rsa:2048 -nodes -subj \"/" + ClientSubject + "\" -keyout k.pem -out c.pem -days 2");
+			OpenSsl("req -x509 -newkey rsa:2048 -nodes -subj \"/" + subject + "\" -keyout k.pem -out c.pem -days 2");
 			/* Mono reads PFX files of the older ciphers (3DES, SHA-1 MAC), not openssl 3's defaults. */
-			OpenSsl("pkcs12 -export -in c.pem -inkey k.pem -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1 -out client.pfx -passout pass:" + Password);
+			OpenSsl("pkcs12 -export -in c.pem -inkey k.pem -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1 -out cert.pfx -passout pass:" + password);
 		}
 
 		private void OpenSsl(string arguments) {
@@ -40,6 +38,13 @@ namespace InEBank.Tests {
 		public void Dispose() {
 			try { Directory.Delete(Dir, true); } catch (IOException) { }
 		}
+	}
+
+	/* The client's certificate. */
+	public class PfxFixture : PfxFile {
+		public const string Password = "pfx-secret";
+		public const string ClientSubject = "CN=InEBank Test Client";
+		public PfxFixture() : base(ClientSubject, Password) { }
 	}
 
 	/* The selector with its private parts in reach, as a person's clicks would reach them. */
@@ -165,7 +170,7 @@ namespace InEBank.Tests {
 	
 		[Fact]
 		public void SSLCertFromAPfxFileIsSentOverHttpsToTheStandIn() {
-			using (OfxServer.Server server = OfxServer.Server.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bank.xml"), 0, serverPfx.Pfx, ServerPfx.Password)) {
+			using (OfxServer.Server server = StandIn.Start(serverPfx.Pfx, ServerPfx.Password)) {
 				Account account = new Account();
 				account.FIUrl = server.Url;
 				account.OFXUser = "alice";

@@ -106,31 +106,13 @@ namespace InEBank.Tests {
 	}
 
 	/* A self-signed server certificate in a PFX file, made with openssl in a form Mono reads. */
-	public class ServerPfx : IDisposable {
+	public class ServerPfx : PfxFile {
 		public const string Password = "server-secret";
 		public const string Subject = "CN=InEBank Test Server";
-		public readonly string Dir = Path.Combine(Path.GetTempPath(), "inebank-server-" + Guid.NewGuid().ToString("N"));
-		public string Pfx { get { return Path.Combine(Dir, "server.pfx"); } }
 		public readonly X509Certificate2 Certificate;
 
-		public ServerPfx() {
-			Directory.CreateDirectory(Dir);
-			OpenSsl("req -x509 -newkey rsa:2048 -nodes -subj \"/" + Subject + "\" -keyout k.pem -out c.pem -days 2");
-			OpenSsl("pkcs12 -export -in c.pem -inkey k.pem -out server.pfx -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 -passout pass:" + Password);
+		public ServerPfx() : base(Subject, Password) {
 			Certificate = new X509Certificate2(Pfx, Password);
-		}
-
-		private void OpenSsl(string arguments) {
-			ProcessStartInfo start = new ProcessStartInfo("openssl", arguments) { WorkingDirectory = Dir, UseShellExecute = false, RedirectStandardError = true };
-			using (Process process = Process.Start(start)) {
-				string errors = process.StandardError.ReadToEnd();
-				process.WaitForExit();
-				if (process.ExitCode != 0) throw new InvalidOperationException("openssl " + arguments + ": " + errors);
-			}
-		}
-
-		public void Dispose() {
-			try { Directory.Delete(Dir, true); } catch (IOException) { }
 		}
 	}
 
