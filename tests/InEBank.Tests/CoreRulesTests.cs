@@ -23,6 +23,22 @@ namespace InEBank.Tests {
 			Assert.Equal("20260102030405.006[+0:GMT]", Format(Date(3, 0), "YYYYMMddHHmmss.xxx[G:Z]"));
 		}
 
+		private static string Parse(string text, bool zoned) {
+			bool[] hasOffset = new bool[1];
+			OfxDateTime date = OfxConnection.ParseFieldPath(null, new TextBuffer(text), hasOffset);
+			Assert.Equal(zoned, hasOffset[0]);
+			return Format(date, "YYYYMMddHHmmss.xxx[G]");
+		}
+
+		[Fact]
+		public void ParsesOfxDatesWithAndWithoutATimeZone() {
+			Assert.Equal("20260102150405.006[-5]", Parse("20260102150405.006[-5:EST]", true));
+			Assert.Equal("20260102150405.000[-5]", Parse("20260102150405[-0500:EST]", true));
+			Assert.Equal("20260102000000.000[+0]", Parse("20260102", false));
+			/* A field cut short is no date. */
+			Assert.Null(OfxConnection.ParseFieldPath(null, new TextBuffer("2026010"), new bool[1]));
+		}
+
 		[Fact]
 		public void FormatsWithoutATimeZone() {
 			Assert.Equal("01/02/2026 15:04:05", Format(Date(15, -5), "MM/dd/yyyy HH:mm:ss"));
