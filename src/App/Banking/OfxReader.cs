@@ -67,8 +67,8 @@ namespace App.Banking {
 		public object GetSyncRoot() { return syncRoot; }
 		public void SetSyncRoot(object value) { syncRoot = value; }
 
-		/* The reader takes no settings. */
-		public string Config(string setting) { return ""; }
+		/* The reader takes no settings: each is unknown, as the connection's unknown ones are. */
+		public string Config(string setting) { throw new EngineException(101, "Unknown configuration setting: " + setting); }
 
 		private void ClearDocument() {
 			root = current = null;
