@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using App.Banking;
 using nsoftware.InEBank;
 using Xunit;
@@ -11,7 +9,7 @@ namespace InEBank.Tests {
 	   check, so each test calls the method of its engine that the component's method calls after it,
 	   and reads the result from the component's properties and events. */
 	public class BillpaymentTests : IDisposable {
-		private readonly OfxServer.Server server = OfxServer.Server.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bank.xml"), 0, null, null);
+		private readonly OfxServer.Server server = StandIn.Start();
 		private readonly Billpayment component = new Billpayment();
 		private readonly OfxBillpaymentEngine engine;
 
@@ -25,7 +23,7 @@ namespace InEBank.Tests {
 			component.OFXAppVersion = "2500";
 			component.Payment = new PaymentDetail("021000021", "1000123456", 0, "25.00", "");
 			component.Payee = new PayeeDetail("GAS01") { PayeeAccount = "G-77" };
-			engine = (OfxBillpaymentEngine)typeof(Billpayment).GetField("obj", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(component);
+			engine = StandIn.Engine<OfxBillpaymentEngine>(component);
 		}
 
 		public void Dispose() {
