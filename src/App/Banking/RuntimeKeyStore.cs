@@ -33,6 +33,47 @@ namespace App.Banking {
 		public static string ReadKey(int product, Type type, ref int code) { return GetKey(product, type, ref code); }
 	}
 
+	/* The licence provider of a component: at run time a key saved in the licence context is kept on the
+	   component and handed on; otherwise the key store is asked (it finds none) and what it finds is saved.
+	   An empty licence is returned rather than null, so this never makes validation fail by itself. */
+	internal abstract class ComponentLicenseProvider : LicenseProvider {
+		private int product;
+
+		protected ComponentLicenseProvider(int product) {
+			this.product = product;
+		}
+
+		/* Keeps a saved runtime key on the component as its RuntimeLicense. */
+		protected abstract void KeepKey(object instance, string key);
+
+		public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions) {
+			if (null == context) return null;
+			string rtk;
+			if (context.UsageMode == LicenseUsageMode.Runtime) {
+				rtk = null;
+				try {
+					rtk = context.GetSavedLicenseKey(type, null);
+				} catch (System.Security.SecurityException) {
+				} catch (UriFormatException) {
+				}
+				if (rtk != null) {
+					KeepKey(instance, rtk);
+					return new LicenseBlob(Encoding.Default.GetBytes(rtk + ((char)0)));
+				}
+			}
+			rtk = null;
+			int fr = 0;
+			try {
+				rtk = RuntimeKeyStore.GetKey(product, type, ref fr);
+			} catch (System.Exception) {
+			}
+			if (rtk != null) {
+				context.SetSavedLicenseKey(type, rtk);
+			}
+			return new LicenseBlob(null);
+		}
+	}
+
 	/* A licence holding the bytes of a key (none when null). */
 	internal sealed class LicenseBlob : License {
 		private byte[] key;

@@ -2,50 +2,16 @@ namespace nsoftware.InEBank {
 using System;
 using System.Runtime.InteropServices;
 using App.Banking;
-using System.Text;
 using System.ComponentModel;
 
   // ******************************************************************************
   // BillpaymentExtraValues class
   // ******************************************************************************
-	internal sealed class BillpaymentExtraValues : System.ComponentModel.LicenseProvider {
-		public override System.ComponentModel.License GetLicense(System.ComponentModel.LicenseContext context, Type type, object instance, bool allowExceptions) {
-			if (null == context) return null;
+	internal sealed class BillpaymentExtraValues : ComponentLicenseProvider {
+		public BillpaymentExtraValues() : base(21) { }
 
-			byte[] lic = null;
-			string rtk;
-
-			if (context.UsageMode == LicenseUsageMode.Runtime) {
-				rtk = null;
-				try {
-					rtk = context.GetSavedLicenseKey(type, null);
-				} catch (System.Security.SecurityException) {
-				} catch (UriFormatException) {
-				}
-
-				if (rtk != null) {
-					lic = Encoding.Default.GetBytes(rtk + ((char)0));
-					Billpayment obj = (Billpayment)instance;
-					obj.RuntimeLicense = rtk;
-				}
-				if (lic != null) {
-					return new LicenseBlob(lic);
-				}
-			}
-
-			if (lic == null) {
-				rtk = null;
-				int fr = 0;
-				try {
-					rtk = RuntimeKeyStore.Load(21, type, ref fr);
-				} catch (System.Exception) {
-				}
-
-				if (rtk != null) {
-					context.SetSavedLicenseKey(type, rtk);
-				}
-			}
-			return new LicenseBlob(null);
+		protected override void KeepKey(object instance, string key) {
+			((Billpayment)instance).RuntimeLicense = key;
 		}
 	}
 
