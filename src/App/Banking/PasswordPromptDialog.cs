@@ -3,18 +3,46 @@ using System.Drawing;
 using System.Windows.Forms;
 
 namespace App.Banking {
+	/* A small modal dialog of the selector: its fields, with OK and Cancel below them. */
+	internal class PromptDialog : Form {
+		protected Button OkBtn = new Button();
+		protected Button CancelBtn = new Button();
+
+		/* Adds OK and Cancel at top (after the fields' tab indexes) and sets the dialog's frame. */
+		protected void AddButtons( int top, int tabIndex, string name, string text ) {
+			OkBtn.DialogResult = DialogResult.OK;
+			OkBtn.Location = new Point( 132, top );
+			OkBtn.Size = new Size( 75, 23 );
+			OkBtn.Text = "OK";
+			OkBtn.TabIndex = tabIndex;
+			CancelBtn.DialogResult = DialogResult.Cancel;
+			CancelBtn.Location = new Point( 213, top );
+			CancelBtn.Size = new Size( 75, 23 );
+			CancelBtn.Text = "Cancel";
+			CancelBtn.TabIndex = tabIndex + 1;
+			AcceptButton = OkBtn;
+			CancelButton = CancelBtn;
+			ClientSize = new Size( 300, top + 34 );
+			Controls.Add( OkBtn );
+			Controls.Add( CancelBtn );
+			FormBorderStyle = FormBorderStyle.FixedDialog;
+			MaximizeBox = false;
+			MinimizeBox = false;
+			ShowInTaskbar = false;
+			StartPosition = FormStartPosition.CenterParent;
+			Name = name;
+			Text = text;
+		}
+	}
+
 	/* Asks for a password (a PFX file's, when the one given does not open it). */
-	internal class PasswordPromptDialog : Form {
+	internal class PasswordPromptDialog : PromptDialog {
 		protected Label PromptLabel;
 		protected TextBox PasswordText;
-		protected Button OkBtn;
-		protected Button CancelBtn;
 
 		public PasswordPromptDialog() {
 			PromptLabel = new Label();
 			PasswordText = new TextBox();
-			OkBtn = new Button();
-			CancelBtn = new Button();
 			SuspendLayout();
 			PromptLabel.Location = new Point( 12, 12 );
 			PromptLabel.Size = new Size( 276, 18 );
@@ -23,30 +51,9 @@ namespace App.Banking {
 			PasswordText.Size = new Size( 276, 20 );
 			PasswordText.UseSystemPasswordChar = true;
 			PasswordText.TabIndex = 0;
-			OkBtn.DialogResult = DialogResult.OK;
-			OkBtn.Location = new Point( 132, 64 );
-			OkBtn.Size = new Size( 75, 23 );
-			OkBtn.Text = "OK";
-			OkBtn.TabIndex = 1;
-			CancelBtn.DialogResult = DialogResult.Cancel;
-			CancelBtn.Location = new Point( 213, 64 );
-			CancelBtn.Size = new Size( 75, 23 );
-			CancelBtn.Text = "Cancel";
-			CancelBtn.TabIndex = 2;
-			AcceptButton = OkBtn;
-			CancelButton = CancelBtn;
-			ClientSize = new Size( 300, 98 );
 			Controls.Add( PromptLabel );
 			Controls.Add( PasswordText );
-			Controls.Add( OkBtn );
-			Controls.Add( CancelBtn );
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = false;
-			MinimizeBox = false;
-			ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
-			Name = "PasswordPromptDialog";
-			Text = "Password";
+			AddButtons( 64, 1, "PasswordPromptDialog", "Password" );
 			ResumeLayout( false );
 			PerformLayout();
 		}

@@ -5,13 +5,11 @@ using System.Windows.Forms;
 
 namespace App.Banking {
 	/* Asks for the user account (name and password) whose stores the selector lists. */
-	internal class UserAccountDialog : Form {
+	internal class UserAccountDialog : PromptDialog {
 		protected Label UserLabel;
 		protected TextBox UserText;
 		protected Label PasswordLabel;
 		protected TextBox PasswordText;
-		protected Button OkBtn;
-		protected Button CancelBtn;
 		private ResourceManager resources;
 
 		public UserAccountDialog() {
@@ -19,8 +17,6 @@ namespace App.Banking {
 			UserText = new TextBox();
 			PasswordLabel = new Label();
 			PasswordText = new TextBox();
-			OkBtn = new Button();
-			CancelBtn = new Button();
 			SuspendLayout();
 			UserLabel.Location = new Point( 12, 15 );
 			UserLabel.Size = new Size( 80, 18 );
@@ -35,32 +31,11 @@ namespace App.Banking {
 			PasswordText.Size = new Size( 192, 20 );
 			PasswordText.UseSystemPasswordChar = true;
 			PasswordText.TabIndex = 1;
-			OkBtn.DialogResult = DialogResult.OK;
-			OkBtn.Location = new Point( 132, 68 );
-			OkBtn.Size = new Size( 75, 23 );
-			OkBtn.Text = "OK";
-			OkBtn.TabIndex = 2;
-			CancelBtn.DialogResult = DialogResult.Cancel;
-			CancelBtn.Location = new Point( 213, 68 );
-			CancelBtn.Size = new Size( 75, 23 );
-			CancelBtn.Text = "Cancel";
-			CancelBtn.TabIndex = 3;
-			AcceptButton = OkBtn;
-			CancelButton = CancelBtn;
-			ClientSize = new Size( 300, 102 );
 			Controls.Add( UserLabel );
 			Controls.Add( UserText );
 			Controls.Add( PasswordLabel );
 			Controls.Add( PasswordText );
-			Controls.Add( OkBtn );
-			Controls.Add( CancelBtn );
-			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MaximizeBox = false;
-			MinimizeBox = false;
-			ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
-			Name = "UserAccountDialog";
-			Text = "User Account";
+			AddButtons( 68, 2, "UserAccountDialog", "User Account" );
 			ResumeLayout( false );
 			PerformLayout();
 		}
