@@ -234,6 +234,16 @@ namespace App.Banking
 			output.Append("\r\n");
 		}
 
+		/* Append a bank account aggregate (BANKACCTFROM, BANKACCTTO). */
+		private void AppendAccount(TextBuffer output, string aggregate, string bankId, string accountId, int accountType)
+		{
+			output.Append("<" + aggregate + ">\r\n");
+			AppendElement(output, "BANKID", bankId);
+			AppendElement(output, "ACCTID", accountId);
+			AppendElement(output, "ACCTTYPE", accountTypes[accountType]);
+			output.Append("</" + aggregate + ">\r\n");
+		}
+
 		public override void WriteRequestTransactions(TextBuffer output, bool forSending)
 		{
 			string[] values = new string[11];
@@ -242,11 +252,7 @@ namespace App.Banking
 			AppendElement(field, "TRNUID", RandomNonce.GetText());
 			values[0] = field.GetText();
 			field = new TextBuffer();
-			field.Set("<BANKACCTFROM>\r\n");
-			AppendElement(field, "BANKID", payment.GetBankId());
-			AppendElement(field, "ACCTID", payment.GetAccountId());
-			AppendElement(field, "ACCTTYPE", accountTypes[payment.GetOriginAccountType()]);
-			field.Append("</BANKACCTFROM>\r\n");
+			AppendAccount(field, "BANKACCTFROM", payment.GetBankId(), payment.GetAccountId(), payment.GetOriginAccountType());
 			values[1] = field.GetText();
 			field = new TextBuffer();
 			AppendElement(field, "TRNAMT", payment.GetAmount());
@@ -273,11 +279,7 @@ namespace App.Banking
 			values[3] = field.GetText();
 			field = new TextBuffer();
 			if (((IEngineAccess)this).GetTextLength(payment.GetOriginRouting()) > 0 && ((IEngineAccess)this).GetTextLength(payment.GetDestinationRouting()) > 0) {
-				field.Set("<BANKACCTTO>\r\n");
-				AppendElement(field, "BANKID", payment.GetOriginRouting());
-				AppendElement(field, "ACCTID", payment.GetDestinationRouting());
-				AppendElement(field, "ACCTTYPE", accountTypes[payment.GetDestinationAccountType()]);
-				field.Append("</BANKACCTTO>\r\n");
+				AppendAccount(field, "BANKACCTTO", payment.GetOriginRouting(), payment.GetDestinationRouting(), payment.GetDestinationAccountType());
 			}
 			values[4] = field.GetText();
 			field = new TextBuffer();

@@ -323,13 +323,19 @@ namespace App.Banking {
 		private static void Tunnel(Stream stream, string host, int port, string user, string password) {
 			StringBuilder request = new StringBuilder();
 			request.Append("CONNECT ").Append(host).Append(':').Append(port).Append(" HTTP/1.1\r\nHost: ").Append(host).Append(':').Append(port).Append("\r\n");
-			if (user.Length > 0) request.Append("Proxy-Authorization: Basic ").Append(Convert.ToBase64String(TextBuffer.Latin1.GetBytes(user + ":" + password))).Append("\r\n");
+			request.Append(ProxyAuthorization(user, password));
 			request.Append("\r\n");
 			Write(stream, TextBuffer.Latin1.GetBytes(request.ToString()));
 			string statusLine = ReadLine(stream);
 			int status = StatusOf(statusLine);
 			while (ReadLine(stream).Length > 0) { }
 			if (status < 200 || status > 299) throw new EngineException(status, "Tunnel refused: " + statusLine);
+		}
+
+		/* The header that logs on to a proxy or tunnel with basic authentication; none without a user. */
+		private static string ProxyAuthorization(string user, string password) {
+			if (user.Length == 0) return "";
+			return "Proxy-Authorization: Basic " + Convert.ToBase64String(TextBuffer.Latin1.GetBytes(user + ":" + password)) + "\r\n";
 		}
 
 		private void Socks4(Stream stream, string host, int port) {
@@ -428,7 +434,7 @@ namespace App.Banking {
 			head.Append("Host: ").Append(uri.Authority).Append("\r\n");
 			if (requestContentType.Length > 0) head.Append("Content-Type: ").Append(requestContentType).Append("\r\n");
 			head.Append("Content-Length: ").Append(postData.Length).Append("\r\n");
-			if (viaProxy && proxy.GetUser().Length > 0) head.Append("Proxy-Authorization: Basic ").Append(Convert.ToBase64String(TextBuffer.Latin1.GetBytes(proxy.GetUser() + ":" + proxy.GetPassword()))).Append("\r\n");
+			if (viaProxy) head.Append(ProxyAuthorization(proxy.GetUser(), proxy.GetPassword()));
 			head.Append("Connection: close\r\n\r\n");
 			Write(stream, TextBuffer.Latin1.GetBytes(head.ToString()));
 			Write(stream, postData);
