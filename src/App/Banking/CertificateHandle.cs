@@ -64,18 +64,8 @@ namespace App.Banking {
 				switch (storeType) {
 				case 0:
 				case 1:
-					X509Store x509Store = new X509Store(location, storeType == 0 ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
-					x509Store.Open(OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
-					try {
-						Use(Find(x509Store.Certificates));
-					} finally {
-						x509Store.Close();
-					}
-					break;
 				case 2:
-					X509Certificate2Collection pfx = new X509Certificate2Collection();
-					pfx.Import(File.ReadAllBytes(location), storePassword, X509KeyStorageFlags.Exportable);
-					Use(Find(pfx));
+					Use(Find(CertificateSource.Read(storeType, location, storePassword, OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly)));
 					break;
 				case 6:
 					string pem = File.ReadAllText(location);

@@ -29,29 +29,31 @@ namespace App.Banking {
 		public string a() { return storePassword; }
 		public void m(string storePassword) { this.storePassword = storePassword ?? ""; }
 
+		/* The certificates of a user (0) or system (1) store, opened with the flags given, or of a PFX file (2). */
+		internal static X509Certificate2Collection Read(int storeType, string location, string password, OpenFlags flags) {
+			X509Certificate2Collection found = new X509Certificate2Collection();
+			if (storeType == 2) {
+				found.Import(File.ReadAllBytes(location), password, X509KeyStorageFlags.Exportable);
+				return found;
+			}
+			X509Store x509Store = new X509Store(location, storeType == 0 ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
+			x509Store.Open(flags);
+			try {
+				found.AddRange(x509Store.Certificates);
+			} finally {
+				x509Store.Close();
+			}
+			return found;
+		}
+
 		/* Opens the store and reads its certificates; a missing store or a wrong password throws. */
 		public void p(byte[] store) {
 			this.store = store;
 			string location = CertificateConverter.Z(store);
-			X509Certificate2Collection found = new X509Certificate2Collection();
+			X509Certificate2Collection found;
 			try {
-				switch (storeType) {
-				case 0:
-				case 1:
-					X509Store x509Store = new X509Store(location, storeType == 0 ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
-					x509Store.Open(OpenFlags.ReadOnly);
-					try {
-						found.AddRange(x509Store.Certificates);
-					} finally {
-						x509Store.Close();
-					}
-					break;
-				case 2:
-					found.Import(File.ReadAllBytes(location), storePassword, X509KeyStorageFlags.Exportable);
-					break;
-				default:
-					throw new EngineException(280, "Unknown certificate store type: " + storeType);
-				}
+				if (storeType < 0 || storeType > 2) throw new EngineException(280, "Unknown certificate store type: " + storeType);
+				found = Read(storeType, location, storePassword, OpenFlags.ReadOnly);
 			} catch (EngineException) {
 				throw;
 			} catch (Exception ex) {
