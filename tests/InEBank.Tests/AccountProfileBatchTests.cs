@@ -23,7 +23,7 @@ namespace InEBank.Tests {
 		}
 
 		private static Account Alice(string url) {
-			return new Account { FIUrl = url, OFXUser = "alice", OFXPassword = "alice123", OFXAppId = "QWIN", OFXAppVersion = "2500", FIOrganization = "InEBankTest", FIId = "9999" };
+			return StandIn.SignOn(new Account(), url);
 		}
 
 		[Fact]
@@ -112,7 +112,7 @@ namespace InEBank.Tests {
 
 		[Fact]
 		public void GetProfilePostsPROFRQAndReadsItsFileUpToTheHiddenPath() {
-			Fiprofile profile = new Fiprofile { FIUrl = server.Url, OFXUser = "alice", OFXPassword = "alice123", OFXAppId = "QWIN", OFXAppVersion = "2500", FIOrganization = "InEBankTest", FIId = "9999" };
+			Fiprofile profile = StandIn.SignOn(new Fiprofile(), server.Url);
 			Assert.Throws<InEBankException>(() => profile.GetProfile());
 			ProfileRequest engine = StandIn.Engine<ProfileRequest>(profile);
 			/* The stand-in's profile holds LOANMSGSETV1, which the reader knows only once it is added. */
@@ -132,7 +132,7 @@ namespace InEBank.Tests {
 
 		[Fact]
 		public void ChallengeQuestionsAreAskedForAndAnswered() {
-			Fiprofile profile = new Fiprofile { FIUrl = server.Url, OFXUser = "bob", OFXPassword = "bob456", OFXAppId = "QWIN", OFXAppVersion = "2500", FIOrganization = "InEBankTest", FIId = "9999" };
+			Fiprofile profile = StandIn.SignOn(new Fiprofile(), server.Url, "bob", "bob456");
 			ProfileRequest engine = StandIn.Engine<ProfileRequest>(profile);
 			/* Answers are required before any is sent. */
 			Assert.Equal(2000, Assert.Throws<EngineException>(() => engine.ProcessMfaChallengeRequest()).GetCode());
@@ -147,7 +147,7 @@ namespace InEBank.Tests {
 
 		[Fact]
 		public void PostRequestSendsTheBatchItemsAndPairsTheAnswersByTRNUID() {
-			Ofxbatch batch = new Ofxbatch { FIUrl = server.Url, OFXUser = "alice", OFXPassword = "alice123", OFXAppId = "QWIN", OFXAppVersion = "2500", FIOrganization = "InEBankTest", FIId = "9999" };
+			Ofxbatch batch = StandIn.SignOn(new Ofxbatch(), server.Url);
 			batch.OFXBatchItems.Add(new OFXBatchItem { Request = "<STMTTRNRQ><TRNUID>1002<STMTRQ><BANKACCTFROM><BANKID>021000021<ACCTID>1000654321<ACCTTYPE>SAVINGS</BANKACCTFROM></STMTRQ></STMTTRNRQ>" });
 			batch.OFXBatchItems.Add(new OFXBatchItem { Request = "<ACCTINFOTRNRQ><TRNUID>1001<ACCTINFORQ><DTACCTUP>20000101</ACCTINFORQ></ACCTINFOTRNRQ>" });
 			Assert.Throws<InEBankException>(() => batch.PostRequest());

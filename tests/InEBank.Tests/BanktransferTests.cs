@@ -20,13 +20,7 @@ namespace InEBank.Tests {
 		private readonly List<string> trace = new List<string>();
 
 		public BanktransferTests() {
-			component.FIUrl = server.Url;
-			component.FIOrganization = "InEBankTest";
-			component.FIId = "9999";
-			component.OFXUser = "alice";
-			component.OFXPassword = "alice123";
-			component.OFXAppId = "QWIN";
-			component.OFXAppVersion = "2500";
+			StandIn.SignOn(component, server.Url);
 			component.Transfer = new TransferDetail("021000021", "1000123456", 0, "1000654321", 1, "25.00");
 			component.OnConnectionStatus += (sender, e) => trace.Add(e.ConnectionEvent + " " + e.Description);
 			engine = StandIn.Engine<TransferConnector>(component);

@@ -14,13 +14,7 @@ namespace InEBank.Tests {
 		private readonly OfxBillpaymentEngine engine;
 
 		public BillpaymentTests() {
-			component.FIUrl = server.Url;
-			component.FIOrganization = "InEBankTest";
-			component.FIId = "9999";
-			component.OFXUser = "alice";
-			component.OFXPassword = "alice123";
-			component.OFXAppId = "QWIN";
-			component.OFXAppVersion = "2500";
+			StandIn.SignOn(component, server.Url);
 			component.Payment = new PaymentDetail("021000021", "1000123456", 0, "25.00", "");
 			component.Payee = new PayeeDetail("GAS01") { PayeeAccount = "G-77" };
 			engine = StandIn.Engine<OfxBillpaymentEngine>(component);

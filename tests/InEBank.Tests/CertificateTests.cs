@@ -171,14 +171,7 @@ namespace InEBank.Tests {
 		[Fact]
 		public void SSLCertFromAPfxFileIsSentOverHttpsToTheStandIn() {
 			using (OfxServer.Server server = StandIn.Start(serverPfx.Pfx, ServerPfx.Password)) {
-				Account account = new Account();
-				account.FIUrl = server.Url;
-				account.OFXUser = "alice";
-				account.OFXPassword = "alice123";
-				account.OFXAppId = "QWIN";
-				account.OFXAppVersion = "2500";
-				account.FIOrganization = "InEBankTest";
-				account.FIId = "9999";
+				Account account = StandIn.SignOn(new Account(), server.Url);
 				account.SSLCert = new Certificate(2, pfx.Pfx, PfxFixture.Password, PfxFixture.ClientSubject);
 				account.SSLAcceptServerCert = new Certificate(2, serverPfx.Pfx, ServerPfx.Password, "*");
 				List<string> status = new List<string>();

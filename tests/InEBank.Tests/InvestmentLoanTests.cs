@@ -22,16 +22,14 @@ namespace InEBank.Tests {
 		}
 
 		private Invstatement Inv() {
-			Invstatement inv = new Invstatement();
-			inv.FIUrl = server.Url; inv.FIOrganization = "InEBankTest"; inv.OFXUser = "alice"; inv.OFXPassword = "alice123";
-			inv.OFXAppId = "QWIN"; inv.OFXAppVersion = "2700"; inv.BrokerId = "invest.example.com"; inv.AccountId = "INV-5550001";
+			Invstatement inv = StandIn.SignOn(new Invstatement(), server.Url);
+			inv.BrokerId = "invest.example.com"; inv.AccountId = "INV-5550001";
 			return inv;
 		}
 
 		private Loanstatement Loan() {
-			Loanstatement loan = new Loanstatement();
-			loan.FIUrl = server.Url; loan.FIOrganization = "InEBankTest"; loan.OFXUser = "alice"; loan.OFXPassword = "alice123";
-			loan.OFXAppId = "QWIN"; loan.OFXAppVersion = "2700"; loan.AccountId = "LN-778001"; loan.AccountType = LoanstatementAccountTypes.atMortgage;
+			Loanstatement loan = StandIn.SignOn(new Loanstatement(), server.Url);
+			loan.AccountId = "LN-778001"; loan.AccountType = LoanstatementAccountTypes.atMortgage;
 			return loan;
 		}
 

@@ -27,15 +27,13 @@ namespace InEBank.Tests {
 		}
 
 		private Bankstatement Bank(string version = "102") {
-			Bankstatement bank = new Bankstatement { FIUrl = server.Url, FIOrganization = "InEBankTest", FIId = "9999", OFXUser = "alice", OFXPassword = "alice123",
-				OFXAppId = "QWIN", OFXAppVersion = "2500", OFXVersion = version, BankId = "021000021", AccountId = "1000123456" };
+			Bankstatement bank = StandIn.SignOn(new Bankstatement { OFXVersion = version, BankId = "021000021", AccountId = "1000123456" }, server.Url);
 			bank.OnConnectionStatus += (s, e) => events.Add(e.ConnectionEvent);
 			return bank;
 		}
 
 		private Ccstatement Card(string version = "102") {
-			return new Ccstatement { FIUrl = server.Url, FIOrganization = "InEBankTest", FIId = "9999", OFXUser = "alice", OFXPassword = "alice123",
-				OFXAppId = "QWIN", OFXAppVersion = "2500", OFXVersion = version, CardNumber = "4111222233334444" };
+			return StandIn.SignOn(new Ccstatement { OFXVersion = version, CardNumber = "4111222233334444" }, server.Url);
 		}
 
 		private static StatementRequest Of(Bankstatement bank) { return StandIn.Engine<StatementRequest>(bank); }
