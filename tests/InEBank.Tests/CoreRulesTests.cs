@@ -1,3 +1,5 @@
+using System;
+using System.Reflection;
 using App.Banking;
 using Xunit;
 
@@ -58,6 +60,10 @@ namespace InEBank.Tests {
 			Assert.Equal("kept <TRNUID>42\r\n<ACCTID>1001 ~ 42\r\n", output.T());
 			template.Expand(output, new string[] { "7", "8" }, 2, true);
 			Assert.Equal("<TRNUID>7\r\n<ACCTID>8 ~ 7\r\n", output.T());
+			/* A field that ends the template is expanded as any other. */
+			template.Load("<A>~0~");
+			template.Expand(output, new string[] { "x" }, 1, true);
+			Assert.Equal("<A>x", output.T());
 		}
 
 		[Fact]
@@ -67,6 +73,36 @@ namespace InEBank.Tests {
 			TextBuffer output = new TextBuffer();
 			template.Expand(output, new string[] { "x" }, 1, true);
 			Assert.Equal("<A>0", output.T());
+		}
+	}
+
+	[CollectionDefinition("Time zone", DisableParallelization = true)]
+	public class TimeZoneCollection { }
+
+	/* Runs alone: it moves the process to another time zone and back. */
+	[Collection("Time zone")]
+	public class HalfHourZoneTests {
+		private static void UseZone(string zone) {
+			Environment.SetEnvironmentVariable("TZ", zone);
+			TimeZoneInfo.ClearCachedData();
+			typeof(TimeZone).GetField("currentTimeZone", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
+
+		[Fact]
+		public void KeepsTheMinutesOfAHalfHourZone() {
+			string saved = Environment.GetEnvironmentVariable("TZ");
+			UseZone("Asia/Kolkata");
+			try {
+				OfxDateTime date = new OfxDateTime(new DateTime(2026, 1, 2, 15, 4, 5));
+				TextBuffer output = new TextBuffer();
+				date.Format(output, "YYYYMMddHHmmss[G:Z] GGG");
+				Assert.Equal("20260102150405[+5.30:] +0530", output.T());
+				/* A server's date without a zone is local time, and stays so. */
+				OfxConnection engine = new OfxConnection(new RecordingOwner(), new object());
+				Assert.Equal("01/02/2026 15:04:05", engine.FormatDateText(new TextBuffer(), "20260102150405"));
+			} finally {
+				UseZone(saved);
+			}
 		}
 	}
 }

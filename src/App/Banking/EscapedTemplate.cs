@@ -31,7 +31,7 @@ while(index < template.S()){
     while(index < template.S() && template.X(index++) != this.marker){
       name.n(template.X(index - 1));
       }
-    if(index == template.S()){
+    if(template.X(index - 1) != this.marker){
       output.u(name.T());
       }
     else {

@@ -21,6 +21,7 @@ private int second=0;
 private int millisecond=0;
 private bool isMorning=true;
 private int offsetHours=0;
+private int offsetMinutes=0;
 private static string[] zoneNames;
 private static string[] shortMonthNames;
 private static string[] monthNames;
@@ -54,6 +55,8 @@ int hours;
 zone=TimeZone.CurrentTimeZone;
 moment=IsEmpty(value) ? System.DateTime.Now : value;
 hours = zone.GetUtcOffset(moment).Hours;
+/* A zone such as +5:30 keeps its minutes beside the hours. */
+offsetMinutes = zone.GetUtcOffset(moment).Minutes;
 return hours;
 }
 private void SetFromDateTime(System.DateTime value) {
@@ -110,11 +113,12 @@ millisecond=value;
 public void SetOffsetHours(int value) {
 
 offsetHours=value;
+offsetMinutes=0;
 }
 public string GetZoneName() {
 
-if(offsetHours == 13){
-  return zoneNames[offsetHours + 1];
+if(offsetHours >= 13){
+  return zoneNames[zoneNames.Length - 1];
   }
 else {
   return zoneNames[offsetHours + 12];
@@ -238,7 +242,11 @@ while(index < format.S()){
         }
       AppendNumber(output, offset, Min(count, 2), '0', false);
       if(count > 2){
-        output.u("00");
+        AppendNumber(output, Math.Abs(offsetMinutes), 2, '0', false);
+        }
+      else if(offsetMinutes != 0){
+        output.n('.');
+        AppendNumber(output, Math.Abs(offsetMinutes), 2, '0', false);
         }
       break;
     case 'Z':
@@ -293,7 +301,7 @@ System.TimeZone zone;
 
 moment=new DateTime(year, month, day, hour, minute, second, millisecond);
 zone=TimeZone.CurrentTimeZone;
-moment = moment.AddHours(-offsetHours);
+moment = moment.AddHours(-offsetHours).AddMinutes(-offsetMinutes);
 return zone.ToLocalTime(moment);
 }
 }
