@@ -165,6 +165,12 @@ namespace InEBank.Tests {
 			StandIn.Engine<OfxConnection>(reader).ProcessRawResponse(file);
 			Assert.Equal(" 1001, 1002", string.Join(",", reader.OFXBatchItems.Select(item => item.RequestType + " " + item.TransactionId)));
 			Assert.Contains("<ACCTINFORS>", reader.OFXBatchItems[0].Response);
+			/* An answer of another kind in a message set is passed over, and the next one still read. */
+			File.WriteAllText(file, "<OFX><BANKMSGSRSV1><STPCHKTRNRS><TRNUID>1003</TRNUID><STATUS><CODE>0</CODE><SEVERITY>INFO</SEVERITY></STATUS>"
+				+ "</STPCHKTRNRS><STMTTRNRS><TRNUID>1002</TRNUID><STATUS><CODE>0</CODE><SEVERITY>INFO</SEVERITY></STATUS></STMTTRNRS></BANKMSGSRSV1></OFX>");
+			Ofxbatch mixed = new Ofxbatch();
+			StandIn.Engine<OfxConnection>(mixed).ProcessRawResponse(file);
+			Assert.Equal("1002", string.Join(",", mixed.OFXBatchItems.Select(item => item.TransactionId)));
 
 			engine.Reset();
 			Assert.Equal("", batch.FIUrl + batch.OFXUser + engine.Config("OFXData"));

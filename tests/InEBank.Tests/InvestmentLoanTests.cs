@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using App.Banking;
 using nsoftware.InEBank;
 using Xunit;
@@ -87,6 +89,14 @@ namespace InEBank.Tests {
 			Assert.Equal(answer, inv.OFXResponse);
 			Assert.Equal("USD", inv.CurrencyCode);
 			Assert.Equal("1520.50", inv.AvailableCash);
+			/* An amount is read with OFX's decimal point whatever the culture, and shown in the culture's form. */
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try {
+				Assert.Equal("1520,50", inv.AvailableCash);
+			} finally {
+				CultureInfo.CurrentCulture = culture;
+			}
 			Assert.Equal("1520.50", inv.BuyingPower);
 			Assert.Equal(6, inv.Transactions.Count);
 			InvTransactionDetail buy = inv.Transactions[0];
@@ -105,6 +115,21 @@ namespace InEBank.Tests {
 			Assert.Equal("OO-0002", inv.OpenOrders[1].FitId);
 			Assert.Equal("Sell Stock", inv.OpenOrders[1].TypeDescription);
 			Assert.Equal(0, inv.Securities.Count);
+		}
+
+		[Fact]
+		public void InvClosingsOfAnotherFileTakeThePlaceOfTheLast() {
+			Invstatement inv = Inv();
+			InvestmentStatementRequest engine = StandIn.Engine<InvestmentStatementRequest>(inv);
+			Assert.Equal(2000, Code(() => engine.SubmitClosingRequest()));
+			((IEngineAccess)engine).Config("ExtraTags=INVSTMTENDRS,INVCLOSING");
+			File.WriteAllText(file, "<INVSTMTENDTRNRS><INVSTMTENDRS><CURDEF>USD</CURDEF><INVCLOSING><FITID>CL-INV-1</FITID></INVCLOSING>"
+				+ "<INVCLOSING><FITID>CL-INV-2</FITID></INVCLOSING></INVSTMTENDRS></INVSTMTENDTRNRS>");
+			engine.ProcessRawResponse(file);
+			Assert.Equal(new[] { "CL-INV-1", "CL-INV-2" }, inv.ClosingDetails.Select(closing => closing.FitId));
+			File.WriteAllText(file, File.ReadAllText(file).Replace("<INVCLOSING><FITID>CL-INV-1</FITID></INVCLOSING>", ""));
+			engine.ProcessRawResponse(file);
+			Assert.Equal(new[] { "CL-INV-2" }, inv.ClosingDetails.Select(closing => closing.FitId));
 		}
 
 		[Fact]
@@ -189,6 +214,11 @@ namespace InEBank.Tests {
 				+ "</LOANSTMTENDRS></LOANSTMTENDTRNRS>");
 			engine.ProcessRawResponse(file);
 			Assert.Equal("CL-LN-202402", loan.ClosingDetails[0].FitId);
+			/* Another file's closings take the place of these. */
+			File.WriteAllText(file, File.ReadAllText(file).Replace("202402", "202403"));
+			engine.ProcessRawResponse(file);
+			Assert.Equal("CL-LN-202403", loan.ClosingDetails[0].FitId);
+			Assert.Equal(1, loan.ClosingDetails.Count);
 			engine.Reset();
 			Assert.Equal(0, loan.ClosingDetails.Count);
 		}

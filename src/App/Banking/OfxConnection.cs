@@ -725,7 +725,7 @@ namespace App.Banking
 				{
 					try
 					{
-						amount = decimal.Parse(amount).ToString(currencyFormat.T());
+						amount = decimal.Parse(amount, System.Globalization.CultureInfo.InvariantCulture).ToString(currencyFormat.T());
 					}
 					catch (System.Exception)
 					{
@@ -1705,7 +1705,6 @@ namespace App.Banking
 							}
 							request.SetBankId(Document.m());
 							request.SetStatementId(transactionUid.T());
-							Document.TM("..");
 							skip = !elementName.d("");
 							if (!skip)
 							{
@@ -1717,6 +1716,7 @@ namespace App.Banking
 								request.SetTag(securityList.T());
 							}
 						}
+						Document.TM("..");
 					}
 				}
 				Document.TM("../");
@@ -1767,6 +1767,7 @@ namespace App.Banking
 				ProcessStatus("", true);
 				Document.TM("");
 				element = new TextBuffer();
+				ChallengeAnswers.Clear();
 				while (true)
 				{
 					element.c("[");
