@@ -54,6 +54,16 @@ namespace InEBank.Tests {
 		}
 
 		[Fact]
+		public void ATransferWithoutADueDateIsDueNowAfterOneWithADueDate() {
+			component.Transfer.DueDate = "03/15/2024 00:00:00";
+			Answer(() => engine.AddTransfer());
+			Assert.Contains("<DTDUE>20240315", trace[0]);
+			component.Transfer.DueDate = "";
+			Answer(() => engine.AddTransfer());
+			Assert.Contains("<DTDUE>" + DateTime.Now.ToString("yyyyMMdd"), trace[0]);
+		}
+
+		[Fact]
 		public void ModifyTransferChangesTheAmount() {
 			string id = Srvrtid(Answer(() => engine.AddTransfer()));
 			component.Transfer.Amount = "30.00";

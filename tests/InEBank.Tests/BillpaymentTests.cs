@@ -47,6 +47,9 @@ namespace InEBank.Tests {
 			Assert.Equal("ADDED", component.Payment.Status);
 			Assert.NotEqual("", component.Payment.CheckNumber);
 			Assert.Contains("<PAYEEID>GAS01", component.OFXRequest);
+			/* Without a due date the payment is due now: the request holds that one date. */
+			component.Payment.DueDate = "";
+			Assert.Matches("<DTDUE>\\d{14}\\.\\d{3}\\[[^]]*\\]\r\n", component.OFXRequest);
 		}
 
 		[Fact]

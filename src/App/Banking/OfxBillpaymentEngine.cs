@@ -288,6 +288,7 @@ namespace App.Banking
 			values[5] = field.GetText();
 			field = new TextBuffer();
 			if (((IEngineAccess)this).GetTextLength(payment.GetDueDate()) == 0) {
+				dueDateText.Set("");
 				OfxDateTime.FormatWith(dueDateText, GetOfxDateFormat());
 			} else {
 				ParseDate(dueDateText, payment.GetDueDate());

@@ -730,7 +730,8 @@ namespace App.Banking
 			@do = new TextBuffer();
 			if (GetAppId() == 1 || GetAppId() == 2) {
 				if (((IEngineAccess)this).GetTextLength(transfer.GetDueDate()) == 0) {
-					transfer.SetDueDate(@do.GetText());
+					dueDateText.Set("");
+					OfxDateTime.FormatWith(dueDateText, GetOfxDateFormat());
 				} else {
 					ParseDate(dueDateText, transfer.GetDueDate());
 				}
