@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using App.Banking;
@@ -128,6 +129,27 @@ namespace InEBank.Tests {
 			Assert.Equal("PfxTab", tab);
 			Assert.Equal(1, selected);
 			Assert.Equal(chosen.Encoded, again.Encoded);
+		}
+
+		[Fact]
+		public void EditorReopensAUserStoreCertificateInItsOwnStore() {
+			X509Certificate2 added = new X509Certificate2(new X509Certificate2(pfx.Pfx, PfxFixture.Password).RawData);
+			X509Store store = new X509Store("CA", StoreLocation.CurrentUser);
+			store.Open(OpenFlags.ReadWrite);
+			store.Add(added);
+			try {
+				Certificate saved = new Certificate(0, "CA", "", PfxFixture.ClientSubject);
+				string shown = null;
+				Certificate again = (Certificate)new CertificateUITypeEditor().EditValue(null, new EditorService(driver => {
+					shown = (string)driver.Field<ComboBox>("UserStoreCombo").SelectedItem;
+				}), saved);
+				Assert.Equal("CA", shown);
+				Assert.Equal("CA", again.Store);
+				Assert.Equal(saved.Encoded, again.Encoded);
+			} finally {
+				store.Remove(added);
+				store.Close();
+			}
 		}
 
 		[Fact]

@@ -1078,9 +1078,12 @@ namespace App.Banking {
 				if ( entry != null ) {
 					switch ( entry.V() ) {
 					case 0:
+						// Choosing the entry's store lists that store before the selection is made.
+						UserStoreCombo.SelectedItem = CertificateConverter.Z( entry.O() );
 						SelectCertificate( UserCertificateList, entry );
 						break;
 					case 1:
+						SystemStoreCombo.SelectedItem = CertificateConverter.Z( entry.O() );
 						SelectCertificate( SystemCertificateList, entry );
 						break;
 					case 2:
