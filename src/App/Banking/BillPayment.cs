@@ -110,8 +110,8 @@ namespace App.Banking
 				{
 					_accountType.c();
 					reader.TM("BANKACCTTO");
-					OfxFieldHelpers.ReadRequiredField(reader, "BANKID", _bankId);
-					OfxFieldHelpers.ReadRequiredField(reader, "ACCTID", _accountId);
+					OfxFieldHelpers.ReadRequiredField(reader, "BANKID", _originRouting);
+					OfxFieldHelpers.ReadRequiredField(reader, "ACCTID", _destinationRouting);
 					OfxFieldHelpers.ReadRequiredField(reader, "ACCTTYPE", _accountType);
 					_destinationAccountType = ParseAccountType(_accountType.T());
 					reader.TM("..");
@@ -354,7 +354,7 @@ namespace App.Banking
 		}
 
 		private int _originAccountType;
-		private int _destinationAccountType;
+		private int _destinationAccountType = 1;
 		TextBuffer _bankId = new TextBuffer();
 		TextBuffer _accountId = new TextBuffer();
 		TextBuffer _originRouting = new TextBuffer();

@@ -376,7 +376,7 @@ namespace App.Banking {
 						}
 
 						while(true) {
-							path.c("<STMTTRNRS>[");
+							path.c("STMTTRN[");
 							path.r(transactions.a() + 1);
 							path.u("]");
 							if(!Document.i(path.T())) {

@@ -32,8 +32,8 @@ namespace nsoftware.InEBank{
 		public byte[] _CertEncodedB;
 		/// <summary> The encoded certificate purportedly belonging to the server.</summary>
 		public byte[] CertEncodedB {
-			// Returns a copy so handlers cannot change the bytes the engine holds.
-			get { return (byte[])_CertEncodedB.Clone(); }
+			// Returns a copy so handlers cannot change the bytes the engine holds; no bytes give null.
+			get { return _CertEncodedB == null ? null : (byte[])_CertEncodedB.Clone(); }
 		}
 		
 		public string CertEncoded { 
