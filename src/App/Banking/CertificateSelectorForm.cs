@@ -1078,12 +1078,13 @@ namespace App.Banking {
 				if ( entry != null ) {
 					switch ( entry.V() ) {
 					case 0:
-						// Choosing the entry's store lists that store before the selection is made.
-						UserStoreCombo.SelectedItem = CertificateConverter.Z( entry.O() );
+						// Choosing the entry's store (the first when it is not listed) lists that store
+						// before the selection is made.
+						UserStoreCombo.SelectedIndex = Math.Max( 0, UserStoreCombo.Items.IndexOf( CertificateConverter.Z( entry.O() ) ) );
 						SelectCertificate( UserCertificateList, entry );
 						break;
 					case 1:
-						SystemStoreCombo.SelectedItem = CertificateConverter.Z( entry.O() );
+						SystemStoreCombo.SelectedIndex = Math.Max( 0, SystemStoreCombo.Items.IndexOf( CertificateConverter.Z( entry.O() ) ) );
 						SelectCertificate( SystemCertificateList, entry );
 						break;
 					case 2:
