@@ -50,14 +50,14 @@ return value==emptyDate;
 public int GetOffsetHours(System.DateTime value) {
 DateTime moment;
 TimeZone zone;
-int hours;
+TimeSpan offset;
 
 zone=TimeZone.CurrentTimeZone;
 moment=IsEmpty(value) ? System.DateTime.Now : value;
-hours = zone.GetUtcOffset(moment).Hours;
+offset = zone.GetUtcOffset(moment);
 /* A zone such as +5:30 keeps its minutes beside the hours. */
-offsetMinutes = zone.GetUtcOffset(moment).Minutes;
-return hours;
+offsetMinutes = offset.Minutes;
+return offset.Hours;
 }
 private void SetFromDateTime(System.DateTime value) {
 year=value.Year;
