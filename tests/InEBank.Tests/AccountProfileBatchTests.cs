@@ -188,7 +188,7 @@ namespace InEBank.Tests {
 			SignonRequest engine = StandIn.Engine<SignonRequest>(aggregate);
 			Assert.True(engine.IsSet("b:NOTE"));
 			Assert.Equal("/OFX/b:EXT", aggregate.XPath);
-			Assert.Equal(101, Assert.Throws<EngineException>(() => engine.Config("NoSuchSetting")).x());
+			Assert.Equal(101, Assert.Throws<EngineException>(() => engine.Config("NoSuchSetting")).GetCode());
 		}
 	}
 }

@@ -155,7 +155,7 @@ namespace InEBank.Tests {
 				Post(engine);
 				Assert.Contains("POST /ofx HTTP/1.1\n", server.Head);
 				Assert.Contains("Content-Type: application/x-ofx\n", server.Head);
-				Assert.Equal(engine.RequestBody.T(), server.Body);
+				Assert.Equal(engine.RequestBody.GetText(), server.Body);
 				Assert.Contains("<USERID>alice", server.Body);
 				Assert.Equal(Answer, engine.ReadResponseText());
 				Assert.Equal("application/x-ofx", engine.lO());
@@ -175,7 +175,7 @@ namespace InEBank.Tests {
 				engine.SetTimeout(1);
 				DateTime start = DateTime.UtcNow;
 				EngineException error = Assert.Throws<EngineException>(() => engine.SendRequest());
-				Assert.Equal(301, error.x());
+				Assert.Equal(301, error.GetCode());
 				Assert.True(DateTime.UtcNow - start < TimeSpan.FromSeconds(4));
 			}
 		}
@@ -184,7 +184,7 @@ namespace InEBank.Tests {
 		public void AnHttpErrorStatusOrARefusedConnectionIsAnError() {
 			using (OneShotServer server = new OneShotServer("500 Internal Server Error", "text/plain", "down")) {
 				EngineException error = Assert.Throws<EngineException>(() => Engine(server.Url).SendRequest());
-				Assert.Equal(500, error.x());
+				Assert.Equal(500, error.GetCode());
 			}
 			TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
 			closed.Start();
@@ -199,7 +199,7 @@ namespace InEBank.Tests {
 			owner.Accept = false;
 			using (OneShotServer server = new OneShotServer("200 OK", "application/x-ofx", Answer, certificate)) {
 				EngineException refused = Assert.Throws<EngineException>(() => Engine(server.Url).SendRequest());
-				Assert.Equal(270, refused.x());
+				Assert.Equal(270, refused.GetCode());
 				Assert.Equal(ServerPfx.Subject, owner.AuthSubject);
 			}
 			owner.Accept = true;
@@ -232,7 +232,7 @@ namespace InEBank.Tests {
 				firewall.SetFirewallPort(proxy.Port);
 				Post(engine);
 				Assert.Equal("CONNECT " + new Uri(server.Url).Authority + " HTTP/1.1", proxy.ConnectLine);
-				Assert.Equal(engine.RequestBody.T(), server.Body);
+				Assert.Equal(engine.RequestBody.GetText(), server.Body);
 				Assert.Equal(Answer, engine.ReadResponseText());
 			}
 		}

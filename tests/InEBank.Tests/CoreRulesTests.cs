@@ -16,7 +16,7 @@ namespace InEBank.Tests {
 		private static string Format(OfxDateTime date, string pattern) {
 			TextBuffer output = new TextBuffer();
 			date.Format(output, pattern);
-			return output.T();
+			return output.GetText();
 		}
 
 		[Fact]
@@ -55,15 +55,15 @@ namespace InEBank.Tests {
 			EscapedTemplate template = new EscapedTemplate();
 			template.Load("<TRNUID>~0~\r\n<ACCTID>~1~ ~~ ~0~\r\n");
 			TextBuffer output = new TextBuffer();
-			output.c("kept ");
+			output.SetText("kept ");
 			template.Expand(output, new string[] { "42", "1001" }, 2, false);
-			Assert.Equal("kept <TRNUID>42\r\n<ACCTID>1001 ~ 42\r\n", output.T());
+			Assert.Equal("kept <TRNUID>42\r\n<ACCTID>1001 ~ 42\r\n", output.GetText());
 			template.Expand(output, new string[] { "7", "8" }, 2, true);
-			Assert.Equal("<TRNUID>7\r\n<ACCTID>8 ~ 7\r\n", output.T());
+			Assert.Equal("<TRNUID>7\r\n<ACCTID>8 ~ 7\r\n", output.GetText());
 			/* A field that ends the template is expanded as any other. */
 			template.Load("<A>~0~");
 			template.Expand(output, new string[] { "x" }, 1, true);
-			Assert.Equal("<A>x", output.T());
+			Assert.Equal("<A>x", output.GetText());
 		}
 
 		[Fact]
@@ -72,7 +72,7 @@ namespace InEBank.Tests {
 			template.Load("<A>~0");
 			TextBuffer output = new TextBuffer();
 			template.Expand(output, new string[] { "x" }, 1, true);
-			Assert.Equal("<A>0", output.T());
+			Assert.Equal("<A>0", output.GetText());
 		}
 	}
 
@@ -96,7 +96,7 @@ namespace InEBank.Tests {
 				OfxDateTime date = new OfxDateTime(new DateTime(2026, 1, 2, 15, 4, 5));
 				TextBuffer output = new TextBuffer();
 				date.Format(output, "YYYYMMddHHmmss[G:Z] GGG");
-				Assert.Equal("20260102150405[+5.30:] +0530", output.T());
+				Assert.Equal("20260102150405[+5.30:] +0530", output.GetText());
 				/* A server's date without a zone is local time, and stays so. */
 				OfxConnection engine = new OfxConnection(new RecordingOwner(), new object());
 				Assert.Equal("01/02/2026 15:04:05", engine.FormatDateText(new TextBuffer(), "20260102150405"));

@@ -177,9 +177,9 @@ namespace InEBank.Tests {
 			Invstatement inv = Inv();
 			InvestmentStatementRequest engine = StandIn.Engine<InvestmentStatementRequest>(inv);
 			inv.AccountId = "";
-			Assert.Contains("Account Number", Assert.Throws<EngineException>(() => engine.SubmitRequest()).GetMessageText());
+			Assert.Contains("Account Number", Assert.Throws<EngineException>(() => engine.SubmitRequest()).GetDescription());
 			inv.BrokerId = "";
-			Assert.Contains("Broker Id", Assert.Throws<EngineException>(() => engine.SubmitRequest()).GetMessageText());
+			Assert.Contains("Broker Id", Assert.Throws<EngineException>(() => engine.SubmitRequest()).GetDescription());
 		}
 
 		[Fact]
@@ -280,7 +280,7 @@ namespace InEBank.Tests {
 			Assert.Contains("<LOANACCTTYPE>CONSTR</LOANACCTTYPE>", loan.OFXRequest);
 			Assert.Equal(202, Assert.Throws<InEBankLoanstatementException>(() => loan.AccountType = (LoanstatementAccountTypes)9).Code);
 			loan.AccountId = "";
-			Assert.Contains("Loan Account Number", Assert.Throws<EngineException>(() => StandIn.Engine<LoanStatementRequest>(loan).SubmitRequest()).GetMessageText());
+			Assert.Contains("Loan Account Number", Assert.Throws<EngineException>(() => StandIn.Engine<LoanStatementRequest>(loan).SubmitRequest()).GetDescription());
 		}
 	}
 }

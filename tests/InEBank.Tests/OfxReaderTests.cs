@@ -81,7 +81,7 @@ namespace InEBank.Tests {
 		[Fact]
 		public void TagWriterRefusesAnAggregateItDoesNotKnowUntilItIsRegistered() {
 			string text = "<OFX><SIGNONMSGSRSV1><SONRS><XBANK.INFO><ID>7</XBANK.INFO></SONRS></SIGNONMSGSRSV1></OFX>";
-			Assert.Equal(201, Assert.Throws<EngineException>(() => Writer(text)).x());
+			Assert.Equal(201, Assert.Throws<EngineException>(() => Writer(text)).GetCode());
 			OfxTagWriter writer = new OfxTagWriter(null, new object());
 			writer.RegisterKnownTags();
 			writer.RegisterTag("XBANK.INFO");
@@ -117,10 +117,10 @@ namespace InEBank.Tests {
 			writer.TM("/OFX");
 			/* No parent above the root, and a path that does not exist: the element stays. */
 			Assert.False(writer.i(".."));
-			Assert.Equal(207, Assert.Throws<EngineException>(() => writer.TM("..")).x());
+			Assert.Equal(207, Assert.Throws<EngineException>(() => writer.TM("..")).GetCode());
 			Assert.False(writer.i("SIGNONMSGSRSV1/SONRS/STATUS[2]"));
 			Assert.False(writer.i("[0]"));
-			Assert.Equal(207, Assert.Throws<EngineException>(() => writer.TM("BANKMSGSRSV1/NOSUCH")).x());
+			Assert.Equal(207, Assert.Throws<EngineException>(() => writer.TM("BANKMSGSRSV1/NOSUCH")).GetCode());
 			Assert.Equal("/OFX", writer.lb());
 		}
 
@@ -132,7 +132,7 @@ namespace InEBank.Tests {
 		[InlineData("<OFX><STATUS><CODE>0</SEVERITY></STATUS></OFX>", 201)]
 		[InlineData("<OFX><STATUS", 207)]
 		public void MalformedInputIsRefused(string text, int code) {
-			Assert.Equal(code, Assert.Throws<EngineException>(() => new OfxReader(null, null).g(text)).x());
+			Assert.Equal(code, Assert.Throws<EngineException>(() => new OfxReader(null, null).g(text)).GetCode());
 		}
 	}
 }

@@ -55,7 +55,7 @@ namespace InEBank.Tests {
 			bank.StartDate = "2024-01-01";
 			bank.EndDate = "2024-01-31";
 			Of(bank).PrepareStatement();
-			string sent = Of(bank).RequestBody.T();
+			string sent = Of(bank).RequestBody.GetText();
 			Assert.Contains("<BANKID>021000021</BANKID>\r\n<ACCTID>1000123456</ACCTID>\r\n<ACCTTYPE>CHECKING", sent);
 			Assert.Contains("<DTSTART>20240101", sent);
 			Assert.Contains("<STMTRQ>", bank.OFXRequest);
@@ -68,8 +68,8 @@ namespace InEBank.Tests {
 		public void BankstatementGetClosingInfoPostsStmtendrqIn1x() {
 			Bankstatement bank = Bank();
 			Of(bank).PrepareClosing();
-			Assert.Contains("VERSION:102", Of(bank).RequestBody.T());
-			Assert.Contains("<STMTENDRQ>\r\n<BANKACCTFROM>\r\n<BANKID>021000021\r\n", Of(bank).RequestBody.T());
+			Assert.Contains("VERSION:102", Of(bank).RequestBody.GetText());
+			Assert.Contains("<STMTENDRQ>\r\n<BANKACCTFROM>\r\n<BANKID>021000021\r\n", Of(bank).RequestBody.GetText());
 			Assert.Contains("<FITID>CL-CHK-202402", bank.OFXResponse);
 		}
 
@@ -77,8 +77,8 @@ namespace InEBank.Tests {
 		public void CcstatementGetStatementPostsTheSignonOnly() {
 			Ccstatement card = Card();
 			StopsAtCurdef(() => Of(card).ProcessStatementRequest());
-			Assert.Contains("<USERID>alice", Of(card).RequestBody.T());
-			Assert.DoesNotContain("STMTRQ", Of(card).RequestBody.T());
+			Assert.Contains("<USERID>alice", Of(card).RequestBody.GetText());
+			Assert.DoesNotContain("STMTRQ", Of(card).RequestBody.GetText());
 			Assert.Equal("", card.OFXRequest);
 			Assert.Contains("<SONRS>", Of(card).ReadResponseText());
 		}
@@ -88,10 +88,10 @@ namespace InEBank.Tests {
 		public void CcstatementGetClosingInfoPostsWithImagesIn2x() {
 			Ccstatement card = Card();
 			card.IncludeImages = true;
-			Assert.Equal(202, Assert.Throws<EngineException>(() => Of(card).ProcessStatementEndRequest()).x());
+			Assert.Equal(202, Assert.Throws<EngineException>(() => Of(card).ProcessStatementEndRequest()).GetCode());
 			card.OFXVersion = "202";
 			StopsAtCurdef(() => Of(card).ProcessStatementEndRequest());
-			Assert.Contains("OFXHEADER=\"200\"", Of(card).RequestBody.T());
+			Assert.Contains("OFXHEADER=\"200\"", Of(card).RequestBody.GetText());
 			Assert.Contains("<SONRS>", Of(card).ReadResponseText());
 		}
 
@@ -104,11 +104,11 @@ namespace InEBank.Tests {
 			byte[] image = Of(bank).DownloadImage("IMG-1000123456-202401050002", "");
 			Assert.Equal(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "images", "check1001.png")), image);
 			Assert.Equal(image, File.ReadAllBytes(name + ".png"));
-			Assert.Contains("<IMAGEREF>IMG-1000123456-202401050002</IMAGEREF>", Of(bank).RequestBody.T());
+			Assert.Contains("<IMAGEREF>IMG-1000123456-202401050002</IMAGEREF>", Of(bank).RequestBody.GetText());
 			/* The next request is the job's own, not the image request again. */
 			Of(bank).PrepareClosing();
-			Assert.DoesNotContain("<IMAGEREF>", Of(bank).RequestBody.T());
-			Assert.Contains("<STMTENDRQ>", Of(bank).RequestBody.T());
+			Assert.DoesNotContain("<IMAGEREF>", Of(bank).RequestBody.GetText());
+			Assert.Contains("<STMTENDRQ>", Of(bank).RequestBody.GetText());
 		}
 
 		/* The image server's status (OFX-STATUS=code) is an error. */
@@ -117,7 +117,7 @@ namespace InEBank.Tests {
 			Ccstatement card = Card();
 			byte[] image = Of(card).DownloadImage("IMG-1000123456-202402100005", "OPAQUE");
 			Assert.Equal(File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "images", "check1002.png")), image);
-			Assert.Equal(16512, Assert.Throws<EngineException>(() => Of(card).DownloadImage("IMG-NONE", "")).x());
+			Assert.Equal(16512, Assert.Throws<EngineException>(() => Of(card).DownloadImage("IMG-NONE", "")).GetCode());
 		}
 
 		/* A status where StatementRequest3 reads it (at the root, where its hidden moves leave it; a server puts
@@ -140,7 +140,7 @@ namespace InEBank.Tests {
 			Of(bank).ProcessRawResponse(file);
 			Assert.Equal("<OFX><BANKMSGSRSV1><STMTTRNRS><TRNUID>1</TRNUID><STMTRS><CURDEF>USD</CURDEF></STMTRS></STMTTRNRS></BANKMSGSRSV1></OFX>", bank.OFXResponse);
 			File.WriteAllText(file, "not OFX");
-			Assert.Equal(2002, Assert.Throws<EngineException>(() => Of(bank).ProcessRawResponse(file)).x());
+			Assert.Equal(2002, Assert.Throws<EngineException>(() => Of(bank).ProcessRawResponse(file)).GetCode());
 		}
 
 		[Fact]
@@ -207,7 +207,7 @@ namespace InEBank.Tests {
 			Assert.Contains("Bank Id", Assert.Throws<EngineException>(() => Of(bank).PrepareStatement()).Message);
 			engine.Configure("BankIdPresent=False");
 			Of(bank).PrepareStatement();
-			Assert.Contains("<BANKID></BANKID>", Of(bank).RequestBody.T());
+			Assert.Contains("<BANKID></BANKID>", Of(bank).RequestBody.GetText());
 		}
 
 		/* Settings StatementRequest3 does not know go down the chain: OFXLog logs request and answer. */
@@ -222,7 +222,7 @@ namespace InEBank.Tests {
 
 		[Fact]
 		public void ConfigOfAnUnknownSettingIsAnError() {
-			Assert.Equal(101, Assert.Throws<EngineException>(() => ((IEngineAccess)Of(Card())).Configure("NoSuchSetting=1")).x());
+			Assert.Equal(101, Assert.Throws<EngineException>(() => ((IEngineAccess)Of(Card())).Configure("NoSuchSetting=1")).GetCode());
 		}
 
 		[Fact]
@@ -263,7 +263,7 @@ namespace InEBank.Tests {
 			Assert.Contains("CC Account Number", Assert.Throws<EngineException>(() => Of(card).ProcessStatementEndRequest()).Message);
 			card.CardNumber = "4111222233334444";
 			card.IncludeImages = true;
-			Assert.Equal(202, Assert.Throws<EngineException>(() => Of(card).ProcessStatementRequest()).x());
+			Assert.Equal(202, Assert.Throws<EngineException>(() => Of(card).ProcessStatementRequest()).GetCode());
 			Assert.Empty(events);
 		}
 
@@ -271,7 +271,7 @@ namespace InEBank.Tests {
 		public void AnInvalidAccountTypeOrStatementIndexIsRefused() {
 			Bankstatement bank = Bank();
 			Assert.Equal(202, Assert.Throws<InEBankBankstatementException>(() => bank.AccountType = (BankstatementAccountTypes)4).Code);
-			Assert.Equal(432, Assert.Throws<EngineException>(() => ((IEngineAccess)Of(bank)).Configure("StatementIndex=-1")).x());
+			Assert.Equal(432, Assert.Throws<EngineException>(() => ((IEngineAccess)Of(bank)).Configure("StatementIndex=-1")).GetCode());
 			Assert.Equal(BankstatementAccountTypes.atChecking, bank.AccountType);
 		}
 	}

@@ -4,12 +4,12 @@ namespace App.Banking {
 	internal sealed class AccountInfo : OfxFieldHelpers {
 		/* Read mandatory account information and optional name from the input node. */
 		public void ReadAccountInfo(OfxReader node) {
-			tag.c(node.m());
+			tag.SetText(node.m());
 			OfxFieldHelpers.ReadField(node, "DESC", description, false);
 			OfxFieldHelpers.ReadField(node, "PHONE", phone, false);
 
 			if(node.i("BANKACCTINFO")) {
-				serviceType.c("BANKING");
+				serviceType.SetText("BANKING");
 
 				node.TM("BANKACCTINFO");
 
@@ -26,8 +26,8 @@ namespace App.Banking {
 
 				node.TM("..");
 			} else if(node.i("CCACCTINFO")) {
-				accountType.c("CREDITCARD");
-				serviceType.c("CREDITCARD");
+				accountType.SetText("CREDITCARD");
+				serviceType.SetText("CREDITCARD");
 
 				node.TM("CCACCTINFO");
 
@@ -42,7 +42,7 @@ namespace App.Banking {
 
 				node.TM("..");
 			} else if(node.i("INVACCTINFO")) {
-				serviceType.c("INVESTMENT");
+				serviceType.SetText("INVESTMENT");
 
 				node.TM("INVACCTINFO");
 				OfxFieldHelpers.ReadField(node, "INVACCTTYPE", accountType, false);
@@ -56,7 +56,7 @@ namespace App.Banking {
 
 				node.TM("..");
 			} else if(node.i("BPACCTINFO")) {
-			serviceType.c("PAYMENT");
+			serviceType.SetText("PAYMENT");
 
 			node.TM("BPACCTINFO");
 			OfxFieldHelpers.ReadRequiredField(node, "SVCSTATUS", serviceStatus);
@@ -67,77 +67,77 @@ namespace App.Banking {
 
 		/* Get the tag. */
 		public String GetTag() {
-			return tag.T();
+			return tag.GetText();
 		}
 
 		/* Get the account type. */
 		public String GetAccountKind() {
-			return accountType.T();
+			return accountType.GetText();
 		}
 
 		/* Get the bank ID. */
 		public String GetBankId() {
-			return bankId.T();
+			return bankId.GetText();
 		}
 
 		/* Get the branch ID. */
 		public String GetBranchId() {
-			return branchId.T();
+			return branchId.GetText();
 		}
 
 		/* Get the description. */
 		public String GetDescription() {
-			return description.T();
+			return description.GetText();
 		}
 
 		/* Get the account ID. */
 		public String GetAccountId() {
-			return accountId.T();
+			return accountId.GetText();
 		}
 
 		/* Get the account key. */
 		public String GetAccountKey() {
-			return accountKey.T();
+			return accountKey.GetText();
 		}
 
 		/* Get the phone number. */
 		public String GetPhone() {
-			return phone.T();
+			return phone.GetText();
 		}
 
 		/* Get the service type. */
 		public String GetServiceType() {
-			return serviceType.T();
+			return serviceType.GetText();
 		}
 
 		/* Get the service status. */
 		public String GetServiceStatus() {
-			return serviceStatus.T();
+			return serviceStatus.GetText();
 		}
 
 		/* Get the product type. */
 		public String GetProductType() {
-			return productType.T();
+			return productType.GetText();
 		}
 
 		/* Check if money market checking account. */
 		public bool IsChecking() {
-			return checking.W("Y");
+			return checking.EqualsExact("Y");
 		}
 
 		/* Check if funds transfer destination account. */
 		public bool IsTransferDestination() {
-			return transferDestination.W("Y");
+			return transferDestination.EqualsExact("Y");
 		}
 
 		/* Check if funds transfer source account. */
 		public bool IsTransferSource() {
-			return transferSource.W("Y");
+			return transferSource.EqualsExact("Y");
 		}
 
 		/* Check if supports transaction download. */
 		public bool SupportsTxDownload() {
-			return supportsTxDownload.W("Y");
+			return supportsTxDownload.EqualsExact("Y");
 		}
 
 		// Data

@@ -74,7 +74,7 @@ namespace App.Banking {
         /// </summary>
         public void ReadAccount(OfxReader reader, OfxConnection owner) {
             this.connection = owner;
-            this.recordTag.c(reader.m());
+            this.recordTag.SetText(reader.m());
             OfxFieldHelpers.ReadRequiredField(reader, "FITID", this.fitId);
             OfxFieldHelpers.ReadField(reader, "DTOPEN", this.openDate, false);
             OfxFieldHelpers.ReadField(reader, "DTCLOSE", this.closeDate, false);
@@ -91,21 +91,21 @@ namespace App.Banking {
                 reader.TM("..");
             }
             else {
-                this.imageRef.c("");
-                this.imageRefType.c("");
+                this.imageRef.SetText("");
+                this.imageRefType.SetText("");
             }
             OfxFieldHelpers.ReadField(reader, "FINCHG", this.financeCharges, false);
-            skip = !(GetTextLength(this.financeCharges.T()) == 0);
+            skip = !(GetTextLength(this.financeCharges.GetText()) == 0);
             if (!skip) {
                 OfxFieldHelpers.ReadField(reader, "TOTALFEES", this.financeCharges, false);
             }
             OfxFieldHelpers.ReadField(reader, "PAYANDCREDIT", this.paymentsCredits, false);
-            skip = !(GetTextLength(this.paymentsCredits.T()) == 0);
+            skip = !(GetTextLength(this.paymentsCredits.GetText()) == 0);
             if (!skip) {
                 OfxFieldHelpers.ReadField(reader, "DEPANDCREDIT", this.paymentsCredits, false);
             }
             OfxFieldHelpers.ReadField(reader, "PURANDADV", this.purchasesAdvances, false);
-            skip = !(GetTextLength(this.purchasesAdvances.T()) == 0);
+            skip = !(GetTextLength(this.purchasesAdvances.GetText()) == 0);
             if (!skip) {
                 OfxFieldHelpers.ReadField(reader, "CHKANDDEB", this.purchasesAdvances, false);
             }
@@ -139,42 +139,42 @@ namespace App.Banking {
         /// The name of the element the values were read from.
         /// </summary>
         public string GetAccountKey() {
-            return this.recordTag.T();
+            return this.recordTag.GetText();
         }
         
         /// <summary>
         /// The transaction ID.
         /// </summary>
         public string GetFitId() {
-            return this.fitId.T();
+            return this.fitId.GetText();
         }
         
         /// <summary>
         /// The name of the image for a particular statement.
         /// </summary>
         public string GetImageRef() {
-            return this.imageRef.T();
+            return this.imageRef.GetText();
         }
         
         /// <summary>
         /// The type of reference given in ImageReference.
         /// </summary>
         public string GetImageRefType() {
-            return this.imageRefType.T();
+            return this.imageRefType.GetText();
         }
         
         /// <summary>
         /// The loan interest rate.
         /// </summary>
         public string GetLoanRate() {
-            return this.loanRate.T();
+            return this.loanRate.GetText();
         }
         
         /// <summary>
         /// The interest rate.
         /// </summary>
         public string GetLoanRateValue() {
-            return this.loanRate.T();
+            return this.loanRate.GetText();
         }
         
         /// <summary>
@@ -184,7 +184,7 @@ namespace App.Banking {
             if ((this.connection == null)) {
                 return "";
             }
-            return this.connection.FormatAmount(this.openBalance.T());
+            return this.connection.FormatAmount(this.openBalance.GetText());
         }
         
         /// <summary>
@@ -194,7 +194,7 @@ namespace App.Banking {
             if ((this.connection == null)) {
                 return "";
             }
-            return this.connection.FormatAmount(this.closeBalance.T());
+            return this.connection.FormatAmount(this.closeBalance.GetText());
         }
         
         /// <summary>
@@ -204,7 +204,7 @@ namespace App.Banking {
             if ((this.connection == null)) {
                 return "";
             }
-            return this.connection.FormatAmount(this.financeCharges.T());
+            return this.connection.FormatAmount(this.financeCharges.GetText());
         }
         
         /// <summary>
@@ -214,7 +214,7 @@ namespace App.Banking {
             if ((this.connection == null)) {
                 return "";
             }
-            return this.connection.FormatAmount(this.loanInterest.T());
+            return this.connection.FormatAmount(this.loanInterest.GetText());
         }
         
         /// <summary>
@@ -224,7 +224,7 @@ namespace App.Banking {
             if ((this.connection == null)) {
                 return "";
             }
-            return this.connection.FormatAmount(this.paymentsCredits.T());
+            return this.connection.FormatAmount(this.paymentsCredits.GetText());
         }
         
         /// <summary>
@@ -234,7 +234,7 @@ namespace App.Banking {
             if ((this.connection == null)) {
                 return "";
             }
-            return this.connection.FormatAmount(this.purchasesAdvances.T());
+            return this.connection.FormatAmount(this.purchasesAdvances.GetText());
         }
         
         /// <summary>
@@ -244,7 +244,7 @@ namespace App.Banking {
             if ((this.connection == null)) {
                 return "";
             }
-            return this.connection.FormatDateText(this.openDateText, this.openDate.T());
+            return this.connection.FormatDateText(this.openDateText, this.openDate.GetText());
         }
         
         /// <summary>
@@ -254,7 +254,7 @@ namespace App.Banking {
             if ((this.connection == null)) {
                 return "";
             }
-            return this.connection.FormatDateText(this.closeDateText, this.closeDate.T());
+            return this.connection.FormatDateText(this.closeDateText, this.closeDate.GetText());
         }
         
         /// <summary>
@@ -264,7 +264,7 @@ namespace App.Banking {
             if ((this.connection == null)) {
                 return "";
             }
-            return this.connection.FormatDateText(this.postStartText, this.postStart.T());
+            return this.connection.FormatDateText(this.postStartText, this.postStart.GetText());
         }
         
         /// <summary>
@@ -274,7 +274,7 @@ namespace App.Banking {
             if ((this.connection == null)) {
                 return "";
             }
-            return this.connection.FormatDateText(this.postEndText, this.postEnd.T());
+            return this.connection.FormatDateText(this.postEndText, this.postEnd.GetText());
         }
         
         /// <summary>
@@ -284,7 +284,7 @@ namespace App.Banking {
             if ((this.connection == null)) {
                 return "";
             }
-            return this.connection.FormatAmount(this.minimumDue.T());
+            return this.connection.FormatAmount(this.minimumDue.GetText());
         }
         
         /// <summary>
@@ -294,7 +294,7 @@ namespace App.Banking {
             if ((this.connection == null)) {
                 return "";
             }
-            return this.connection.FormatAmount(this.creditLimit.T());
+            return this.connection.FormatAmount(this.creditLimit.GetText());
         }
         
         /// <summary>
@@ -304,7 +304,7 @@ namespace App.Banking {
             if ((this.connection == null)) {
                 return "";
             }
-            return this.connection.FormatDateText(this.dueDateText, this.dueDate.T());
+            return this.connection.FormatDateText(this.dueDateText, this.dueDate.GetText());
         }
     }
 }

@@ -28,7 +28,7 @@ namespace App.Banking {
 
 		/* Get the account update date. */
 		public String GetAccessKey() {
-			return FormatDateText(lastUpdateText, lastUpdate.T());
+			return FormatDateText(lastUpdateText, lastUpdate.GetText());
 		}
 
 		/* Get the profile request type. */
@@ -62,7 +62,7 @@ namespace App.Banking {
 
 		/* Create the profile request message. */
 		private int PrepareTemplate() {
-			if(OfxVersion.d("1")) {
+			if(OfxVersion.StartsWith("1")) {
 				if(requestType == 0) {
 					template.Load("<ACCTINFOTRNRQ>\r\n<TRNUID>~0~\r\n<ACCTINFORQ>\r\n<DTACCTUP>~1~\r\n</ACCTINFORQ>\r\n</ACCTINFOTRNRQ>\r\n");
 				}
@@ -70,7 +70,7 @@ namespace App.Banking {
 					template.Load("<ENROLLTRNRQ>\r\n<TRNUID>~0~\r\n<ENROLLRQ>\r\n<FIRSTNAME>~2~\r\n<MIDDLENAME>~3~\r\n<LASTNAME>~4~\r\n<ADDR1>~5~\r\n<ADDR2>~6~\r\n<CITY>~7~\r\n<STATE>~8~\r\n<POSTALCODE>~9~\r\n<COUNTRY>~10~\r\n<DAYPHONE>~11~\r\n<EVEPHONE>~12~\r\n<EMAIL>~13~\r\n<TAXID>123-456-7890\r\n<SECURITYNAME>~14~\r\n<DATEBIRTH>19530202\r\n</ENROLLRQ>\r\n</ENROLLTRNRQ>\r\n");
 				}
 			}
-			else if(OfxVersion.d("2")) {
+			else if(OfxVersion.StartsWith("2")) {
 				if(requestType == 0) {
 					template.Load("<ACCTINFOTRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<ACCTINFORQ>\r\n<DTACCTUP>~1~</DTACCTUP>\r\n</ACCTINFORQ>\r\n</ACCTINFOTRNRQ>\r\n");
 				}
@@ -148,12 +148,12 @@ namespace App.Banking {
 			string[] values = new string[15];
 
 			GenerateUuid(RandomNonce);
-			values[0] = RandomNonce.T();
+			values[0] = RandomNonce.GetText();
 
-			if(lastUpdate.S() == 0) {
-				lastUpdate.c("20000101120000.000[+0:GMT]");
+			if(lastUpdate.GetLength() == 0) {
+				lastUpdate.SetText("20000101120000.000[+0:GMT]");
 			}
-			values[1] = lastUpdate.T();
+			values[1] = lastUpdate.GetText();
 			values[2] = CustomerProfile.GetLanguageCode();
 			values[3] = CustomerProfile.GetFiOrganization();
 			values[4] = CustomerProfile.GetFiId();
@@ -169,13 +169,13 @@ namespace App.Banking {
 			values[14] = CustomerProfile.GetClientPreference();
 
 			if(wrap) {
-				request.u("");
+				request.Append("");
 			}
 
 			template.Expand(request, values, 15, !wrap);
 
 			if(wrap) {
-				request.u("");
+				request.Append("");
 			}
 		}
 
@@ -212,20 +212,20 @@ namespace App.Banking {
 					TextBuffer path = new TextBuffer();
 
 					while(true) {
-						path.c("ACCTINFO[");
-						path.r(accounts.a() + 1);
-						path.u("]");
+						path.SetText("ACCTINFO[");
+						path.AppendInt(accounts.GetCount() + 1);
+						path.Append("]");
 
-						if(!Document.i(path.T())) {
+						if(!Document.i(path.GetText())) {
 							break;
 						}
 
 						AccountInfo account = new AccountInfo();
 						accounts.Add(account);
 
-						AccountInfo current = (AccountInfo)accounts.J();
+						AccountInfo current = (AccountInfo)accounts.GetLast();
 
-						Document.TM(path.T());
+						Document.TM(path.GetText());
 						current.ReadAccountInfo(Document);
 						Document.TM("..");
 					}

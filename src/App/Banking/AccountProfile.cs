@@ -1,71 +1,71 @@
 namespace App.Banking {
 internal sealed class AccountProfile : OfxFieldHelpers {
 public AccountProfile() {
-languageCode.c();
-fiOrganization.c();
-fiId.c();
-bankId.c();
-userId.c();
-userPassword.c();
-appId.c();
-appVersion.c();
-country.c("US");
-accountNumber.c();
-messageSetVersion.c();
-clientUid.c();
-clientPreference.c();
+languageCode.Clear();
+fiOrganization.Clear();
+fiId.Clear();
+bankId.Clear();
+userId.Clear();
+userPassword.Clear();
+appId.Clear();
+appVersion.Clear();
+country.SetText("US");
+accountNumber.Clear();
+messageSetVersion.Clear();
+clientUid.Clear();
+clientPreference.Clear();
 }
 public string GetLanguageCode() {
 
-return languageCode.T();
+return languageCode.GetText();
 }
 public string GetFiOrganization() {
 
-return fiOrganization.T();
+return fiOrganization.GetText();
 }
 public string GetFiId() {
 
-return fiId.T();
+return fiId.GetText();
 }
 public string GetBankId() {
 
-return bankId.T();
+return bankId.GetText();
 }
 public string GetUserId() {
 
-return userId.T();
+return userId.GetText();
 }
 public string GetUserPassword() {
 
-return userPassword.T();
+return userPassword.GetText();
 }
 public string GetAppId() {
 
-return appId.T();
+return appId.GetText();
 }
 public string GetAppVersion() {
 
-return appVersion.T();
+return appVersion.GetText();
 }
 public string GetCountry() {
 
-return country.T();
+return country.GetText();
 }
 public string GetAccountNumber() {
 
-return accountNumber.T();
+return accountNumber.GetText();
 }
 public string GetMessageSetVersion() {
 
-return messageSetVersion.T();
+return messageSetVersion.GetText();
 }
 public string GetClientUid() {
 
-return clientUid.T();
+return clientUid.GetText();
 }
 public string GetClientPreference() {
 
-return clientPreference.T();
+return clientPreference.GetText();
 }
 private TextBuffer languageCode=new TextBuffer();
 private TextBuffer fiOrganization=new TextBuffer();

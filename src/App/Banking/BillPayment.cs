@@ -6,54 +6,54 @@ namespace App.Banking
 	{
 		public BillPayment()
 		{
-			_rawMessage.c();
-			_amount.c();
-			_processDate.c();
-			_processDateText.c();
-			_dueDate.c();
-			_bankId.c();
-			_accountId.c();
+			_rawMessage.Clear();
+			_amount.Clear();
+			_processDate.Clear();
+			_processDateText.Clear();
+			_dueDate.Clear();
+			_bankId.Clear();
+			_accountId.Clear();
 			_originAccountType = 0;
-			_originRouting.c();
-			_destinationRouting.c();
+			_originRouting.Clear();
+			_destinationRouting.Clear();
 			_destinationAccountType = 1;
-			_serverTxId.c();
-			_payeeId.c();
-			_payAccount.c();
-			_payeeListId.c();
-			_payeeName.c();
-			_processCode.c();
-			_checkNum.c();
-			_memo.c();
-			_currency.c();
-			_billRef.c();
-			_status.c();
+			_serverTxId.Clear();
+			_payeeId.Clear();
+			_payAccount.Clear();
+			_payeeListId.Clear();
+			_payeeName.Clear();
+			_processCode.Clear();
+			_checkNum.Clear();
+			_memo.Clear();
+			_currency.Clear();
+			_billRef.Clear();
+			_status.Clear();
 		}
 
 		public int Reset()
 		{
-			_rawMessage.c();
-			_amount.c();
-			_processDate.c();
-			_processDateText.c();
-			_dueDate.c();
-			_bankId.c();
-			_accountId.c();
+			_rawMessage.Clear();
+			_amount.Clear();
+			_processDate.Clear();
+			_processDateText.Clear();
+			_dueDate.Clear();
+			_bankId.Clear();
+			_accountId.Clear();
 			_originAccountType = 0;
-			_originRouting.c();
-			_destinationRouting.c();
+			_originRouting.Clear();
+			_destinationRouting.Clear();
 			_destinationAccountType = 1;
-			_serverTxId.c();
-			_payeeId.c();
-			_payAccount.c();
-			_payeeListId.c();
-			_payeeName.c();
-			_processCode.c();
-			_checkNum.c();
-			_memo.c();
-			_currency.c();
-			_billRef.c();
-			_status.c();
+			_serverTxId.Clear();
+			_payeeId.Clear();
+			_payAccount.Clear();
+			_payeeListId.Clear();
+			_payeeName.Clear();
+			_processCode.Clear();
+			_checkNum.Clear();
+			_memo.Clear();
+			_currency.Clear();
+			_billRef.Clear();
+			_status.Clear();
 			return 0;
 		}
 
@@ -61,18 +61,18 @@ namespace App.Banking
 		{
 			_connection = connection;
 
-			_rawMessage.c(reader.m());
+			_rawMessage.SetText(reader.m());
 			if (reader.i("PMTRS") || reader.i("PMTMODRS"))
 			{
 				if (reader.i("PMTRS"))
 				{
 					reader.TM("PMTRS");
-					_status.c("ADDED");
+					_status.SetText("ADDED");
 				}
 				else
 				{
 					reader.TM("PMTMODRS");
-					_status.c("MODIFIED");
+					_status.SetText("MODIFIED");
 				}
 				OfxFieldHelpers.ReadRequiredField(reader, "SRVRTID", _serverTxId);
 				OfxFieldHelpers.ReadField(reader, "PAYEELSTID", _payeeListId, false);
@@ -83,37 +83,37 @@ namespace App.Banking
 				if (reader.i("PAYEE"))
 				{
 					reader.TM("PAYEE");
-					_payeeName.c(reader.m());
+					_payeeName.SetText(reader.m());
 					reader.TM("..");
 				}
 				else
 				{
 					OfxFieldHelpers.ReadRequiredField(reader, "PAYEEID", _payeeId);
 				}
-				if (_payeeListId.S() == 0)
+				if (_payeeListId.GetLength() == 0)
 				{
 					OfxFieldHelpers.ReadField(reader, "PAYEELSTID", _payeeListId, false);
 				}
 				OfxFieldHelpers.ReadRequiredField(reader, "PAYACCT", _payAccount);
 				OfxFieldHelpers.ReadRequiredField(reader, "TRNAMT", _amount);
 				OfxFieldHelpers.ReadRequiredField(reader, "DTDUE", _dueDate);
-				_dueDate.c(_connection.FormatDate(_dueDateText, _dueDate));
+				_dueDate.SetText(_connection.FormatDate(_dueDateText, _dueDate));
 				OfxFieldHelpers.ReadField(reader, "MEMO", _memo, false);
 				OfxFieldHelpers.ReadField(reader, "BILLREFINFO", _billRef, false);
 				reader.TM("");
 				OfxFieldHelpers.ReadRequiredField(reader, "BANKID", _bankId);
 				OfxFieldHelpers.ReadRequiredField(reader, "ACCTID", _accountId);
 				OfxFieldHelpers.ReadRequiredField(reader, "ACCTTYPE", _accountType);
-				_originAccountType = ParseAccountType(_accountType.T());
+				_originAccountType = ParseAccountType(_accountType.GetText());
 				reader.TM("..");
 				if (reader.i("BANKACCTTO"))
 				{
-					_accountType.c();
+					_accountType.Clear();
 					reader.TM("BANKACCTTO");
 					OfxFieldHelpers.ReadRequiredField(reader, "BANKID", _originRouting);
 					OfxFieldHelpers.ReadRequiredField(reader, "ACCTID", _destinationRouting);
 					OfxFieldHelpers.ReadRequiredField(reader, "ACCTTYPE", _accountType);
-					_destinationAccountType = ParseAccountType(_accountType.T());
+					_destinationAccountType = ParseAccountType(_accountType.GetText());
 					reader.TM("..");
 				}
 				reader.TM("");
@@ -124,8 +124,8 @@ namespace App.Banking
 			else if (reader.i("PMTCANCRS"))
 			{
 				reader.TM("PMTCANCRS");
-				_status.c("CANCELLED");
-				_processCode.c("CANCELLED");
+				_status.SetText("CANCELLED");
+				_processCode.SetText("CANCELLED");
 				OfxFieldHelpers.ReadRequiredField(reader, "SRVRTID", _serverTxId);
 			}
 			else if (reader.i("PMTINQRS"))
@@ -209,39 +209,39 @@ namespace App.Banking
 
 		public int SetBankId(string text)
 		{
-			return _bankId.c(text);
+			return _bankId.SetText(text);
 		}
 		public int SetAccountId(string text)
 		{
-			return _accountId.c(text);
+			return _accountId.SetText(text);
 		}
 		public int SetOriginRouting(string text)
 		{
-			return _originRouting.c(text);
+			return _originRouting.SetText(text);
 		}
 		public int SetDestinationRouting(string text)
 		{
-			return _destinationRouting.c(text);
+			return _destinationRouting.SetText(text);
 		}
 		public int SetAmount(string text)
 		{
-			return _amount.c(text);
+			return _amount.SetText(text);
 		}
 		public int SetDueDate(string text)
 		{
-			return _dueDate.c(text);
+			return _dueDate.SetText(text);
 		}
 		public int GetTextLength(string text)
 		{
-			return _memo.c(text);
+			return _memo.SetText(text);
 		}
 		public int SetBillRef(string text)
 		{
-			return _billRef.c(text);
+			return _billRef.SetText(text);
 		}
 		public int SetServerTxId(string text)
 		{
-			return _serverTxId.c(text);
+			return _serverTxId.SetText(text);
 		}
 
 		public void SetOriginAccountType(int accountType)
@@ -258,11 +258,11 @@ namespace App.Banking
 
 		public string GetBankId()
 		{
-			return _bankId.T();
+			return _bankId.GetText();
 		}
 		public string GetAccountId()
 		{
-			return _accountId.T();
+			return _accountId.GetText();
 		}
 		public int GetOriginAccountType()
 		{
@@ -270,11 +270,11 @@ namespace App.Banking
 		}
 		public string GetOriginRouting()
 		{
-			return _originRouting.T();
+			return _originRouting.GetText();
 		}
 		public string GetDestinationRouting()
 		{
-			return _destinationRouting.T();
+			return _destinationRouting.GetText();
 		}
 		public int GetDestinationAccountType()
 		{
@@ -282,74 +282,74 @@ namespace App.Banking
 		}
 		public string GetRawMessage()
 		{
-			return _rawMessage.T();
+			return _rawMessage.GetText();
 		}
 		public string GetAmount()
 		{
-			return _amount.T();
+			return _amount.GetText();
 		}
 		public string GetCurrency()
 		{
-			return _currency.T();
+			return _currency.GetText();
 		}
 		public string GetServerTxId()
 		{
-			return _serverTxId.T();
+			return _serverTxId.GetText();
 		}
 		public string GetCheckNum()
 		{
-			return _checkNum.T();
+			return _checkNum.GetText();
 		}
 		public string GetPayeeId()
 		{
-			return _payeeId.T();
+			return _payeeId.GetText();
 		}
 		public string GetPayAccount()
 		{
-			return _payAccount.T();
+			return _payAccount.GetText();
 		}
 		public string GetPayeeListId()
 		{
-			return _payeeListId.T();
+			return _payeeListId.GetText();
 		}
 		public string GetPayeeName()
 		{
-			return _payeeName.T();
+			return _payeeName.GetText();
 		}
 		public string GetMemo()
 		{
-			return _memo.T();
+			return _memo.GetText();
 		}
 		public string GetBillRef()
 		{
-			return _billRef.T();
+			return _billRef.GetText();
 		}
 		public string GetProcessCode()
 		{
-			return _processCode.T();
+			return _processCode.GetText();
 		}
 		public string GetStatus()
 		{
-			return _status.T();
+			return _status.GetText();
 		}
 		public string GetLookupDescription()
 		{
 			if (_connection == null) return "";
-			return _connection.FormatDateText(_processDateText, _processDate.T());
+			return _connection.FormatDateText(_processDateText, _processDate.GetText());
 		}
 		public string GetDueDate()
 		{
-			return _dueDate.T();
+			return _dueDate.GetText();
 		}
 
 		static private int ParseAccountType(string accountType)
 		{
 			TextBuffer buffer = new TextBuffer();
-			buffer.c(accountType);
-			if (buffer.W("CHECKING")) return 0;
-			if (buffer.W("SAVINGS")) return 1;
-			if (buffer.W("MONEYMRKT")) return 2;
-			if (buffer.W("CREDITLINE")) return 3;
+			buffer.SetText(accountType);
+			if (buffer.EqualsExact("CHECKING")) return 0;
+			if (buffer.EqualsExact("SAVINGS")) return 1;
+			if (buffer.EqualsExact("MONEYMRKT")) return 2;
+			if (buffer.EqualsExact("CREDITLINE")) return 3;
 			return 0;
 		}
 

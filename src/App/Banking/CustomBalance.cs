@@ -20,17 +20,17 @@ namespace App.Banking {
 			TextBuffer balanceType= new TextBuffer();
 
 			owner = connection;
-			tag.c(node.m());
+			tag.SetText(node.m());
 			OfxFieldHelpers.ReadRequiredField(node, "NAME", name);
 			OfxFieldHelpers.ReadRequiredField(node, "DESC", description);
 			OfxFieldHelpers.ReadRequiredField(node, "VALUE", value);
 			OfxFieldHelpers.ReadRequiredField(node, "BALTYPE", balanceType);
 
-			if(balanceType.W("OTHER")) {
+			if(balanceType.EqualsExact("OTHER")) {
 				balanceTypeIndex = 255;
 			} else {
 				for(int index = 0; index < 3; index++) {
-					if(balanceType.W(typeTags[index])) {
+					if(balanceType.EqualsExact(typeTags[index])) {
 						balanceTypeIndex = index;
 						break;
 					}
@@ -45,17 +45,17 @@ namespace App.Banking {
 
 		/* Get the tag. */
 		public string GetTag() {
-			return tag.T();
+			return tag.GetText();
 		}
 
 		/* Get the description. */
 		public string GetDescription() {
-			return description.T();
+			return description.GetText();
 		}
 
 		/* Get the name. */
 		public string GetName() {
-			return name.T();
+			return name.GetText();
 		}
 
 		/* Get the balance type. */
@@ -73,10 +73,10 @@ namespace App.Banking {
 				if(owner == null) {
 					return "";
 				} else {
-					return owner.FormatAmount(value.T());
+					return owner.FormatAmount(value.GetText());
 				}
 			} else {
-				return value.T();
+				return value.GetText();
 			}
 		}
 

@@ -12,12 +12,8 @@ namespace App.Banking {
 		/* Passes an error on: an engine error keeps its code and message. */
 		public EngineException(Exception inner) : this(inner is EngineException ? ((EngineException)inner).code : -1, inner.Message, inner) { }
 
-		public int x() { return code; }
-		public int GetCode() { return x(); }
-		public int GetErrorCode() { return x(); }
+		public int GetCode() { return code; }
 
-		public string b() { return Message; }
-		public string GetDescription() { return b(); }
-		public string GetMessageText() { return b(); }
+		public string GetDescription() { return Message; }
 	}
 }

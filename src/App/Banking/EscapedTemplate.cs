@@ -5,7 +5,7 @@ this.marker='~';
 }
 public int Load(string text) {
 
-return template.c(text);
+return template.SetText(text);
 }
 public void Expand(TextBuffer output, string[] values, int count, bool clear) {
 TextBuffer name;
@@ -13,29 +13,29 @@ char current;
 int index;
 
 if(clear){
-  output.c();
+  output.Clear();
   }
 
 index=0;
 name=new TextBuffer();
-while(index < template.S()){
-  current=template.X(index++);
+while(index < template.GetLength()){
+  current=template.CharAt(index++);
   if(current != this.marker){
-    output.n(current);
+    output.AppendChar(current);
     }
-  else if(template.X(index) == this.marker){
-    output.n(template.X(index++));
+  else if(template.CharAt(index) == this.marker){
+    output.AppendChar(template.CharAt(index++));
     }
   else {
-    name.c();
-    while(index < template.S() && template.X(index++) != this.marker){
-      name.n(template.X(index - 1));
+    name.Clear();
+    while(index < template.GetLength() && template.CharAt(index++) != this.marker){
+      name.AppendChar(template.CharAt(index - 1));
       }
-    if(template.X(index - 1) != this.marker){
-      output.u(name.T());
+    if(template.CharAt(index - 1) != this.marker){
+      output.Append(name.GetText());
       }
     else {
-      output.u(values[name.O()]);
+      output.Append(values[name.ToInt()]);
       }
     }
   }

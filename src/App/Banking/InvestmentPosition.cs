@@ -33,9 +33,9 @@ namespace App.Banking
 
 			_connection = connection;
 
-			_accountId.c(reader.m());
-			tagName.c(reader.ll());
-			if (tagName.W("OTHER"))
+			_accountId.SetText(reader.m());
+			tagName.SetText(reader.ll());
+			if (tagName.EqualsExact("OTHER"))
 			{
 				_typeIndex = 255;
 			}
@@ -43,7 +43,7 @@ namespace App.Banking
 			{
 				for (int index = 0; index < 5; index++)
 				{
-					if (tagName.W(_positionTags[index]))
+					if (tagName.EqualsExact(_positionTags[index]))
 					{
 						_typeIndex = index;
 						break;
@@ -63,10 +63,10 @@ namespace App.Banking
 
 				reader.TM("SECID/UNIQUEIDTYPE");
 
-				_uniqueId.c(reader.lA());
-				_uniqueId.u(":");
+				_uniqueId.SetText(reader.lA());
+				_uniqueId.Append(":");
 				reader.TM("../UNIQUEID");
-				_uniqueId.u(reader.lA());
+				_uniqueId.Append(reader.lA());
 
 				reader.TM("../..");
 				reader.TM("..");
@@ -79,41 +79,41 @@ namespace App.Banking
 		}
 		public string GetAccountId()
 		{
-			return _accountId.T();
+			return _accountId.GetText();
 		}
 		public string GetHeldInAcct()
 		{
-			return _heldInAccount.T();
+			return _heldInAccount.GetText();
 		}
 		public string GetMemo()
 		{
-			return _memo.T();
+			return _memo.GetText();
 		}
 		public string GetPositionType()
 		{
-			return _positionType.T();
+			return _positionType.GetText();
 		}
 		public string GetUniqueId()
 		{
-			return _uniqueId.T();
+			return _uniqueId.GetText();
 		}
 		public string GetUnitPrice()
 		{
-			return _unitPrice.T();
+			return _unitPrice.GetText();
 		}
 		public string GetUnits()
 		{
-			return _units.T();
+			return _units.GetText();
 		}
 		public string GetMarketValue()
 		{
 			if (_connection == null) return "";
-			return _connection.FormatAmount(_marketValue.T());
+			return _connection.FormatAmount(_marketValue.GetText());
 		}
 		public string GetSecurityDescription()
 		{
 			if (_connection == null) return "";
-			return _connection.FormatDateText(_priceDateText, _priceAsOf.T());
+			return _connection.FormatDateText(_priceDateText, _priceAsOf.GetText());
 		}
 		public string GetTypeLabel()
 		{

@@ -200,7 +200,7 @@ namespace App.Banking
 		private int LoadTemplate()
 		{
 			bool skip;
-			skip = !OfxVersion.IsVersion("1");
+			skip = !OfxVersion.StartsWith("1");
 			if(!skip)
 			{
 				skip = !(this.GetStatementType() == 0);
@@ -215,7 +215,7 @@ namespace App.Banking
 			}
 			else
 			{
-				skip = !OfxVersion.IsVersion("2");
+				skip = !OfxVersion.StartsWith("2");
 				if(!skip)
 				{
 					skip = !(this.GetStatementType() == 0);
@@ -290,7 +290,7 @@ namespace App.Banking
 			{
 				startTag.SetText("<DTSTART>");
 				startTag.Append(dateStart.GetText());
-				skip = !OfxVersion.IsVersion("2");
+				skip = !OfxVersion.StartsWith("2");
 				if(!skip)
 				{
 					startTag.Append("</DTSTART>");
@@ -304,7 +304,7 @@ namespace App.Banking
 			{
 				endTag.SetText("<DTEND>");
 				endTag.Append(dateEnd.GetText());
-				skip = !OfxVersion.IsVersion("2");
+				skip = !OfxVersion.StartsWith("2");
 				if(!skip)
 				{
 					endTag.Append("</DTEND>");
@@ -318,7 +318,7 @@ namespace App.Banking
 			{
 				asOfTag.SetText("<DTASOF>");
 				asOfTag.Append(positionsAsOf.GetText());
-				skip = !OfxVersion.IsVersion("2");
+				skip = !OfxVersion.StartsWith("2");
 				if(!skip)
 				{
 					asOfTag.Append("</DTASOF>");
@@ -447,7 +447,7 @@ namespace App.Banking
 					while( true )
 					{
 						path.SetText("[");
-						path.AppendNumber(this.transactions.GetCount() + 3);
+						path.AppendInt(this.transactions.GetCount() + 3);
 						path.Append("]");
 						missing = Document.HasElement(path.GetText());
 						if(!missing)
@@ -469,7 +469,7 @@ namespace App.Banking
 					while( true )
 					{
 						path.SetText("[");
-						path.AppendNumber(this.positions.GetCount() + 1);
+						path.AppendInt(this.positions.GetCount() + 1);
 						path.Append("]");
 						missing = Document.HasElement(path.GetText());
 						if(!missing)
@@ -499,7 +499,7 @@ namespace App.Banking
 						while( true )
 						{
 							path.SetText("[");
-							path.AppendNumber(this.balances.GetCount() + 1);
+							path.AppendInt(this.balances.GetCount() + 1);
 							path.Append("]");
 							missing = Document.HasElement(path.GetText());
 							if(!missing)
@@ -523,7 +523,7 @@ namespace App.Banking
 					while( true )
 					{
 						path.SetText("[");
-						path.AppendNumber(this.openOrders.GetCount() + 1);
+						path.AppendInt(this.openOrders.GetCount() + 1);
 						path.Append("]");
 						missing = Document.HasElement(path.GetText());
 						if(!missing)
@@ -546,7 +546,7 @@ namespace App.Banking
 					while( true )
 					{
 						path.SetText("[");
-						path.AppendNumber(this.securities.GetCount() + 1);
+						path.AppendInt(this.securities.GetCount() + 1);
 						path.Append("]");
 						missing = Document.HasElement(path.GetText());
 						if(!missing)
@@ -581,7 +581,7 @@ namespace App.Banking
 					while( true )
 					{
 						path.SetText("INVCLOSING[");
-						path.AppendNumber(this.closingEntries.GetCount() + 1);
+						path.AppendInt(this.closingEntries.GetCount() + 1);
 						path.Append("]");
 						missing = Document.HasElement(path.GetText());
 						if(!missing)

@@ -81,7 +81,7 @@ namespace App.Banking
 			this.accountIdText.SetText( reader.GetText() );
 			typeName.SetText( reader.GetElementName() );
 			bool skip;
-			skip = !typeName.MatchesText("OTHER");
+			skip = !typeName.EqualsIgnoreCase("OTHER");
 			if(!skip)
 			{
 				this.typeIndex = 255;
@@ -91,7 +91,7 @@ namespace App.Banking
 				index = 0;
 				while( index < 21 )
 				{
-					skip = !typeName.MatchesText( typeCodes [ index ] );
+					skip = !typeName.EqualsIgnoreCase( typeCodes [ index ] );
 					if(!skip)
 					{
 						this.typeIndex = index;

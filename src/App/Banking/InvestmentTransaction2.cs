@@ -51,9 +51,9 @@ namespace App.Banking
 
 			_connection = connection;
 
-			_accountId.c(reader.m());
-			tagName.c(reader.ll());
-			if (tagName.W("OTHER"))
+			_accountId.SetText(reader.m());
+			tagName.SetText(reader.ll());
+			if (tagName.EqualsExact("OTHER"))
 			{
 				_typeIndex = 255;
 			}
@@ -61,7 +61,7 @@ namespace App.Banking
 			{
 				for (int index = 0; index < 11; index++)
 				{
-					if (tagName.W(_typeTags[index]))
+					if (tagName.EqualsExact(_typeTags[index]))
 					{
 						_typeIndex = index;
 						break;
@@ -82,10 +82,10 @@ namespace App.Banking
 			OfxFieldHelpers.ReadRequiredField(reader, "SUBACCT", _subAccount);
 			OfxFieldHelpers.ReadRequiredField(reader, "UNITS", _units);
 			reader.TM("SECID/UNIQUEIDTYPE");
-			_uniqueId.c(reader.lA());
-			_uniqueId.u(":");
+			_uniqueId.SetText(reader.lA());
+			_uniqueId.Append(":");
 			reader.TM("../UNIQUEID");
-			_uniqueId.u(reader.lA());
+			_uniqueId.Append(reader.lA());
 
 			reader.TM("../..");
 			reader.TM("..");
@@ -97,52 +97,52 @@ namespace App.Banking
 		}
 		public string GetAccountId()
 		{
-			return _accountId.T();
+			return _accountId.GetText();
 		}
 		public string GetBuyType()
 		{
-			return _buyType.T();
+			return _buyType.GetText();
 		}
 		public string GetDuration()
 		{
-			return _duration.T();
+			return _duration.GetText();
 		}
 		public string GetFitId()
 		{
-			return _fitId.T();
+			return _fitId.GetText();
 		}
 		public string GetMemo()
 		{
-			return _memo.T();
+			return _memo.GetText();
 		}
 		public string GetRestriction()
 		{
-			return _restriction.T();
+			return _restriction.GetText();
 		}
 		public string GetUniqueId()
 		{
-			return _uniqueId.T();
+			return _uniqueId.GetText();
 		}
 		public string GetSellType()
 		{
-			return _sellType.T();
+			return _sellType.GetText();
 		}
 		public string GetSubAccount()
 		{
-			return _subAccount.T();
+			return _subAccount.GetText();
 		}
 		public string GetUnits()
 		{
-			return _units.T();
+			return _units.GetText();
 		}
 		public string GetUnitType()
 		{
-			return _unitType.T();
+			return _unitType.GetText();
 		}
 		public string GetSecurityDescription()
 		{
 			if (_connection == null) return "";
-			return _connection.FormatDateText(_datePlacedText, _datePlaced.T());
+			return _connection.FormatDateText(_datePlacedText, _datePlaced.GetText());
 		}
 		public string GetTypeLabel()
 		{

@@ -8,14 +8,11 @@ namespace App.Banking {
 		public int Add(object item) { return items.Add(item); }
 		public void Clear() { items.Clear(); }
 
-		public int a() { return items.Count; }
-		public int GetCount() { return a(); }
+		public int GetCount() { return items.Count; }
 
-		public object a(int index) { return items[index]; }
-		public object GetItem(int index) { return a(index); }
+		public object GetItem(int index) { return items[index]; }
 
 		/* The last item, or null when the list is empty. */
-		public object J() { return items.Count == 0 ? null : items[items.Count - 1]; }
-		public object GetLast() { return J(); }
+		public object GetLast() { return items.Count == 0 ? null : items[items.Count - 1]; }
 	}
 }

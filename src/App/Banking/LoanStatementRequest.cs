@@ -332,7 +332,7 @@ namespace App.Banking
 					while(true)
 					{
 						path.SetText("");
-						path.AppendNumber(this.transactions.GetCount() + 1);
+						path.AppendInt(this.transactions.GetCount() + 1);
 						path.Append("]");
 						missing = Document.HasElement(path.GetText());
 						if(!missing)
@@ -371,7 +371,7 @@ namespace App.Banking
 					while(true)
 					{
 						path.SetText("LOANCLOSING[");
-						path.AppendNumber(this.closings.GetCount() + 1);
+						path.AppendInt(this.closings.GetCount() + 1);
 						path.Append("]");
 						missing = Document.HasElement(path.GetText());
 						if(!missing)
@@ -390,7 +390,7 @@ namespace App.Banking
 			}
 			for (index = 0; index < 9; index ++)
 			{
-				missing = !accountTypeText.EqualsText( accountTypeNames [ index ] );
+				missing = !accountTypeText.EqualsIgnoreCase( accountTypeNames [ index ] );
 				if(!missing)
 				{
 					this.accountType = index;

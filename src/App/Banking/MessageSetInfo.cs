@@ -43,11 +43,11 @@ namespace App.Banking {
         /// </summary>
         public void ReadMessageSet(OfxReader reader) {
             TextBuffer path = new TextBuffer();
-            this.messageSetKey.c(reader.m());
-            this.prefix.c(reader.ll());
-            path.c(this.prefix.T());
-            path.u("V1/MSGSETCORE");
-            reader.TM(path.T());
+            this.messageSetKey.SetText(reader.m());
+            this.prefix.SetText(reader.ll());
+            path.SetText(this.prefix.GetText());
+            path.Append("V1/MSGSETCORE");
+            reader.TM(path.GetText());
             OfxFieldHelpers.ReadRequiredField(reader, "VER", this.version);
             OfxFieldHelpers.ReadRequiredField(reader, "URL", this.url);
             OfxFieldHelpers.ReadRequiredField(reader, "TRANSPSEC", this.transportSecurity);
@@ -73,105 +73,105 @@ namespace App.Banking {
         /// Message set.
         /// </summary>
         public string GetMessageSetKey() {
-            return this.messageSetKey.T();
+            return this.messageSetKey.GetText();
         }
         
         /// <summary>
         /// Language used.
         /// </summary>
         public string GetLanguage() {
-            return this.language.T();
+            return this.language.GetText();
         }
         
         /// <summary>
         /// The message set name prefix.
         /// </summary>
         public string GetMessageSetPrefix() {
-            return this.prefix.T();
+            return this.prefix.GetText();
         }
         
         /// <summary>
         /// OFX security type.
         /// </summary>
         public string GetOfxSecurity() {
-            return this.ofxSecurity.T();
+            return this.ofxSecurity.GetText();
         }
         
         /// <summary>
         /// Service provider name.
         /// </summary>
         public string GetSpName() {
-            return this.spName.T();
+            return this.spName.GetText();
         }
         
         /// <summary>
         /// Authentication realm.
         /// </summary>
         public string GetSignonRealm() {
-            return this.signonRealm.T();
+            return this.signonRealm.GetText();
         }
         
         /// <summary>
         /// Planned sign-on synchronization status.
         /// </summary>
         public string GetSyncMode() {
-            return this.syncMode.T();
+            return this.syncMode.GetText();
         }
         
         /// <summary>
         /// OnLine server URL.
         /// </summary>
         public string GetUrl() {
-            return this.url.T();
+            return this.url.GetText();
         }
         
         /// <summary>
         /// Supported DTD version for message set.
         /// </summary>
         public string GetVersion() {
-            return this.version.T();
+            return this.version.GetText();
         }
         
         /// <summary>
         /// Is sign-on response error file downloads supported?
         /// </summary>
         public bool IsResponseFileErrorEnabled() {
-            return this.responseFileError.W("Y");
+            return this.responseFileError.EqualsExact("Y");
         }
         
         /// <summary>
         /// Indicates whether a transaction refresh is supported.
         /// </summary>
         public bool IsRefreshSupported() {
-            return this.refreshSupported.W("Y");
+            return this.refreshSupported.EqualsExact("Y");
         }
         
         /// <summary>
         /// Is this message set TransportSecurityLevel=SSL Required?
         /// </summary>
         public bool IsTransportSecure() {
-            return this.transportSecurity.W("Y");
+            return this.transportSecurity.EqualsExact("Y");
         }
         
         /// <summary>
         /// Indicates whether the financial institution provides closing-balance available.
         /// </summary>
         public bool IsClosingAvailable() {
-            return this.closingAvailable.W("Y");
+            return this.closingAvailable.EqualsExact("Y");
         }
         
         /// <summary>
         /// Indicates whether the financial institution provides closing statement images.
         /// </summary>
         public bool IsClosingImageAvailable() {
-            return this.closingImageAvailable.W("Y");
+            return this.closingImageAvailable.EqualsExact("Y");
         }
         
         /// <summary>
         /// Indicates whether the financial institution provides transaction images.
         /// </summary>
         public bool IsTranImageAvailable() {
-            return this.tranImageAvailable.W("Y");
+            return this.tranImageAvailable.EqualsExact("Y");
         }
     }
 }

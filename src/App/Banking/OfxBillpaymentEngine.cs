@@ -94,7 +94,7 @@ namespace App.Banking
 
 		private int ResetState()
 		{
-			token.Set("0");
+			token.SetText("0");
 			requestType = 0;
 			lostSync = false;
 			payment.Reset();
@@ -261,7 +261,7 @@ namespace App.Banking
 			if (((IEngineAccess)this).GetTextLength(payee.GetPayeeId()) > 0 && requestType != 6) {
 				AppendElement(field, "PAYEEID", payee.GetPayeeId());
 			} else {
-				field.Set("<PAYEE>\r\n");
+				field.SetText("<PAYEE>\r\n");
 				AppendElement(field, "NAME", payee.GetName());
 				AppendElement(field, "ADDR1", payee.GetAddress1());
 				if (((IEngineAccess)this).GetTextLength(payee.GetAddress2()) > 0)
@@ -288,7 +288,7 @@ namespace App.Banking
 			values[5] = field.GetText();
 			field = new TextBuffer();
 			if (((IEngineAccess)this).GetTextLength(payment.GetDueDate()) == 0) {
-				dueDateText.Set("");
+				dueDateText.SetText("");
 				OfxDateTime.FormatWith(dueDateText, GetOfxDateFormat());
 			} else {
 				ParseDate(dueDateText, payment.GetDueDate());
@@ -389,7 +389,7 @@ namespace App.Banking
 		public string SynchronizePayees(string syncToken)
 		{
 			SetRequestType(8);
-			token.Set(syncToken);
+			token.SetText(syncToken);
 			BuildTemplate();
 			ValidateRequest();
 			SendRequest();
@@ -399,7 +399,7 @@ namespace App.Banking
 		public string SynchronizePayments(string syncToken)
 		{
 			SetRequestType(9);
-			token.Set(syncToken);
+			token.SetText(syncToken);
 			BuildTemplate();
 			ValidateRequest();
 			SendRequest();
@@ -450,13 +450,13 @@ namespace App.Banking
 			CheckStatus(syncName);
 			CopyResponseValue(token, (OfxReader) Document, "TOKEN", true);
 			CopyResponseValue(lost, (OfxReader) Document, "../LOSTSYNC", false);
-			lostSync = lost.IsEqual("Y");
+			lostSync = lost.EqualsIgnoreCase("Y");
 			Document.MoveTo("..");
 			int first = FindResponseIndex((OfxReader) Document, Document.GetCurrentPath(), transactionName);
 			if (first > 0) {
 				TextBuffer path = new TextBuffer();
 				for (int index = first; ; index++) {
-					path.Set("[");
+					path.SetText("[");
 					path.AppendInt(index);
 					path.Append("]");
 					if (Document.HasNode(path.GetText()) == false) {

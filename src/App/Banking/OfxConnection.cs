@@ -156,82 +156,82 @@ namespace App.Banking
 
 		public string GetRequestUrl()
 		{
-			return requestUrl.T();
+			return requestUrl.GetText();
 		}
 
 		public string GetFiOrganization()
 		{
-			return fiOrganization.T();
+			return fiOrganization.GetText();
 		}
 
 		public string GetFiId()
 		{
-			return fiId.T();
+			return fiId.GetText();
 		}
 
 		public string GetAppId()
 		{
-			return appId.T();
+			return appId.GetText();
 		}
 
 		public string GetAppVersion()
 		{
-			return appVersion.T();
+			return appVersion.GetText();
 		}
 
 		public string GetOfxVersion()
 		{
-			return OfxVersion.T();
+			return OfxVersion.GetText();
 		}
 
 		public string GetUserId()
 		{
-			return userId.T();
+			return userId.GetText();
 		}
 
 		public string GetUserPass()
 		{
-			return userPass.T();
+			return userPass.GetText();
 		}
 
 		public string GetSessionCookie()
 		{
-			return sessionCookie.T();
+			return sessionCookie.GetText();
 		}
 
 		public string GetClientUid()
 		{
-			return clientUid.T();
+			return clientUid.GetText();
 		}
 
 		public string GetUserCred1()
 		{
-			return userCred1.T();
+			return userCred1.GetText();
 		}
 
 		public string GetUserCred2()
 		{
-			return userCred2.T();
+			return userCred2.GetText();
 		}
 
 		public string GetAccessKey()
 		{
-			return accessKey.T();
+			return accessKey.GetText();
 		}
 
 		public string GetAuthToken()
 		{
-			return authToken.T();
+			return authToken.GetText();
 		}
 
 		public string GetNewPassword()
 		{
-			return newPassword.T();
+			return newPassword.GetText();
 		}
 
 		public string GetPendingText()
 		{
-			return pendingText.T();
+			return pendingText.GetText();
 		}
 
 		public int GetStatementType()
@@ -251,134 +251,134 @@ namespace App.Banking
 
 		public string GetServerMessages()
 		{
-			return ServerMessages.T();
+			return ServerMessages.GetText();
 		}
 
 		public string GetDateFormat()
 		{
-			return DateFormat.T();
+			return DateFormat.GetText();
 		}
 
 		public string GetOfxDateFormat()
 		{
-			return ofxDateFormat.T();
+			return ofxDateFormat.GetText();
 		}
 
 		public string GetCurrencyFormat()
 		{
-			return currencyFormat.T();
+			return currencyFormat.GetText();
 		}
 
 		public string GetResponseBody()
 		{
-			return ResponseBody.T();
+			return ResponseBody.GetText();
 		}
 
 		public string GetRequestBody()
 		{
-			RequestBody.c();
+			RequestBody.Clear();
 			WriteRequestTransactions(RequestBody, false);
-			return RequestBody.T();
+			return RequestBody.GetText();
 		}
 
 		public int SetRequestUrl(string value)
 		{
-			return requestUrl.c(value);
+			return requestUrl.SetText(value);
 		}
 
 		public int SetFiOrganization(string value)
 		{
-			return fiOrganization.c(value);
+			return fiOrganization.SetText(value);
 		}
 
 		public int SetFiId(string value)
 		{
-			return fiId.c(value);
+			return fiId.SetText(value);
 		}
 
 		public int SetAppId(string value)
 		{
-			return appId.c(value);
+			return appId.SetText(value);
 		}
 
 		public int SetAppVersion(string value)
 		{
-			return appVersion.c(value);
+			return appVersion.SetText(value);
 		}
 
 		public int SetOfxVersion(string value)
 		{
-			return OfxVersion.c(value);
+			return OfxVersion.SetText(value);
 		}
 
 		public int SetUserId(string value)
 		{
-			return userId.c(value);
+			return userId.SetText(value);
 		}
 
 		public int SetUserPass(string value)
 		{
-			return userPass.c(value);
+			return userPass.SetText(value);
 		}
 
 		public int SetClientReference(string value)
 		{
-			return clientReference.c(value);
+			return clientReference.SetText(value);
 		}
 
 		public int SetEncoding(string value)
 		{
-			return this.oldFileUid.c(value);
+			return this.oldFileUid.SetText(value);
 		}
 
 		public int SetCompression(string value)
 		{
-			return newFileUid.c(value);
+			return newFileUid.SetText(value);
 		}
 
 		public int SetSessionCookie(string value)
 		{
-			return sessionCookie.c(value);
+			return sessionCookie.SetText(value);
 		}
 
 		public int SetClientUid(string value)
 		{
-			return clientUid.c(value);
+			return clientUid.SetText(value);
 		}
 
 		public int SetUserCred1(string value)
 		{
-			return userCred1.c(value);
+			return userCred1.SetText(value);
 		}
 
 		public int SetUserCred2(string value)
 		{
-			return userCred2.c(value);
+			return userCred2.SetText(value);
 		}
 
 		public int SetAccessKey(string value)
 		{
-			return accessKey.c(value);
+			return accessKey.SetText(value);
 		}
 
 		public int SetAuthToken(string value)
 		{
-			return authToken.c(value);
+			return authToken.SetText(value);
 		}
 
 		public int SetNewPassword(string value)
 		{
-			return newPassword.c(value);
+			return newPassword.SetText(value);
 		}
 
 		public int SetImageReference(string value)
 		{
-			return ImageReference.c(value);
+			return ImageReference.SetText(value);
 		}
 
 		public int SetPendingText(string value)
 		{
-			return pendingText.c(value);
+			return pendingText.SetText(value);
 		}
 
 		public int SetIncludeImages(bool value)
@@ -404,29 +404,29 @@ namespace App.Banking
 				throw new EngineException(508, "No response available from the server.");
 			}
 			ProcessResponseBody(response);
-			ResponseBody.c(response);
+			ResponseBody.SetText(response);
 			return 0;
 		}
 
 		public void SetDateFormat(string value)
 		{
-			DateFormat.c(value);
+			DateFormat.SetText(value);
 		}
 
 		public void SetOfxDateFormat(string value)
 		{
-			ofxDateFormat.c(value);
+			ofxDateFormat.SetText(value);
 		}
 
 		public void SetCurrencyFormat(string value)
 		{
-			currencyFormat.c(value);
+			currencyFormat.SetText(value);
 		}
 
 		private int Initialize()
 		{
 			this.CurrentTransaction = new StatementRequest2();
-			bool skip = !OfxVersion.d("1");
+			bool skip = !OfxVersion.StartsWith("1");
 			if (!skip)
 			{
 				headerTemplate.Load("OFXHEADER:100\r\nDATA:OFXSGML\r\nVERSION:~0~\r\nSECURITY:NONE\r\nENCODING:USASCII\r\nCHARSET:1252\r\nCOMPRESSION:NONE\r\nOLDFILEUID:~1~\r\nNEWFILEUID:~2~\r\n\r\n");
@@ -435,13 +435,13 @@ namespace App.Banking
 			}
 			else
 			{
-				skip = !OfxVersion.d("2");
+				skip = !OfxVersion.StartsWith("2");
 				if (!skip)
 				{
 					headerTemplate.Load("<?OFX OFXHEADER=\"200\" VERSION=\"~0~\" SECURITY=\"NONE\" OLDFILEUID=\"NONE\" NEWFILEUID=\"NONE\"?>\r\n");
 					signonTemplate.Load("<SIGNONMSGSRQV1>\r\n<SONRQ>\r\n<DTCLIENT>~6~</DTCLIENT>\r\n<USERID>~0~</USERID>\r\n<USERPASS>~1~</USERPASS>\r\n<LANGUAGE>ENG</LANGUAGE>\r\n<FI>\r\n<ORG>~2~</ORG>\r\n~3~</FI>\r\n~7~<APPID>~4~</APPID>\r\n<APPVER>~5~</APPVER>\r\n~8~~9~~10~~11~~12~~13~</SONRQ>\r\n~14~~15~</SIGNONMSGSRQV1>\r\n");
 					challengeTemplate.Load("<MFACHALLENGETRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<MFACHALLENGERQ>\r\n<DTCLIENT>~1~</DTCLIENT>\r\n</MFACHALLENGERQ>\r\n</MFACHALLENGETRNRQ>\r\n");
-					skip = !(p(OfxVersion.T(), "211") == 0);
+					skip = !(p(OfxVersion.GetText(), "211") == 0);
 					if (!skip)
 					{
 						imageTemplate.Load("<IMAGEMSGSRQV1>\r\n<IMAGETRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<IMAGERQ>\r\n<IMAGEREF>~1~</IMAGEREF>\r\n</IMAGERQ>\r\n</IMAGETRNRQ>\r\n</IMAGEMSGSRQV1>\r\n");
@@ -510,9 +510,9 @@ namespace App.Banking
 					skip = !property.i();
 					if (!skip)
 					{
-						return ofxLogPath.T();
+						return ofxLogPath.GetText();
 					}
-					ofxLogPath.c(property.D());
+					ofxLogPath.SetText(property.D());
 				}
 				else
 				{
@@ -694,7 +694,7 @@ namespace App.Banking
 																		if (!skip)
 																		{
 																			CopyResponseValue(responseVar, (OfxReader)Document, property.D(), false);
-																			return responseVar.T();
+																			return responseVar.GetText();
 																		}
 																		return base.HandleProperty(property);
 																	}
@@ -717,7 +717,7 @@ namespace App.Banking
 
 		public string FormatAmount(string amount)
 		{
-			bool skip = currencyFormat.S() <= 0;
+			bool skip = currencyFormat.GetLength() <= 0;
 			if (!skip)
 			{
 				skip = amount.Length <= 0;
@@ -725,7 +725,7 @@ namespace App.Banking
 				{
 					try
 					{
-						amount = decimal.Parse(amount, System.Globalization.CultureInfo.InvariantCulture).ToString(currencyFormat.T());
+						amount = decimal.Parse(amount, System.Globalization.CultureInfo.InvariantCulture).ToString(currencyFormat.GetText());
 					}
 					catch (System.Exception)
 					{
@@ -740,7 +740,7 @@ namespace App.Banking
 			hasOffset[0] = false;
 			TextBuffer field;
 			int position, part, width;
-			bool skip = !(text.S() == 0);
+			bool skip = !(text.GetLength() == 0);
 			if (!skip) return null;
 			skip = !(date == null);
 			if (!skip) date = new OfxDateTime();
@@ -748,38 +748,38 @@ namespace App.Banking
 			position = 0;
 			part = 0;
 			width = 4;
-			while (position < text.S())
+			while (position < text.GetLength())
 			{
-				while (field.S() < width)
+				while (field.GetLength() < width)
 				{
-					skip = !(position == text.S());
+					skip = !(position == text.GetLength());
 					if (!skip) return null;
-					field.n(text.X(position++));
+					field.AppendChar(text.CharAt(position++));
 				}
 				switch (part)
 				{
 					case 0:
-						date.SetYear(field.O());
+						date.SetYear(field.ToInt());
 						width = 2;
 						break;
 					case 1:
-						date.SetMonth(field.O());
+						date.SetMonth(field.ToInt());
 						break;
 					case 2:
-						date.SetDay(field.O());
+						date.SetDay(field.ToInt());
 						break;
 					case 3:
-						date.SetHour24(field.O());
+						date.SetHour24(field.ToInt());
 						break;
 					case 4:
-						date.SetMinute(field.O());
+						date.SetMinute(field.ToInt());
 						break;
 					case 5:
-						date.SetSecond(field.O());
-						skip = position >= text.S();
+						date.SetSecond(field.ToInt());
+						skip = position >= text.GetLength();
 						if (!skip)
 						{
-							switch (text.X(position))
+							switch (text.CharAt(position))
 							{
 								case '.':
 									position++;
@@ -794,63 +794,63 @@ namespace App.Banking
 						}
 						break;
 					case 6:
-						date.SetMillisecond(field.O());
-						skip = position >= text.S() || !(text.X(position) == '[');
+						date.SetMillisecond(field.ToInt());
+						skip = position >= text.GetLength() || !(text.CharAt(position) == '[');
 						if (!skip) position++;
 						width = 0;
 						break;
 					case 7:
-						while (position < text.S() && text.X(position) != ':' && text.X(position) != ']')
+						while (position < text.GetLength() && text.CharAt(position) != ':' && text.CharAt(position) != ']')
 						{
-							field.n(text.X(position++));
+							field.AppendChar(text.CharAt(position++));
 						}
-						skip = position >= text.S() || !(text.X(position) == ':');
+						skip = position >= text.GetLength() || !(text.CharAt(position) == ':');
 						if (!skip) position++;
-						date.SetOffsetHours(field.g("00") ? field.O() / 100 : field.O());
+						date.SetOffsetHours(field.EndsWith("00") ? field.ToInt() / 100 : field.ToInt());
 						hasOffset[0] = true;
 						break;
 				}
 				if (part == 7) break;
 				part++;
-				field.c();
+				field.Clear();
 			}
 			return date;
 		}
 
 		public string FormatDate(TextBuffer output, TextBuffer value)
 		{
-			return FormatDateText(output, value.T());
+			return FormatDateText(output, value.GetText());
 		}
 
 		public string FormatDateText(TextBuffer output, string value)
 		{
-			if (DateFormat.S() == 0)
+			if (DateFormat.GetLength() == 0)
 			{
-				DateFormat.c("MM/dd/yyyy HH:mm:ss");
+				DateFormat.SetText("MM/dd/yyyy HH:mm:ss");
 			}
 			ConvertDate(output, value, DateFormat);
-			return output.T();
+			return output.GetText();
 		}
 
 		public int ConvertDate(TextBuffer output, string value, TextBuffer format)
 		{
-			output.c();
+			output.Clear();
 			TextBuffer input = new TextBuffer();
-			input.c(value);
+			input.SetText(value);
 			OfxDateTime date;
 			bool[] hasOffset;
 			System.DateTime localTime;
-			bool skip = !(input.S() == 0);
+			bool skip = !(input.GetLength() == 0);
 			if (!skip)
 			{
 				return 0;
 			}
 			else
 			{
-				skip = !(p(format.T(), "OFXDATE") == 0);
+				skip = !(p(format.GetText(), "OFXDATE") == 0);
 				if (!skip)
 				{
-					return output.c(value);
+					return output.SetText(value);
 				}
 				else
 				{
@@ -860,7 +860,7 @@ namespace App.Banking
 					skip = !(ParseFieldPath(date, input, hasOffset) == null);
 					if (!skip)
 					{
-						return output.c(value);
+						return output.SetText(value);
 					}
 					else
 					{
@@ -878,11 +878,11 @@ namespace App.Banking
 						try
 						{
 							localTime = date.ToLocalDateTime();
-							output.c(localTime.ToString(format.T()));
+							output.SetText(localTime.ToString(format.GetText()));
 						}
 						catch (System.Exception)
 						{
-							return output.c(value);
+							return output.SetText(value);
 						}
 						return 0;
 					}
@@ -893,25 +893,25 @@ namespace App.Banking
 		public int ParseDate(TextBuffer output, string value)
 		{
 			TextBuffer input = new TextBuffer();
-			input.c(value);
-			output.c();
+			input.SetText(value);
+			output.Clear();
 			OfxDateTime date;
-			bool skip = !(input.S() == 0);
+			bool skip = !(input.GetLength() == 0);
 			if (!skip) return 0;
 			else
 			{
 				date = new OfxDateTime();
 				try
 				{
-					skip = !(p(DateFormat.T(), "OFXDATE") == 0);
+					skip = !(p(DateFormat.GetText(), "OFXDATE") == 0);
 					if (!skip)
 					{
-						return output.c(value);
+						return output.SetText(value);
 					}
-					skip = !(DateFormat.S() == 0);
-					if (!skip) date = new OfxDateTime(System.DateTime.Parse(value)); else date = new OfxDateTime(System.DateTime.ParseExact(value, DateFormat.T(), dateFormatInfo, dateStyles));
-					output.c();
-					date.Format(output, ofxDateFormat.T());
+					skip = !(DateFormat.GetLength() == 0);
+					if (!skip) date = new OfxDateTime(System.DateTime.Parse(value)); else date = new OfxDateTime(System.DateTime.ParseExact(value, DateFormat.GetText(), dateFormatInfo, dateStyles));
+					output.Clear();
+					date.Format(output, ofxDateFormat.GetText());
 				}
 				catch
 				{
@@ -953,16 +953,16 @@ namespace App.Banking
 				this.ClearRequest();
 				Document.a(response);
 				ProcessResponseBody(Document.m());
-				ResponseBody.c(Document.m());
+				ResponseBody.SetText(Document.m());
 			}
 			catch (EngineException ex)
 			{
-				bool skip = !(ex.x() == 207);
+				bool skip = !(ex.GetCode() == 207);
 				if (!skip)
 				{
 					throw new EngineException(ex, 2002, "Invalid OFX response.");
 				}
-				skip = !(ex.x() == 201);
+				skip = !(ex.GetCode() == 201);
 				if (!skip)
 				{
 					throw new EngineException(ex, 2003, "OFX response contains unknown element tags.");
@@ -978,9 +978,9 @@ namespace App.Banking
 			System.IO.TextWriter writer = null;
 			try
 			{
-				writer = ThreadWaiter.V(new IO(ofxLogPath.T(), false));
+				writer = ThreadWaiter.V(new IO(ofxLogPath.GetText(), false));
 				writer.Write("================= BEGIN OFX REQUEST =================\r\n\r\n");
-				writer.Write(request.T());
+				writer.Write(request.GetText());
 				writer.Write("\r\n\r\n================== END OFX REQUEST ==================\r\n\r\n");
 			}
 			catch (System.IO.IOException)
@@ -1007,7 +1007,7 @@ namespace App.Banking
 			System.IO.TextWriter writer = null;
 			try
 			{
-				writer = ThreadWaiter.V(new IO(ofxLogPath.T(), true));
+				writer = ThreadWaiter.V(new IO(ofxLogPath.GetText(), true));
 				writer.Write("\r\n\r\n================ BEGIN OFX RESPONSE =================\r\n\r\n");
 				writer.Write(ReadResponseText());
 				writer.Write("\r\n\r\n================= END OFX RESPONSE ==================");
@@ -1044,25 +1044,25 @@ namespace App.Banking
 			Document.l(true);
 			Document.b(true);
 			Document.Y(true);
-			ServerMessages.c();
-			RequestBody.c();
-			ResponseBody.c();
+			ServerMessages.Clear();
+			RequestBody.Clear();
+			ResponseBody.Clear();
 			return 0;
 		}
 
 		public int GenerateUuid(TextBuffer output)
 		{
 			int result = 0;
-			output.c();
+			output.Clear();
 			System.Random random = new System.Random((int)NextSequence());
 			AppendHex(output, random.Next(int.MaxValue), 4);
-			output.n('-');
+			output.AppendChar('-');
 			AppendHex(output, random.Next(32767), 2);
-			output.n('-');
+			output.AppendChar('-');
 			AppendHex(output, random.Next(32767), 2);
-			output.n('-');
+			output.AppendChar('-');
 			AppendHex(output, random.Next(32767), 2);
-			output.n('-');
+			output.AppendChar('-');
 			AppendHex(output, random.Next(32767), 2);
 			AppendHex(output, random.Next(int.MaxValue), 4);
 			return result;
@@ -1072,8 +1072,8 @@ namespace App.Banking
 		{
 			for (int index = 0; index < byteCount; index++, value >>= 8)
 			{
-				output.n(hexDigits[(value >> 4) & 15]);
-				output.n(hexDigits[value & 15]);
+				output.AppendChar(hexDigits[(value >> 4) & 15]);
+				output.AppendChar(hexDigits[value & 15]);
 			}
 			return 0;
 		}
@@ -1092,34 +1092,34 @@ namespace App.Banking
 			if (!skip) throw new EngineException(2000, "Missing required field: FI Organization Name is missing in the request.");
 			skip = !(((IEngineAccess)this).g(GetUserId()) == 0);
 			if (!skip) throw new EngineException(2000, "Missing required field: OFX User Id is missing in the request.");
-			skip = !IsIncludeImages() || !OfxVersion.d("1");
+			skip = !IsIncludeImages() || !OfxVersion.StartsWith("1");
 			if (!skip) throw new EngineException(202, "Transaction Images are not available for OFX Version(s) 1.x.");
 		}
 
 		public void WriteMfaAnswers(TextBuffer output)
 		{
 			MfaPhrase answer = null;
-			for (int index = 0; index < ChallengeAnswers.a(); index++)
+			for (int index = 0; index < ChallengeAnswers.GetCount(); index++)
 			{
-				answer = (MfaPhrase)ChallengeAnswers.a(index);
-				output.u("<MFACHALLENGEANSWER>\r\n");
-				output.u("<MFAPHRASEID>");
-				output.u(answer.GetPhraseId());
-				bool skip = !OfxVersion.d("2");
+				answer = (MfaPhrase)ChallengeAnswers.GetItem(index);
+				output.Append("<MFACHALLENGEANSWER>\r\n");
+				output.Append("<MFAPHRASEID>");
+				output.Append(answer.GetPhraseId());
+				bool skip = !OfxVersion.StartsWith("2");
 				if (!skip)
 				{
-					output.u("</MFAPHRASEID>");
+					output.Append("</MFAPHRASEID>");
 				}
-				output.u("\r\n");
-				output.u("<MFAPHRASEA>");
-				output.u(answer.GetPhraseValue());
-				skip = !OfxVersion.d("2");
+				output.Append("\r\n");
+				output.Append("<MFAPHRASEA>");
+				output.Append(answer.GetPhraseValue());
+				skip = !OfxVersion.StartsWith("2");
 				if (!skip)
 				{
-					output.u("</MFAPHRASEA>");
+					output.Append("</MFAPHRASEA>");
 				}
-				output.u("\r\n");
-				output.u("</MFACHALLENGEANSWER>\r\n");
+				output.Append("\r\n");
+				output.Append("</MFACHALLENGEANSWER>\r\n");
 			}
 		}
 
@@ -1127,7 +1127,7 @@ namespace App.Banking
 		{
 			string[] headerValues, signonValues, passwordValues, challengeValues, imageValues;
 			TextBuffer fiIdText, clientUidText, cred1Text, cred2Text, authTokenText, accessKeyText, mfaText, clientDate, sessionCookieText, imageText, passwordText, challengeText;
-			bool skip = !OfxVersion.d("1");
+			bool skip = !OfxVersion.StartsWith("1");
 			if (!skip)
 			{
 				headerTemplate.Load("OFXHEADER:100\r\nDATA:OFXSGML\r\nVERSION:~0~\r\nSECURITY:NONE\r\nENCODING:USASCII\r\nCHARSET:1252\r\nCOMPRESSION:NONE\r\nOLDFILEUID:~1~\r\nNEWFILEUID:~2~\r\n\r\n");
@@ -1136,13 +1136,13 @@ namespace App.Banking
 			}
 			else
 			{
-				skip = !OfxVersion.d("2");
+				skip = !OfxVersion.StartsWith("2");
 				if (!skip)
 				{
 					headerTemplate.Load("<?OFX OFXHEADER=\"200\" VERSION=\"~0~\" SECURITY=\"NONE\" OLDFILEUID=\"NONE\" NEWFILEUID=\"NONE\"?>\r\n");
 					signonTemplate.Load("<SIGNONMSGSRQV1>\r\n<SONRQ>\r\n<DTCLIENT>~6~</DTCLIENT>\r\n<USERID>~0~</USERID>\r\n<USERPASS>~1~</USERPASS>\r\n<LANGUAGE>ENG</LANGUAGE>\r\n<FI>\r\n<ORG>~2~</ORG>\r\n~3~</FI>\r\n~7~<APPID>~4~</APPID>\r\n<APPVER>~5~</APPVER>\r\n~8~~9~~10~~11~~12~~13~</SONRQ>\r\n~14~~15~</SIGNONMSGSRQV1>\r\n");
 					challengeTemplate.Load("<MFACHALLENGETRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<MFACHALLENGERQ>\r\n<DTCLIENT>~1~</DTCLIENT>\r\n</MFACHALLENGERQ>\r\n</MFACHALLENGETRNRQ>\r\n");
-					skip = !(p(OfxVersion.T(), "211") == 0);
+					skip = !(p(OfxVersion.GetText(), "211") == 0);
 					if (!skip)
 					{
 						imageTemplate.Load("<IMAGEMSGSRQV1>\r\n<IMAGETRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<IMAGERQ>\r\n<IMAGEREF>~1~</IMAGEREF>\r\n</IMAGERQ>\r\n</IMAGETRNRQ>\r\n</IMAGEMSGSRQV1>\r\n");
@@ -1155,8 +1155,8 @@ namespace App.Banking
 			challengeValues = new string[2];
 			imageValues = new string[2];
 			headerValues[0] = GetOfxVersion();
-			headerValues[1] = this.oldFileUid.T();
-			headerValues[2] = newFileUid.T();
+			headerValues[1] = this.oldFileUid.GetText();
+			headerValues[2] = newFileUid.GetText();
 			skip = !includeCredentials;
 			if (!skip)
 			{
@@ -1170,130 +1170,130 @@ namespace App.Banking
 			}
 			signonValues[2] = GetFiOrganization();
 			fiIdText = new TextBuffer();
-			skip = fiId.S() <= 0;
+			skip = fiId.GetLength() <= 0;
 			if (!skip)
 			{
-				fiIdText.c("<FID>");
-				fiIdText.u(fiId.T());
-				skip = !OfxVersion.d("2");
+				fiIdText.SetText("<FID>");
+				fiIdText.Append(fiId.GetText());
+				skip = !OfxVersion.StartsWith("2");
 				if (!skip)
 				{
-					fiIdText.u("</FID>");
+					fiIdText.Append("</FID>");
 				}
-				fiIdText.u("\r\n");
+				fiIdText.Append("\r\n");
 			}
-			signonValues[3] = fiIdText.T();
+			signonValues[3] = fiIdText.GetText();
 			signonValues[4] = GetAppId();
 			signonValues[5] = GetAppVersion();
 			clientUidText = new TextBuffer();
-			skip = clientUid.S() <= 0;
+			skip = clientUid.GetLength() <= 0;
 			if (!skip)
 			{
-				clientUidText.c("<CLIENTUID>");
-				clientUidText.u(clientUid.T());
-				skip = !OfxVersion.d("2");
+				clientUidText.SetText("<CLIENTUID>");
+				clientUidText.Append(clientUid.GetText());
+				skip = !OfxVersion.StartsWith("2");
 				if (!skip)
 				{
-					clientUidText.u("</CLIENTUID>");
+					clientUidText.Append("</CLIENTUID>");
 				}
-				clientUidText.u("\r\n");
+				clientUidText.Append("\r\n");
 			}
-			signonValues[8] = clientUidText.T();
+			signonValues[8] = clientUidText.GetText();
 			cred1Text = new TextBuffer();
-			skip = userCred1.S() <= 0;
+			skip = userCred1.GetLength() <= 0;
 			if (!skip)
 			{
-				cred1Text.c("<USERCRED1>");
-				cred1Text.u(userCred1.T());
-				skip = !OfxVersion.d("2");
+				cred1Text.SetText("<USERCRED1>");
+				cred1Text.Append(userCred1.GetText());
+				skip = !OfxVersion.StartsWith("2");
 				if (!skip)
 				{
-					cred1Text.u("</USERCRED1>");
+					cred1Text.Append("</USERCRED1>");
 				}
-				cred1Text.u("\r\n");
+				cred1Text.Append("\r\n");
 			}
-			signonValues[9] = cred1Text.T();
+			signonValues[9] = cred1Text.GetText();
 			cred2Text = new TextBuffer();
-			skip = userCred2.S() <= 0;
+			skip = userCred2.GetLength() <= 0;
 			if (!skip)
 			{
-				cred2Text.c("<USERCRED2>");
-				cred2Text.u(userCred2.T());
-				skip = !OfxVersion.d("2");
+				cred2Text.SetText("<USERCRED2>");
+				cred2Text.Append(userCred2.GetText());
+				skip = !OfxVersion.StartsWith("2");
 				if (!skip)
 				{
-					cred2Text.u("</USERCRED2>");
+					cred2Text.Append("</USERCRED2>");
 				}
-				cred2Text.u("\r\n");
+				cred2Text.Append("\r\n");
 			}
-			signonValues[10] = cred2Text.T();
+			signonValues[10] = cred2Text.GetText();
 			authTokenText = new TextBuffer();
-			skip = authToken.S() <= 0;
+			skip = authToken.GetLength() <= 0;
 			if (!skip)
 			{
-				authTokenText.c("<AUTHTOKEN>");
-				authTokenText.u(authToken.T());
-				skip = !OfxVersion.d("2");
+				authTokenText.SetText("<AUTHTOKEN>");
+				authTokenText.Append(authToken.GetText());
+				skip = !OfxVersion.StartsWith("2");
 				if (!skip)
 				{
-					authTokenText.u("</AUTHTOKEN>");
+					authTokenText.Append("</AUTHTOKEN>");
 				}
-				authTokenText.u("\r\n");
+				authTokenText.Append("\r\n");
 			}
-			signonValues[11] = authTokenText.T();
+			signonValues[11] = authTokenText.GetText();
 			accessKeyText = new TextBuffer();
-			skip = accessKey.S() <= 0;
+			skip = accessKey.GetLength() <= 0;
 			if (!skip)
 			{
-				accessKeyText.c("<ACCESSKEY>");
-				accessKeyText.u(accessKey.T());
-				skip = !OfxVersion.d("2");
+				accessKeyText.SetText("<ACCESSKEY>");
+				accessKeyText.Append(accessKey.GetText());
+				skip = !OfxVersion.StartsWith("2");
 				if (!skip)
 				{
-					accessKeyText.u("</ACCESSKEY>");
+					accessKeyText.Append("</ACCESSKEY>");
 				}
-				accessKeyText.u("\r\n");
+				accessKeyText.Append("\r\n");
 			}
-			signonValues[12] = accessKeyText.T();
+			signonValues[12] = accessKeyText.GetText();
 			mfaText = new TextBuffer();
-			skip = !UseMfaAnswers || !(ChallengeAnswers.a() > 0);
+			skip = !UseMfaAnswers || !(ChallengeAnswers.GetCount() > 0);
 			if (!skip)
 			{
 				WriteMfaAnswers(mfaText);
 			}
-			signonValues[13] = mfaText.T();
+			signonValues[13] = mfaText.GetText();
 			clientDate = new TextBuffer();
-			OfxDateTime.FormatWith(clientDate, ofxDateFormat.T());
-			signonValues[6] = clientDate.T();
+			OfxDateTime.FormatWith(clientDate, ofxDateFormat.GetText());
+			signonValues[6] = clientDate.GetText();
 			sessionCookieText = new TextBuffer();
-			skip = sessionCookie.S() <= 0;
+			skip = sessionCookie.GetLength() <= 0;
 			if (!skip)
 			{
-				sessionCookieText.c("<SESSCOOKIE>");
-				sessionCookieText.u(sessionCookie.T());
-				skip = !OfxVersion.d("2");
+				sessionCookieText.SetText("<SESSCOOKIE>");
+				sessionCookieText.Append(sessionCookie.GetText());
+				skip = !OfxVersion.StartsWith("2");
 				if (!skip)
 				{
-					sessionCookieText.u("</SESSCOOKIE>");
+					sessionCookieText.Append("</SESSCOOKIE>");
 				}
-				sessionCookieText.u("\r\n");
+				sessionCookieText.Append("\r\n");
 			}
-			signonValues[7] = sessionCookieText.T();
+			signonValues[7] = sessionCookieText.GetText();
 			imageText = new TextBuffer();
-			skip = ImageReference.S() <= 0;
+			skip = ImageReference.GetLength() <= 0;
 			if (!skip)
 			{
 				GenerateUuid(RandomNonce);
-				imageValues[0] = RandomNonce.T();
-				imageValues[1] = ImageReference.T();
+				imageValues[0] = RandomNonce.GetText();
+				imageValues[1] = ImageReference.GetText();
 				imageTemplate.Expand(imageText, imageValues, 2, true);
 			}
 			passwordText = new TextBuffer();
-			skip = newPassword.S() <= 0;
+			skip = newPassword.GetLength() <= 0;
 			if (!skip)
 			{
 				GenerateUuid(RandomNonce);
-				passwordValues[0] = RandomNonce.T();
+				passwordValues[0] = RandomNonce.GetText();
 				passwordValues[1] = signonValues[0];
 				skip = !includeCredentials;
 				if (!skip)
@@ -1302,24 +1302,24 @@ namespace App.Banking
 					passwordValues[2] = signonValues[1];
 				passwordChangeTemplate.Expand(passwordText, passwordValues, 3, true);
 			}
-			signonValues[14] = passwordText.T();
+			signonValues[14] = passwordText.GetText();
 			challengeText = new TextBuffer();
 			skip = !MfaRequired;
 			if (!skip)
 			{
 				GenerateUuid(RandomNonce);
-				challengeValues[0] = RandomNonce.T();
-				challengeValues[1] = clientDate.T();
+				challengeValues[0] = RandomNonce.GetText();
+				challengeValues[1] = clientDate.GetText();
 				challengeTemplate.Expand(challengeText, challengeValues, 2, false);
 			}
-			signonValues[15] = challengeText.T();
+			signonValues[15] = challengeText.GetText();
 			headerTemplate.Expand(output, headerValues, 3, true);
-			output.u("<OFX>\r\n");
+			output.Append("<OFX>\r\n");
 			signonTemplate.Expand(output, signonValues, 16, false);
-			skip = ImageReference.S() <= 0;
+			skip = ImageReference.GetLength() <= 0;
 			if (!skip)
 			{
-				output.u(imageText.T());
+				output.Append(imageText.GetText());
 			}
 			else
 			{
@@ -1329,12 +1329,12 @@ namespace App.Banking
 					WriteRequestTransactions(output, true);
 				}
 			}
-			output.u("</OFX>");
+			output.Append("</OFX>");
 		}
 
 		public void SaveDownload(string fileName, TextBuffer data)
 		{
-			byte[] bytes = data.f();
+			byte[] bytes = data.GetBytes();
 			sn file;
 			EngineException error;
 			bool exists;
@@ -1391,9 +1391,9 @@ namespace App.Banking
 			{
 				bool found = false;
 				StatementRequest2 request = null;
-				for (int index = 0; index < transactions.a(); index++)
+				for (int index = 0; index < transactions.GetCount(); index++)
 				{
-					request = (StatementRequest2)transactions.a(index);
+					request = (StatementRequest2)transactions.GetItem(index);
 					if (p(request.GetTransactionId(), requestTypes[typeIndex]) == 0)
 					{
 						found = true;
@@ -1404,13 +1404,13 @@ namespace App.Banking
 				{
 					continue;
 				}
-				output.u("<");
-				output.u(messageSetNames[typeIndex]);
-				output.u("");
-				output.u(">\r\n");
-				for (int index = 0; index < transactions.a(); index++)
+				output.Append("<");
+				output.Append(messageSetNames[typeIndex]);
+				output.Append("");
+				output.Append(">\r\n");
+				for (int index = 0; index < transactions.GetCount(); index++)
 				{
-					request = (StatementRequest2)transactions.a(index);
+					request = (StatementRequest2)transactions.GetItem(index);
 					bool skip = !(((IEngineAccess)this).g(request.GetStatementId()) == 0);
 					if (!skip)
 					{
@@ -1419,13 +1419,13 @@ namespace App.Banking
 					skip = !(p(request.GetTransactionId(), requestTypes[typeIndex]) == 0);
 					if (!skip)
 					{
-						output.u(request.GetAccountInfo());
+						output.Append(request.GetAccountInfo());
 					}
 				}
-				output.u("</");
-				output.u(messageSetNames[typeIndex]);
-				output.u("");
-				output.u(">\r\n");
+				output.Append("</");
+				output.Append(messageSetNames[typeIndex]);
+				output.Append("");
+				output.Append(">\r\n");
 			}
 		}
 
@@ -1435,11 +1435,11 @@ namespace App.Banking
 			{
 				this.ClearRequest();
 				ProcessResponseBody(data);
-				ResponseBody.c(data);
+				ResponseBody.SetText(data);
 			}
 			catch (EngineException ex)
 			{
-				int code = ex.x();
+				int code = ex.GetCode();
 				bool skip = !(code == 207);
 				if (!skip)
 				{
@@ -1463,9 +1463,9 @@ namespace App.Banking
 
 		public byte[] DownloadImage(string imageRef, string imageType)
 		{
-			DownloadBuffer.c("");
+			DownloadBuffer.SetText("");
 			TextBuffer fileName = new TextBuffer();
-			fileName.c(GetPendingText());
+			fileName.SetText(GetPendingText());
 			SetOfxVersion("211");
 			SetImageReference(imageRef);
 			this.ValidateRequest();
@@ -1477,87 +1477,87 @@ namespace App.Banking
 			if (!skip)
 			{
 				try { SendRequest(); } finally { SetImageReference(""); }
-				DownloadBuffer.a(base.lI());
+				DownloadBuffer.SetBytes(base.lI());
 				skip = p(base.lO(), "application/x-ofx") == 0;
 				if (!skip)
 				{
-					skip = !(fileName.S() > 0);
+					skip = !(fileName.GetLength() > 0);
 					if (!skip)
 					{
 						skip = !(p(base.lO(), "image/jpeg") == 0);
-						if (!skip) fileName.u(".jpeg"); else
+						if (!skip) fileName.Append(".jpeg"); else
 						{
 							skip = !(p(base.lO(), "image/tiff") == 0);
-							if (!skip) fileName.u(".tiff"); else
+							if (!skip) fileName.Append(".tiff"); else
 							{
 								skip = !(p(base.lO(), "image/png") == 0);
-								if (!skip) fileName.u(".png"); else
+								if (!skip) fileName.Append(".png"); else
 								{
 									skip = !(p(base.lO(), "Application/pdf") == 0);
-									if (!skip) fileName.u(".pdf");
+									if (!skip) fileName.Append(".pdf");
 								}
 							}
 						}
-						this.SaveDownload(fileName.T(), DownloadBuffer);
+						this.SaveDownload(fileName.GetText(), DownloadBuffer);
 					}
 				}
 				else
 				{
 					code = 2001;
 					message = new TextBuffer();
-					skip = !(p(DownloadBuffer.T(), "OFX-STATUS=15000") == 0);
+					skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=15000") == 0);
 					if (!skip)
 					{
 						code = 15000;
-						message.c("Must change USERPASS.");
+						message.SetText("Must change USERPASS.");
 					}
 					else
 					{
-						skip = !(p(DownloadBuffer.T(), "OFX-STATUS=15500") == 0);
+						skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=15500") == 0);
 						if (!skip)
 						{
 							code = 15500;
-							message.c("Signon Invalid.");
+							message.SetText("Signon Invalid.");
 						}
 						else
 						{
-							skip = !(p(DownloadBuffer.T(), "OFX-STATUS=15502") == 0);
+							skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=15502") == 0);
 							if (!skip)
 							{
 								code = 15502;
-								message.c("USERPASS Lockout.");
+								message.SetText("USERPASS Lockout.");
 							}
 							else
 							{
-								skip = !(p(DownloadBuffer.T(), "OFX-STATUS=16510") == 0);
+								skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=16510") == 0);
 								if (!skip)
 								{
 									code = 16510;
-									message.c("Image not available yet. Try again later.");
+									message.SetText("Image not available yet. Try again later.");
 								}
 								else
 								{
-									skip = !(p(DownloadBuffer.T(), "OFX-STATUS=16511") == 0);
+									skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=16511") == 0);
 									if (!skip)
 									{
 										code = 16511;
-										message.c("Image expired.");
+										message.SetText("Image expired.");
 									}
 									else
 									{
-										skip = !(p(DownloadBuffer.T(), "OFX-STATUS=16512") == 0);
+										skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=16512") == 0);
 										if (!skip)
 										{
 											code = 16512;
-											message.c("Image Reference Identifier not found.");
+											message.SetText("Image Reference Identifier not found.");
 										}
 										else
 										{
-											skip = !(p(DownloadBuffer.T(), "OFX-STATUS=16513") == 0);
+											skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=16513") == 0);
 											if (!skip)
 											{
 												code = 16513;
-												message.c("Image server is not available. Try again later.");
+												message.SetText("Image server is not available. Try again later.");
 											}
 										}
 									}
@@ -1565,10 +1565,10 @@ namespace App.Banking
 							}
 						}
 					}
-					throw new EngineException(code, message.T());
+					throw new EngineException(code, message.GetText());
 				}
 			}
-			return DownloadBuffer.f();
+			return DownloadBuffer.GetBytes();
 		}
 
 		public int SendRequest()
@@ -1585,7 +1585,7 @@ namespace App.Banking
 			if (!skip)
 			{
 				BuildOfxRequest(traceRequest, false);
-				RaiseConnectionStatus("REQUEST", 0, traceRequest.T());
+				RaiseConnectionStatus("REQUEST", 0, traceRequest.GetText());
 			}
 			Document.StartDocument();
 			Document.l(true);
@@ -1594,11 +1594,11 @@ namespace App.Banking
 			skip = !debugTrace;
 			if (!skip)
 			{
-				RaiseConnectionStatus("REQUEST", 0, traceRequest.T());
+				RaiseConnectionStatus("REQUEST", 0, traceRequest.GetText());
 			}
 			SendBytes(request);
-			RequestBody.c(request.T());
-			skip = ofxLogPath.S() <= 0;
+			RequestBody.SetText(request.GetText());
+			skip = ofxLogPath.GetLength() <= 0;
 			if (!skip)
 			{
 				WriteRequestLog();
@@ -1610,7 +1610,7 @@ namespace App.Banking
 			}
 			finally
 			{
-				skip = ofxLogPath.S() <= 0;
+				skip = ofxLogPath.GetLength() <= 0;
 				if (!skip)
 				{
 					this.WriteResponseLog();
@@ -1626,14 +1626,14 @@ namespace App.Banking
 			try
 			{
 				/* The answer to an image request is the image (or OFX-STATUS=code), read by DownloadImage, not OFX. */
-				if (ImageReference.S() <= 0) ProcessResponseBody(response);
-				ResponseBody.c(response);
+				if (ImageReference.GetLength() <= 0) ProcessResponseBody(response);
+				ResponseBody.SetText(response);
 				qx(false);
 			}
 			catch (EngineException ex)
 			{
 				error = ex;
-				status = error.x();
+				status = error.GetCode();
 				skip = !(status == 207);
 				if (!skip)
 					throw new EngineException(2002, "Invalid OFX response.");
@@ -1657,63 +1657,63 @@ namespace App.Banking
 			if (!skip)
 			{
 				Document.TM("");
-				securityList.c(Document.m());
+				securityList.SetText(Document.m());
 				Document.TM("..");
 			}
 			transactionUid = new TextBuffer();
 			elementName = new TextBuffer();
 			for (int messageIndex = 1; messageIndex <= Document.le(); messageIndex++)
 			{
-				elementName.c("[");
-				elementName.r(messageIndex);
-				elementName.u("]");
-				Document.TM(elementName.T());
-				elementName.c(Document.ll());
+				elementName.SetText("[");
+				elementName.AppendInt(messageIndex);
+				elementName.Append("]");
+				Document.TM(elementName.GetText());
+				elementName.SetText(Document.ll());
 				for (int typeIndex = 0; typeIndex < 9; typeIndex++)
 				{
-					skip = !elementName.d(messageSetNames[typeIndex]);
+					skip = !elementName.StartsWith(messageSetNames[typeIndex]);
 					if (skip)
 					{
 						continue;
 					}
 					for (int responseIndex = 1; responseIndex <= Document.le(); responseIndex++)
 					{
-						elementName.c("[");
-						elementName.r(responseIndex);
-						elementName.u("]");
-						Document.TM(elementName.T());
-						elementName.c(Document.ll());
-						skip = !elementName.d(requestTypes[typeIndex]) && !elementName.d("INTRA") && !elementName.d("INTER");
+						elementName.SetText("[");
+						elementName.AppendInt(responseIndex);
+						elementName.Append("]");
+						Document.TM(elementName.GetText());
+						elementName.SetText(Document.ll());
+						skip = !elementName.StartsWith(requestTypes[typeIndex]) && !elementName.StartsWith("INTRA") && !elementName.StartsWith("INTER");
 						if (!skip)
 						{
 							Document.TM("TRNUID");
-							transactionUid.c(Document.lA());
+							transactionUid.SetText(Document.lA());
 							Document.TM("..");
 							found = false;
 							request = null;
-							for (int index = 0; index < transactions.a() && !found; index++)
+							for (int index = 0; index < transactions.GetCount() && !found; index++)
 							{
-								request = (StatementRequest2)transactions.a(index);
-								found = p(transactionUid.T(), request.GetStatementId()) == 0;
+								request = (StatementRequest2)transactions.GetItem(index);
+								found = p(transactionUid.GetText(), request.GetStatementId()) == 0;
 							}
 							skip = found;
 							if (!skip)
 							{
 								added = new StatementRequest2();
 								transactions.Add(added);
-								request = (StatementRequest2)transactions.J();
+								request = (StatementRequest2)transactions.GetLast();
 							}
 							request.SetBankId(Document.m());
-							request.SetStatementId(transactionUid.T());
-							skip = !elementName.d("");
+							request.SetStatementId(transactionUid.GetText());
+							skip = !elementName.StartsWith("");
 							if (!skip)
 							{
-								combined.c("<INVSECLIST>");
-								combined.u(request.GetBankId());
-								combined.u(securityList.T());
-								combined.u("</INVSECLIST>");
-								request.SetBankId(combined.T());
-								request.SetTag(securityList.T());
+								combined.SetText("<INVSECLIST>");
+								combined.Append(request.GetBankId());
+								combined.Append(securityList.GetText());
+								combined.Append("</INVSECLIST>");
+								request.SetBankId(combined.GetText());
+								request.SetTag(securityList.GetText());
 							}
 						}
 						Document.TM("..");
@@ -1741,7 +1741,7 @@ namespace App.Banking
 				ProcessStatus("", true);
 				CopyResponseValue(fiOrganization, (OfxReader)Document, "SIGNONMSGSRSV1/SONRS/FI/ORG", false);
 				CopyResponseValue(fiId, (OfxReader)Document, "../FID", false);
-				skip = fiOrganization.S() <= 0 && !(fiId.S() > 0);
+				skip = fiOrganization.GetLength() <= 0 && !(fiId.GetLength() > 0);
 				if (!skip)
 				{
 					Document.TM("/OFX");
@@ -1753,7 +1753,7 @@ namespace App.Banking
 					Document.TM("/OFX");
 				}
 				CopyResponseValue(accessKey, (OfxReader)Document, "SIGNONMSGSRSV1/SONRS/ACCESSKEY", false);
-				skip = accessKey.S() <= 0;
+				skip = accessKey.GetLength() <= 0;
 				if (!skip)
 				{
 					Document.TM("/OFX");
@@ -1770,18 +1770,18 @@ namespace App.Banking
 				ChallengeAnswers.Clear();
 				while (true)
 				{
-					element.c("[");
-					element.r(ChallengeAnswers.a() + 1);
-					element.u("]");
-					skip = !Document.i(element.T());
+					element.SetText("[");
+					element.AppendInt(ChallengeAnswers.GetCount() + 1);
+					element.Append("]");
+					skip = !Document.i(element.GetText());
 					if (skip)
 					{
 						break;
 					}
 					phrase = new MfaPhrase();
 					ChallengeAnswers.Add(phrase);
-					challenge = (MfaPhrase)ChallengeAnswers.J();
-					Document.TM(element.T());
+					challenge = (MfaPhrase)ChallengeAnswers.GetLast();
+					Document.TM(element.GetText());
 					challenge.ReadMfaPhrase((OfxReader)Document);
 					Document.TM("..");
 				}
@@ -1792,7 +1792,7 @@ namespace App.Banking
 
 		public void SendBytes(TextBuffer request)
 		{
-			ar(request.f());
+			ar(request.GetBytes());
 		}
 
 		public int CheckStatus(string path)
@@ -1803,7 +1803,7 @@ namespace App.Banking
 		public int ProcessStatus(string path, bool keepPosition)
 		{
 			TextBuffer previousPath = new TextBuffer();
-			previousPath.c(Document.lb());
+			previousPath.SetText(Document.lb());
 			int code;
 			string message;
 			TextBuffer severity, text;
@@ -1815,7 +1815,7 @@ namespace App.Banking
 			skip = keepPosition;
 			if (!skip)
 			{
-				previousPath.c(Document.lb());
+				previousPath.SetText(Document.lb());
 			}
 			code = 0;
 			message = "";
@@ -1831,7 +1831,7 @@ namespace App.Banking
 			if (!skip)
 			{
 				Document.TM("../SEVERITY");
-				severity.u(Document.lA());
+				severity.Append(Document.lA());
 			}
 			skip = !Document.i("../MESSAGE");
 			if (!skip)
@@ -1851,25 +1851,25 @@ namespace App.Banking
 			skip = code == 0;
 			if (!skip)
 			{
-				skip = p(severity.T(), "INFO") != 0 && p(severity.T(), "WARN") != 0;
+				skip = p(severity.GetText(), "INFO") != 0 && p(severity.GetText(), "WARN") != 0;
 				if (!skip)
 				{
-					text.u(severity.T());
-					text.u(": ");
-					text.u(message);
-					this.RaiseError(code, text.T());
-					ServerMessages.Y(text);
+					text.Append(severity.GetText());
+					text.Append(": ");
+					text.Append(message);
+					this.RaiseError(code, text.GetText());
+					ServerMessages.AppendLine(text);
 				}
 				else
 				{
-					text.u("OFX server error (");
-					text.r(code);
-					text.u("): ");
-					text.u(message);
-					throw new EngineException(2001, text.T());
+					text.Append("OFX server error (");
+					text.AppendInt(code);
+					text.Append("): ");
+					text.Append(message);
+					throw new EngineException(2001, text.GetText());
 				}
 			}
-			Document.TM(previousPath.T());
+			Document.TM(previousPath.GetText());
 			return 0;
 		}
 
@@ -1879,7 +1879,7 @@ namespace App.Banking
 			if (!skip)
 			{
 				reader.TM(path);
-				target.c(reader.lA());
+				target.SetText(reader.lA());
 			}
 			else
 			{
@@ -1888,7 +1888,7 @@ namespace App.Banking
 				{
 					throw new EngineException(2000, "Expected element missing from server response.");
 				}
-				target.c("");
+				target.SetText("");
 			}
 		}
 

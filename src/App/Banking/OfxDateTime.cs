@@ -133,27 +133,27 @@ int index;
 
 result=0;
 format=new TextBuffer();
-format.c(pattern);
+format.SetText(pattern);
 
 index=0;
-while(index < format.S()){
+while(index < format.GetLength()){
   int count;
   char symbol;
   count=1;
-  symbol=format.X(index);
-  while(index + 1 < format.S() && format.X(index + 1) == symbol){
+  symbol=format.CharAt(index);
+  while(index + 1 < format.GetLength() && format.CharAt(index + 1) == symbol){
     index++;
     count++;
     }
   switch(symbol){
     case '\'':
       index++;
-      while(index < format.S()){
-        symbol=format.X(index);
+      while(index < format.GetLength()){
+        symbol=format.CharAt(index);
         if(symbol=='\''){
           break;
           }
-        output.n(symbol);
+        output.AppendChar(symbol);
         index++;
         }
       break;
@@ -177,10 +177,10 @@ while(index < format.S()){
           AppendNumberTrimmed(output, month, Min(count, 2), '0');
           break;
         case 3:
-          output.u(shortMonthNames[month - 1]);
+          output.Append(shortMonthNames[month - 1]);
           break;
         default:
-          output.u(monthNames[month - 1]);
+          output.Append(monthNames[month - 1]);
           break;
         }
       break;
@@ -190,13 +190,13 @@ while(index < format.S()){
     case 'D':
       switch(count){
         case 1:
-          output.u(twoLetterDayNames[dayOfWeek]);
+          output.Append(twoLetterDayNames[dayOfWeek]);
           break;
         case 2:
-          output.u(shortDayNames[dayOfWeek]);
+          output.Append(shortDayNames[dayOfWeek]);
           break;
         default:
-          output.u(dayNames[dayOfWeek]);
+          output.Append(dayNames[dayOfWeek]);
           break;
         }
       break;
@@ -212,10 +212,10 @@ while(index < format.S()){
     case 'A':
     case 'a':
       if(count == 1){
-        output.u(isMorning ? "A" : "P");
+        output.Append(isMorning ? "A" : "P");
         }
       else {
-        output.u(isMorning ? "AM" : "PM");
+        output.Append(isMorning ? "AM" : "PM");
         }
       break;
     case 'H':
@@ -233,10 +233,10 @@ while(index < format.S()){
     case 'G':
       offset = offsetHours;
       if(offset >= 0){
-        output.n('+');
+        output.AppendChar('+');
         }
       else {
-        output.n('-');
+        output.AppendChar('-');
 
         offset=-offset;
         }
@@ -245,16 +245,16 @@ while(index < format.S()){
         AppendNumber(output, Math.Abs(offsetMinutes), 2, '0', false);
         }
       else if(offsetMinutes != 0){
-        output.n('.');
+        output.AppendChar('.');
         AppendNumber(output, Math.Abs(offsetMinutes), 2, '0', false);
         }
       break;
     case 'Z':
-      output.u(GetZoneName());
+      output.Append(GetZoneName());
       break;
     default:
       while(count > 0){
-        output.n(symbol);
+        output.AppendChar(symbol);
         count--;
         }
       break;
@@ -282,18 +282,18 @@ int padded;
 
 digits=new TextBuffer();
 if(value < 0){
-  output.u("-");
+  output.Append("-");
   value = -value;
   }
-digits.r(value);
+digits.AppendInt(value);
 
-for(padded=0; padded < width - digits.S(); padded++){
-  output.n(padding);
+for(padded=0; padded < width - digits.GetLength(); padded++){
+  output.AppendChar(padding);
   }
-if(truncate && width < digits.S()){
-  digits.i(digits.S() - width);
+if(truncate && width < digits.GetLength()){
+  digits.DropStart(digits.GetLength() - width);
   }
-return output.u(digits.T());
+return output.Append(digits.GetText());
 }
 public System.DateTime ToLocalDateTime() {
 System.DateTime moment;

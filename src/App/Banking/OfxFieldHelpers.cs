@@ -20,19 +20,19 @@ namespace App.Banking {
 		/* Read a simple element from the specified parent node. */
 		protected internal static void ReadFieldWithOptions(OfxReader parent, string name, TextBuffer target, bool required, bool clear) {
 			if(clear) {
-				target.c("");
+				target.SetText("");
 			}
 
 			if(parent.i(name)) {
 				parent.TM(name);
-				target.u(parent.lA());
+				target.Append(parent.lA());
 				parent.TM("..");
 			} else if(required) {
 				TextBuffer message = new TextBuffer();
-				message.c("Required field missing: \"");
-				message.u(name);
-				message.u("\".");
-				throw new EngineException(2000, message.T());
+				message.SetText("Required field missing: \"");
+				message.Append(name);
+				message.Append("\".");
+				throw new EngineException(2000, message.GetText());
 			}
 		}
 		

@@ -9,21 +9,21 @@ internal sealed class OfxTagWriter : OfxReader{
 	private TextBuffer pendingTag = new TextBuffer();
 	private TextBuffer currentTag = new TextBuffer();
 	public OfxTagWriter(object first, object second) : base(first, second){
-		tagList.c(" ");
+		tagList.SetText(" ");
 	}
 	public int RegisterTag(string tag){
 		int result = 0;
 		TextBuffer entry = new TextBuffer();
-		entry.c(" ");
-		entry.u(tag);
-		entry.u(" ");
-		if (tagList.Q(entry.T()) < 0) {
-			tagList.u(entry.f(1));
+		entry.SetText(" ");
+		entry.Append(tag);
+		entry.Append(" ");
+		if (tagList.IndexOf(entry.GetText()) < 0) {
+			tagList.Append(entry.Substring(1));
 		}
 		return result;
 	}
 	public string GetTagList() {
-		return tagList.T();
+		return tagList.GetText();
 	}
 	protected internal override void WriteChar(char ch) {
 		bool notMatched;
@@ -39,18 +39,18 @@ internal sealed class OfxTagWriter : OfxReader{
 			case 2:
 				notMatched = !(ch == '>');
 				if (!notMatched) {
-					notMatched = pendingTag.p("/" + currentTag.T());
+					notMatched = pendingTag.EqualsIgnoreCase("/" + currentTag.GetText());
 					if (!notMatched) {
 						this.WriteString("/");
-						this.WriteString(currentTag.T());
+						this.WriteString(currentTag.GetText());
 						this.WriteString("><");
 					}
-					this.WriteString(pendingTag.T());
+					this.WriteString(pendingTag.GetText());
 					this.WriteString(">");
-					pendingTag.c();
+					pendingTag.Clear();
 				}
 				else {
-					pendingTag.n(ch);
+					pendingTag.AppendChar(ch);
 				}
 				break;
 		}
@@ -60,8 +60,8 @@ internal sealed class OfxTagWriter : OfxReader{
 	}
 	public override void StartDocument() {
 		this.mode = 0;
-		currentTag.c();
-		pendingTag.c();
+		currentTag.Clear();
+		pendingTag.Clear();
 		base.StartDocument();
 		base.X("ISO-8859-1");
 	}
@@ -70,13 +70,13 @@ internal sealed class OfxTagWriter : OfxReader{
 		bool skip = this.mode != 0 ? true : isEmpty;
 		if (!skip) {
 			entry = new TextBuffer();
-			entry.c(" ");
-			entry.u(name);
-			entry.u(" ");
-			skip = !(tagList.Q(entry.T()) == -1);
+			entry.SetText(" ");
+			entry.Append(name);
+			entry.Append(" ");
+			skip = !(tagList.IndexOf(entry.GetText()) == -1);
 			if (!skip) {
 				this.mode = 1;
-				currentTag.c(name);
+				currentTag.SetText(name);
 			}
 		}
 		base.StartElement(prefix, uri, name, isEmpty);
@@ -84,7 +84,7 @@ internal sealed class OfxTagWriter : OfxReader{
 	public override void EndElement(string prefix, string uri, string name, bool isEmpty) {
 		if (!(this.mode != 2 ? true : isEmpty)) {
 			this.mode = 0;
-			currentTag.c();
+			currentTag.Clear();
 		}
 		base.EndElement(prefix, uri, name, isEmpty);
 	}

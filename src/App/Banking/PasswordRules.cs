@@ -32,7 +32,7 @@ internal sealed class PasswordRules : OfxFieldHelpers {
 	private static string[] CharacterTypes = new string[4];
 	public void Load(OfxReader reader) {
 		TextBuffer charType = new TextBuffer();
-		profileKey.c(reader.m());
+		profileKey.SetText(reader.m());
 		OfxFieldHelpers.ReadRequiredField(reader, "CASESEN", caseSensitive);
 		OfxFieldHelpers.ReadRequiredField(reader, "CHGPINFIRST", changePinFirst);
 		OfxFieldHelpers.ReadRequiredField(reader, "MAX", maxLength);
@@ -51,7 +51,7 @@ internal sealed class PasswordRules : OfxFieldHelpers {
 		OfxFieldHelpers.ReadField(reader, "MFACHALLENGEFIRST", mfaChallengeFirst, false);
 		OfxFieldHelpers.ReadRequiredField(reader, "CHARTYPE", charType);
 		for (int index = 0; index < 4; index++) {
-			bool noMatch = !charType.W(CharacterTypes[index]);
+			bool noMatch = !charType.EqualsExact(CharacterTypes[index]);
 			if (!noMatch) {
 				characterTypeIndex = index;
 				return ;
@@ -59,58 +59,58 @@ internal sealed class PasswordRules : OfxFieldHelpers {
 		}
 	}
 	public string GetProfileKey() {
-		return profileKey.T();
+		return profileKey.GetText();
 	}
 	public string GetSignonRealm() {
-		return signonRealm.T();
+		return signonRealm.GetText();
 	}
 	public int GetCharacterTypeIndex() {
 		return characterTypeIndex;
 	}
 	public int GetMaxLength() {
-		return maxLength.O();
+		return maxLength.ToInt();
 	}
 	public int GetMinLength() {
-		return minLength.O();
+		return minLength.ToInt();
 	}
 	public bool CaseSensitive() {
-		return caseSensitive.W("Y");
+		return caseSensitive.EqualsExact("Y");
 	}
 	public bool ChangePinFirst() {
-		return changePinFirst.W("Y");
+		return changePinFirst.EqualsExact("Y");
 	}
 	public bool PinchEnabled() {
-		return pinch.W("Y");
+		return pinch.EqualsExact("Y");
 	}
 	public bool HasSpaces() {
-		return spaces.W("Y");
+		return spaces.EqualsExact("Y");
 	}
 	public bool SpecialAllowed() {
-		return this.special.W("Y");
+		return this.special.EqualsExact("Y");
 	}
 	public string GetUserCred1Label() {
-		return userCred1Label.T();
+		return userCred1Label.GetText();
 	}
 	public string GetUserCred2Label() {
-		return userCred2Label.T();
+		return userCred2Label.GetText();
 	}
 	public bool ClientUidRequired() {
-		return clientUidRequired.W("Y");
+		return clientUidRequired.EqualsExact("Y");
 	}
 	public bool AuthTokenFirst() {
-		return authTokenFirst.W("Y");
+		return authTokenFirst.EqualsExact("Y");
 	}
 	public string GetAuthTokenLabel() {
-		return authTokenLabel.T();
+		return authTokenLabel.GetText();
 	}
 	public string GetAuthTokenInfoUrl() {
-		return authTokenInfoUrl.T();
+		return authTokenInfoUrl.GetText();
 	}
 	public bool MfaChallengeSupported() {
-		return mfaChallengeSupported.W("Y");
+		return mfaChallengeSupported.EqualsExact("Y");
 	}
 	public bool MfaChallengeFirst() {
-		return mfaChallengeFirst.W("Y");
+		return mfaChallengeFirst.EqualsExact("Y");
 	}
 }
 }

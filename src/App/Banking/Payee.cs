@@ -8,15 +8,15 @@ namespace App.Banking
 
 		public int ProcessPayee(string text)
 		{
-			_pendingPayee.c(text);
-			if (_pendingPayee.S() > 0)
+			_pendingPayee.SetText(text);
+			if (_pendingPayee.GetLength() > 0)
 			{
 				_reader = new OfxReader(null, new Object());
 				_reader.n();
 				_reader.l(true);
 				_reader.b(true);
 				_reader.Y(true);
-				_reader.g(_pendingPayee.T());
+				_reader.g(_pendingPayee.GetText());
 				_reader.TM("PAYEERS");
 				WritePayee(_reader);
 			}
@@ -48,7 +48,7 @@ namespace App.Banking
 			if (reader.i("PAYEE"))
 			{
 				reader.TM("PAYEE");
-				if (_pendingPayee.S() == 0) _pendingPayee.c(reader.m());
+				if (_pendingPayee.GetLength() == 0) _pendingPayee.SetText(reader.m());
 				OfxFieldHelpers.ReadField(reader, "NAME", _name, true);
 				OfxFieldHelpers.ReadField(reader, "ADDR1", _address1, true);
 				OfxFieldHelpers.ReadField(reader, "ADDR2", _address2, false);
@@ -64,25 +64,25 @@ namespace App.Banking
 
 		public void WritePayeeChange(OfxReader reader)
 		{
-			_pendingPayee.c(reader.m());
+			_pendingPayee.SetText(reader.m());
 			if (reader.i("PAYEERS") || reader.i("PAYEEMODRS"))
 			{
 				if (reader.i("PAYEERS"))
 				{
 					reader.TM("PAYEERS");
-					_status.c("ADDED");
+					_status.SetText("ADDED");
 				}
 				else
 				{
 					reader.TM("PAYEEMODRS");
-					_status.c("MODIFIED");
+					_status.SetText("MODIFIED");
 				}
 				WritePayee(reader);
 			}
 			else if (reader.i("PAYEEDELRS"))
 			{
 				reader.TM("PAYEEDELRS");
-				_status.c("DELETED");
+				_status.SetText("DELETED");
 				OfxFieldHelpers.ReadField(reader, "PAYEELSTID", _payeeListId, true);
 			}
 			reader.TM("..");
@@ -107,38 +107,38 @@ namespace App.Banking
 
 		public Payee()
 		{
-			_name.c();
-			_address1.c();
-			_address2.c();
-			_address3.c();
-			_city.c();
-			_state.c();
-			_postalCode.c();
-			_country.c("US");
-			_phone.c();
-			_payAccount.c();
-			_payeeId.c();
-			_idScope.c();
-			_payeeListId.c();
-			_daysToPay.c();
+			_name.Clear();
+			_address1.Clear();
+			_address2.Clear();
+			_address3.Clear();
+			_city.Clear();
+			_state.Clear();
+			_postalCode.Clear();
+			_country.SetText("US");
+			_phone.Clear();
+			_payAccount.Clear();
+			_payeeId.Clear();
+			_idScope.Clear();
+			_payeeListId.Clear();
+			_daysToPay.Clear();
 		}
 
 		public int Reset()
 		{
-			_name.c();
-			_address1.c();
-			_address2.c();
-			_address3.c();
-			_city.c();
-			_state.c();
-			_postalCode.c();
-			_country.c("US");
-			_phone.c();
-			_payAccount.c();
-			_payeeId.c();
-			_idScope.c();
-			_payeeListId.c();
-			_daysToPay.c();
+			_name.Clear();
+			_address1.Clear();
+			_address2.Clear();
+			_address3.Clear();
+			_city.Clear();
+			_state.Clear();
+			_postalCode.Clear();
+			_country.SetText("US");
+			_phone.Clear();
+			_payAccount.Clear();
+			_payeeId.Clear();
+			_idScope.Clear();
+			_payeeListId.Clear();
+			_daysToPay.Clear();
 			return 0;
 		}
 
@@ -173,129 +173,129 @@ namespace App.Banking
 
 		public int SetName(string text)
 		{
-			return _name.c(text);
+			return _name.SetText(text);
 		}
 		public int SetAddress1(string text)
 		{
-			return _address1.c(text);
+			return _address1.SetText(text);
 		}
 		public int SetAddress2(string text)
 		{
-			return _address2.c(text);
+			return _address2.SetText(text);
 		}
 		public int SetAddress3(string text)
 		{
-			return _address3.c(text);
+			return _address3.SetText(text);
 		}
 		public int SetCity(string text)
 		{
-			return _city.c(text);
+			return _city.SetText(text);
 		}
 		public int SetState(string text)
 		{
-			return _state.c(text);
+			return _state.SetText(text);
 		}
 		public int SetPostalCode(string text)
 		{
-			return _postalCode.c(text);
+			return _postalCode.SetText(text);
 		}
 		public int GetTextLength(string text)
 		{
-			return _country.c(text);
+			return _country.SetText(text);
 		}
 		public int SetPhone(string text)
 		{
-			return _phone.c(text);
+			return _phone.SetText(text);
 		}
 		public int SetPayAccount(string text)
 		{
-			return _payAccount.c(text);
+			return _payAccount.SetText(text);
 		}
 		public int SetPayeeId(string text)
 		{
-			return _payeeId.c(text);
+			return _payeeId.SetText(text);
 		}
 		public int SetIdScope(string text)
 		{
-			return _idScope.c(text);
+			return _idScope.SetText(text);
 		}
 		public int SetPayeeListId(string text)
 		{
-			return _payeeListId.c(text);
+			return _payeeListId.SetText(text);
 		}
 		public int SetDaysToPay(string text)
 		{
-			return _daysToPay.c(text);
+			return _daysToPay.SetText(text);
 		}
 		public int SetPendingPayee(string text)
 		{
-			if (_pendingPayee.S() == 0) return _pendingPayee.c(text);
+			if (_pendingPayee.GetLength() == 0) return _pendingPayee.SetText(text);
 			return ProcessPayee(text);
 		}
 
 		public string GetName()
 		{
-			return _name.T();
+			return _name.GetText();
 		}
 		public string GetAddress1()
 		{
-			return _address1.T();
+			return _address1.GetText();
 		}
 		public string GetAddress2()
 		{
-			return _address2.T();
+			return _address2.GetText();
 		}
 		public string GetAddress3()
 		{
-			return _address3.T();
+			return _address3.GetText();
 		}
 		public string GetCity()
 		{
-			return _city.T();
+			return _city.GetText();
 		}
 		public string GetState()
 		{
-			return _state.T();
+			return _state.GetText();
 		}
 		public string GetCountry()
 		{
-			return _country.T();
+			return _country.GetText();
 		}
 		public string GetPostalCode()
 		{
-			return _postalCode.T();
+			return _postalCode.GetText();
 		}
 		public string GetPhone()
 		{
-			return _phone.T();
+			return _phone.GetText();
 		}
 		public string GetPayAccount()
 		{
-			return _payAccount.T();
+			return _payAccount.GetText();
 		}
 		public string GetPayeeId()
 		{
-			return _payeeId.T();
+			return _payeeId.GetText();
 		}
 		public string GetPayeeListId()
 		{
-			return _payeeListId.T();
+			return _payeeListId.GetText();
 		}
 		public string GetPendingPayeeId()
 		{
-			return _pendingPayee.T();
+			return _pendingPayee.GetText();
 		}
 		public string GetIdScope()
 		{
-			return _idScope.T();
+			return _idScope.GetText();
 		}
 		public string GetDaysToPay()
 		{
-			return _daysToPay.T();
+			return _daysToPay.GetText();
 		}
 		public string GetStatus()
 		{
-			return _status.T();
+			return _status.GetText();
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace App.Banking {
 		public int GetTextLength(string text) { return g(text); }
 
 		/* The leading integer of a text; 0 when there is none. */
-		public int r(string text) { return new TextBuffer(text).O(); }
+		public int r(string text) { return new TextBuffer(text).ToInt(); }
 
 		/* The charset the event args decode byte fields with. The engine sets none, so they show as base64. */
 		public string GetCharset() { return null; }
@@ -62,7 +62,7 @@ namespace App.Banking {
 			value = equals < 0 ? null : setting.Substring(equals + 1);
 			int open = name.IndexOf('[');
 			if (open > 0 && name.EndsWith("]")) {
-				index = new TextBuffer(name.Substring(open + 1, name.Length - open - 2)).O();
+				index = new TextBuffer(name.Substring(open + 1, name.Length - open - 2)).ToInt();
 				name = name.Substring(0, open).Trim();
 			}
 		}

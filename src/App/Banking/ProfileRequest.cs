@@ -86,7 +86,7 @@ namespace App.Banking {
                 this.component = ((IProfileComponent)(owner));
             }
             this.clientRouting = 0;
-            this.requestDate.c("20000101120000.000[+0:GMT]");
+            this.requestDate.SetText("20000101120000.000[+0:GMT]");
             try {
                 this.Initialize();
             }
@@ -126,101 +126,101 @@ namespace App.Banking {
         /// First address line of financial institution.
         /// </summary>
         public string GetTimestamp() {
-            return this.address1.T();
+            return this.address1.GetText();
         }
         
         /// <summary>
         /// Second address line of financial institution.
         /// </summary>
         public string GetUserCred1() {
-            return this.address2.T();
+            return this.address2.GetText();
         }
         
         /// <summary>
         /// Third address line of financial institution.
         /// </summary>
         public string GetUserPass() {
-            return this.address3.T();
+            return this.address3.GetText();
         }
         
         /// <summary>
         /// City of financial institution.
         /// </summary>
         public string GetAppId() {
-            return this.city.T();
+            return this.city.GetText();
         }
         
         /// <summary>
         /// Country of financial institution.
         /// </summary>
         public string GetAuthToken() {
-            return this.country.T();
+            return this.country.GetText();
         }
         
         /// <summary>
         /// Postal code of financial institution.
         /// </summary>
         public string GetPostalCode() {
-            return this.postalCode.T();
+            return this.postalCode.GetText();
         }
         
         /// <summary>
         /// State/province of financial institution.
         /// </summary>
         public string GetUserId() {
-            return this.state.T();
+            return this.state.GetText();
         }
         
         /// <summary>
         /// Customer service phone number.
         /// </summary>
         public string GetCsPhone() {
-            return this.csPhone.T();
+            return this.csPhone.GetText();
         }
         
         /// <summary>
         /// Email address of financial institution.
         /// </summary>
         public string GetRequestUrl() {
-            return this.email.T();
+            return this.email.GetText();
         }
         
         /// <summary>
         /// URL of financial institution.
         /// </summary>
         public string GetUrl() {
-            return this.url.T();
+            return this.url.GetText();
         }
         
         /// <summary>
         /// Technical support phone number of financial institution.
         /// </summary>
         public string GetTsPhone() {
-            return this.tsPhone.T();
+            return this.tsPhone.GetText();
         }
         
         /// <summary>
         /// Financial institution name.
         /// </summary>
         public string GetFinancialInstitutionName() {
-            return this.fiName.T();
+            return this.fiName.GetText();
         }
         
         /// <summary>
         /// The last time that a change was made to the financial institution's profile.
         /// </summary>
         public string GetProfileUpdateText() {
-            return this.FormatDateText(this.profileUpdateText, this.profileUpdate.T());
+            return this.FormatDateText(this.profileUpdateText, this.profileUpdate.GetText());
         }
         
         /// <summary>
         /// The last time the profile information was retrieved for the current User ID.
         /// </summary>
         public string GetProfileDateDisplay() {
-            if ((this.profileUpdate.S() > 0)) {
-                return this.FormatDateText(this.profileDateText, this.profileUpdate.T());
+            if ((this.profileUpdate.GetLength() > 0)) {
+                return this.FormatDateText(this.profileDateText, this.profileUpdate.GetText());
             }
-            return this.FormatDateText(this.profileDateText, this.requestDate.T());
+            return this.FormatDateText(this.profileDateText, this.requestDate.GetText());
         }
         
         /// <summary>
@@ -246,12 +246,12 @@ namespace App.Banking {
         }
         
         private int LoadTemplate() {
-            bool skip = !OfxVersion.d("1");
+            bool skip = !OfxVersion.StartsWith("1");
             if (!skip) {
                 this.template.Load("<PROFTRNRQ>\r\n<TRNUID>~0~\r\n<PROFRQ>\r\n<CLIENTROUTING>~1~\r\n<DTPROFUP>~2~\r\n</PROFRQ>\r\n</PROFTRNRQ>\r\n");
             }
             else {
-                skip = !OfxVersion.d("2");
+                skip = !OfxVersion.StartsWith("2");
                 if (!skip) {
                     this.template.Load("<PROFTRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<PROFRQ>\r\n<CLIENTROUTING>~1~</CLIENTROUTING>\r\n<DTPROFUP>~2~</DTPROFUP>\r\n</PROFRQ>\r\n</PROFTRNRQ>\r\n");
                 }
@@ -261,7 +261,7 @@ namespace App.Banking {
         
         private int ResetProfile() {
             this.SetClientRouting(0);
-            this.requestDate.c("20000101120000.000[+0:GMT]");
+            this.requestDate.SetText("20000101120000.000[+0:GMT]");
             this.signonInfos.Clear();
             this.messageSets.Clear();
             this.ClearRequest();
@@ -270,22 +270,22 @@ namespace App.Banking {
         
         public override int ClearRequest() {
             base.ClearRequest();
-            this.address1.c("");
-            this.address2.c("");
-            this.address3.c("");
-            this.city.c("");
-            this.country.c("");
-            this.postalCode.c("");
-            this.state.c("");
-            this.csPhone.c("");
-            this.email.c("");
-            this.url.c("");
-            this.tsPhone.c("");
-            this.fiName.c("");
-            this.profileUpdate.c("");
-            this.tax1099Download.c("N");
-            this.extended1099B.c("N");
-            this.taxYearSupported.c("");
+            this.address1.SetText("");
+            this.address2.SetText("");
+            this.address3.SetText("");
+            this.city.SetText("");
+            this.country.SetText("");
+            this.postalCode.SetText("");
+            this.state.SetText("");
+            this.csPhone.SetText("");
+            this.email.SetText("");
+            this.url.SetText("");
+            this.tsPhone.SetText("");
+            this.fiName.SetText("");
+            this.profileUpdate.SetText("");
+            this.tax1099Download.SetText("N");
+            this.extended1099B.SetText("N");
+            this.taxYearSupported.SetText("");
             this.messageSets.Clear();
             this.signonInfos.Clear();
             return base.ClearRequest();
@@ -300,26 +300,26 @@ namespace App.Banking {
             this.LoadTemplate();
             string[] parts = new string[3];
             this.GenerateUuid(this.RandomNonce);
-            parts[0] = this.RandomNonce.T();
+            parts[0] = this.RandomNonce.GetText();
             parts[1] = ProfileRequest.ClientRoutingValues[this.GetClientRouting()];
-            bool skip = !(this.requestDate.S() == 0);
+            bool skip = !(this.requestDate.GetLength() == 0);
             if (!skip) {
-                this.requestDate.c("20000101120000.000[+0:GMT]");
+                this.requestDate.SetText("20000101120000.000[+0:GMT]");
             }
-            parts[2] = this.requestDate.T();
+            parts[2] = this.requestDate.GetText();
             skip = !wrap;
             if (!skip) {
-                output.u("");
+                output.Append("");
             }
             this.template.Expand(output, parts, 3, false);
             skip = !wrap;
             if (!skip) {
-                output.u("");
+                output.Append("");
             }
         }
         
         private void ValidateChallenges() {
-            if ((this.ChallengeAnswers.a() == 0)) {
+            if ((this.ChallengeAnswers.GetCount() == 0)) {
                 throw new EngineException(2000, "Missing required MFA fields: Challenge QuestionId/Answer pairs are missing in the request.");
             }
         }
@@ -348,9 +348,9 @@ namespace App.Banking {
             else {
                 this.CheckStatus("");
             }
-            skip = (this.ServerMessages.S() == 0);
+            skip = (this.ServerMessages.GetLength() == 0);
             if (!skip) {
-                throw new EngineException(508, this.ServerMessages.T());
+                throw new EngineException(508, this.ServerMessages.GetText());
             }
             this.CopyResponseValue(this.profileUpdate, Document, "PROFRS/DTPROFUP", true);
             this.CopyResponseValue(this.fiName, Document, "../FINAME", true);
@@ -368,17 +368,17 @@ namespace App.Banking {
             Document.TM("../MSGSETLIST/");
             path = new TextBuffer();
             while (true) {
-                path.c("[");
-                path.r((this.messageSets.a() + 1));
-                path.u("]");
-                skip = !Document.i(path.T());
+                path.SetText("[");
+                path.AppendInt((this.messageSets.GetCount() + 1));
+                path.Append("]");
+                skip = !Document.i(path.GetText());
                 if (skip) {
                     break;
                 }
                 MessageSetInfo added = new MessageSetInfo();
                 this.messageSets.Add(added);
-                MessageSetInfo messageSet = ((MessageSetInfo)(this.messageSets.J()));
-                Document.TM(path.T());
+                MessageSetInfo messageSet = ((MessageSetInfo)(this.messageSets.GetLast()));
+                Document.TM(path.GetText());
                 messageSet.ReadMessageSet(Document);
                 Document.TM("..");
             }
@@ -392,17 +392,17 @@ namespace App.Banking {
             }
             Document.TM("../SIGNONINFOLIST");
             while (true) {
-                path.c("SIGNONINFO[");
-                path.r((this.signonInfos.a() + 1));
-                path.u("]");
-                skip = !Document.i(path.T());
+                path.SetText("SIGNONINFO[");
+                path.AppendInt((this.signonInfos.GetCount() + 1));
+                path.Append("]");
+                skip = !Document.i(path.GetText());
                 if (skip) {
                     break;
                 }
                 PasswordRules added = new PasswordRules();
                 this.signonInfos.Add(added);
-                PasswordRules signonInfo = ((PasswordRules)(this.signonInfos.J()));
-                Document.TM(path.T());
+                PasswordRules signonInfo = ((PasswordRules)(this.signonInfos.GetLast()));
+                Document.TM(path.GetText());
                 signonInfo.Load(Document);
                 Document.TM("..");
             }

@@ -19,46 +19,46 @@ namespace App.Banking
 			CharacterTypes[num++] = "NUMERICONLY";
 			CharacterTypes[num++] = "ALPHAORNUMERIC";
 			CharacterTypes[num++] = "ALPHAANDNUMERIC";
-			phraseType.c();
-			phraseId.c();
-			phraseLabel.c();
-			phraseValue.c();
+			phraseType.Clear();
+			phraseId.Clear();
+			phraseLabel.Clear();
+			phraseValue.Clear();
 		}
 
 		public void ReadMfaPhrase(OfxReader reader)
 		{
-			phraseType.c(reader.m());
+			phraseType.SetText(reader.m());
 			OfxFieldHelpers.ReadRequiredField(reader, "MFAPHRASEID", phraseId);
 			OfxFieldHelpers.ReadField(reader, "MFAPHRASELABEL", phraseLabel, false);
 		}
 
 		public int ClearPhrase()
 		{
-			phraseType.c();
-			phraseId.c();
-			phraseLabel.c();
-			phraseValue.c();
+			phraseType.Clear();
+			phraseId.Clear();
+			phraseLabel.Clear();
+			phraseValue.Clear();
 			return 0;
 		}
 
 		public string GetPhraseType()
 		{
-			return phraseType.T();
+			return phraseType.GetText();
 		}
 
 		public string GetPhraseId()
 		{
-			return phraseId.T();
+			return phraseId.GetText();
 		}
 
 		public string GetPhraseLabel()
 		{
-			return phraseLabel.T();
+			return phraseLabel.GetText();
 		}
 
 		public string GetPhraseValue()
 		{
-			return phraseValue.T();
+			return phraseValue.GetText();
 		}
 
 		public MfaPhrase(string value)
@@ -74,12 +74,12 @@ namespace App.Banking
 
 		public int SetPhraseId(string value)
 		{
-			return phraseId.c(value);
+			return phraseId.SetText(value);
 		}
 
 		public int SetPhraseValue(string value)
 		{
-			return phraseValue.c(value);
+			return phraseValue.SetText(value);
 		}
 	}
 }

@@ -20,9 +20,9 @@ namespace App.Banking
 		public void Write(OfxReader reader)
 		{
 			TextBuffer tagName = new TextBuffer();
-			_accountId.c(reader.m());
-			tagName.c(reader.ll());
-			if (tagName.W("OTHERINFO"))
+			_accountId.SetText(reader.m());
+			tagName.SetText(reader.ll());
+			if (tagName.EqualsExact("OTHERINFO"))
 			{
 				_typeIndex = 255;
 			}
@@ -30,7 +30,7 @@ namespace App.Banking
 			{
 				for (int index = 0; index < 5; index++)
 				{
-					if (tagName.W(_infoTags[index]))
+					if (tagName.EqualsExact(_infoTags[index]))
 					{
 						_typeIndex = index;
 						break;
@@ -42,7 +42,7 @@ namespace App.Banking
 			if (reader.i("MFINFO/MFASSETCLASS/PORTION/ASSETCLASS"))
 			{
 				reader.TM("MFINFO/MFASSETCLASS/PORTION/ASSETCLASS");
-				_assetClass.c(reader.lA());
+				_assetClass.SetText(reader.lA());
 				reader.TM("../../../..");
 			}
 			else
@@ -58,10 +58,10 @@ namespace App.Banking
 
 			reader.TM("SECID/UNIQUEIDTYPE");
 
-			_uniqueId.c(reader.lA());
-			_uniqueId.u(":");
+			_uniqueId.SetText(reader.lA());
+			_uniqueId.Append(":");
 			reader.TM("../UNIQUEID");
-			_uniqueId.u(reader.lA());
+			_uniqueId.Append(reader.lA());
 
 			reader.TM("../..");
 			reader.TM("..");
@@ -73,39 +73,39 @@ namespace App.Banking
 		}
 		public string GetAccountId()
 		{
-			return _accountId.T();
+			return _accountId.GetText();
 		}
 		public string GetAssetClass()
 		{
-			return _assetClass.T();
+			return _assetClass.GetText();
 		}
 		public string GetFiId()
 		{
-			return _fiId.T();
+			return _fiId.GetText();
 		}
 		public string GetMemo()
 		{
-			return _memo.T();
+			return _memo.GetText();
 		}
 		public string GetSecName()
 		{
-			return _secName.T();
+			return _secName.GetText();
 		}
 		public string GetUniqueId()
 		{
-			return _uniqueId.T();
+			return _uniqueId.GetText();
 		}
 		public string GetTicker()
 		{
-			return _ticker.T();
+			return _ticker.GetText();
 		}
 		public string GetUnitPrice()
 		{
-			return _unitPrice.T();
+			return _unitPrice.GetText();
 		}
 		public string GetYield()
 		{
-			return _yield.T();
+			return _yield.GetText();
 		}
 		public string GetTypeLabel()
 		{

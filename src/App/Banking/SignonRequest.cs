@@ -17,14 +17,14 @@ namespace App.Banking
 
 		public string GetValue()
 		{
-			return _value.T();
+			return _value.GetText();
 		}
 
 		public void Submit(string text)
 		{
 			yR();
-			_value.c(text);
-			this.g(_value.T());
+			_value.SetText(text);
+			this.g(_value.GetText());
 		}
 
 		public override void yR()
@@ -34,7 +34,7 @@ namespace App.Banking
 			l(true);
 			b(true);
 			this.Y(true);
-			_value.c();
+			_value.Clear();
 		}
 	}
 }

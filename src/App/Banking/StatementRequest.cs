@@ -18,7 +18,7 @@ namespace App.Banking {
 
 		/* Set the account number. */
 		public void SetAccountNumber(string number) {
-			accountNumber.c(number);
+			accountNumber.SetText(number);
 		}
 
 		/* Set the account type. */
@@ -31,7 +31,7 @@ namespace App.Banking {
 
 		/* Set the bank ID. */
 		public void SetRequestUrl(string id) {
-			bankId.c(id);
+			bankId.SetText(id);
 		}
 
 		/* Set the end date. */
@@ -71,47 +71,47 @@ namespace App.Banking {
 
 		/* Get the account number. */
 		public string GetAccountNumber() {
-			return accountNumber.T();
+			return accountNumber.GetText();
 		}
 
 		/* Get the bank ID. */
 		public string GetSessionCookie() {
-			return bankId.T();
+			return bankId.GetText();
 		}
 
 		/* Get the end date. */
 		public string GetEndDateFormatted() {
-			return FormatDateText(endDateText, endDate.T());
+			return FormatDateText(endDateText, endDate.GetText());
 		}
 
 		/* Get the start date. */
 		public string GetUserCred1() {
-			return FormatDateText(startDateText, startDate.T());
+			return FormatDateText(startDateText, startDate.GetText());
 		}
 
 		/* Get the currency type of the balance. */
 		public string GetOfxVersion() {
-			return currency.T();
+			return currency.GetText();
 		}
 
 		/* Get the ledger balance. */
 		public string GetAccessKey() {
-			return FormatAmount(ledgerBalance.T());
+			return FormatAmount(ledgerBalance.GetText());
 		}
 
 		/* Get the available balance. */
 		public string GetAvailableBalance() {
-			return FormatAmount(availableBalance.T());
+			return FormatAmount(availableBalance.GetText());
 		}
 
 		/* Get the as of date of the ledger balance. */
 		public string GetClientUid() {
-			return FormatDateText(ledgerDateText, ledgerBalanceDate.T());
+			return FormatDateText(ledgerDateText, ledgerBalanceDate.GetText());
 		}
 
 		/* Get the as of date of the available balance. */
 		public string GetAppVersion() {
-			return FormatDateText(availableDateText, availableBalanceDate.T());
+			return FormatDateText(availableDateText, availableBalanceDate.GetText());
 		}
 
 		/* Get the statement index. */
@@ -141,13 +141,13 @@ namespace App.Banking {
 
 		/* Create the statement request message. */
 		private int PrepareTemplate() {
-			if(OfxVersion.d("1")) {
+			if(OfxVersion.StartsWith("1")) {
 				if(GetStatementType() == 0) {
 					template.Load("");
 				} else if(GetStatementType() == 1) {
 					template.Load("<STMTENDTRNRQ>\r\n" + "<TRNUID>~0~\r\n" + "<STMTENDRQ>\r\n" + "<BANKACCTFROM>\r\n" + "<BANKID>~1~\r\n" + "<ACCTID>~2~\r\n" + "<ACCTTYPE>~3~\r\n" + "</BANKACCTFROM>\r\n" + "~4~~5~" + "</STMTENDRQ>\r\n" + "</STMTENDTRNRQ>\r\n");
 				}
-			} else if(OfxVersion.d("2")) {
+			} else if(OfxVersion.StartsWith("2")) {
 				if(GetStatementType() == 0) {
 					template.Load("<STMTTRNRQ>\r\n" + "<TRNUID>~0~</TRNUID>\r\n" + "<STMTRQ>\r\n" + "<BANKACCTFROM>\r\n" + "<BANKID>~1~</BANKID>\r\n" + "<ACCTID>~2~</ACCTID>\r\n" + "<ACCTTYPE>~3~</ACCTTYPE>\r\n" + "</BANKACCTFROM>\r\n" + "<INCTRAN>\r\n" + "~4~~5~" + "<INCLUDE>Y</INCLUDE>\r\n" + "</INCTRAN>\r\n" + "~6~" + "</STMTRQ>\r\n" + "</STMTTRNRQ>\r\n");
 				} else if(GetStatementType() == 1) {
@@ -174,11 +174,11 @@ namespace App.Banking {
 
 		/* Clear this instance for reuse. */
 		public override int ClearRequest() {
-			availableBalance.c("0");
-			availableBalanceDate.c("");
-			ledgerBalance.c("0");
-			ledgerBalanceDate.c("");
-			currency.c("");
+			availableBalance.SetText("0");
+			availableBalanceDate.SetText("");
+			ledgerBalance.SetText("0");
+			ledgerBalanceDate.SetText("");
+			currency.SetText("");
 			transactions.Clear();
 			closings.Clear();
 
@@ -208,60 +208,60 @@ namespace App.Banking {
 			string[] values = new string[7];
 
 			GenerateUuid(RandomNonce);
-			values[0] = RandomNonce.T();
+			values[0] = RandomNonce.GetText();
 			values[1] = GetSessionCookie();
 			values[2] = GetAccountNumber();
 			values[3] = AccountTypes[accountType];
 
 			TextBuffer start = new TextBuffer();
 
-			if(startDate.S() > 0) {
-				start.c("<DTSTART>");
-				start.u(startDate.T());
+			if(startDate.GetLength() > 0) {
+				start.SetText("<DTSTART>");
+				start.Append(startDate.GetText());
 
-				if(OfxVersion.d("2")) {
-					start.u("</DTSTART>");
+				if(OfxVersion.StartsWith("2")) {
+					start.Append("</DTSTART>");
 				}
 
-				start.u("\r\n");
+				start.Append("\r\n");
 			}
 
-			values[4] = start.T();
+			values[4] = start.GetText();
 
 			TextBuffer end = new TextBuffer();
 
-			if(endDate.S() > 0) {
-				end.c("<DTEND>");
-				end.u(endDate.T());
+			if(endDate.GetLength() > 0) {
+				end.SetText("<DTEND>");
+				end.Append(endDate.GetText());
 
-				if(OfxVersion.d("2")) {
-					end.u("</DTEND>");
+				if(OfxVersion.StartsWith("2")) {
+					end.Append("</DTEND>");
 				}
 
-				end.u("\r\n");
+				end.Append("\r\n");
 			}
 
-			values[5] = end.T();
+			values[5] = end.GetText();
 
 			TextBuffer images = new TextBuffer();
 			if(this.IsIncludeImages()) {
 				if(GetStatementType() == 0) {
-					images.c("<INCTRANIMG>Y</INCTRANIMG>\r\n");
+					images.SetText("<INCTRANIMG>Y</INCTRANIMG>\r\n");
 				} else if(GetStatementType() == 1) {
-					images.c("");
+					images.SetText("");
 				}
 			}
 
-			values[6] = images.T();
+			values[6] = images.GetText();
 
 			if(wrap) {
-				request.u("");
+				request.Append("");
 			}
 
 			template.Expand(request, values, 7, !wrap);
 
 			if(wrap) {
-				request.u("");
+				request.Append("");
 			}
 		}
 
@@ -304,13 +304,13 @@ namespace App.Banking {
 					CountStatements();
 
 					if(GetStatementIndex() > 0) {
-						path.c("[");
-						path.r(GetStatementIndex() + 1);
-						path.u("]");
-						if(!Document.i(path.T())) {
+						path.SetText("[");
+						path.AppendInt(GetStatementIndex() + 1);
+						path.Append("]");
+						if(!Document.i(path.GetText())) {
 							throw new EngineException(432, "Invalid StatementIndex.");
 						}
-						Document.TM(path.T());
+						Document.TM(path.GetText());
 					}
 				} else if(Document.i("")) {
 					SetStatementType(1);
@@ -322,10 +322,10 @@ namespace App.Banking {
 
 						if(GetStatementIndex() > 0) {
 							Document.TM("..");
-							path.c("[");
-							path.r(GetStatementIndex() + 1);
-							path.u("]");
-							Document.TM(path.T());
+							path.SetText("[");
+							path.AppendInt(GetStatementIndex() + 1);
+							path.Append("]");
+							Document.TM(path.GetText());
 						}
 					} else {
 						CheckStatus("");
@@ -342,7 +342,7 @@ namespace App.Banking {
 					}
 
 					for(int index = 0; index < 4; index++) {
-						if(type.p(AccountTypes[index])) {
+						if(type.EqualsIgnoreCase(AccountTypes[index])) {
 							accountType = index;
 							break;
 						}
@@ -357,38 +357,38 @@ namespace App.Banking {
 						CopyResponseValue(availableBalance, Document, "../../AVAILBAL/BALAMT", true);
 						CopyResponseValue(availableBalanceDate, Document, "../DTASOF", true);
 					} else {
-						availableBalance.c("");
-						availableBalanceDate.c("");
+						availableBalance.SetText("");
+						availableBalanceDate.SetText("");
 					}
 
 					if(Document.i("../../BANKTRANLIST")) {
 						Document.TM("../../BANKTRANLIST");
 						CopyResponseValue(startDate, Document, "DTSTART", false);
 
-						if(startDate.S() > 0) {
+						if(startDate.GetLength() > 0) {
 							CopyResponseValue(endDate, Document, "../DTEND", false);
 						} else {
 							CopyResponseValue(endDate, Document, "DTEND", false);
 						}
 
-						if(startDate.S() > 0 || endDate.S() > 0) {
+						if(startDate.GetLength() > 0 || endDate.GetLength() > 0) {
 							Document.TM("..");
 						}
 
 						while(true) {
-							path.c("STMTTRN[");
-							path.r(transactions.a() + 1);
-							path.u("]");
-							if(!Document.i(path.T())) {
+							path.SetText("STMTTRN[");
+							path.AppendInt(transactions.GetCount() + 1);
+							path.Append("]");
+							if(!Document.i(path.GetText())) {
 								break;
 							}
 
 							StatementTransaction transaction = new StatementTransaction();
 							transactions.Add(transaction);
 
-							StatementTransaction current = (StatementTransaction)transactions.J();
+							StatementTransaction current = (StatementTransaction)transactions.GetLast();
 
-							Document.TM(path.T());
+							Document.TM(path.GetText());
 							current.Load(Document, this);
 							Document.TM("..");
 						}
@@ -413,19 +413,19 @@ namespace App.Banking {
 					Document.TM("..");
 
 					while(true) {
-						path.c("CLOSING[");
-						path.r(closings.a() + 1);
-						path.u("]");
-						if(!Document.i(path.T())) {
+						path.SetText("CLOSING[");
+						path.AppendInt(closings.GetCount() + 1);
+						path.Append("]");
+						if(!Document.i(path.GetText())) {
 							break;
 						}
 
 						AccountInfo2 closing = new AccountInfo2();
 						closings.Add(closing);
 
-						AccountInfo2 current = (AccountInfo2)closings.J();
+						AccountInfo2 current = (AccountInfo2)closings.GetLast();
 
-						Document.TM(path.T());
+						Document.TM(path.GetText());
 						current.ReadAccount(Document, this);
 						Document.TM("..");
 					}
@@ -442,15 +442,15 @@ namespace App.Banking {
 
 			TextBuffer path = new TextBuffer();
 
-			path.c("");
-			path.r(count + 1);
-			path.u("]");
+			path.SetText("");
+			path.AppendInt(count + 1);
+			path.Append("]");
 
-			while(Document.i(path.T())) {
+			while(Document.i(path.GetText())) {
 				count++;
-				path.c("");
-				path.r(count + 1);
-				path.u("]");
+				path.SetText("");
+				path.AppendInt(count + 1);
+				path.Append("]");
 			}
 
 			statementCount = count;
@@ -481,11 +481,11 @@ namespace App.Banking {
 				}
 			} else if(property.w("CorrectFITID")) {
 				if(property.i()) {
-					return ((StatementTransaction)transactions.a(property.E())).GetCorrectFitId();
+					return ((StatementTransaction)transactions.GetItem(property.E())).GetCorrectFitId();
 				}
 			} else if(property.w("CorrectAction")) {
 				if(property.i()) {
-					return ((StatementTransaction)transactions.a(property.E())).GetCorrectAction();
+					return ((StatementTransaction)transactions.GetItem(property.E())).GetCorrectAction();
 				}
 			} else if(property.w("StatementIndex")) {
 				if(property.i()) {

@@ -24,11 +24,11 @@ namespace App.Banking
 			_messageTypes[index++] = "BILLPAY";
 			_messageTypes[index++] = "PROF";
 
-			_accountInfo.c();
-			_transactionId.c();
-			_statementId.c();
-			_bankId.c();
-			_tag.c();
+			_accountInfo.Clear();
+			_transactionId.Clear();
+			_statementId.Clear();
+			_bankId.Clear();
+			_tag.Clear();
 			_tagWriter.n();
 
 			_tagWriter.l(true);
@@ -39,22 +39,22 @@ namespace App.Banking
 
 		public string GetAccountInfo()
 		{
-			return _accountInfo.T();
+			return _accountInfo.GetText();
 		}
 
 		public string GetTransactionId()
 		{
-			return _transactionId.T();
+			return _transactionId.GetText();
 		}
 
 		public string GetStatementId()
 		{
-			return _statementId.T();
+			return _statementId.GetText();
 		}
 
 		public string GetBankId()
 		{
-			return _bankId.T();
+			return _bankId.GetText();
 		}
 
 		public int ProcessResponse(string response)
@@ -66,17 +66,17 @@ namespace App.Banking
 			_tagWriter.Y(true);
 
 			TextBuffer buffer = new TextBuffer();
-			_accountInfo.c(response);
+			_accountInfo.SetText(response);
 			((OfxReader)_tagWriter).g(response);
 			_tagWriter.TM("/");
-			buffer.c(_tagWriter.ll());
+			buffer.SetText(_tagWriter.ll());
 			for (int index = 0; index < 9; index++)
 			{
-				if (buffer.d(_messageTypes[index]))
+				if (buffer.StartsWith(_messageTypes[index]))
 				{
 					_tagWriter.TM("TRNUID");
-					_statementId.c(_tagWriter.lA());
-					_transactionId.c(_messageTypes[index]);
+					_statementId.SetText(_tagWriter.lA());
+					_transactionId.SetText(_messageTypes[index]);
 				}
 			}
 
@@ -85,17 +85,17 @@ namespace App.Banking
 
 		public void SetStatementId(string text)
 		{
-			_statementId.c(text);
+			_statementId.SetText(text);
 		}
 
 		public void SetBankId(string text)
 		{
-			_bankId.c(text);
+			_bankId.SetText(text);
 		}
 
 		public void SetTag(string text)
 		{
-			_tag.c(text);
+			_tag.SetText(text);
 		}
 
 		static private string[] _messageTypes = new string [9];

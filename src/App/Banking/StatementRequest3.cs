@@ -63,7 +63,7 @@ namespace App.Banking {
         /// The account to request statements for.
         /// </summary>
         public void SetClientReference(string value) {
-            this.accountId.c(value);
+            this.accountId.SetText(value);
         }
         
         /// <summary>
@@ -102,7 +102,7 @@ namespace App.Banking {
         /// The AccountId of the account.
         /// </summary>
         public string GetFiOrganization() {
-            return this.accountId.T();
+            return this.accountId.GetText();
         }
         
         /// <summary>
@@ -123,21 +123,21 @@ namespace App.Banking {
         /// ISO 4217 code for the three-letter currency symbol.
         /// </summary>
         public string GetRequestUrl() {
-            return this.currency.T();
+            return this.currency.GetText();
         }
         
         /// <summary>
         /// Amount available for withdrawal (includes available credit with loans).
         /// </summary>
         public string GetAvailableBalance() {
-            return this.FormatAmount(this.availableBalance.T());
+            return this.FormatAmount(this.availableBalance.GetText());
         }
         
         /// <summary>
         /// Balance representing money actually on deposit at the financial institution.
         /// </summary>
         public string GetSessionCookie() {
-            return this.FormatAmount(this.ledgerBalance.T());
+            return this.FormatAmount(this.ledgerBalance.GetText());
         }
         
         /// <summary>
@@ -173,7 +173,7 @@ namespace App.Banking {
         }
         
         private int LoadTemplate() {
-            bool skip = !OfxVersion.d("1");
+            bool skip = !OfxVersion.StartsWith("1");
             if (!skip) {
                 skip = !(this.GetStatementType() == 0);
                 if (!skip) {
@@ -187,7 +187,7 @@ namespace App.Banking {
                 }
             }
             else {
-                skip = !OfxVersion.d("2");
+                skip = !OfxVersion.StartsWith("2");
                 if (!skip) {
                     skip = !(this.GetStatementType() == 0);
                     if (!skip) {
@@ -215,11 +215,11 @@ namespace App.Banking {
         }
         
         public override int ClearRequest() {
-            this.availableBalance.c("0");
-            this.availableBalanceDate.c("");
-            this.ledgerBalance.c("0");
-            this.ledgerBalanceDate.c("");
-            this.currency.c("");
+            this.availableBalance.SetText("0");
+            this.availableBalanceDate.SetText("");
+            this.ledgerBalance.SetText("0");
+            this.ledgerBalanceDate.SetText("");
+            this.currency.SetText("");
             this.transactions.Clear();
             this.closings.Clear();
             return base.ClearRequest();
@@ -245,46 +245,46 @@ namespace App.Banking {
             this.LoadTemplate();
             string[] parts = new string[5];
             this.GenerateUuid(this.RandomNonce);
-            parts[0] = this.RandomNonce.T();
+            parts[0] = this.RandomNonce.GetText();
             parts[1] = this.GetFiOrganization();
             TextBuffer startElement = new TextBuffer();
-            bool skip = (this.startDate.S() <= 0);
+            bool skip = (this.startDate.GetLength() <= 0);
             if (!skip) {
-                startElement.c("<DTSTART>");
-                startElement.u(this.startDate.T());
-                skip = !OfxVersion.d("2");
+                startElement.SetText("<DTSTART>");
+                startElement.Append(this.startDate.GetText());
+                skip = !OfxVersion.StartsWith("2");
                 if (!skip) {
-                    startElement.u("</DTSTART>");
+                    startElement.Append("</DTSTART>");
                 }
-                startElement.u("\r\n");
+                startElement.Append("\r\n");
             }
-            parts[2] = startElement.T();
+            parts[2] = startElement.GetText();
             TextBuffer endElement = new TextBuffer();
-            skip = (this.endDate.S() <= 0);
+            skip = (this.endDate.GetLength() <= 0);
             if (!skip) {
-                endElement.c("<DTEND>");
-                endElement.u(this.endDate.T());
-                skip = !OfxVersion.d("2");
+                endElement.SetText("<DTEND>");
+                endElement.Append(this.endDate.GetText());
+                skip = !OfxVersion.StartsWith("2");
                 if (!skip) {
-                    endElement.u("</DTEND>");
+                    endElement.Append("</DTEND>");
                 }
-                endElement.u("\r\n");
+                endElement.Append("\r\n");
             }
-            parts[3] = endElement.T();
+            parts[3] = endElement.GetText();
             TextBuffer imagesElement = new TextBuffer();
             skip = !(this.IsIncludeImages() && (this.GetStatementType() == 1));
             if (!skip) {
-                imagesElement.c("<INCIMAGES>Y");
+                imagesElement.SetText("<INCIMAGES>Y");
             }
-            parts[4] = imagesElement.T();
+            parts[4] = imagesElement.GetText();
             skip = !wrap;
             if (!skip) {
-                output.u("");
+                output.Append("");
             }
             this.template.Expand(output, parts, 5, false);
             skip = !wrap;
             if (!skip) {
-                output.u("");
+                output.Append("");
             }
         }
         
@@ -317,14 +317,14 @@ namespace App.Banking {
                 this.CountStatements();
                 skip = !(this.GetClientUid() > 0);
                 if (!skip) {
-                    path.c("[");
-                    path.r((this.GetClientUid() + 1));
-                    path.u("]");
+                    path.SetText("[");
+                    path.AppendInt((this.GetClientUid() + 1));
+                    path.Append("]");
                     try {
-                        Document.TM(path.T());
+                        Document.TM(path.GetText());
                     }
                     catch (EngineException ex) {
-                        result = ex.x();
+                        result = ex.GetCode();
                         skip = !(result == 207);
                         if (!skip) {
                             throw new EngineException(432, "Invalid StatementIndex.");
@@ -347,10 +347,10 @@ namespace App.Banking {
                     skip = !(this.GetClientUid() > 0);
                     if (!skip) {
                         Document.TM("..");
-                        path.c("[");
-                        path.r((this.GetClientUid() + 1));
-                        path.u("]");
-                        Document.TM(path.T());
+                        path.SetText("[");
+                        path.AppendInt((this.GetClientUid() + 1));
+                        path.Append("]");
+                        Document.TM(path.GetText());
                     }
                 }
                 else {
@@ -366,36 +366,36 @@ namespace App.Banking {
                     this.CopyResponseValue(this.availableBalanceDate, Document, "../DTASOF", true);
                 }
                 else {
-                    this.availableBalance.c("");
-                    this.availableBalanceDate.c("");
+                    this.availableBalance.SetText("");
+                    this.availableBalanceDate.SetText("");
                 }
                 skip = !Document.i("../../BANKTRANLIST");
                 if (!skip) {
                     Document.TM("../../BANKTRANLIST");
                     this.CopyResponseValue(this.startDate, Document, "DTSTART", false);
-                    skip = (this.startDate.S() <= 0);
+                    skip = (this.startDate.GetLength() <= 0);
                     if (!skip) {
                         this.CopyResponseValue(this.endDate, Document, "../DTEND", false);
                     }
                     else {
                         this.CopyResponseValue(this.endDate, Document, "DTEND", false);
                     }
-                    skip = ((this.startDate.S() <= 0) && !(this.endDate.S() > 0));
+                    skip = ((this.startDate.GetLength() <= 0) && !(this.endDate.GetLength() > 0));
                     if (!skip) {
                         Document.TM("..");
                     }
                     while (true) {
-                        path.c("");
-                        path.r((this.transactions.a() + 1));
-                        path.u("]");
-                        skip = !Document.i(path.T());
+                        path.SetText("");
+                        path.AppendInt((this.transactions.GetCount() + 1));
+                        path.Append("]");
+                        skip = !Document.i(path.GetText());
                         if (skip) {
                             break;
                         }
                         StatementTransaction added = new StatementTransaction();
                         this.transactions.Add(added);
-                        StatementTransaction transaction = ((StatementTransaction)(this.transactions.J()));
-                        Document.TM(path.T());
+                        StatementTransaction transaction = ((StatementTransaction)(this.transactions.GetLast()));
+                        Document.TM(path.GetText());
                         transaction.Load(Document, this);
                         Document.TM("..");
                     }
@@ -425,17 +425,17 @@ namespace App.Banking {
                     this.CopyResponseValue(this.currency, Document, "CCSTMTENDRS/CURDEF", true);
                     Document.TM("..");
                     while (true) {
-                        path.c("CCCLOSING[");
-                        path.r((this.closings.a() + 1));
-                        path.u("]");
-                        skip = !Document.i(path.T());
+                        path.SetText("CCCLOSING[");
+                        path.AppendInt((this.closings.GetCount() + 1));
+                        path.Append("]");
+                        skip = !Document.i(path.GetText());
                         if (skip) {
                             break;
                         }
                         AccountInfo2 added = new AccountInfo2();
                         this.closings.Add(added);
-                        AccountInfo2 closing = ((AccountInfo2)(this.closings.J()));
-                        Document.TM(path.T());
+                        AccountInfo2 closing = ((AccountInfo2)(this.closings.GetLast()));
+                        Document.TM(path.GetText());
                         closing.ReadAccount(Document, this);
                         Document.TM("..");
                     }
@@ -447,14 +447,14 @@ namespace App.Banking {
         private void CountStatements() {
             int count = 0;
             TextBuffer path = new TextBuffer();
-            path.c("");
-            path.r((count + 1));
-            path.u("]");
-            while (Document.i(path.T())) {
+            path.SetText("");
+            path.AppendInt((count + 1));
+            path.Append("]");
+            while (Document.i(path.GetText())) {
                 count = (count + 1);
-                path.c("");
-                path.r((count + 1));
-                path.u("]");
+                path.SetText("");
+                path.AppendInt((count + 1));
+                path.Append("]");
             }
             this.statementCount = count;
         }
@@ -484,7 +484,7 @@ namespace App.Banking {
                     if (!skip) {
                         skip = !(property.i() == true);
                         if (!skip) {
-                            return ((StatementTransaction)(this.transactions.a(property.E()))).GetCorrectFitId();
+                            return ((StatementTransaction)(this.transactions.GetItem(property.E()))).GetCorrectFitId();
                         }
                     }
                     else {
@@ -492,7 +492,7 @@ namespace App.Banking {
                         if (!skip) {
                             skip = !(property.i() == true);
                             if (!skip) {
-                                return ((StatementTransaction)(this.transactions.a(property.E()))).GetCorrectAction();
+                                return ((StatementTransaction)(this.transactions.GetItem(property.E()))).GetCorrectAction();
                             }
                         }
                         else {

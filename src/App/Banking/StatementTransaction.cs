@@ -69,7 +69,7 @@ internal sealed class StatementTransaction : OfxFieldHelpers {
 	private static string[] TypeDescriptions = new string[19];
 	public void Load(OfxReader reader, OfxConnection owner) {
 		connection = owner;
-		recordTag.c(reader.m());
+		recordTag.SetText(reader.m());
 		OfxFieldHelpers.ReadRequiredField(reader, "TRNAMT", amount);
 		OfxFieldHelpers.ReadField(reader, "CHECKNUM", checkNumber, false);
 		OfxFieldHelpers.ReadField(reader, "DTUSER", dateUser, false);
@@ -88,14 +88,14 @@ internal sealed class StatementTransaction : OfxFieldHelpers {
 			reader.TM("..");
 		}
 		else {
-			imageRef.c("");
-			imageRefType.c("");
+			imageRef.SetText("");
+			imageRefType.SetText("");
 		}
 		OfxFieldHelpers.ReadField(reader, "NAME", payeeName, false);
-		absent = !(payeeName.S() == 0);
+		absent = !(payeeName.GetLength() == 0);
 		if (!absent) {
 			OfxFieldHelpers.ReadField(reader, "PAYEE/NAME", payeeName, false);
-			absent = payeeName.S() <= 0;
+			absent = payeeName.GetLength() <= 0;
 			if (!absent) {
 				reader.TM("..");
 			}
@@ -111,13 +111,13 @@ internal sealed class StatementTransaction : OfxFieldHelpers {
 				OfxFieldHelpers.ReadField(reader, "LOANTRNTYPE", transactionType, true);
 			}
 		}
-		absent = !transactionType.W("OTHER");
+		absent = !transactionType.EqualsExact("OTHER");
 		if (!absent) {
 			this.typeIndex = 255;
 		}
 		else {
 			for (index = 0; index < 19; index++) {
-				absent = !transactionType.W(TypeCodes[index]);
+				absent = !transactionType.EqualsExact(TypeCodes[index]);
 				if (!absent) {
 					this.typeIndex = index;
 					break;
@@ -136,55 +136,55 @@ internal sealed class StatementTransaction : OfxFieldHelpers {
 		return this.typeIndex;
 	}
 	public string GetRecordTag() {
-		return recordTag.T();
+		return recordTag.GetText();
 	}
 	public string GetCheckNumber() {
-		return checkNumber.T();
+		return checkNumber.GetText();
 	}
 	public string GetFitId() {
-		return this.fitId.T();
+		return this.fitId.GetText();
 	}
 	public string GetCorrectFitId() {
-		return correctFitId.T();
+		return correctFitId.GetText();
 	}
 	public string GetCorrectAction() {
-		return correctAction.T();
+		return correctAction.GetText();
 	}
 	public string GetImageRef() {
-		return imageRef.T();
+		return imageRef.GetText();
 	}
 	public string GetImageRefType() {
-		return imageRefType.T();
+		return imageRefType.GetText();
 	}
 	public string GetMemo() {
-		return memo.T();
+		return memo.GetText();
 	}
 	public string GetPayeeName() {
-		return payeeName.T();
+		return payeeName.GetText();
 	}
 	public string GetAmount() {
 		if (connection == null) return "";
-		else return connection.FormatAmount(amount.T());
+		else return connection.FormatAmount(amount.GetText());
 	}
 	public string GetLoanPrincipal() {
 		if (connection == null) return "";
-		else return connection.FormatAmount(loanPrincipal.T());
+		else return connection.FormatAmount(loanPrincipal.GetText());
 	}
 	public string GetInterest() {
 		if (connection == null) return "";
-		else return connection.FormatAmount(interest.T());
+		else return connection.FormatAmount(interest.GetText());
 	}
 	public string GetEscrow() {
 		if (connection == null) return "";
-		else return connection.FormatAmount(escrow.T());
+		else return connection.FormatAmount(escrow.GetText());
 	}
 	public string GetDateUser() {
 		if (connection == null) return "";
-		else return connection.FormatDateText(dateUserText, dateUser.T());
+		else return connection.FormatDateText(dateUserText, dateUser.GetText());
 	}
 	public string GetDatePosted() {
 		if (connection == null) return "";
-		else return connection.FormatDateText(datePostedText, datePosted.T());
+		else return connection.FormatDateText(datePostedText, datePosted.GetText());
 	}
 	public string GetTypeDescription() {
 		if (this.typeIndex == 255) {

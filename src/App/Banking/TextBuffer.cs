@@ -8,53 +8,46 @@ namespace App.Banking {
 		private StringBuilder text = new StringBuilder();
 
 		public TextBuffer() { }
-		public TextBuffer(string value) { c(value); }
+		public TextBuffer(string value) { SetText(value); }
 
 		/* The text. */
-		public string T() { return text.ToString(); }
-		public string GetText() { return T(); }
-		public override string ToString() { return T(); }
+		public string GetText() { return text.ToString(); }
+		public override string ToString() { return GetText(); }
 
 		/* Clear, or replace the text. */
-		public int c() { return c((string)null); }
-		public int c(string value) {
+		public int Clear() { return SetText(null); }
+		public int SetText(string value) {
 			text.Length = 0;
 			if (value != null) text.Append(value);
 			return text.Length;
 		}
-		public int Set(string value) { return c(value); }
-		public int SetText(string value) { return c(value); }
 
 		/* Replace the text with bytes, one char a byte. */
-		public int a(byte[] data) { return c(data == null ? null : Latin1.GetString(data)); }
+		public int SetBytes(byte[] data) { return SetText(data == null ? null : Latin1.GetString(data)); }
 
 		/* The length. */
-		public int S() { return text.Length; }
-		public int GetLength() { return S(); }
+		public int GetLength() { return text.Length; }
 
 		/* Append text, a number or a char. */
-		public int u(string value) {
+		public int Append(string value) {
 			if (value != null) text.Append(value);
 			return text.Length;
 		}
-		public int Append(string value) { return u(value); }
-		public int r(long value) { return u(value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-		public int AppendInt(long value) { return r(value); }
-		public int AppendNumber(long value) { return r(value); }
-		public int n(char value) { text.Append(value); return text.Length; }
+		public int AppendInt(long value) { return Append(value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
+		public int AppendChar(char value) { text.Append(value); return text.Length; }
 
 		/* Append a line to a list of lines. */
-		public int Y(TextBuffer line) {
+		public int AppendLine(TextBuffer line) {
 			if (text.Length > 0) text.Append("\r\n");
-			return u(line.T());
+			return Append(line.GetText());
 		}
 
 		/* The char at an index. */
-		public char X(int index) { return text[index]; }
+		public char CharAt(int index) { return text[index]; }
 
 		/* The leading integer, with its sign; 0 when there is none. */
-		public int O() {
-			string value = T().Trim();
+		public int ToInt() {
+			string value = GetText().Trim();
 			int index = 0, result = 0;
 			bool negative = false;
 			if (index < value.Length && (value[index] == '-' || value[index] == '+')) negative = value[index++] == '-';
@@ -63,27 +56,21 @@ namespace App.Banking {
 		}
 
 		/* Starts with, ends with, and index of a text. */
-		public bool d(string prefix) { return T().StartsWith(prefix, System.StringComparison.Ordinal); }
-		public bool StartsWith(string prefix) { return d(prefix); }
-		public bool IsVersion(string prefix) { return d(prefix); }
-		public bool g(string suffix) { return T().EndsWith(suffix, System.StringComparison.Ordinal); }
-		public int Q(string value) { return T().IndexOf(value, System.StringComparison.Ordinal); }
+		public bool StartsWith(string prefix) { return GetText().StartsWith(prefix, System.StringComparison.Ordinal); }
+		public bool EndsWith(string suffix) { return GetText().EndsWith(suffix, System.StringComparison.Ordinal); }
+		public int IndexOf(string value) { return GetText().IndexOf(value, System.StringComparison.Ordinal); }
 
-		/* Equality: W exact, p ignoring case. */
-		public bool W(string value) { return string.Equals(T(), value, System.StringComparison.Ordinal); }
-		public bool p(string value) { return string.Equals(T(), value, System.StringComparison.OrdinalIgnoreCase); }
-		public bool EqualsIgnoreCase(string value) { return p(value); }
-		public bool EqualsText(string value) { return p(value); }
-		public bool IsEqual(string value) { return p(value); }
-		public bool MatchesText(string value) { return p(value); }
+		/* Equality: exact, or ignoring case. */
+		public bool EqualsExact(string value) { return string.Equals(GetText(), value, System.StringComparison.Ordinal); }
+		public bool EqualsIgnoreCase(string value) { return string.Equals(GetText(), value, System.StringComparison.OrdinalIgnoreCase); }
 
 		/* Drop the first count chars. */
-		public void i(int count) { text.Remove(0, System.Math.Min(System.Math.Max(count, 0), text.Length)); }
+		public void DropStart(int count) { text.Remove(0, System.Math.Min(System.Math.Max(count, 0), text.Length)); }
 
 		/* The text from an index on. */
-		public string f(int start) { return start >= text.Length ? "" : T().Substring(start); }
+		public string Substring(int start) { return start >= text.Length ? "" : GetText().Substring(start); }
 
 		/* The text as bytes, one byte a char. */
-		public byte[] f() { return Latin1.GetBytes(T()); }
+		public byte[] GetBytes() { return Latin1.GetBytes(GetText()); }
 	}
 }

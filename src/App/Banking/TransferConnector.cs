@@ -55,7 +55,7 @@ namespace App.Banking
 
 		public int AppendToken(string bb)
 		{
-			token.Set(bb);
+			token.SetText(bb);
 			return 0;
 		}
 
@@ -576,7 +576,7 @@ namespace App.Banking
 		public override int ClearRequest()
 		{
 			if (GetAppId() != 4) {
-				token.Set("0");
+				token.SetText("0");
 			}
 			return base.ClearRequest();
 		}
@@ -614,12 +614,12 @@ namespace App.Banking
 			TextBuffer cd;
 			cd = new TextBuffer();
 			if (token.EqualsIgnoreCase("REFRESH")) {
-				cd.Set("<REFRESH>Y");
+				cd.SetText("<REFRESH>Y");
 				if (OfxVersion.StartsWith("2")) {
 					cd.Append("</REFRESH>");
 				}
 			} else {
-				cd.Set("<TOKEN>");
+				cd.SetText("<TOKEN>");
 				cd.Append(token.GetText());
 				if (OfxVersion.StartsWith("2")) {
 					cd.Append("</TOKEN>");
@@ -630,7 +630,7 @@ namespace App.Banking
 			TextBuffer cf;
 			cf = new TextBuffer();
 			if (transfer.GetOriginAccountType() != 4) {
-				cf.Set("");
+				cf.SetText("");
 				cf.Append("<BANKID>");
 				cf.Append(transfer.GetSourceBankId());
 				if (OfxVersion.StartsWith("2")) {
@@ -646,7 +646,7 @@ namespace App.Banking
 					cf.Append("\r\n");
 				}
 			} else
-				cf.Set("");
+				cf.SetText("");
 			cf.Append("<ACCTID>");
 			cf.Append(transfer.GetSourceAccountId());
 			if (OfxVersion.StartsWith("2")) {
@@ -678,7 +678,7 @@ namespace App.Banking
 			TextBuffer cl;
 			cl = new TextBuffer();
 			if (transfer.GetDestinationAccountType() != 4) {
-				cl.Set("<BANKACCTTO>\r\n");
+				cl.SetText("<BANKACCTTO>\r\n");
 				cl.Append("<BANKID>");
 				if (((IEngineAccess)this).GetTextLength(transfer.GetOriginBankId()) == 0)
 					transfer.SetOriginBankId(transfer.GetSourceBankId());
@@ -696,7 +696,7 @@ namespace App.Banking
 					cl.Append("\r\n");
 				}
 			} else {
-				cl.Set("<CCACCTTO>\r\n");
+				cl.SetText("<CCACCTTO>\r\n");
 			}
 			cl.Append("<ACCTID>");
 			cl.Append(transfer.GetOriginAccountId());
@@ -730,12 +730,12 @@ namespace App.Banking
 			@do = new TextBuffer();
 			if (GetAppId() == 1 || GetAppId() == 2) {
 				if (((IEngineAccess)this).GetTextLength(transfer.GetDueDate()) == 0) {
-					dueDateText.Set("");
+					dueDateText.SetText("");
 					OfxDateTime.FormatWith(dueDateText, GetOfxDateFormat());
 				} else {
 					ParseDate(dueDateText, transfer.GetDueDate());
 				}
-				@do.Set("<DTDUE>");
+				@do.SetText("<DTDUE>");
 				@do.Append(dueDateText.GetText());
 				if (OfxVersion.StartsWith("2")) {
 					@do.Append("</DTDUE>");
@@ -856,7 +856,7 @@ namespace App.Banking
 				}
 				CopyResponseValue(token, (OfxReader) Document, "TOKEN", true);
 				CopyResponseValue(ca, (OfxReader) Document, "../LOSTSYNC", false);
-				lostSync = ca.IsEqual("Y");
+				lostSync = ca.EqualsIgnoreCase("Y");
 				Document.MoveTo("../");
 				int cf;
 				cf = FindResponseIndex((OfxReader) Document, Document.GetCurrentPath(), "INTRATRNRS");
@@ -866,7 +866,7 @@ namespace App.Banking
 					TextBuffer cd;
 					cd = new TextBuffer();
 					while (true) {
-						cd.Set("[");
+						cd.SetText("[");
 						cd.AppendInt(cf + syncedTransfers.GetCount());
 						cd.Append("]");
 						if (Document.HasNode(cd.GetText()) == false) {

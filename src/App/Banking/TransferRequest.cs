@@ -5,61 +5,61 @@ internal sealed class TransferRequest : OfxFieldHelpers, System.ICloneable {
 TextBuffer text;
 bool notMatched;
 text=new TextBuffer();
-text.c(value);
-notMatched=!text.W("CHECKING");
+text.SetText(value);
+notMatched=!text.EqualsExact("CHECKING");
 if(!(notMatched)){
   return 0;
   }
-notMatched=!text.W("SAVINGS");
+notMatched=!text.EqualsExact("SAVINGS");
 if(!(notMatched)){
   return 1;
   }
-notMatched=!text.W("MONEYMRKT");
+notMatched=!text.EqualsExact("MONEYMRKT");
 if(!(notMatched)){
   return 2;
   }
-notMatched=!text.W("CREDITLINE");
+notMatched=!text.EqualsExact("CREDITLINE");
 if(!(notMatched)){
   return 3;
   }
-notMatched=!text.W("CREDITCARD");
+notMatched=!text.EqualsExact("CREDITCARD");
 if(!(notMatched)){
   return 4;
   }
   return 0;
 }
 public TransferRequest() {
-transactionId.c();
-amount.c();
-currency.c();
-sourceBankId.c();
-sourceBranchId.c();
-sourceAccountId.c();
-sourceAccountKey.c();
+transactionId.Clear();
+amount.Clear();
+currency.Clear();
+sourceBankId.Clear();
+sourceBranchId.Clear();
+sourceAccountId.Clear();
+sourceAccountKey.Clear();
 
 originAccountType=0;
-originBankId.c();
-originBranchId.c();
-originAccountId.c();
-originAccountKey.c();
+originBankId.Clear();
+originBranchId.Clear();
+originAccountId.Clear();
+originAccountKey.Clear();
 
 destinationAccountType=1;
-serverTransactionId.c();
-transferProcessCode.c();
-dueDate.c();
-dueDateBuffer.c();
-postedDate.c();
-postedDateBuffer.c();
-transferDate.c();
-transferDateBuffer.c();
-processDate.c();
-processDateBuffer.c();
-actionCode.c();
+serverTransactionId.Clear();
+transferProcessCode.Clear();
+dueDate.Clear();
+dueDateBuffer.Clear();
+postedDate.Clear();
+postedDateBuffer.Clear();
+transferDate.Clear();
+transferDateBuffer.Clear();
+processDate.Clear();
+processDateBuffer.Clear();
+actionCode.Clear();
 }
 public void ReadTransfer(OfxReader reader, OfxConnection owner) {
 bool notFound;
 connection=owner;
-transactionId.c(reader.m());
+transactionId.SetText(reader.m());
 notFound=!reader.i("INTRARS") && !reader.i("INTRAMODRS") && !reader.i("INTERRS") && !reader.i("INTERMODRS");
 if(!(notFound)){
   notFound=!reader.i("INTRARS") && !reader.i("INTERRS");
@@ -71,7 +71,7 @@ if(!(notFound)){
     else {
       reader.TM("INTERRS");
       }
-    actionCode.c("ADDED");
+    actionCode.SetText("ADDED");
     }
   else {
     notFound=!reader.i("INTRAMODRS");
@@ -81,7 +81,7 @@ if(!(notFound)){
     else {
       reader.TM("INTERMODRS");
       }
-    actionCode.c("MODIFIED");
+    actionCode.SetText("MODIFIED");
     }
   OfxFieldHelpers.ReadRequiredField(reader, "SRVRTID", serverTransactionId);
   OfxFieldHelpers.ReadField(reader, "DTPOSTED", postedDate, false);
@@ -90,7 +90,7 @@ if(!(notFound)){
   reader.TM("XFERINFO");
   OfxFieldHelpers.ReadRequiredField(reader, "TRNAMT", amount);
   OfxFieldHelpers.ReadField(reader, "DTDUE", dueDate, false);
-  dueDate.c(connection.FormatDate(dueDateBuffer, dueDate));
+  dueDate.SetText(connection.FormatDate(dueDateBuffer, dueDate));
   notFound=!reader.i("BANKACCTTO");
   if(!(notFound)){
     reader.TM("BANKACCTTO");
@@ -98,7 +98,7 @@ if(!(notFound)){
     OfxFieldHelpers.ReadField(reader, "BRANCHID", originBranchId, false);
     OfxFieldHelpers.ReadRequiredField(reader, "ACCTTYPE", accountTypeText);
 
-    destinationAccountType=TransferRequest.ParseAccountType(accountTypeText.T());
+    destinationAccountType=TransferRequest.ParseAccountType(accountTypeText.GetText());
     }
   else {
     reader.TM("CCACCTTO");
@@ -113,7 +113,7 @@ if(!(notFound)){
     OfxFieldHelpers.ReadField(reader, "BRANCHID", sourceBranchId, false);
     OfxFieldHelpers.ReadRequiredField(reader, "ACCTTYPE", accountTypeText);
 
-    originAccountType=TransferRequest.ParseAccountType(accountTypeText.T());
+    originAccountType=TransferRequest.ParseAccountType(accountTypeText.GetText());
     }
   else {
     reader.TM("");
@@ -139,8 +139,8 @@ else {
     else {
       reader.TM("INTERCANRS");
       }
-    actionCode.c("CANCELLED");
-    transferProcessCode.c("CANCELLED");
+    actionCode.SetText("CANCELLED");
+    transferProcessCode.SetText("CANCELLED");
     OfxFieldHelpers.ReadRequiredField(reader, "SRVRTID", serverTransactionId);
     }
   }
@@ -276,57 +276,57 @@ return;
 }
 public int SetSourceBankId(string value) {
 
-sourceBankId.c(value);
+sourceBankId.SetText(value);
 return 0;
 }
 public int SetSourceBranchId(string value) {
 
-sourceBranchId.c(value);
+sourceBranchId.SetText(value);
 return 0;
 }
 public int SetSourceAccountId(string value) {
 
-sourceAccountId.c(value);
+sourceAccountId.SetText(value);
 return 0;
 }
 public int SetSourceAccountKey(string value) {
 
-sourceAccountKey.c(value);
+sourceAccountKey.SetText(value);
 return 0;
 }
 public int SetOriginBankId(string value) {
 
-originBankId.c(value);
+originBankId.SetText(value);
 return 0;
 }
 public int GetTextLength(string value) {
 
-originBranchId.c(value);
+originBranchId.SetText(value);
 return 0;
 }
 public int SetOriginAccountId(string value) {
 
-originAccountId.c(value);
+originAccountId.SetText(value);
 return 0;
 }
 public int SetOriginAccountKey(string value) {
 
-originAccountKey.c(value);
+originAccountKey.SetText(value);
 return 0;
 }
 public int SetAmount(string value) {
 
-amount.c(value);
+amount.SetText(value);
 return 0;
 }
 public int SetDueDate(string value) {
 
-dueDate.c(value);
+dueDate.SetText(value);
 return 0;
 }
 public int SetServerTransactionId(string value) {
 
-serverTransactionId.c(value);
+serverTransactionId.SetText(value);
 return 0;
 }
 public void SetOriginAccountType(int value) {
@@ -353,15 +353,15 @@ return;
 }
 public string GetSourceBankId() {
 
-return sourceBankId.T();
+return sourceBankId.GetText();
 }
 public string GetSourceBranchId() {
 
-return sourceBranchId.T();
+return sourceBranchId.GetText();
 }
 public string GetSourceAccountId() {
 
-return sourceAccountId.T();
+return sourceAccountId.GetText();
 }
 public int GetOriginAccountType() {
 
@@ -369,19 +369,19 @@ return originAccountType;
 }
 public string GetSourceAccountKey() {
 
-return sourceAccountKey.T();
+return sourceAccountKey.GetText();
 }
 public string GetOriginBankId() {
 
-return originBankId.T();
+return originBankId.GetText();
 }
 public string GetOriginBranchId() {
 
-return originBranchId.T();
+return originBranchId.GetText();
 }
 public string GetOriginAccountId() {
 
-return originAccountId.T();
+return originAccountId.GetText();
 }
 public int GetDestinationAccountType() {
 
@@ -389,35 +389,35 @@ return destinationAccountType;
 }
 public string GetOriginAccountKey() {
 
-return originAccountKey.T();
+return originAccountKey.GetText();
 }
 public string GetAmount() {
 
-return amount.T();
+return amount.GetText();
 }
 public string GetCurrency() {
 
-return currency.T();
+return currency.GetText();
 }
 public string GetTransactionId() {
 
-return transactionId.T();
+return transactionId.GetText();
 }
 public string GetServerTransactionId() {
 
-return serverTransactionId.T();
+return serverTransactionId.GetText();
 }
 public string GetTransferProcessCode() {
 
-return transferProcessCode.T();
+return transferProcessCode.GetText();
 }
 public string GetActionCode() {
 
-return actionCode.T();
+return actionCode.GetText();
 }
 public string GetDueDate() {
 
-return dueDate.T();
+return dueDate.GetText();
 }
 public string GetPostedDateText() {
 string text;

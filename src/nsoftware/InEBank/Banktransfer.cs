@@ -252,7 +252,7 @@ namespace nsoftware.InEBank{
 					EngineException err = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						BanktransferErrorEventArgs errArg = new BanktransferErrorEventArgs();
-						errArg._ErrorCode = err.GetErrorCode();
+						errArg._ErrorCode = err.GetCode();
 						errArg._Description = err.GetDescription();
 						OnError(this, errArg);
 					}
@@ -315,7 +315,7 @@ namespace nsoftware.InEBank{
 					EngineException err = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						BanktransferErrorEventArgs errArg = new BanktransferErrorEventArgs();
-						errArg._ErrorCode = err.GetErrorCode();
+						errArg._ErrorCode = err.GetCode();
 						errArg._Description = err.GetDescription();
 						OnError(this, errArg);
 					}
@@ -350,7 +350,7 @@ namespace nsoftware.InEBank{
 					EngineException err = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						BanktransferErrorEventArgs errArg = new BanktransferErrorEventArgs();
-						errArg._ErrorCode = err.GetErrorCode();
+						errArg._ErrorCode = err.GetCode();
 						errArg._Description = err.GetDescription();
 						OnError(this, errArg);
 					}
@@ -393,7 +393,7 @@ namespace nsoftware.InEBank{
 					EngineException err = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (OnError != null) {
 						BanktransferErrorEventArgs errArg = new BanktransferErrorEventArgs();
-						errArg._ErrorCode = err.GetErrorCode();
+						errArg._ErrorCode = err.GetCode();
 						errArg._Description = err.GetDescription();
 						OnError(this, errArg);
 					}

@@ -340,8 +340,8 @@ namespace nsoftware.InEBank {
 					EngineException se = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (errorHandler != null) {
 						CcstatementErrorEventArgs ee = new CcstatementErrorEventArgs();
-						ee._ErrorCode = se.x();
-						ee._Description = se.b();
+						ee._ErrorCode = se.GetCode();
+						ee._Description = se.GetDescription();
 						// OnError is called directly here, not through the invoker, so it may run
 						// on the engine thread.
 						errorHandler(this,ee);
@@ -407,8 +407,8 @@ namespace nsoftware.InEBank {
 					EngineException se = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (errorHandler != null) {
 						CcstatementErrorEventArgs ee = new CcstatementErrorEventArgs();
-						ee._ErrorCode = se.x();
-						ee._Description = se.b();
+						ee._ErrorCode = se.GetCode();
+						ee._Description = se.GetDescription();
 						errorHandler(this,ee);
 					}
 					obj.T(se);
@@ -441,8 +441,8 @@ namespace nsoftware.InEBank {
 					EngineException se = new EngineException(ex, -1, "External application error: " + ex.Message);
 					if (errorHandler != null) {
 						CcstatementErrorEventArgs ee = new CcstatementErrorEventArgs();
-						ee._ErrorCode = se.x();
-						ee._Description = se.b();
+						ee._ErrorCode = se.GetCode();
+						ee._Description = se.GetDescription();
 						errorHandler(this,ee);
 					}
 					obj.T(se);

@@ -41,7 +41,7 @@ namespace nsoftware.InEBank
 
 		public InEBankException(string msg) : this(msg, null) {}
 
-		internal InEBankException(App.Banking.EngineException e) : this(e.GetMessageText(), e)
+		internal InEBankException(App.Banking.EngineException e) : this(e.GetDescription(), e)
 		{ }
 
 		public InEBankException(string msg, Exception e) : base (msg, GetOriginalException(e))

@@ -306,7 +306,7 @@ using System.Drawing.Design;
 					} else OnConnectionStatus(this, e);
 				}
 
-				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message); if (OnError != null) { InvstatementErrorEventArgs err = new InvstatementErrorEventArgs(); err._ErrorCode = e2.x(); err._Description = e2.b(); OnError(this, err); } request.T(e2); }
+				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message); if (OnError != null) { InvstatementErrorEventArgs err = new InvstatementErrorEventArgs(); err._ErrorCode = e2.GetCode(); err._Description = e2.GetDescription(); OnError(this, err); } request.T(e2); }
 
 			}
 		}
@@ -365,7 +365,7 @@ using System.Drawing.Design;
 					} else OnSSLServerAuthentication(this, e);
 				}
 
-				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message); if (OnError != null) { InvstatementErrorEventArgs err = new InvstatementErrorEventArgs(); err._ErrorCode = e2.x(); err._Description = e2.b(); OnError(this, err); } request.T(e2); }
+				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message); if (OnError != null) { InvstatementErrorEventArgs err = new InvstatementErrorEventArgs(); err._ErrorCode = e2.GetCode(); err._Description = e2.GetDescription(); OnError(this, err); } request.T(e2); }
 
 				// The verdict is written back even when the handler threw, so a handler that set
 				// Accept before failing still has its choice kept.
@@ -392,7 +392,7 @@ using System.Drawing.Design;
 					} else OnSSLStatus(this, e);
 				}
 
-				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message); if (OnError != null) { InvstatementErrorEventArgs err = new InvstatementErrorEventArgs(); err._ErrorCode = e2.x(); err._Description = e2.b(); OnError(this, err); } request.T(e2); }
+				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message); if (OnError != null) { InvstatementErrorEventArgs err = new InvstatementErrorEventArgs(); err._ErrorCode = e2.GetCode(); err._Description = e2.GetDescription(); OnError(this, err); } request.T(e2); }
 
 			}
 		}
