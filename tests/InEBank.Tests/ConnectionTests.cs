@@ -158,7 +158,7 @@ namespace InEBank.Tests {
 				Assert.Equal(engine.RequestBody.GetText(), server.Body);
 				Assert.Contains("<USERID>alice", server.Body);
 				Assert.Equal(Answer, engine.ReadResponseText());
-				Assert.Equal("application/x-ofx", engine.lO());
+				Assert.Equal("application/x-ofx", engine.GetResponseContentType());
 				Assert.Equal(new[] { "CONNECTING", "CONNECTED", "DISCONNECTED" }, owner.Events.ToArray());
 			}
 			string written = File.ReadAllText(log);
@@ -214,7 +214,7 @@ namespace InEBank.Tests {
 			owner.Accept = false;
 			using (OneShotServer server = new OneShotServer("200 OK", "application/x-ofx", Answer, certificate)) {
 				OfxConnection engine = Engine(server.Url);
-				engine.SetSslAcceptServerCert(new CertificateHandle(2, pfx.Pfx, ServerPfx.Password, "*"));
+				engine.SetAcceptServerCert(new CertificateHandle(2, pfx.Pfx, ServerPfx.Password, "*"));
 				Post(engine);
 				Assert.Equal(Answer, engine.ReadResponseText());
 				Assert.Equal(2, owner.AuthCount);

@@ -160,7 +160,7 @@ namespace InEBank.Tests {
 		public void InvConfigAndReset() {
 			Invstatement inv = Inv();
 			InvestmentStatementRequest engine = StandIn.Engine<InvestmentStatementRequest>(inv);
-			((IEngineAccess)engine).O("DateFormat=OFXDATE");
+			((IEngineAccess)engine).Config("DateFormat=OFXDATE");
 			inv.OFXResponse = InvAnswer();
 			Assert.Equal("20240331120000.000[0:GMT]", inv.StatementDate);
 			inv.IncludeBalances = false;

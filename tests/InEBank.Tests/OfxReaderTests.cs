@@ -24,8 +24,8 @@ namespace InEBank.Tests {
 			OfxTagWriter writer = new OfxTagWriter(null, new object());
 			writer.RegisterKnownTags();
 			writer.StartDocument();
-			writer.l(true); writer.b(true); writer.Y(true);
-			writer.g(text);
+			writer.SetTrimText(true); writer.SetOptionalEndTags(true); writer.SetReadNamespaces(true);
+			writer.Parse(text);
 			return writer;
 		}
 
@@ -68,14 +68,14 @@ namespace InEBank.Tests {
 		[Fact]
 		public void TagWriterClosesLeafElementsAndKeepsAggregatesOpen() {
 			OfxTagWriter writer = Writer(Sgml);
-			writer.TM("/OFX/BANKMSGSRSV1/STMTTRNRS/STMTRS/BANKTRANLIST/STMTTRN");
+			writer.MoveTo("/OFX/BANKMSGSRSV1/STMTTRNRS/STMTRS/BANKTRANLIST/STMTTRN");
 			/* MEMO holds no text, yet it is closed before NAME. */
-			Assert.Equal("<STMTTRN><TRNAMT>-5.00</TRNAMT><MEMO></MEMO><NAME>A &amp; B</NAME></STMTTRN>", writer.m());
+			Assert.Equal("<STMTTRN><TRNAMT>-5.00</TRNAMT><MEMO></MEMO><NAME>A &amp; B</NAME></STMTTRN>", writer.GetMarkup());
 			/* The aggregate text reads back the same. */
 			OfxReader again = new OfxReader(null, new object());
-			again.g(writer.m());
-			again.TM("NAME");
-			Assert.Equal("A & B", again.lA());
+			again.Parse(writer.GetMarkup());
+			again.MoveTo("NAME");
+			Assert.Equal("A & B", again.GetText());
 		}
 
 		[Fact]
@@ -85,43 +85,43 @@ namespace InEBank.Tests {
 			OfxTagWriter writer = new OfxTagWriter(null, new object());
 			writer.RegisterKnownTags();
 			writer.RegisterTag("XBANK.INFO");
-			writer.l(true); writer.b(true); writer.Y(true);
-			writer.g(text);
-			writer.TM("SIGNONMSGSRSV1/SONRS/XBANK.INFO/ID");
-			Assert.Equal("7", writer.lA());
+			writer.SetTrimText(true); writer.SetOptionalEndTags(true); writer.SetReadNamespaces(true);
+			writer.Parse(text);
+			writer.MoveTo("SIGNONMSGSRSV1/SONRS/XBANK.INFO/ID");
+			Assert.Equal("7", writer.GetText());
 		}
 
 		[Fact]
 		public void IndexedRelativeAndRootPaths() {
 			OfxTagWriter writer = Writer(Sgml);
-			Assert.Equal("OFX", writer.ll());
-			Assert.Equal(2, writer.le());
-			writer.TM("[2]/[1]/[2]/[1]");
-			Assert.Equal("BANKTRANLIST", writer.ll());
+			Assert.Equal("OFX", writer.GetElementName());
+			Assert.Equal(2, writer.GetChildCount());
+			writer.MoveTo("[2]/[1]/[2]/[1]");
+			Assert.Equal("BANKTRANLIST", writer.GetElementName());
 			/* [n] counts every child from 1, NAME[n] the children of that name. */
-			writer.TM("[2]");
-			writer.TM("TRNAMT");
-			Assert.Equal("-5.00", writer.lA());
-			writer.TM("../../STMTTRN[2]/NAME");
-			Assert.Equal("C", writer.lA());
-			string path = writer.lb();
-			writer.TM("/");
-			Assert.Equal("OFX", writer.ll());
-			writer.TM(path);
-			Assert.Equal("C", writer.lA());
+			writer.MoveTo("[2]");
+			writer.MoveTo("TRNAMT");
+			Assert.Equal("-5.00", writer.GetText());
+			writer.MoveTo("../../STMTTRN[2]/NAME");
+			Assert.Equal("C", writer.GetText());
+			string path = writer.GetCurrentPath();
+			writer.MoveTo("/");
+			Assert.Equal("OFX", writer.GetElementName());
+			writer.MoveTo(path);
+			Assert.Equal("C", writer.GetText());
 			/* "." is the current element; an empty path names none and moves nowhere. */
-			Assert.True(writer.i("."));
-			Assert.False(writer.i(""));
-			writer.TM("");
-			Assert.Equal(path, writer.lb());
-			writer.TM("/OFX");
+			Assert.True(writer.HasElement("."));
+			Assert.False(writer.HasElement(""));
+			writer.MoveTo("");
+			Assert.Equal(path, writer.GetCurrentPath());
+			writer.MoveTo("/OFX");
 			/* No parent above the root, and a path that does not exist: the element stays. */
-			Assert.False(writer.i(".."));
-			Assert.Equal(207, Assert.Throws<EngineException>(() => writer.TM("..")).GetCode());
-			Assert.False(writer.i("SIGNONMSGSRSV1/SONRS/STATUS[2]"));
-			Assert.False(writer.i("[0]"));
-			Assert.Equal(207, Assert.Throws<EngineException>(() => writer.TM("BANKMSGSRSV1/NOSUCH")).GetCode());
-			Assert.Equal("/OFX", writer.lb());
+			Assert.False(writer.HasElement(".."));
+			Assert.Equal(207, Assert.Throws<EngineException>(() => writer.MoveTo("..")).GetCode());
+			Assert.False(writer.HasElement("SIGNONMSGSRSV1/SONRS/STATUS[2]"));
+			Assert.False(writer.HasElement("[0]"));
+			Assert.Equal(207, Assert.Throws<EngineException>(() => writer.MoveTo("BANKMSGSRSV1/NOSUCH")).GetCode());
+			Assert.Equal("/OFX", writer.GetCurrentPath());
 		}
 
 		[Theory]
@@ -132,7 +132,7 @@ namespace InEBank.Tests {
 		[InlineData("<OFX><STATUS><CODE>0</SEVERITY></STATUS></OFX>", 201)]
 		[InlineData("<OFX><STATUS", 207)]
 		public void MalformedInputIsRefused(string text, int code) {
-			Assert.Equal(code, Assert.Throws<EngineException>(() => new OfxReader(null, null).g(text)).GetCode());
+			Assert.Equal(code, Assert.Throws<EngineException>(() => new OfxReader(null, null).Parse(text)).GetCode());
 		}
 	}
 }

@@ -149,7 +149,7 @@ namespace InEBank.Tests {
 			Of(bank).PrepareClosing();
 			string file = TempFile();
 			Of(bank).WriteOfxFile(file);
-			Assert.Equal(Of(bank).lI(), File.ReadAllBytes(file));
+			Assert.Equal(Of(bank).GetResponseData(), File.ReadAllBytes(file));
 			Assert.Contains("<STMTENDRS>", File.ReadAllText(file));
 		}
 
@@ -203,9 +203,9 @@ namespace InEBank.Tests {
 			Bankstatement bank = Bank("202");
 			bank.BankId = "";
 			IEngineAccess engine = Of(bank);
-			Assert.Equal("True", engine.Configure("BankIdPresent"));
+			Assert.Equal("True", engine.Config("BankIdPresent"));
 			Assert.Contains("Bank Id", Assert.Throws<EngineException>(() => Of(bank).PrepareStatement()).Message);
-			engine.Configure("BankIdPresent=False");
+			engine.Config("BankIdPresent=False");
 			Of(bank).PrepareStatement();
 			Assert.Contains("<BANKID></BANKID>", Of(bank).RequestBody.GetText());
 		}
@@ -215,14 +215,14 @@ namespace InEBank.Tests {
 		public void CcstatementConfigOFXLog() {
 			Ccstatement card = Card();
 			string log = TempFile();
-			((IEngineAccess)Of(card)).Configure("OFXLog=" + log);
+			((IEngineAccess)Of(card)).Config("OFXLog=" + log);
 			StopsAtCurdef(() => Of(card).ProcessStatementRequest());
 			Assert.Matches("(?s)<USERID>\\*+anon.*BEGIN OFX RESPONSE.*<SONRS>", File.ReadAllText(log));
 		}
 
 		[Fact]
 		public void ConfigOfAnUnknownSettingIsAnError() {
-			Assert.Equal(101, Assert.Throws<EngineException>(() => ((IEngineAccess)Of(Card())).Configure("NoSuchSetting=1")).GetCode());
+			Assert.Equal(101, Assert.Throws<EngineException>(() => ((IEngineAccess)Of(Card())).Config("NoSuchSetting=1")).GetCode());
 		}
 
 		[Fact]
@@ -238,7 +238,7 @@ namespace InEBank.Tests {
 			Assert.Equal("102", bank.OFXVersion);
 			Assert.Equal("", bank.OFXResponse);
 			Assert.Equal(0, bank.ClosingDetails.Count);
-			Assert.Empty(Of(bank).lI());
+			Assert.Empty(Of(bank).GetResponseData());
 		}
 
 		[Fact]
@@ -250,7 +250,7 @@ namespace InEBank.Tests {
 			Assert.Equal("", card.CardNumber);
 			Assert.Equal("", card.StartDate);
 			Assert.Equal("", card.OFXUser);
-			Assert.Empty(Of(card).lI());
+			Assert.Empty(Of(card).GetResponseData());
 		}
 
 		[Fact]
@@ -271,7 +271,7 @@ namespace InEBank.Tests {
 		public void AnInvalidAccountTypeOrStatementIndexIsRefused() {
 			Bankstatement bank = Bank();
 			Assert.Equal(202, Assert.Throws<InEBankBankstatementException>(() => bank.AccountType = (BankstatementAccountTypes)4).Code);
-			Assert.Equal(432, Assert.Throws<EngineException>(() => ((IEngineAccess)Of(bank)).Configure("StatementIndex=-1")).GetCode());
+			Assert.Equal(432, Assert.Throws<EngineException>(() => ((IEngineAccess)Of(bank)).Config("StatementIndex=-1")).GetCode());
 			Assert.Equal(BankstatementAccountTypes.atChecking, bank.AccountType);
 		}
 	}

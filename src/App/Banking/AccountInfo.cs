@@ -4,65 +4,65 @@ namespace App.Banking {
 	internal sealed class AccountInfo : OfxFieldHelpers {
 		/* Read mandatory account information and optional name from the input node. */
 		public void ReadAccountInfo(OfxReader node) {
-			tag.SetText(node.m());
+			tag.SetText(node.GetMarkup());
 			OfxFieldHelpers.ReadField(node, "DESC", description, false);
 			OfxFieldHelpers.ReadField(node, "PHONE", phone, false);
 
-			if(node.i("BANKACCTINFO")) {
+			if(node.HasElement("BANKACCTINFO")) {
 				serviceType.SetText("BANKING");
 
-				node.TM("BANKACCTINFO");
+				node.MoveTo("BANKACCTINFO");
 
 				OfxFieldHelpers.ReadRequiredField(node, "XFERDEST", transferDestination);
 				OfxFieldHelpers.ReadRequiredField(node, "XFERSRC", transferSource);
 				OfxFieldHelpers.ReadRequiredField(node, "SUPTXDL", supportsTxDownload);
 				OfxFieldHelpers.ReadRequiredField(node, "SVCSTATUS", serviceStatus);
-				node.TM("");
+				node.MoveTo("");
 				OfxFieldHelpers.ReadRequiredField(node, "ACCTTYPE", accountType);
 				OfxFieldHelpers.ReadRequiredField(node, "BANKID", bankId);
 				OfxFieldHelpers.ReadField(node, "BRANCHID", branchId, false);
 				OfxFieldHelpers.ReadRequiredField(node, "ACCTID", accountId);
 				OfxFieldHelpers.ReadField(node, "ACCTKEY", accountKey, false);
 
-				node.TM("..");
-			} else if(node.i("CCACCTINFO")) {
+				node.MoveTo("..");
+			} else if(node.HasElement("CCACCTINFO")) {
 				accountType.SetText("CREDITCARD");
 				serviceType.SetText("CREDITCARD");
 
-				node.TM("CCACCTINFO");
+				node.MoveTo("CCACCTINFO");
 
 				OfxFieldHelpers.ReadRequiredField(node, "XFERDEST", transferDestination);
 				OfxFieldHelpers.ReadRequiredField(node, "XFERSRC", transferSource);
 				OfxFieldHelpers.ReadRequiredField(node, "SUPTXDL", supportsTxDownload);
 				OfxFieldHelpers.ReadRequiredField(node, "SVCSTATUS", serviceStatus);
-				node.TM("");
+				node.MoveTo("");
 
 				OfxFieldHelpers.ReadRequiredField(node, "ACCTID", accountId);
 				OfxFieldHelpers.ReadField(node, "ACCTKEY", accountKey, false);
 
-				node.TM("..");
-			} else if(node.i("INVACCTINFO")) {
+				node.MoveTo("..");
+			} else if(node.HasElement("INVACCTINFO")) {
 				serviceType.SetText("INVESTMENT");
 
-				node.TM("INVACCTINFO");
+				node.MoveTo("INVACCTINFO");
 				OfxFieldHelpers.ReadField(node, "INVACCTTYPE", accountType, false);
 				OfxFieldHelpers.ReadRequiredField(node, "CHECKING", checking);
 				OfxFieldHelpers.ReadRequiredField(node, "SVCSTATUS", serviceStatus);
 				OfxFieldHelpers.ReadRequiredField(node, "USPRODUCTTYPE", productType);
-				node.TM("");
+				node.MoveTo("");
 
 				OfxFieldHelpers.ReadRequiredField(node, "ACCTID", accountId);
 				OfxFieldHelpers.ReadRequiredField(node, "BROKERID", bankId);
 
-				node.TM("..");
-			} else if(node.i("BPACCTINFO")) {
+				node.MoveTo("..");
+			} else if(node.HasElement("BPACCTINFO")) {
 			serviceType.SetText("PAYMENT");
 
-			node.TM("BPACCTINFO");
+			node.MoveTo("BPACCTINFO");
 			OfxFieldHelpers.ReadRequiredField(node, "SVCSTATUS", serviceStatus);
 			}
 
-			node.TM("..");
+			node.MoveTo("..");
 		}
 
 		/* Get the tag. */

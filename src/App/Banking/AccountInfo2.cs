@@ -74,7 +74,7 @@ namespace App.Banking {
         /// </summary>
         public void ReadAccount(OfxReader reader, OfxConnection owner) {
             this.connection = owner;
-            this.recordTag.SetText(reader.m());
+            this.recordTag.SetText(reader.GetMarkup());
             OfxFieldHelpers.ReadRequiredField(reader, "FITID", this.fitId);
             OfxFieldHelpers.ReadField(reader, "DTOPEN", this.openDate, false);
             OfxFieldHelpers.ReadField(reader, "DTCLOSE", this.closeDate, false);
@@ -83,12 +83,12 @@ namespace App.Banking {
             OfxFieldHelpers.ReadField(reader, "BALCLOSE", this.closeBalance, false);
             OfxFieldHelpers.ReadField(reader, "DTPOSTSTART", this.postStart, false);
             OfxFieldHelpers.ReadField(reader, "DTPOSTEND", this.postEnd, false);
-            bool skip = !reader.i("IMAGEDATA");
+            bool skip = !reader.HasElement("IMAGEDATA");
             if (!skip) {
-                reader.TM("IMAGEDATA");
+                reader.MoveTo("IMAGEDATA");
                 OfxFieldHelpers.ReadField(reader, "IMAGEREF", this.imageRef, false);
                 OfxFieldHelpers.ReadField(reader, "IMAGEREFTYPE", this.imageRefType, false);
-                reader.TM("..");
+                reader.MoveTo("..");
             }
             else {
                 this.imageRef.SetText("");
@@ -113,25 +113,25 @@ namespace App.Banking {
             OfxFieldHelpers.ReadField(reader, "MINPMTDUE", this.minimumDue, false);
             OfxFieldHelpers.ReadField(reader, "DEBADJ", this.debitAdjustment, false);
             OfxFieldHelpers.ReadField(reader, "CREDITLIMIT", this.creditLimit, false);
-            skip = !reader.i("LOANINT");
+            skip = !reader.HasElement("LOANINT");
             if (!skip) {
                 OfxFieldHelpers.ReadField(reader, "LOANINT/LOANINTYTD", this.loanInterest, false);
-                reader.TM("..");
+                reader.MoveTo("..");
             }
             else {
                 OfxFieldHelpers.ReadField(reader, "TOTALINT", this.loanInterest, false);
             }
-            skip = !reader.i("LOANIRATE");
+            skip = !reader.HasElement("LOANIRATE");
             if (!skip) {
                 OfxFieldHelpers.ReadField(reader, "LOANIRATE/LOANINTRATE", this.loanRate, true);
                 OfxFieldHelpers.ReadField(reader, "../RATETYPE", this.rateType, false);
-                reader.TM("..");
+                reader.MoveTo("..");
             }
-            skip = !reader.i("LOANPMT");
+            skip = !reader.HasElement("LOANPMT");
             if (!skip) {
                 OfxFieldHelpers.ReadField(reader, "LOANPMT/PMTAMT", this.minimumDue, true);
                 OfxFieldHelpers.ReadField(reader, "../DTPMTDUE", this.dueDate, true);
-                reader.TM("..");
+                reader.MoveTo("..");
             }
         }
         

@@ -13,7 +13,7 @@ namespace App.Banking {
 				Initialize();
 				return;
 			} catch(EngineException e) {
-				T(e);
+				ReportError(e);
 				return;
 			}
 		}
@@ -105,37 +105,37 @@ namespace App.Banking {
 		/* Validate the request information. */
 		private void Validate() {
 			if(GetRequestType() == 1) {
-				if(((IEngineAccess)this).g(CustomerProfile.GetLanguageCode()) == 0) {
+				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetLanguageCode()) == 0) {
 					throw new EngineException(2000, "Missing required field: First Name is missing in the request.");
 				}
-				if(((IEngineAccess)this).g(CustomerProfile.GetFiId()) == 0) {
+				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetFiId()) == 0) {
 					throw new EngineException(2000, "Missing required field: Last Name is missing in the request.");
 				}
-				if(((IEngineAccess)this).g(CustomerProfile.GetBankId()) == 0) {
+				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetBankId()) == 0) {
 					throw new EngineException(2000, "Missing required field: Address line 1 is missing in the request.");
 				}
-				if(((IEngineAccess)this).g(CustomerProfile.GetUserPassword()) == 0) {
+				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetUserPassword()) == 0) {
 					throw new EngineException(2000, "Missing required field: City is missing in the request.");
 				}
-				if(((IEngineAccess)this).g(CustomerProfile.GetAppId()) == 0) {
+				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetAppId()) == 0) {
 					throw new EngineException(2000, "Missing required field: State is missing in the request.");
 				}
-				if(((IEngineAccess)this).g(CustomerProfile.GetAppVersion()) == 0) {
+				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetAppVersion()) == 0) {
 					throw new EngineException(2000, "Missing required field: Postal Code is missing in the request.");
 				}
-				if(((IEngineAccess)this).g(CustomerProfile.GetCountry()) == 0) {
+				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetCountry()) == 0) {
 					throw new EngineException(2000, "Missing required field: Country is missing in the request.");
 				}
-				if(((IEngineAccess)this).g(CustomerProfile.GetAccountNumber()) == 0) {
+				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetAccountNumber()) == 0) {
 					throw new EngineException(2000, "Missing required field: Day Phone is missing in the request.");
 				}
-				if(((IEngineAccess)this).g(CustomerProfile.GetMessageSetVersion()) == 0) {
+				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetMessageSetVersion()) == 0) {
 					throw new EngineException(2000, "Missing required field: Evening Phone is missing in the request.");
 				}
-				if(((IEngineAccess)this).g(CustomerProfile.GetClientPreference()) == 0) {
+				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetClientPreference()) == 0) {
 					throw new EngineException(2000, "Missing required field: Security Name is missing in the request.");
 				}
-				if(((IEngineAccess)this).g(CustomerProfile.GetClientUid()) == 0) {
+				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetClientUid()) == 0) {
 					throw new EngineException(2000, "Missing required field: Email Address is missing in the request.");
 				}
 			}
@@ -191,12 +191,12 @@ namespace App.Banking {
 		public override int CollectInvestmentLists() {
 			int result = 0;
 
-			if(Document.i("")) {
-				Document.TM("");
+			if(Document.HasElement("")) {
+				Document.MoveTo("");
 			}
 
-			if(Document.i("") || p(Document.ll(), "") == 0) {
-				if(Document.i("")) {
+			if(Document.HasElement("") || CompareText(Document.GetElementName(), "") == 0) {
+				if(Document.HasElement("")) {
 					CheckStatus("");
 				} else {
 					CheckStatus("");
@@ -204,10 +204,10 @@ namespace App.Banking {
 
 				accounts.Clear();
 
-				if(Document.i("ACCTINFORS")) {
-					Document.TM("ACCTINFORS");
+				if(Document.HasElement("ACCTINFORS")) {
+					Document.MoveTo("ACCTINFORS");
 					CopyResponseValue(lastUpdate, Document, "DTACCTUP", true);
-					Document.TM("..");
+					Document.MoveTo("..");
 
 					TextBuffer path = new TextBuffer();
 
@@ -216,7 +216,7 @@ namespace App.Banking {
 						path.AppendInt(accounts.GetCount() + 1);
 						path.Append("]");
 
-						if(!Document.i(path.GetText())) {
+						if(!Document.HasElement(path.GetText())) {
 							break;
 						}
 
@@ -225,14 +225,14 @@ namespace App.Banking {
 
 						AccountInfo current = (AccountInfo)accounts.GetLast();
 
-						Document.TM(path.GetText());
+						Document.MoveTo(path.GetText());
 						current.ReadAccountInfo(Document);
-						Document.TM("..");
+						Document.MoveTo("..");
 					}
 				}
-				Document.TM("..");
+				Document.MoveTo("..");
 			} else {
-				if(Document.i("")) {
+				if(Document.HasElement("")) {
 					CheckStatus("");
 				}
 			}

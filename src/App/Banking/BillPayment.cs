@@ -61,17 +61,17 @@ namespace App.Banking
 		{
 			_connection = connection;
 
-			_rawMessage.SetText(reader.m());
-			if (reader.i("PMTRS") || reader.i("PMTMODRS"))
+			_rawMessage.SetText(reader.GetMarkup());
+			if (reader.HasElement("PMTRS") || reader.HasElement("PMTMODRS"))
 			{
-				if (reader.i("PMTRS"))
+				if (reader.HasElement("PMTRS"))
 				{
-					reader.TM("PMTRS");
+					reader.MoveTo("PMTRS");
 					_status.SetText("ADDED");
 				}
 				else
 				{
-					reader.TM("PMTMODRS");
+					reader.MoveTo("PMTMODRS");
 					_status.SetText("MODIFIED");
 				}
 				OfxFieldHelpers.ReadRequiredField(reader, "SRVRTID", _serverTxId);
@@ -79,12 +79,12 @@ namespace App.Banking
 				OfxFieldHelpers.ReadField(reader, "CURDEF", _currency, false);
 				OfxFieldHelpers.ReadField(reader, "CHECKNUM", _checkNum, false);
 
-				reader.TM("PMTINFO");
-				if (reader.i("PAYEE"))
+				reader.MoveTo("PMTINFO");
+				if (reader.HasElement("PAYEE"))
 				{
-					reader.TM("PAYEE");
-					_payeeName.SetText(reader.m());
-					reader.TM("..");
+					reader.MoveTo("PAYEE");
+					_payeeName.SetText(reader.GetMarkup());
+					reader.MoveTo("..");
 				}
 				else
 				{
@@ -100,45 +100,45 @@ namespace App.Banking
 				_dueDate.SetText(_connection.FormatDate(_dueDateText, _dueDate));
 				OfxFieldHelpers.ReadField(reader, "MEMO", _memo, false);
 				OfxFieldHelpers.ReadField(reader, "BILLREFINFO", _billRef, false);
-				reader.TM("");
+				reader.MoveTo("");
 				OfxFieldHelpers.ReadRequiredField(reader, "BANKID", _bankId);
 				OfxFieldHelpers.ReadRequiredField(reader, "ACCTID", _accountId);
 				OfxFieldHelpers.ReadRequiredField(reader, "ACCTTYPE", _accountType);
 				_originAccountType = ParseAccountType(_accountType.GetText());
-				reader.TM("..");
-				if (reader.i("BANKACCTTO"))
+				reader.MoveTo("..");
+				if (reader.HasElement("BANKACCTTO"))
 				{
 					_accountType.Clear();
-					reader.TM("BANKACCTTO");
+					reader.MoveTo("BANKACCTTO");
 					OfxFieldHelpers.ReadRequiredField(reader, "BANKID", _originRouting);
 					OfxFieldHelpers.ReadRequiredField(reader, "ACCTID", _destinationRouting);
 					OfxFieldHelpers.ReadRequiredField(reader, "ACCTTYPE", _accountType);
 					_destinationAccountType = ParseAccountType(_accountType.GetText());
-					reader.TM("..");
+					reader.MoveTo("..");
 				}
-				reader.TM("");
+				reader.MoveTo("");
 				OfxFieldHelpers.ReadRequiredField(reader, "PMTPRCCODE", _processCode);
 				OfxFieldHelpers.ReadRequiredField(reader, "DTPMTPRC", _processDate);
-				reader.TM("..");
+				reader.MoveTo("..");
 			}
-			else if (reader.i("PMTCANCRS"))
+			else if (reader.HasElement("PMTCANCRS"))
 			{
-				reader.TM("PMTCANCRS");
+				reader.MoveTo("PMTCANCRS");
 				_status.SetText("CANCELLED");
 				_processCode.SetText("CANCELLED");
 				OfxFieldHelpers.ReadRequiredField(reader, "SRVRTID", _serverTxId);
 			}
-			else if (reader.i("PMTINQRS"))
+			else if (reader.HasElement("PMTINQRS"))
 			{
-				reader.TM("PMTINQRS");
+				reader.MoveTo("PMTINQRS");
 				OfxFieldHelpers.ReadRequiredField(reader, "SRVRTID", _serverTxId);
 				OfxFieldHelpers.ReadField(reader, "CHECKNUM", _checkNum, false);
-				reader.TM("");
+				reader.MoveTo("");
 				OfxFieldHelpers.ReadRequiredField(reader, "PMTPRCCODE", _processCode);
 				OfxFieldHelpers.ReadRequiredField(reader, "DTPMTPRC", _processDate);
-				reader.TM("..");
+				reader.MoveTo("..");
 			}
-			reader.TM("..");
+			reader.MoveTo("..");
 		}
 
 		public BillPayment(string serverTxId)

@@ -20,7 +20,7 @@ namespace App.Banking {
 			TextBuffer balanceType= new TextBuffer();
 
 			owner = connection;
-			tag.SetText(node.m());
+			tag.SetText(node.GetMarkup());
 			OfxFieldHelpers.ReadRequiredField(node, "NAME", name);
 			OfxFieldHelpers.ReadRequiredField(node, "DESC", description);
 			OfxFieldHelpers.ReadRequiredField(node, "VALUE", value);

@@ -33,8 +33,8 @@ namespace App.Banking
 
 			_connection = connection;
 
-			_accountId.SetText(reader.m());
-			tagName.SetText(reader.ll());
+			_accountId.SetText(reader.GetMarkup());
+			tagName.SetText(reader.GetElementName());
 			if (tagName.EqualsExact("OTHER"))
 			{
 				_typeIndex = 255;
@@ -50,9 +50,9 @@ namespace App.Banking
 					}
 				}
 			}
-			if (reader.i("INVPOS"))
+			if (reader.HasElement("INVPOS"))
 			{
-				reader.TM("INVPOS");
+				reader.MoveTo("INVPOS");
 				OfxFieldHelpers.ReadRequiredField(reader, "HELDINACCT", _heldInAccount);
 				OfxFieldHelpers.ReadRequiredField(reader, "MKTVAL", _marketValue);
 				OfxFieldHelpers.ReadField(reader, "MEMO", _memo, false);
@@ -61,15 +61,15 @@ namespace App.Banking
 				OfxFieldHelpers.ReadRequiredField(reader, "UNITS", _units);
 				OfxFieldHelpers.ReadRequiredField(reader, "DTPRICEASOF", _priceAsOf);
 
-				reader.TM("SECID/UNIQUEIDTYPE");
+				reader.MoveTo("SECID/UNIQUEIDTYPE");
 
-				_uniqueId.SetText(reader.lA());
+				_uniqueId.SetText(reader.GetText());
 				_uniqueId.Append(":");
-				reader.TM("../UNIQUEID");
-				_uniqueId.Append(reader.lA());
+				reader.MoveTo("../UNIQUEID");
+				_uniqueId.Append(reader.GetText());
 
-				reader.TM("../..");
-				reader.TM("..");
+				reader.MoveTo("../..");
+				reader.MoveTo("..");
 			}
 		}
 

@@ -52,7 +52,7 @@ namespace App.Banking
 			}
 			catch(EngineException ex)
 			{
-				HandleException(ex);
+				ReportError(ex);
 			}
 		}
 		public int SetFiOrganization(string value)
@@ -605,7 +605,7 @@ namespace App.Banking
 			skip = !property.IsNamed("CorrectFITID");
 			if(!skip)
 			{
-				skip = !property.IsIndexed();
+				skip = !property.IsGet();
 				if(!skip)
 					return ( ( InvestmentTransaction ) this.transactions.GetItem(property.GetIndex()) ).CorrectFitId();
 			}
@@ -614,7 +614,7 @@ namespace App.Banking
 				skip = !property.IsNamed("CorrectAction");
 				if(!skip)
 				{
-					skip = !property.IsIndexed();
+					skip = !property.IsGet();
 					if(!skip)
 						return ( ( InvestmentTransaction ) this.transactions.GetItem(property.GetIndex()) ).CorrectAction();
 				}

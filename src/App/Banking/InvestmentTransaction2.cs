@@ -51,8 +51,8 @@ namespace App.Banking
 
 			_connection = connection;
 
-			_accountId.SetText(reader.m());
-			tagName.SetText(reader.ll());
+			_accountId.SetText(reader.GetMarkup());
+			tagName.SetText(reader.GetElementName());
 			if (tagName.EqualsExact("OTHER"))
 			{
 				_typeIndex = 255;
@@ -72,7 +72,7 @@ namespace App.Banking
 			OfxFieldHelpers.ReadField(reader, "SELLTYPE", _sellType, false);
 			OfxFieldHelpers.ReadField(reader, "UNITTYPE", _unitType, false);
 
-			reader.TM("OO");
+			reader.MoveTo("OO");
 
 			OfxFieldHelpers.ReadRequiredField(reader, "DTPLACED", _datePlaced);
 			OfxFieldHelpers.ReadRequiredField(reader, "DURATION", _duration);
@@ -81,14 +81,14 @@ namespace App.Banking
 			OfxFieldHelpers.ReadRequiredField(reader, "RESTRICTION", _restriction);
 			OfxFieldHelpers.ReadRequiredField(reader, "SUBACCT", _subAccount);
 			OfxFieldHelpers.ReadRequiredField(reader, "UNITS", _units);
-			reader.TM("SECID/UNIQUEIDTYPE");
-			_uniqueId.SetText(reader.lA());
+			reader.MoveTo("SECID/UNIQUEIDTYPE");
+			_uniqueId.SetText(reader.GetText());
 			_uniqueId.Append(":");
-			reader.TM("../UNIQUEID");
-			_uniqueId.Append(reader.lA());
+			reader.MoveTo("../UNIQUEID");
+			_uniqueId.Append(reader.GetText());
 
-			reader.TM("../..");
-			reader.TM("..");
+			reader.MoveTo("../..");
+			reader.MoveTo("..");
 		}
 
 		public int GetTypeIndex()

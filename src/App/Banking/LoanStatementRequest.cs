@@ -40,7 +40,7 @@ namespace App.Banking
 			}
 			catch(EngineException ex)
 			{
-				HandleException(ex);
+				ReportError(ex);
 			}
 		}
 		public void SetUserPass(string value)
@@ -405,7 +405,7 @@ namespace App.Banking
 			skip = !property.IsNamed("MarketingInfo");
 			if(!skip)
 			{
-				skip = !property.IsIndexed();
+				skip = !property.IsGet();
 				if(!skip)
 					return this.GetUserCred1();
 			}
@@ -414,7 +414,7 @@ namespace App.Banking
 				skip = !property.IsNamed("CorrectFITID");
 				if(!skip)
 				{
-					skip = !property.IsIndexed();
+					skip = !property.IsGet();
 					if(!skip)
 						return ( ( StatementTransaction ) this.transactions.GetItem(property.GetIndex()) ).GetCorrectFitId();
 				}
@@ -423,7 +423,7 @@ namespace App.Banking
 					skip = !property.IsNamed("CorrectAction");
 					if(!skip)
 					{
-						skip = !property.IsIndexed();
+						skip = !property.IsGet();
 						if(!skip)
 							return ( ( StatementTransaction ) this.transactions.GetItem(property.GetIndex()) ).GetCorrectAction();
 					}

@@ -43,11 +43,11 @@ namespace App.Banking {
         /// </summary>
         public void ReadMessageSet(OfxReader reader) {
             TextBuffer path = new TextBuffer();
-            this.messageSetKey.SetText(reader.m());
-            this.prefix.SetText(reader.ll());
+            this.messageSetKey.SetText(reader.GetMarkup());
+            this.prefix.SetText(reader.GetElementName());
             path.SetText(this.prefix.GetText());
             path.Append("V1/MSGSETCORE");
-            reader.TM(path.GetText());
+            reader.MoveTo(path.GetText());
             OfxFieldHelpers.ReadRequiredField(reader, "VER", this.version);
             OfxFieldHelpers.ReadRequiredField(reader, "URL", this.url);
             OfxFieldHelpers.ReadRequiredField(reader, "TRANSPSEC", this.transportSecurity);
@@ -58,15 +58,15 @@ namespace App.Banking {
             OfxFieldHelpers.ReadField(reader, "SPNAME", this.spName, false);
             OfxFieldHelpers.ReadField(reader, "REFRESHSUPT", this.refreshSupported, false);
             OfxFieldHelpers.ReadRequiredField(reader, "OFXSEC", this.ofxSecurity);
-            reader.TM("..");
+            reader.MoveTo("..");
             OfxFieldHelpers.ReadField(reader, "CLOSINGAVAIL", this.closingAvailable, false);
-            bool skip = !reader.i("IMAGEPROF");
+            bool skip = !reader.HasElement("IMAGEPROF");
             if (!skip) {
                 OfxFieldHelpers.ReadField(reader, "IMAGEPROF/CLOSINGIMGAVAIL", this.closingImageAvailable, false);
                 OfxFieldHelpers.ReadField(reader, "TRANIMGAVAIL", this.tranImageAvailable, false);
-                reader.TM("..");
+                reader.MoveTo("..");
             }
-            reader.TM("..");
+            reader.MoveTo("..");
         }
         
         /// <summary>

@@ -40,7 +40,7 @@ namespace App.Banking
 			try {
 				Initialize();
 			} catch(EngineException ex) {
-				ReportException(ex);
+				ReportError(ex);
 			}
 		}
 

@@ -5,7 +5,7 @@ using nsoftware.InEBank;
 
 namespace App.Banking
 {
-	internal class OfxConnection : Pj
+	internal class OfxConnection : HttpConnection
 	{
 		public OfxTagWriter Document;
 
@@ -17,7 +17,7 @@ namespace App.Banking
 				owner = (Fs) component;
 			}
 			SetOfxDateFormat("YYYYMMddHHmmss.xxx[G:Z]");
-			@as(0L);
+			SetBytesTransferred(0L);
 			debugTrace = false;
 			try
 			{
@@ -25,7 +25,7 @@ namespace App.Banking
 			}
 			catch (EngineException ex)
 			{
-				T(ex);
+				ReportError(ex);
 			}
 		}
 
@@ -399,7 +399,7 @@ namespace App.Banking
 		public int ReceiveResponse(string response)
 		{
 			ResetFields();
-			if (((IEngineAccess)this).g(response) == 0)
+			if (((IEngineAccess)this).GetTextLength(response) == 0)
 			{
 				throw new EngineException(508, "No response available from the server.");
 			}
@@ -441,7 +441,7 @@ namespace App.Banking
 					headerTemplate.Load("<?OFX OFXHEADER=\"200\" VERSION=\"~0~\" SECURITY=\"NONE\" OLDFILEUID=\"NONE\" NEWFILEUID=\"NONE\"?>\r\n");
 					signonTemplate.Load("<SIGNONMSGSRQV1>\r\n<SONRQ>\r\n<DTCLIENT>~6~</DTCLIENT>\r\n<USERID>~0~</USERID>\r\n<USERPASS>~1~</USERPASS>\r\n<LANGUAGE>ENG</LANGUAGE>\r\n<FI>\r\n<ORG>~2~</ORG>\r\n~3~</FI>\r\n~7~<APPID>~4~</APPID>\r\n<APPVER>~5~</APPVER>\r\n~8~~9~~10~~11~~12~~13~</SONRQ>\r\n~14~~15~</SIGNONMSGSRQV1>\r\n");
 					challengeTemplate.Load("<MFACHALLENGETRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<MFACHALLENGERQ>\r\n<DTCLIENT>~1~</DTCLIENT>\r\n</MFACHALLENGERQ>\r\n</MFACHALLENGETRNRQ>\r\n");
-					skip = !(p(OfxVersion.GetText(), "211") == 0);
+					skip = !(CompareText(OfxVersion.GetText(), "211") == 0);
 					if (!skip)
 					{
 						imageTemplate.Load("<IMAGEMSGSRQV1>\r\n<IMAGETRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<IMAGERQ>\r\n<IMAGEREF>~1~</IMAGEREF>\r\n</IMAGERQ>\r\n</IMAGETRNRQ>\r\n</IMAGEMSGSRQV1>\r\n");
@@ -458,9 +458,9 @@ namespace App.Banking
 		private int ResetFields()
 		{
 			Document.StartDocument();
-			Document.l(true);
-			Document.b(true);
-			Document.Y(true);
+			Document.SetTrimText(true);
+			Document.SetOptionalEndTags(true);
+			Document.SetReadNamespaces(true);
 			SetRequestUrl("");
 			this.SetUserId("");
 			SetUserPass("");
@@ -492,208 +492,208 @@ namespace App.Banking
 
 		protected internal override string HandleProperty(RequestContext property)
 		{
-			bool skip = !property.w("Overwrite");
+			bool skip = !property.IsNamed("Overwrite");
 			if (!skip)
 			{
-				skip = !property.i();
+				skip = !property.IsGet();
 				if (!skip)
 				{
 					return Overwrite ? "True" : "False";
 				}
-				Overwrite = property.X();
+				Overwrite = property.GetBoolValue();
 			}
 			else
 			{
-				skip = !property.w("OFXLog");
+				skip = !property.IsNamed("OFXLog");
 				if (!skip)
 				{
-					skip = !property.i();
+					skip = !property.IsGet();
 					if (!skip)
 					{
 						return ofxLogPath.GetText();
 					}
-					ofxLogPath.SetText(property.D());
+					ofxLogPath.SetText(property.GetValue());
 				}
 				else
 				{
-					skip = !property.w("DebugTrace");
+					skip = !property.IsNamed("DebugTrace");
 					if (!skip)
 					{
-						skip = !property.i();
+						skip = !property.IsGet();
 						if (!skip)
 						{
 							return debugTrace ? "True" : "False";
 						}
-						debugTrace = property.X();
+						debugTrace = property.GetBoolValue();
 					}
 					else
 					{
-						skip = !property.w("IncludeImages");
+						skip = !property.IsNamed("IncludeImages");
 						if (!skip)
 						{
-							skip = !property.i();
+							skip = !property.IsGet();
 							if (!skip)
 							{
 								return IncludeImages ? "True" : "False";
 							}
-							IncludeImages = property.X();
+							IncludeImages = property.GetBoolValue();
 						}
 						else
 						{
-							skip = !property.w("DateFormat");
+							skip = !property.IsNamed("DateFormat");
 							if (!skip)
 							{
-								skip = !property.i();
+								skip = !property.IsGet();
 								if (!skip)
 								{
 									return GetDateFormat();
 								}
-								SetDateFormat(property.D());
+								SetDateFormat(property.GetValue());
 							}
 							else
 							{
-								skip = !property.w("OFXDateFormat");
+								skip = !property.IsNamed("OFXDateFormat");
 								if (!skip)
 								{
-									skip = !property.i();
+									skip = !property.IsGet();
 									if (!skip)
 									{
 										return GetOfxDateFormat();
 									}
-									SetOfxDateFormat(property.D());
+									SetOfxDateFormat(property.GetValue());
 								}
 								else
 								{
-									skip = !property.w("CurrencyFormat");
+									skip = !property.IsNamed("CurrencyFormat");
 									if (!skip)
 									{
-										skip = !property.i();
+										skip = !property.IsGet();
 										if (!skip)
 										{
 											return GetCurrencyFormat();
 										}
-										SetCurrencyFormat(property.D());
+										SetCurrencyFormat(property.GetValue());
 									}
 									else
 									{
-										skip = !property.w("OFXData");
+										skip = !property.IsNamed("OFXData");
 										if (!skip)
 										{
-											skip = !property.i();
+											skip = !property.IsGet();
 											if (!skip)
 											{
-												return CertificateConverter.Z(base.lI());
+												return CertificateConverter.Z(base.GetResponseData());
 											}
-											ProcessOfxData(property.D());
+											ProcessOfxData(property.GetValue());
 										}
 										else
 										{
-											skip = !property.w("ExtraTags");
+											skip = !property.IsNamed("ExtraTags");
 											if (!skip)
 											{
-												skip = !property.i();
+												skip = !property.IsGet();
 												if (!skip)
 												{
 													return Document.GetTagList();
 												}
-												AddExtraTags(property.D());
+												AddExtraTags(property.GetValue());
 											}
 											else
 											{
-												skip = !property.w("NewPassword");
+												skip = !property.IsNamed("NewPassword");
 												if (!skip)
 												{
-													skip = !property.i();
+													skip = !property.IsGet();
 													if (!skip)
 													{
 														return GetNewPassword();
 													}
-													SetNewPassword(property.D());
+													SetNewPassword(property.GetValue());
 												}
 												else
 												{
-													skip = !property.w("ClientUId");
+													skip = !property.IsNamed("ClientUId");
 													if (!skip)
 													{
-														skip = !property.i();
+														skip = !property.IsGet();
 														if (!skip)
 														{
 															return GetClientUid();
 														}
-														SetClientUid(property.D());
+														SetClientUid(property.GetValue());
 													}
 													else
 													{
-														skip = !property.w("UserCred1A");
+														skip = !property.IsNamed("UserCred1A");
 														if (!skip)
 														{
-															skip = !property.i();
+															skip = !property.IsGet();
 															if (!skip)
 															{
 																return GetUserCred1();
 															}
-															SetUserCred1(property.D());
+															SetUserCred1(property.GetValue());
 														}
 														else
 														{
-															skip = !property.w("UserCred2A");
+															skip = !property.IsNamed("UserCred2A");
 															if (!skip)
 															{
-																skip = !property.i();
+																skip = !property.IsGet();
 																if (!skip)
 																{
 																	return this.GetUserCred2();
 																}
-																SetUserCred2(property.D());
+																SetUserCred2(property.GetValue());
 															}
 															else
 															{
-																skip = !property.w("AuthToken");
+																skip = !property.IsNamed("AuthToken");
 																if (!skip)
 																{
-																	skip = !property.i();
+																	skip = !property.IsGet();
 																	if (!skip)
 																	{
 																		return GetAuthToken();
 																	}
-																	SetAuthToken(property.D());
+																	SetAuthToken(property.GetValue());
 																}
 																else
 																{
-																	skip = !property.w("ServerMessage");
+																	skip = !property.IsNamed("ServerMessage");
 																	if (!skip)
 																	{
-																		skip = !property.i();
+																		skip = !property.IsGet();
 																		if (!skip)
 																		{
 																			return GetServerMessages();
 																		}
 																		return "";
 																	}
-																	skip = !property.w("SESSCOOKIE");
+																	skip = !property.IsNamed("SESSCOOKIE");
 																	if (!skip)
 																	{
-																		skip = !property.i();
+																		skip = !property.IsGet();
 																		if (!skip)
 																		{
 																			return this.GetSessionCookie();
 																		}
-																		SetSessionCookie(property.D());
+																		SetSessionCookie(property.GetValue());
 																	}
 																	else
 																	{
-																		skip = !property.w("GuiAvailable");
+																		skip = !property.IsNamed("GuiAvailable");
 																		if (!skip)
 																		{
 																			skip = Document == null;
 																			if (!skip)
-																				Document.W(property);
+																				Document.SetGuiAvailable(property);
 																			return base.HandleProperty(property);
 																		}
-																		skip = !property.w("GetResponseVar") || property.i();
+																		skip = !property.IsNamed("GetResponseVar") || property.IsGet();
 																		if (!skip)
 																		{
-																			CopyResponseValue(responseVar, (OfxReader)Document, property.D(), false);
+																			CopyResponseValue(responseVar, (OfxReader)Document, property.GetValue(), false);
 																			return responseVar.GetText();
 																		}
 																		return base.HandleProperty(property);
@@ -847,7 +847,7 @@ namespace App.Banking
 			}
 			else
 			{
-				skip = !(p(format.GetText(), "OFXDATE") == 0);
+				skip = !(CompareText(format.GetText(), "OFXDATE") == 0);
 				if (!skip)
 				{
 					return output.SetText(value);
@@ -903,7 +903,7 @@ namespace App.Banking
 				date = new OfxDateTime();
 				try
 				{
-					skip = !(p(DateFormat.GetText(), "OFXDATE") == 0);
+					skip = !(CompareText(DateFormat.GetText(), "OFXDATE") == 0);
 					if (!skip)
 					{
 						return output.SetText(value);
@@ -927,7 +927,7 @@ namespace App.Banking
 			try
 			{
 				file = new IO(path, false);
-				file.G(base.lI());
+				file.G(base.GetResponseData());
 			}
 			catch (System.IO.IOException)
 			{
@@ -951,9 +951,9 @@ namespace App.Banking
 			try
 			{
 				this.ClearRequest();
-				Document.a(response);
-				ProcessResponseBody(Document.m());
-				ResponseBody.SetText(Document.m());
+				Document.ParseFile(response);
+				ProcessResponseBody(Document.GetMarkup());
+				ResponseBody.SetText(Document.GetMarkup());
 			}
 			catch (EngineException ex)
 			{
@@ -1035,15 +1035,15 @@ namespace App.Banking
 		{
 			ResetFields();
 			CurrentChallenge.ClearPhrase();
-			aE(4);
+			ClearExchange(4);
 		}
 
 		public virtual int ClearRequest()
 		{
 			Document.StartDocument();
-			Document.l(true);
-			Document.b(true);
-			Document.Y(true);
+			Document.SetTrimText(true);
+			Document.SetOptionalEndTags(true);
+			Document.SetReadNamespaces(true);
 			ServerMessages.Clear();
 			RequestBody.Clear();
 			ResponseBody.Clear();
@@ -1080,17 +1080,17 @@ namespace App.Banking
 
 		private void ValidateRequest()
 		{
-			bool skip = !(((IEngineAccess)this).g(GetUserId()) == 0);
+			bool skip = !(((IEngineAccess)this).GetTextLength(GetUserId()) == 0);
 			if (!skip) throw new EngineException(2000, "Missing required field: OFX User Id is missing in the request.");
-			skip = !(((IEngineAccess)this).g(GetUserPass()) == 0);
+			skip = !(((IEngineAccess)this).GetTextLength(GetUserPass()) == 0);
 			if (!skip) throw new EngineException(2000, "Missing required field: OFX Password is missing in the request.");
-			skip = !(((IEngineAccess)this).g(GetAppId()) == 0);
+			skip = !(((IEngineAccess)this).GetTextLength(GetAppId()) == 0);
 			if (!skip) throw new EngineException(2000, "Missing required field: OFX Application Id is missing in the request.");
-			skip = !(((IEngineAccess)this).g(GetAppVersion()) == 0);
+			skip = !(((IEngineAccess)this).GetTextLength(GetAppVersion()) == 0);
 			if (!skip) throw new EngineException(2000, "Missing required field: OFX Application Version is missing in the request.");
-			skip = !(((IEngineAccess)this).g(GetFiOrganization()) == 0);
+			skip = !(((IEngineAccess)this).GetTextLength(GetFiOrganization()) == 0);
 			if (!skip) throw new EngineException(2000, "Missing required field: FI Organization Name is missing in the request.");
-			skip = !(((IEngineAccess)this).g(GetUserId()) == 0);
+			skip = !(((IEngineAccess)this).GetTextLength(GetUserId()) == 0);
 			if (!skip) throw new EngineException(2000, "Missing required field: OFX User Id is missing in the request.");
 			skip = !IsIncludeImages() || !OfxVersion.StartsWith("1");
 			if (!skip) throw new EngineException(202, "Transaction Images are not available for OFX Version(s) 1.x.");
@@ -1142,7 +1142,7 @@ namespace App.Banking
 					headerTemplate.Load("<?OFX OFXHEADER=\"200\" VERSION=\"~0~\" SECURITY=\"NONE\" OLDFILEUID=\"NONE\" NEWFILEUID=\"NONE\"?>\r\n");
 					signonTemplate.Load("<SIGNONMSGSRQV1>\r\n<SONRQ>\r\n<DTCLIENT>~6~</DTCLIENT>\r\n<USERID>~0~</USERID>\r\n<USERPASS>~1~</USERPASS>\r\n<LANGUAGE>ENG</LANGUAGE>\r\n<FI>\r\n<ORG>~2~</ORG>\r\n~3~</FI>\r\n~7~<APPID>~4~</APPID>\r\n<APPVER>~5~</APPVER>\r\n~8~~9~~10~~11~~12~~13~</SONRQ>\r\n~14~~15~</SIGNONMSGSRQV1>\r\n");
 					challengeTemplate.Load("<MFACHALLENGETRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<MFACHALLENGERQ>\r\n<DTCLIENT>~1~</DTCLIENT>\r\n</MFACHALLENGERQ>\r\n</MFACHALLENGETRNRQ>\r\n");
-					skip = !(p(OfxVersion.GetText(), "211") == 0);
+					skip = !(CompareText(OfxVersion.GetText(), "211") == 0);
 					if (!skip)
 					{
 						imageTemplate.Load("<IMAGEMSGSRQV1>\r\n<IMAGETRNRQ>\r\n<TRNUID>~0~</TRNUID>\r\n<IMAGERQ>\r\n<IMAGEREF>~1~</IMAGEREF>\r\n</IMAGERQ>\r\n</IMAGETRNRQ>\r\n</IMAGEMSGSRQV1>\r\n");
@@ -1394,7 +1394,7 @@ namespace App.Banking
 				for (int index = 0; index < transactions.GetCount(); index++)
 				{
 					request = (StatementRequest2)transactions.GetItem(index);
-					if (p(request.GetTransactionId(), requestTypes[typeIndex]) == 0)
+					if (CompareText(request.GetTransactionId(), requestTypes[typeIndex]) == 0)
 					{
 						found = true;
 						break;
@@ -1411,12 +1411,12 @@ namespace App.Banking
 				for (int index = 0; index < transactions.GetCount(); index++)
 				{
 					request = (StatementRequest2)transactions.GetItem(index);
-					bool skip = !(((IEngineAccess)this).g(request.GetStatementId()) == 0);
+					bool skip = !(((IEngineAccess)this).GetTextLength(request.GetStatementId()) == 0);
 					if (!skip)
 					{
 						throw new EngineException(2000, "Missing required field: OFXRequest must contain a valid transaction id (TRNUID).");
 					}
-					skip = !(p(request.GetTransactionId(), requestTypes[typeIndex]) == 0);
+					skip = !(CompareText(request.GetTransactionId(), requestTypes[typeIndex]) == 0);
 					if (!skip)
 					{
 						output.Append(request.GetAccountInfo());
@@ -1471,29 +1471,29 @@ namespace App.Banking
 			this.ValidateRequest();
 			int code;
 			TextBuffer message;
-			bool skip = !(((IEngineAccess)this).g(imageType) == 0);
+			bool skip = !(((IEngineAccess)this).GetTextLength(imageType) == 0);
 			if (!skip) imageType = "OPAQUE";
-			skip = !(p(imageType, "OPAQUE") == 0);
+			skip = !(CompareText(imageType, "OPAQUE") == 0);
 			if (!skip)
 			{
 				try { SendRequest(); } finally { SetImageReference(""); }
-				DownloadBuffer.SetBytes(base.lI());
-				skip = p(base.lO(), "application/x-ofx") == 0;
+				DownloadBuffer.SetBytes(base.GetResponseData());
+				skip = CompareText(base.GetResponseContentType(), "application/x-ofx") == 0;
 				if (!skip)
 				{
 					skip = !(fileName.GetLength() > 0);
 					if (!skip)
 					{
-						skip = !(p(base.lO(), "image/jpeg") == 0);
+						skip = !(CompareText(base.GetResponseContentType(), "image/jpeg") == 0);
 						if (!skip) fileName.Append(".jpeg"); else
 						{
-							skip = !(p(base.lO(), "image/tiff") == 0);
+							skip = !(CompareText(base.GetResponseContentType(), "image/tiff") == 0);
 							if (!skip) fileName.Append(".tiff"); else
 							{
-								skip = !(p(base.lO(), "image/png") == 0);
+								skip = !(CompareText(base.GetResponseContentType(), "image/png") == 0);
 								if (!skip) fileName.Append(".png"); else
 								{
-									skip = !(p(base.lO(), "Application/pdf") == 0);
+									skip = !(CompareText(base.GetResponseContentType(), "Application/pdf") == 0);
 									if (!skip) fileName.Append(".pdf");
 								}
 							}
@@ -1505,7 +1505,7 @@ namespace App.Banking
 				{
 					code = 2001;
 					message = new TextBuffer();
-					skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=15000") == 0);
+					skip = !(CompareText(DownloadBuffer.GetText(), "OFX-STATUS=15000") == 0);
 					if (!skip)
 					{
 						code = 15000;
@@ -1513,7 +1513,7 @@ namespace App.Banking
 					}
 					else
 					{
-						skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=15500") == 0);
+						skip = !(CompareText(DownloadBuffer.GetText(), "OFX-STATUS=15500") == 0);
 						if (!skip)
 						{
 							code = 15500;
@@ -1521,7 +1521,7 @@ namespace App.Banking
 						}
 						else
 						{
-							skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=15502") == 0);
+							skip = !(CompareText(DownloadBuffer.GetText(), "OFX-STATUS=15502") == 0);
 							if (!skip)
 							{
 								code = 15502;
@@ -1529,7 +1529,7 @@ namespace App.Banking
 							}
 							else
 							{
-								skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=16510") == 0);
+								skip = !(CompareText(DownloadBuffer.GetText(), "OFX-STATUS=16510") == 0);
 								if (!skip)
 								{
 									code = 16510;
@@ -1537,7 +1537,7 @@ namespace App.Banking
 								}
 								else
 								{
-									skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=16511") == 0);
+									skip = !(CompareText(DownloadBuffer.GetText(), "OFX-STATUS=16511") == 0);
 									if (!skip)
 									{
 										code = 16511;
@@ -1545,7 +1545,7 @@ namespace App.Banking
 									}
 									else
 									{
-										skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=16512") == 0);
+										skip = !(CompareText(DownloadBuffer.GetText(), "OFX-STATUS=16512") == 0);
 										if (!skip)
 										{
 											code = 16512;
@@ -1553,7 +1553,7 @@ namespace App.Banking
 										}
 										else
 										{
-											skip = !(p(DownloadBuffer.GetText(), "OFX-STATUS=16513") == 0);
+											skip = !(CompareText(DownloadBuffer.GetText(), "OFX-STATUS=16513") == 0);
 											if (!skip)
 											{
 												code = 16513;
@@ -1574,7 +1574,7 @@ namespace App.Banking
 		public int SendRequest()
 		{
 			TextBuffer request = new TextBuffer();
-			aN("application/x-ofx");
+			SetRequestContentType("application/x-ofx");
 			this.ClearRequest();
 			BuildOfxRequest(request, true);
 			TextBuffer traceRequest = new TextBuffer();
@@ -1588,9 +1588,9 @@ namespace App.Banking
 				RaiseConnectionStatus("REQUEST", 0, traceRequest.GetText());
 			}
 			Document.StartDocument();
-			Document.l(true);
-			Document.b(true);
-			Document.Y(true);
+			Document.SetTrimText(true);
+			Document.SetOptionalEndTags(true);
+			Document.SetReadNamespaces(true);
 			skip = !debugTrace;
 			if (!skip)
 			{
@@ -1606,7 +1606,7 @@ namespace App.Banking
 			this.ValidateRequest();
 			try
 			{
-				((HI)this).K(GetRequestUrl());
+				((IRequestPoster)this).Post(GetRequestUrl());
 			}
 			finally
 			{
@@ -1628,7 +1628,7 @@ namespace App.Banking
 				/* The answer to an image request is the image (or OFX-STATUS=code), read by DownloadImage, not OFX. */
 				if (ImageReference.GetLength() <= 0) ProcessResponseBody(response);
 				ResponseBody.SetText(response);
-				qx(false);
+				SetConnected(false);
 			}
 			catch (EngineException ex)
 			{
@@ -1653,22 +1653,22 @@ namespace App.Banking
 			bool found;
 			StatementRequest2 request;
 			StatementRequest2 added;
-			bool skip = !Document.i("");
+			bool skip = !Document.HasElement("");
 			if (!skip)
 			{
-				Document.TM("");
-				securityList.SetText(Document.m());
-				Document.TM("..");
+				Document.MoveTo("");
+				securityList.SetText(Document.GetMarkup());
+				Document.MoveTo("..");
 			}
 			transactionUid = new TextBuffer();
 			elementName = new TextBuffer();
-			for (int messageIndex = 1; messageIndex <= Document.le(); messageIndex++)
+			for (int messageIndex = 1; messageIndex <= Document.GetChildCount(); messageIndex++)
 			{
 				elementName.SetText("[");
 				elementName.AppendInt(messageIndex);
 				elementName.Append("]");
-				Document.TM(elementName.GetText());
-				elementName.SetText(Document.ll());
+				Document.MoveTo(elementName.GetText());
+				elementName.SetText(Document.GetElementName());
 				for (int typeIndex = 0; typeIndex < 9; typeIndex++)
 				{
 					skip = !elementName.StartsWith(messageSetNames[typeIndex]);
@@ -1676,25 +1676,25 @@ namespace App.Banking
 					{
 						continue;
 					}
-					for (int responseIndex = 1; responseIndex <= Document.le(); responseIndex++)
+					for (int responseIndex = 1; responseIndex <= Document.GetChildCount(); responseIndex++)
 					{
 						elementName.SetText("[");
 						elementName.AppendInt(responseIndex);
 						elementName.Append("]");
-						Document.TM(elementName.GetText());
-						elementName.SetText(Document.ll());
+						Document.MoveTo(elementName.GetText());
+						elementName.SetText(Document.GetElementName());
 						skip = !elementName.StartsWith(requestTypes[typeIndex]) && !elementName.StartsWith("INTRA") && !elementName.StartsWith("INTER");
 						if (!skip)
 						{
-							Document.TM("TRNUID");
-							transactionUid.SetText(Document.lA());
-							Document.TM("..");
+							Document.MoveTo("TRNUID");
+							transactionUid.SetText(Document.GetText());
+							Document.MoveTo("..");
 							found = false;
 							request = null;
 							for (int index = 0; index < transactions.GetCount() && !found; index++)
 							{
 								request = (StatementRequest2)transactions.GetItem(index);
-								found = p(transactionUid.GetText(), request.GetStatementId()) == 0;
+								found = CompareText(transactionUid.GetText(), request.GetStatementId()) == 0;
 							}
 							skip = found;
 							if (!skip)
@@ -1703,7 +1703,7 @@ namespace App.Banking
 								transactions.Add(added);
 								request = (StatementRequest2)transactions.GetLast();
 							}
-							request.SetBankId(Document.m());
+							request.SetBankId(Document.GetMarkup());
 							request.SetStatementId(transactionUid.GetText());
 							skip = !elementName.StartsWith("");
 							if (!skip)
@@ -1716,10 +1716,10 @@ namespace App.Banking
 								request.SetTag(securityList.GetText());
 							}
 						}
-						Document.TM("..");
+						Document.MoveTo("..");
 					}
 				}
-				Document.TM("../");
+				Document.MoveTo("../");
 			}
 			return 0;
 		}
@@ -1727,15 +1727,15 @@ namespace App.Banking
 		public int ProcessResponseBody(string response)
 		{
 			Document.StartDocument();
-			Document.l(true);
-			Document.b(true);
-			Document.Y(true);
+			Document.SetTrimText(true);
+			Document.SetOptionalEndTags(true);
+			Document.SetReadNamespaces(true);
 			Document.RegisterKnownTags();
-			((OfxReader)Document).g(response);
-			Document.TM("/");
+			((OfxReader)Document).Parse(response);
+			Document.MoveTo("/");
 			TextBuffer element;
 			MfaPhrase phrase, challenge;
-			bool skip = !Document.i("");
+			bool skip = !Document.HasElement("");
 			if (!skip)
 			{
 				ProcessStatus("", true);
@@ -1744,28 +1744,28 @@ namespace App.Banking
 				skip = fiOrganization.GetLength() <= 0 && !(fiId.GetLength() > 0);
 				if (!skip)
 				{
-					Document.TM("/OFX");
+					Document.MoveTo("/OFX");
 				}
-				skip = !Document.i("");
+				skip = !Document.HasElement("");
 				if (!skip)
 				{
 					CopyResponseValue(sessionCookie, (OfxReader)Document, "SIGNONMSGSRSV1/SONRS/SESSCOOKIE", false);
-					Document.TM("/OFX");
+					Document.MoveTo("/OFX");
 				}
 				CopyResponseValue(accessKey, (OfxReader)Document, "SIGNONMSGSRSV1/SONRS/ACCESSKEY", false);
 				skip = accessKey.GetLength() <= 0;
 				if (!skip)
 				{
-					Document.TM("/OFX");
+					Document.MoveTo("/OFX");
 				}
 			}
-			skip = !Document.i("");
+			skip = !Document.HasElement("");
 			if (!skip)
 			{
 				MfaRequired = true;
-				Document.TM("");
+				Document.MoveTo("");
 				ProcessStatus("", true);
-				Document.TM("");
+				Document.MoveTo("");
 				element = new TextBuffer();
 				ChallengeAnswers.Clear();
 				while (true)
@@ -1773,7 +1773,7 @@ namespace App.Banking
 					element.SetText("[");
 					element.AppendInt(ChallengeAnswers.GetCount() + 1);
 					element.Append("]");
-					skip = !Document.i(element.GetText());
+					skip = !Document.HasElement(element.GetText());
 					if (skip)
 					{
 						break;
@@ -1781,9 +1781,9 @@ namespace App.Banking
 					phrase = new MfaPhrase();
 					ChallengeAnswers.Add(phrase);
 					challenge = (MfaPhrase)ChallengeAnswers.GetLast();
-					Document.TM(element.GetText());
+					Document.MoveTo(element.GetText());
 					challenge.ReadMfaPhrase((OfxReader)Document);
-					Document.TM("..");
+					Document.MoveTo("..");
 				}
 			}
 			skip = !MfaRequired;
@@ -1792,7 +1792,7 @@ namespace App.Banking
 
 		public void SendBytes(TextBuffer request)
 		{
-			ar(request.GetBytes());
+			SetPostData(request.GetBytes());
 		}
 
 		public int CheckStatus(string path)
@@ -1803,41 +1803,41 @@ namespace App.Banking
 		public int ProcessStatus(string path, bool keepPosition)
 		{
 			TextBuffer previousPath = new TextBuffer();
-			previousPath.SetText(Document.lb());
+			previousPath.SetText(Document.GetCurrentPath());
 			int code;
 			string message;
 			TextBuffer severity, text;
-			bool skip = ((IEngineAccess)this).g(path) <= 0;
+			bool skip = ((IEngineAccess)this).GetTextLength(path) <= 0;
 			if (!skip)
 			{
-				Document.TM(path);
+				Document.MoveTo(path);
 			}
 			skip = keepPosition;
 			if (!skip)
 			{
-				previousPath.SetText(Document.lb());
+				previousPath.SetText(Document.GetCurrentPath());
 			}
 			code = 0;
 			message = "";
 			severity = new TextBuffer();
 			text = new TextBuffer();
-			skip = !Document.i("STATUS/CODE");
+			skip = !Document.HasElement("STATUS/CODE");
 			if (!skip)
 			{
-				Document.TM("STATUS/CODE");
-				code = ((IEngineAccess)this).r(Document.lA());
+				Document.MoveTo("STATUS/CODE");
+				code = ((IEngineAccess)this).ParseInt(Document.GetText());
 			}
-			skip = !Document.i("../SEVERITY");
+			skip = !Document.HasElement("../SEVERITY");
 			if (!skip)
 			{
-				Document.TM("../SEVERITY");
-				severity.Append(Document.lA());
+				Document.MoveTo("../SEVERITY");
+				severity.Append(Document.GetText());
 			}
-			skip = !Document.i("../MESSAGE");
+			skip = !Document.HasElement("../MESSAGE");
 			if (!skip)
 			{
-				Document.TM("../MESSAGE");
-				message = Document.lA();
+				Document.MoveTo("../MESSAGE");
+				message = Document.GetText();
 			}
 			else
 			{
@@ -1851,7 +1851,7 @@ namespace App.Banking
 			skip = code == 0;
 			if (!skip)
 			{
-				skip = p(severity.GetText(), "INFO") != 0 && p(severity.GetText(), "WARN") != 0;
+				skip = CompareText(severity.GetText(), "INFO") != 0 && CompareText(severity.GetText(), "WARN") != 0;
 				if (!skip)
 				{
 					text.Append(severity.GetText());
@@ -1869,17 +1869,17 @@ namespace App.Banking
 					throw new EngineException(2001, text.GetText());
 				}
 			}
-			Document.TM(previousPath.GetText());
+			Document.MoveTo(previousPath.GetText());
 			return 0;
 		}
 
 		public void CopyResponseValue(TextBuffer target, OfxReader reader, string path, bool required)
 		{
-			bool skip = !reader.i(path);
+			bool skip = !reader.HasElement(path);
 			if (!skip)
 			{
-				reader.TM(path);
-				target.SetText(reader.lA());
+				reader.MoveTo(path);
+				target.SetText(reader.GetText());
 			}
 			else
 			{
@@ -1898,20 +1898,20 @@ namespace App.Banking
 			int count = 0;
 			try
 			{
-				reader.TM(path);
-				count = reader.le();
+				reader.MoveTo(path);
+				count = reader.GetChildCount();
 				for (int index = 1; index <= count; index++)
 				{
 					string element = "[" + index + "]";
-					reader.TM(element);
-					bool skip = !(p(reader.ll(), name) == 0);
+					reader.MoveTo(element);
+					bool skip = !(CompareText(reader.GetElementName(), name) == 0);
 					if (!skip)
 					{
 						found = index;
-						reader.TM("..");
+						reader.MoveTo("..");
 						break;
 					}
-					reader.TM("..");
+					reader.MoveTo("..");
 				}
 				return found;
 			}
@@ -2126,7 +2126,7 @@ namespace App.Banking
 
 		public string ReadResponseText()
 		{
-			return B.m(base.lI());
+			return B.m(base.GetResponseData());
 		}
 
 		public override void OnConnectionStatus(string eventName, int code, string description, string extra)

@@ -23,10 +23,10 @@ namespace App.Banking {
 				target.SetText("");
 			}
 
-			if(parent.i(name)) {
-				parent.TM(name);
-				target.Append(parent.lA());
-				parent.TM("..");
+			if(parent.HasElement(name)) {
+				parent.MoveTo(name);
+				target.Append(parent.GetText());
+				parent.MoveTo("..");
 			} else if(required) {
 				TextBuffer message = new TextBuffer();
 				message.SetText("Required field missing: \"");

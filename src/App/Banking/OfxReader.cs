@@ -44,25 +44,24 @@ namespace App.Banking {
 			this.syncRoot = context;
 		}
 
-		/* Reset the reader: no document, parse options off. n is the same. */
-		public virtual void yR() {
+		/* Reset the reader: no document, parse options off. */
+		public virtual void Reset() {
 			trimText = optionalEndTags = namespaces = false;
 			StartDocument();
 		}
-		public void n() { yR(); }
 
 		public void Dispose() { ClearDocument(); }
 
-		/* Parse options: l trims the text of elements, b makes end tags optional (SGML), Y reads namespaces. */
-		public void l(bool value) { trimText = value; }
-		public void b(bool value) { optionalEndTags = value; }
-		public void Y(bool value) { namespaces = value; }
+		/* Parse options: trim the text of elements, make end tags optional (SGML), read namespaces. */
+		public void SetTrimText(bool value) { trimText = value; }
+		public void SetOptionalEndTags(bool value) { optionalEndTags = value; }
+		public void SetReadNamespaces(bool value) { namespaces = value; }
 
 		/* The charset the text was read in. */
-		public void X(string value) { charset = value; }
+		public void SetCharset(string value) { charset = value; }
 
 		/* GuiAvailable: the reader shows nothing, so it has no use for it. */
-		public void W(object setting) { }
+		public void SetGuiAvailable(object setting) { }
 
 		public object GetSyncRoot() { return syncRoot; }
 		public void SetSyncRoot(object value) { syncRoot = value; }
@@ -81,7 +80,7 @@ namespace App.Banking {
 		}
 
 		/* Parse a text as a new document; the current element is then its root. */
-		public void g(string value) {
+		public void Parse(string value) {
 			StartDocument();
 			if (value != null) {
 				for (int index = 0; index < value.Length; index++) WriteChar(value[index]);
@@ -89,7 +88,7 @@ namespace App.Banking {
 			EndDocument();
 		}
 		/* Parse the file of that name (ReadOFXDataFile) as a new document. */
-		public void a(string fileName) { g(B.m(System.IO.File.ReadAllBytes(fileName))); }
+		public void ParseFile(string fileName) { Parse(B.m(System.IO.File.ReadAllBytes(fileName))); }
 
 		/* Begin a new document. */
 		public virtual void StartDocument() {
@@ -337,24 +336,21 @@ namespace App.Banking {
 		}
 
 		/* Whether a path leads to an element; the current element stays. */
-		public bool i(string path) { return Resolve(path) != null; }
-		public bool HasElement(string path) { return i(path); }
-		public bool HasNode(string path) { return i(path); }
+		public bool HasElement(string path) { return Resolve(path) != null; }
+		public bool HasNode(string path) { return HasElement(path); }
 
 		/* Move the current element by a path. */
-		public void TM(string path) {
+		public void MoveTo(string path) {
 			if (path == null || path.Length == 0) return;
 			Node node = Resolve(path);
 			if (node == null) throw new EngineException(207, "XPath does not exist: " + path + ".");
 			current = node;
 		}
-		public void MoveTo(string path) { TM(path); }
-		public void SetXPath(string path) { TM(path); }
+		public void SetXPath(string path) { MoveTo(path); }
 
 		/* The current element's text. */
-		public string lA() { return current == null ? "" : TextOf(current); }
-		public string GetText() { return lA(); }
-		public string GetNodeText() { return lA(); }
+		public string GetText() { return current == null ? "" : TextOf(current); }
+		public string GetNodeText() { return GetText(); }
 
 		private string TextOf(Node node) {
 			string value = node.Text.ToString();
@@ -362,18 +358,17 @@ namespace App.Banking {
 		}
 
 		/* The current element's name, prefix, namespace and its parent's name. */
-		public string ll() { return current == null ? "" : current.Name; }
-		public string GetElementName() { return ll(); }
-		public string GetElement() { return ll(); }
+		public string GetElementName() { return current == null ? "" : current.Name; }
+		public string GetElement() { return GetElementName(); }
 		public string GetPrefix() { return current == null ? "" : current.Prefix; }
 		public string GetNamespace() { return current == null ? "" : current.Uri; }
 		public string GetParent() { return current == null || current.Parent == null ? "" : current.Parent.Name; }
 
 		/* The number of the current element's children. */
-		public int le() { return current == null ? 0 : current.Children.Count; }
+		public int GetChildCount() { return current == null ? 0 : current.Children.Count; }
 
 		/* The current element's path from the root, which leads back to it. */
-		public string lb() {
+		public string GetCurrentPath() {
 			string path = "";
 			for (Node node = current; node != null; node = node.Parent) {
 				string step = node.QName();
@@ -389,11 +384,10 @@ namespace App.Banking {
 			}
 			return path;
 		}
-		public string GetCurrentPath() { return lb(); }
-		public string GetXPath() { return lb(); }
+		public string GetXPath() { return GetCurrentPath(); }
 
 		/* The current element as text, with its children. */
-		public string m() {
+		public string GetMarkup() {
 			StringBuilder output = new StringBuilder();
 			if (current != null) Write(current, output);
 			return output.ToString();

@@ -63,7 +63,7 @@ internal sealed class OfxTagWriter : OfxReader{
 		currentTag.Clear();
 		pendingTag.Clear();
 		base.StartDocument();
-		base.X("ISO-8859-1");
+		base.SetCharset("ISO-8859-1");
 	}
 	public override void StartElement(string prefix, string uri, string name, bool isEmpty) {
 		TextBuffer entry;

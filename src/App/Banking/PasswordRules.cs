@@ -32,7 +32,7 @@ internal sealed class PasswordRules : OfxFieldHelpers {
 	private static string[] CharacterTypes = new string[4];
 	public void Load(OfxReader reader) {
 		TextBuffer charType = new TextBuffer();
-		profileKey.SetText(reader.m());
+		profileKey.SetText(reader.GetMarkup());
 		OfxFieldHelpers.ReadRequiredField(reader, "CASESEN", caseSensitive);
 		OfxFieldHelpers.ReadRequiredField(reader, "CHGPINFIRST", changePinFirst);
 		OfxFieldHelpers.ReadRequiredField(reader, "MAX", maxLength);

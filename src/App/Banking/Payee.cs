@@ -12,12 +12,12 @@ namespace App.Banking
 			if (_pendingPayee.GetLength() > 0)
 			{
 				_reader = new OfxReader(null, new Object());
-				_reader.n();
-				_reader.l(true);
-				_reader.b(true);
-				_reader.Y(true);
-				_reader.g(_pendingPayee.GetText());
-				_reader.TM("PAYEERS");
+				_reader.Reset();
+				_reader.SetTrimText(true);
+				_reader.SetOptionalEndTags(true);
+				_reader.SetReadNamespaces(true);
+				_reader.Parse(_pendingPayee.GetText());
+				_reader.MoveTo("PAYEERS");
 				WritePayee(_reader);
 			}
 			return 0;
@@ -25,30 +25,30 @@ namespace App.Banking
 
 		public void WritePayee(OfxReader reader)
 		{
-			if (reader.i("PMTINFO"))
+			if (reader.HasElement("PMTINFO"))
 			{
-				reader.TM("PMTINFO");
+				reader.MoveTo("PMTINFO");
 			}
 			OfxFieldHelpers.ReadField(reader, "PAYEELSTID", _payeeListId, true);
 			OfxFieldHelpers.ReadField(reader, "PAYACCT", _payAccount, false);
-			if (reader.i("EXTDPAYEE"))
+			if (reader.HasElement("EXTDPAYEE"))
 			{
-				reader.TM("EXTDPAYEE");
+				reader.MoveTo("EXTDPAYEE");
 				OfxFieldHelpers.ReadField(reader, "PAYEEID", _payeeId, false);
 				OfxFieldHelpers.ReadField(reader, "IDSCOPE", _idScope, false);
 				OfxFieldHelpers.ReadField(reader, "DAYSTOPAY", _daysToPay, true);
 
-				if (reader.i("NAME"))
+				if (reader.HasElement("NAME"))
 				{
 					OfxFieldHelpers.ReadField(reader, "NAME", _name, true);
 				}
-				reader.TM("..");
+				reader.MoveTo("..");
 			}
 
-			if (reader.i("PAYEE"))
+			if (reader.HasElement("PAYEE"))
 			{
-				reader.TM("PAYEE");
-				if (_pendingPayee.GetLength() == 0) _pendingPayee.SetText(reader.m());
+				reader.MoveTo("PAYEE");
+				if (_pendingPayee.GetLength() == 0) _pendingPayee.SetText(reader.GetMarkup());
 				OfxFieldHelpers.ReadField(reader, "NAME", _name, true);
 				OfxFieldHelpers.ReadField(reader, "ADDR1", _address1, true);
 				OfxFieldHelpers.ReadField(reader, "ADDR2", _address2, false);
@@ -58,34 +58,34 @@ namespace App.Banking
 				OfxFieldHelpers.ReadField(reader, "POSTALCODE", _postalCode, true);
 				OfxFieldHelpers.ReadField(reader, "COUNTRY", _country, false);
 				OfxFieldHelpers.ReadField(reader, "PHONE", _phone, true);
-				reader.TM("..");
+				reader.MoveTo("..");
 			}
 		}
 
 		public void WritePayeeChange(OfxReader reader)
 		{
-			_pendingPayee.SetText(reader.m());
-			if (reader.i("PAYEERS") || reader.i("PAYEEMODRS"))
+			_pendingPayee.SetText(reader.GetMarkup());
+			if (reader.HasElement("PAYEERS") || reader.HasElement("PAYEEMODRS"))
 			{
-				if (reader.i("PAYEERS"))
+				if (reader.HasElement("PAYEERS"))
 				{
-					reader.TM("PAYEERS");
+					reader.MoveTo("PAYEERS");
 					_status.SetText("ADDED");
 				}
 				else
 				{
-					reader.TM("PAYEEMODRS");
+					reader.MoveTo("PAYEEMODRS");
 					_status.SetText("MODIFIED");
 				}
 				WritePayee(reader);
 			}
-			else if (reader.i("PAYEEDELRS"))
+			else if (reader.HasElement("PAYEEDELRS"))
 			{
-				reader.TM("PAYEEDELRS");
+				reader.MoveTo("PAYEEDELRS");
 				_status.SetText("DELETED");
 				OfxFieldHelpers.ReadField(reader, "PAYEELSTID", _payeeListId, true);
 			}
-			reader.TM("..");
+			reader.MoveTo("..");
 		}
 
 		TextBuffer _pendingPayee = new TextBuffer();

@@ -91,7 +91,7 @@ namespace App.Banking {
                 this.Initialize();
             }
             catch (EngineException ex) {
-                this.T(ex);
+                this.ReportError(ex);
             }
         }
 
@@ -337,11 +337,11 @@ namespace App.Banking {
         public override int CollectInvestmentLists() {
             int result = 0;
             TextBuffer path;
-            bool skip = !Document.i("");
+            bool skip = !Document.HasElement("");
             if (!skip) {
-                Document.TM("");
+                Document.MoveTo("");
             }
-            skip = !(this.p(Document.ll(), "") == 0);
+            skip = !(this.CompareText(Document.GetElementName(), "") == 0);
             if (!skip) {
                 this.CheckStatus("");
             }
@@ -365,46 +365,46 @@ namespace App.Banking {
             this.CopyResponseValue(this.tsPhone, Document, "../TSPHONE", false);
             this.CopyResponseValue(this.url, Document, "../URL", false);
             this.CopyResponseValue(this.email, Document, "../EMAIL", false);
-            Document.TM("../MSGSETLIST/");
+            Document.MoveTo("../MSGSETLIST/");
             path = new TextBuffer();
             while (true) {
                 path.SetText("[");
                 path.AppendInt((this.messageSets.GetCount() + 1));
                 path.Append("]");
-                skip = !Document.i(path.GetText());
+                skip = !Document.HasElement(path.GetText());
                 if (skip) {
                     break;
                 }
                 MessageSetInfo added = new MessageSetInfo();
                 this.messageSets.Add(added);
                 MessageSetInfo messageSet = ((MessageSetInfo)(this.messageSets.GetLast()));
-                Document.TM(path.GetText());
+                Document.MoveTo(path.GetText());
                 messageSet.ReadMessageSet(Document);
-                Document.TM("..");
+                Document.MoveTo("..");
             }
-            skip = !Document.i("TAX1099MSGSET");
+            skip = !Document.HasElement("TAX1099MSGSET");
             if (!skip) {
-                Document.TM("TAX1099MSGSET");
+                Document.MoveTo("TAX1099MSGSET");
                 this.CopyResponseValue(this.tax1099Download, Document, "TAX1099DNLD", true);
                 this.CopyResponseValue(this.extended1099B, Document, "../EXTD1099B", true);
                 this.CopyResponseValue(this.taxYearSupported, Document, "../TAXYEARSUPPORTED", true);
-                Document.TM("../../..");
+                Document.MoveTo("../../..");
             }
-            Document.TM("../SIGNONINFOLIST");
+            Document.MoveTo("../SIGNONINFOLIST");
             while (true) {
                 path.SetText("SIGNONINFO[");
                 path.AppendInt((this.signonInfos.GetCount() + 1));
                 path.Append("]");
-                skip = !Document.i(path.GetText());
+                skip = !Document.HasElement(path.GetText());
                 if (skip) {
                     break;
                 }
                 PasswordRules added = new PasswordRules();
                 this.signonInfos.Add(added);
                 PasswordRules signonInfo = ((PasswordRules)(this.signonInfos.GetLast()));
-                Document.TM(path.GetText());
+                Document.MoveTo(path.GetText());
                 signonInfo.Load(Document);
-                Document.TM("..");
+                Document.MoveTo("..");
             }
             return result;
         }

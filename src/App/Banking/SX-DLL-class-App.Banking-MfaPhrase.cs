@@ -27,7 +27,7 @@ namespace App.Banking
 
 		public void ReadMfaPhrase(OfxReader reader)
 		{
-			phraseType.SetText(reader.m());
+			phraseType.SetText(reader.GetMarkup());
 			OfxFieldHelpers.ReadRequiredField(reader, "MFAPHRASEID", phraseId);
 			OfxFieldHelpers.ReadField(reader, "MFAPHRASELABEL", phraseLabel, false);
 		}

@@ -20,8 +20,8 @@ namespace App.Banking
 		public void Write(OfxReader reader)
 		{
 			TextBuffer tagName = new TextBuffer();
-			_accountId.SetText(reader.m());
-			tagName.SetText(reader.ll());
+			_accountId.SetText(reader.GetMarkup());
+			tagName.SetText(reader.GetElementName());
 			if (tagName.EqualsExact("OTHERINFO"))
 			{
 				_typeIndex = 255;
@@ -38,12 +38,12 @@ namespace App.Banking
 				}
 			}
 
-			reader.TM("SECINFO");
-			if (reader.i("MFINFO/MFASSETCLASS/PORTION/ASSETCLASS"))
+			reader.MoveTo("SECINFO");
+			if (reader.HasElement("MFINFO/MFASSETCLASS/PORTION/ASSETCLASS"))
 			{
-				reader.TM("MFINFO/MFASSETCLASS/PORTION/ASSETCLASS");
-				_assetClass.SetText(reader.lA());
-				reader.TM("../../../..");
+				reader.MoveTo("MFINFO/MFASSETCLASS/PORTION/ASSETCLASS");
+				_assetClass.SetText(reader.GetText());
+				reader.MoveTo("../../../..");
 			}
 			else
 			{
@@ -56,15 +56,15 @@ namespace App.Banking
 			OfxFieldHelpers.ReadField(reader, "UNITPRICE", _unitPrice, false);
 			OfxFieldHelpers.ReadField(reader, "YIELD", _yield, false);
 
-			reader.TM("SECID/UNIQUEIDTYPE");
+			reader.MoveTo("SECID/UNIQUEIDTYPE");
 
-			_uniqueId.SetText(reader.lA());
+			_uniqueId.SetText(reader.GetText());
 			_uniqueId.Append(":");
-			reader.TM("../UNIQUEID");
-			_uniqueId.Append(reader.lA());
+			reader.MoveTo("../UNIQUEID");
+			_uniqueId.Append(reader.GetText());
 
-			reader.TM("../..");
-			reader.TM("..");
+			reader.MoveTo("../..");
+			reader.MoveTo("..");
 		}
 
 		public int GetTypeIndex()

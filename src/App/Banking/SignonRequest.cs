@@ -12,7 +12,7 @@ namespace App.Banking
 
 		public bool IsSet(string name)
 		{
-			return i(name);
+			return HasElement(name);
 		}
 
 		public string GetValue()
@@ -22,18 +22,18 @@ namespace App.Banking
 
 		public void Submit(string text)
 		{
-			yR();
+			Reset();
 			_value.SetText(text);
-			this.g(_value.GetText());
+			this.Parse(_value.GetText());
 		}
 
-		public override void yR()
+		public override void Reset()
 		{
-			base.yR();
+			base.Reset();
 
-			l(true);
-			b(true);
-			this.Y(true);
+			SetTrimText(true);
+			SetOptionalEndTags(true);
+			this.SetReadNamespaces(true);
 			_value.Clear();
 		}
 	}

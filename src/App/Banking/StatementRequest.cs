@@ -10,7 +10,7 @@ namespace App.Banking {
 			try {
 				Initialize();
 			} catch(EngineException e) {
-				T(e);
+				ReportError(e);
 			}
 		}
 
@@ -193,10 +193,10 @@ namespace App.Banking {
 
 		/* Validation the statement request. */
 		private void Validate() {
-			if(((IEngineAccess)this).g(GetSessionCookie()) == 0 && IsBankIdPresent()) {
+			if(((IEngineAccess)this).GetTextLength(GetSessionCookie()) == 0 && IsBankIdPresent()) {
 				throw new EngineException(2000, "Missing required field: Bank Id is missing in the request.");
 			}
-			if(((IEngineAccess)this).g(GetAccountNumber()) == 0) {
+			if(((IEngineAccess)this).GetTextLength(GetAccountNumber()) == 0) {
 				throw new EngineException(2000, "Missing required field: Account Number is missing in the request.");
 			}
 		}
@@ -290,16 +290,16 @@ namespace App.Banking {
 
 			statementCount = 0;
 
-			if(Document.i("") ||
-					Document.i("") ||
-					Document.i("")) {
-				if(Document.i("")) {
-					Document.TM("");
-				} else if(Document.i("")) {
-					Document.TM("");
+			if(Document.HasElement("") ||
+					Document.HasElement("") ||
+					Document.HasElement("")) {
+				if(Document.HasElement("")) {
+					Document.MoveTo("");
+				} else if(Document.HasElement("")) {
+					Document.MoveTo("");
 				}
 
-				if(Document.i("")) {
+				if(Document.HasElement("")) {
 					SetStatementType(0);
 					CountStatements();
 
@@ -307,25 +307,25 @@ namespace App.Banking {
 						path.SetText("[");
 						path.AppendInt(GetStatementIndex() + 1);
 						path.Append("]");
-						if(!Document.i(path.GetText())) {
+						if(!Document.HasElement(path.GetText())) {
 							throw new EngineException(432, "Invalid StatementIndex.");
 						}
-						Document.TM(path.GetText());
+						Document.MoveTo(path.GetText());
 					}
-				} else if(Document.i("")) {
+				} else if(Document.HasElement("")) {
 					SetStatementType(1);
 				}
 
 				if(GetStatementType() == 0) {
-					if(p(Document.ll(), "") == 0) {
+					if(CompareText(Document.GetElementName(), "") == 0) {
 						CheckStatus("");
 
 						if(GetStatementIndex() > 0) {
-							Document.TM("..");
+							Document.MoveTo("..");
 							path.SetText("[");
 							path.AppendInt(GetStatementIndex() + 1);
 							path.Append("]");
-							Document.TM(path.GetText());
+							Document.MoveTo(path.GetText());
 						}
 					} else {
 						CheckStatus("");
@@ -335,7 +335,7 @@ namespace App.Banking {
 
 					TextBuffer type = new TextBuffer();
 
-					if(Document.i("")) {
+					if(Document.HasElement("")) {
 						CopyResponseValue(type, Document, "../BANKACCTFROM/ACCTTYPE2", true);
 					} else {
 						CopyResponseValue(type, Document, "../BANKACCTFROM/ACCTTYPE", true);
@@ -353,7 +353,7 @@ namespace App.Banking {
 					CopyResponseValue(ledgerBalance, Document, "../../LEDGERBAL/BALAMT", true);
 					CopyResponseValue(ledgerBalanceDate, Document, "../DTASOF", true);
 
-					if(Document.i("../../AVAILBAL/")) {
+					if(Document.HasElement("../../AVAILBAL/")) {
 						CopyResponseValue(availableBalance, Document, "../../AVAILBAL/BALAMT", true);
 						CopyResponseValue(availableBalanceDate, Document, "../DTASOF", true);
 					} else {
@@ -361,8 +361,8 @@ namespace App.Banking {
 						availableBalanceDate.SetText("");
 					}
 
-					if(Document.i("../../BANKTRANLIST")) {
-						Document.TM("../../BANKTRANLIST");
+					if(Document.HasElement("../../BANKTRANLIST")) {
+						Document.MoveTo("../../BANKTRANLIST");
 						CopyResponseValue(startDate, Document, "DTSTART", false);
 
 						if(startDate.GetLength() > 0) {
@@ -372,14 +372,14 @@ namespace App.Banking {
 						}
 
 						if(startDate.GetLength() > 0 || endDate.GetLength() > 0) {
-							Document.TM("..");
+							Document.MoveTo("..");
 						}
 
 						while(true) {
 							path.SetText("STMTTRN[");
 							path.AppendInt(transactions.GetCount() + 1);
 							path.Append("]");
-							if(!Document.i(path.GetText())) {
+							if(!Document.HasElement(path.GetText())) {
 								break;
 							}
 
@@ -388,21 +388,21 @@ namespace App.Banking {
 
 							StatementTransaction current = (StatementTransaction)transactions.GetLast();
 
-							Document.TM(path.GetText());
+							Document.MoveTo(path.GetText());
 							current.Load(Document, this);
-							Document.TM("..");
+							Document.MoveTo("..");
 						}
 					}
 
 					if(GetUserId() == 0) {
-						while(!Document.i("") && Document.i("..")) {
-							Document.TM("..");
+						while(!Document.HasElement("") && Document.HasElement("..")) {
+							Document.MoveTo("..");
 						}
 
 						CountStatements();
 					}
 				} else if(GetStatementType() == 1) {
-					if(p(Document.ll(), "") == 0) {
+					if(CompareText(Document.GetElementName(), "") == 0) {
 						CheckStatus("");
 					} else {
 						CheckStatus("");
@@ -410,13 +410,13 @@ namespace App.Banking {
 
 					CopyResponseValue(currency, Document, "STMTENDRS/CURDEF", true);
 
-					Document.TM("..");
+					Document.MoveTo("..");
 
 					while(true) {
 						path.SetText("CLOSING[");
 						path.AppendInt(closings.GetCount() + 1);
 						path.Append("]");
-						if(!Document.i(path.GetText())) {
+						if(!Document.HasElement(path.GetText())) {
 							break;
 						}
 
@@ -425,9 +425,9 @@ namespace App.Banking {
 
 						AccountInfo2 current = (AccountInfo2)closings.GetLast();
 
-						Document.TM(path.GetText());
+						Document.MoveTo(path.GetText());
 						current.ReadAccount(Document, this);
-						Document.TM("..");
+						Document.MoveTo("..");
 					}
 
 				}
@@ -446,7 +446,7 @@ namespace App.Banking {
 			path.AppendInt(count + 1);
 			path.Append("]");
 
-			while(Document.i(path.GetText())) {
+			while(Document.HasElement(path.GetText())) {
 				count++;
 				path.SetText("");
 				path.AppendInt(count + 1);
@@ -473,28 +473,28 @@ namespace App.Banking {
 
 		/* Gets the setting based on the specified name. */
 		protected internal override string HandleProperty(RequestContext property) {
-			if(property.w("BankIdPresent")) {
-				if(property.i()) {
+			if(property.IsNamed("BankIdPresent")) {
+				if(property.IsGet()) {
 					return bankIdPresent ? "True" : "False";
 				} else {
-					bankIdPresent = property.X();
+					bankIdPresent = property.GetBoolValue();
 				}
-			} else if(property.w("CorrectFITID")) {
-				if(property.i()) {
-					return ((StatementTransaction)transactions.GetItem(property.E())).GetCorrectFitId();
+			} else if(property.IsNamed("CorrectFITID")) {
+				if(property.IsGet()) {
+					return ((StatementTransaction)transactions.GetItem(property.GetIndex())).GetCorrectFitId();
 				}
-			} else if(property.w("CorrectAction")) {
-				if(property.i()) {
-					return ((StatementTransaction)transactions.GetItem(property.E())).GetCorrectAction();
+			} else if(property.IsNamed("CorrectAction")) {
+				if(property.IsGet()) {
+					return ((StatementTransaction)transactions.GetItem(property.GetIndex())).GetCorrectAction();
 				}
-			} else if(property.w("StatementIndex")) {
-				if(property.i()) {
+			} else if(property.IsNamed("StatementIndex")) {
+				if(property.IsGet()) {
 					return "" + GetStatementIndex();
 				} else {
-					SetStatementIndex(property.c());
+					SetStatementIndex(property.GetIntValue());
 				}
-			} else if(property.w("StatementCount")) {
-				if(property.i()) {
+			} else if(property.IsNamed("StatementCount")) {
+				if(property.IsGet()) {
 					return "" + statementCount;
 				}
 			} else {

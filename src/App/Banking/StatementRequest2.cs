@@ -29,11 +29,11 @@ namespace App.Banking
 			_statementId.Clear();
 			_bankId.Clear();
 			_tag.Clear();
-			_tagWriter.n();
+			_tagWriter.Reset();
 
-			_tagWriter.l(true);
-			_tagWriter.b(true);
-			_tagWriter.Y(true);
+			_tagWriter.SetTrimText(true);
+			_tagWriter.SetOptionalEndTags(true);
+			_tagWriter.SetReadNamespaces(true);
 			_tagWriter.RegisterKnownTags();
 		}
 
@@ -61,21 +61,21 @@ namespace App.Banking
 		{
 			if (GetTextLength(response) == 0) return 0;
 
-			_tagWriter.l(true);
-			_tagWriter.b(true);
-			_tagWriter.Y(true);
+			_tagWriter.SetTrimText(true);
+			_tagWriter.SetOptionalEndTags(true);
+			_tagWriter.SetReadNamespaces(true);
 
 			TextBuffer buffer = new TextBuffer();
 			_accountInfo.SetText(response);
-			((OfxReader)_tagWriter).g(response);
-			_tagWriter.TM("/");
-			buffer.SetText(_tagWriter.ll());
+			((OfxReader)_tagWriter).Parse(response);
+			_tagWriter.MoveTo("/");
+			buffer.SetText(_tagWriter.GetElementName());
 			for (int index = 0; index < 9; index++)
 			{
 				if (buffer.StartsWith(_messageTypes[index]))
 				{
-					_tagWriter.TM("TRNUID");
-					_statementId.SetText(_tagWriter.lA());
+					_tagWriter.MoveTo("TRNUID");
+					_statementId.SetText(_tagWriter.GetText());
 					_transactionId.SetText(_messageTypes[index]);
 				}
 			}

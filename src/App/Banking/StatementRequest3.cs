@@ -55,7 +55,7 @@ namespace App.Banking {
                 this.Initialize();
             }
             catch (EngineException ex) {
-                this.T(ex);
+                this.ReportError(ex);
             }
         }
 
@@ -231,7 +231,7 @@ namespace App.Banking {
         }
         
         private void ValidateRequest() {
-            bool skip = !(((IEngineAccess)(this)).g(this.GetFiOrganization()) == 0);
+            bool skip = !(((IEngineAccess)(this)).GetTextLength(this.GetFiOrganization()) == 0);
             if (!skip) {
                 throw new EngineException(2000, "Missing required field: CC Account Number is missing in the request.");
             }
@@ -307,11 +307,11 @@ namespace App.Banking {
             int result = 0;
             TextBuffer path = new TextBuffer();
             this.statementCount = 0;
-            bool skip = !Document.i("");
+            bool skip = !Document.HasElement("");
             if (!skip) {
-                Document.TM("");
+                Document.MoveTo("");
             }
-            skip = !Document.i("");
+            skip = !Document.HasElement("");
             if (!skip) {
                 this.SetStatementType(0);
                 this.CountStatements();
@@ -321,7 +321,7 @@ namespace App.Banking {
                     path.AppendInt((this.GetClientUid() + 1));
                     path.Append("]");
                     try {
-                        Document.TM(path.GetText());
+                        Document.MoveTo(path.GetText());
                     }
                     catch (EngineException ex) {
                         result = ex.GetCode();
@@ -334,23 +334,23 @@ namespace App.Banking {
                 }
             }
             else {
-                skip = !Document.i("");
+                skip = !Document.HasElement("");
                 if (!skip) {
                     this.SetStatementType(1);
                 }
             }
             skip = !(this.GetStatementType() == 0);
             if (!skip) {
-                skip = !(this.p(Document.ll(), "") == 0);
+                skip = !(this.CompareText(Document.GetElementName(), "") == 0);
                 if (!skip) {
                     this.CheckStatus("");
                     skip = !(this.GetClientUid() > 0);
                     if (!skip) {
-                        Document.TM("..");
+                        Document.MoveTo("..");
                         path.SetText("[");
                         path.AppendInt((this.GetClientUid() + 1));
                         path.Append("]");
-                        Document.TM(path.GetText());
+                        Document.MoveTo(path.GetText());
                     }
                 }
                 else {
@@ -360,7 +360,7 @@ namespace App.Banking {
                 this.CopyResponseValue(this.accountId, Document, "../CCACCTFROM/ACCTID", true);
                 this.CopyResponseValue(this.ledgerBalance, Document, "../../LEDGERBAL/BALAMT", true);
                 this.CopyResponseValue(this.ledgerBalanceDate, Document, "../DTASOF", true);
-                skip = !Document.i("../../AVAILBAL/");
+                skip = !Document.HasElement("../../AVAILBAL/");
                 if (!skip) {
                     this.CopyResponseValue(this.availableBalance, Document, "../../AVAILBAL/BALAMT", true);
                     this.CopyResponseValue(this.availableBalanceDate, Document, "../DTASOF", true);
@@ -369,9 +369,9 @@ namespace App.Banking {
                     this.availableBalance.SetText("");
                     this.availableBalanceDate.SetText("");
                 }
-                skip = !Document.i("../../BANKTRANLIST");
+                skip = !Document.HasElement("../../BANKTRANLIST");
                 if (!skip) {
-                    Document.TM("../../BANKTRANLIST");
+                    Document.MoveTo("../../BANKTRANLIST");
                     this.CopyResponseValue(this.startDate, Document, "DTSTART", false);
                     skip = (this.startDate.GetLength() <= 0);
                     if (!skip) {
@@ -382,32 +382,32 @@ namespace App.Banking {
                     }
                     skip = ((this.startDate.GetLength() <= 0) && !(this.endDate.GetLength() > 0));
                     if (!skip) {
-                        Document.TM("..");
+                        Document.MoveTo("..");
                     }
                     while (true) {
                         path.SetText("");
                         path.AppendInt((this.transactions.GetCount() + 1));
                         path.Append("]");
-                        skip = !Document.i(path.GetText());
+                        skip = !Document.HasElement(path.GetText());
                         if (skip) {
                             break;
                         }
                         StatementTransaction added = new StatementTransaction();
                         this.transactions.Add(added);
                         StatementTransaction transaction = ((StatementTransaction)(this.transactions.GetLast()));
-                        Document.TM(path.GetText());
+                        Document.MoveTo(path.GetText());
                         transaction.Load(Document, this);
-                        Document.TM("..");
+                        Document.MoveTo("..");
                     }
                 }
                 skip = !(this.GetStatementCount() == 0);
                 if (!skip) {
-                    while (!Document.i("")) {
-                        skip = !Document.i("..");
+                    while (!Document.HasElement("")) {
+                        skip = !Document.HasElement("..");
                         if (skip) {
                             break;
                         }
-                        Document.TM("..");
+                        Document.MoveTo("..");
                     }
                     this.CountStatements();
                 }
@@ -415,7 +415,7 @@ namespace App.Banking {
             else {
                 skip = !(this.GetStatementType() == 1);
                 if (!skip) {
-                    skip = !(this.p(Document.ll(), "") == 0);
+                    skip = !(this.CompareText(Document.GetElementName(), "") == 0);
                     if (!skip) {
                         this.CheckStatus("");
                     }
@@ -423,21 +423,21 @@ namespace App.Banking {
                         this.CheckStatus("");
                     }
                     this.CopyResponseValue(this.currency, Document, "CCSTMTENDRS/CURDEF", true);
-                    Document.TM("..");
+                    Document.MoveTo("..");
                     while (true) {
                         path.SetText("CCCLOSING[");
                         path.AppendInt((this.closings.GetCount() + 1));
                         path.Append("]");
-                        skip = !Document.i(path.GetText());
+                        skip = !Document.HasElement(path.GetText());
                         if (skip) {
                             break;
                         }
                         AccountInfo2 added = new AccountInfo2();
                         this.closings.Add(added);
                         AccountInfo2 closing = ((AccountInfo2)(this.closings.GetLast()));
-                        Document.TM(path.GetText());
+                        Document.MoveTo(path.GetText());
                         closing.ReadAccount(Document, this);
-                        Document.TM("..");
+                        Document.MoveTo("..");
                     }
                 }
             }
@@ -450,7 +450,7 @@ namespace App.Banking {
             path.SetText("");
             path.AppendInt((count + 1));
             path.Append("]");
-            while (Document.i(path.GetText())) {
+            while (Document.HasElement(path.GetText())) {
                 count = (count + 1);
                 path.SetText("");
                 path.AppendInt((count + 1));
@@ -463,36 +463,36 @@ namespace App.Banking {
         /// Reads or writes a named property value.
         /// </summary>
         protected internal override string HandleProperty(RequestContext property) {
-            bool skip = !property.w("StatementIndex");
+            bool skip = !property.IsNamed("StatementIndex");
             if (!skip) {
-                skip = !(property.i() == true);
+                skip = !(property.IsGet() == true);
                 if (!skip) {
                     return ("" + this.statementIndex);
                 }
-                this.statementIndex = property.c();
+                this.statementIndex = property.GetIntValue();
             }
             else {
-                skip = !property.w("StatementCount");
+                skip = !property.IsNamed("StatementCount");
                 if (!skip) {
-                    skip = !(property.i() == true);
+                    skip = !(property.IsGet() == true);
                     if (!skip) {
                         return ("" + this.GetStatementCount());
                     }
                 }
                 else {
-                    skip = !property.w("CorrectFITID");
+                    skip = !property.IsNamed("CorrectFITID");
                     if (!skip) {
-                        skip = !(property.i() == true);
+                        skip = !(property.IsGet() == true);
                         if (!skip) {
-                            return ((StatementTransaction)(this.transactions.GetItem(property.E()))).GetCorrectFitId();
+                            return ((StatementTransaction)(this.transactions.GetItem(property.GetIndex()))).GetCorrectFitId();
                         }
                     }
                     else {
-                        skip = !property.w("CorrectAction");
+                        skip = !property.IsNamed("CorrectAction");
                         if (!skip) {
-                            skip = !(property.i() == true);
+                            skip = !(property.IsGet() == true);
                             if (!skip) {
-                                return ((StatementTransaction)(this.transactions.GetItem(property.E()))).GetCorrectAction();
+                                return ((StatementTransaction)(this.transactions.GetItem(property.GetIndex()))).GetCorrectAction();
                             }
                         }
                         else {

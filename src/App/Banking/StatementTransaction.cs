@@ -69,7 +69,7 @@ internal sealed class StatementTransaction : OfxFieldHelpers {
 	private static string[] TypeDescriptions = new string[19];
 	public void Load(OfxReader reader, OfxConnection owner) {
 		connection = owner;
-		recordTag.SetText(reader.m());
+		recordTag.SetText(reader.GetMarkup());
 		OfxFieldHelpers.ReadRequiredField(reader, "TRNAMT", amount);
 		OfxFieldHelpers.ReadField(reader, "CHECKNUM", checkNumber, false);
 		OfxFieldHelpers.ReadField(reader, "DTUSER", dateUser, false);
@@ -80,12 +80,12 @@ internal sealed class StatementTransaction : OfxFieldHelpers {
 		OfxFieldHelpers.ReadField(reader, "MEMO", memo, false);
 		TextBuffer transactionType;
 		int index;
-		bool absent = !reader.i("IMAGEDATA");
+		bool absent = !reader.HasElement("IMAGEDATA");
 		if (!absent) {
-			reader.TM("IMAGEDATA");
+			reader.MoveTo("IMAGEDATA");
 			OfxFieldHelpers.ReadField(reader, "IMAGEREF", imageRef, false);
 			OfxFieldHelpers.ReadField(reader, "IMAGEREFTYPE", imageRefType, false);
-			reader.TM("..");
+			reader.MoveTo("..");
 		}
 		else {
 			imageRef.SetText("");
@@ -97,16 +97,16 @@ internal sealed class StatementTransaction : OfxFieldHelpers {
 			OfxFieldHelpers.ReadField(reader, "PAYEE/NAME", payeeName, false);
 			absent = payeeName.GetLength() <= 0;
 			if (!absent) {
-				reader.TM("..");
+				reader.MoveTo("..");
 			}
 		}
 		transactionType = new TextBuffer();
-		absent = !reader.i("TRNTYPE");
+		absent = !reader.HasElement("TRNTYPE");
 		if (!absent) {
 			OfxFieldHelpers.ReadField(reader, "TRNTYPE", transactionType, true);
 		}
 		else {
-			absent = !reader.i("");
+			absent = !reader.HasElement("");
 			if (!absent) {
 				OfxFieldHelpers.ReadField(reader, "LOANTRNTYPE", transactionType, true);
 			}
@@ -124,12 +124,12 @@ internal sealed class StatementTransaction : OfxFieldHelpers {
 				}
 			}
 		}
-		absent = !reader.i("LOANTRNAMT");
+		absent = !reader.HasElement("LOANTRNAMT");
 		if (!absent) {
 			OfxFieldHelpers.ReadField(reader, "LOANTRNAMT/PRINAMT", loanPrincipal, true);
 			OfxFieldHelpers.ReadField(reader, "INTAMT", interest, true);
 			OfxFieldHelpers.ReadField(reader, "ESCRWAMT/ESCRWTOTAL", escrow, false);
-			reader.TM("..");
+			reader.MoveTo("..");
 		}
 	}
 	public int GetTypeIndex() {

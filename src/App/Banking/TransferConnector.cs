@@ -39,7 +39,7 @@ namespace App.Banking
 			try {
 				Initialize();
 			} catch(EngineException ca) {
-				ReportException(ca);
+				ReportError(ca);
 			}
 		}
 

@@ -59,27 +59,27 @@ actionCode.Clear();
 public void ReadTransfer(OfxReader reader, OfxConnection owner) {
 bool notFound;
 connection=owner;
-transactionId.SetText(reader.m());
-notFound=!reader.i("INTRARS") && !reader.i("INTRAMODRS") && !reader.i("INTERRS") && !reader.i("INTERMODRS");
+transactionId.SetText(reader.GetMarkup());
+notFound=!reader.HasElement("INTRARS") && !reader.HasElement("INTRAMODRS") && !reader.HasElement("INTERRS") && !reader.HasElement("INTERMODRS");
 if(!(notFound)){
-  notFound=!reader.i("INTRARS") && !reader.i("INTERRS");
+  notFound=!reader.HasElement("INTRARS") && !reader.HasElement("INTERRS");
   if(!(notFound)){
-    notFound=!reader.i("INTRARS");
+    notFound=!reader.HasElement("INTRARS");
     if(!(notFound)){
-      reader.TM("INTRARS");
+      reader.MoveTo("INTRARS");
       }
     else {
-      reader.TM("INTERRS");
+      reader.MoveTo("INTERRS");
       }
     actionCode.SetText("ADDED");
     }
   else {
-    notFound=!reader.i("INTRAMODRS");
+    notFound=!reader.HasElement("INTRAMODRS");
     if(!(notFound)){
-      reader.TM("INTRAMODRS");
+      reader.MoveTo("INTRAMODRS");
       }
     else {
-      reader.TM("INTERMODRS");
+      reader.MoveTo("INTERMODRS");
       }
     actionCode.SetText("MODIFIED");
     }
@@ -87,13 +87,13 @@ if(!(notFound)){
   OfxFieldHelpers.ReadField(reader, "DTPOSTED", postedDate, false);
   OfxFieldHelpers.ReadField(reader, "DTXFERPRJ", transferDate, false);
   OfxFieldHelpers.ReadField(reader, "CURDEF", currency, false);
-  reader.TM("XFERINFO");
+  reader.MoveTo("XFERINFO");
   OfxFieldHelpers.ReadRequiredField(reader, "TRNAMT", amount);
   OfxFieldHelpers.ReadField(reader, "DTDUE", dueDate, false);
   dueDate.SetText(connection.FormatDate(dueDateBuffer, dueDate));
-  notFound=!reader.i("BANKACCTTO");
+  notFound=!reader.HasElement("BANKACCTTO");
   if(!(notFound)){
-    reader.TM("BANKACCTTO");
+    reader.MoveTo("BANKACCTTO");
     OfxFieldHelpers.ReadRequiredField(reader, "BANKID", originBankId);
     OfxFieldHelpers.ReadField(reader, "BRANCHID", originBranchId, false);
     OfxFieldHelpers.ReadRequiredField(reader, "ACCTTYPE", accountTypeText);
@@ -101,14 +101,14 @@ if(!(notFound)){
     destinationAccountType=TransferRequest.ParseAccountType(accountTypeText.GetText());
     }
   else {
-    reader.TM("CCACCTTO");
+    reader.MoveTo("CCACCTTO");
     }
   OfxFieldHelpers.ReadRequiredField(reader, "ACCTID", originAccountId);
   OfxFieldHelpers.ReadField(reader, "ACCTKEY", originAccountKey, false);
-  reader.TM("..");
-  notFound=!reader.i("");
+  reader.MoveTo("..");
+  notFound=!reader.HasElement("");
   if(!(notFound)){
-    reader.TM("");
+    reader.MoveTo("");
     OfxFieldHelpers.ReadRequiredField(reader, "BANKID", sourceBankId);
     OfxFieldHelpers.ReadField(reader, "BRANCHID", sourceBranchId, false);
     OfxFieldHelpers.ReadRequiredField(reader, "ACCTTYPE", accountTypeText);
@@ -116,35 +116,35 @@ if(!(notFound)){
     originAccountType=TransferRequest.ParseAccountType(accountTypeText.GetText());
     }
   else {
-    reader.TM("");
+    reader.MoveTo("");
     }
   OfxFieldHelpers.ReadRequiredField(reader, "ACCTID", sourceAccountId);
   OfxFieldHelpers.ReadField(reader, "ACCTKEY", sourceAccountKey, false);
-  reader.TM("../..");
-  notFound=!reader.i("");
+  reader.MoveTo("../..");
+  notFound=!reader.HasElement("");
   if(!(notFound)){
-    reader.TM("");
+    reader.MoveTo("");
     OfxFieldHelpers.ReadField(reader, "XFERPRCCODE", transferProcessCode, false);
     OfxFieldHelpers.ReadField(reader, "DTXFERPRC", processDate, false);
-    reader.TM("..");
+    reader.MoveTo("..");
     }
   }
 else {
-  notFound=!reader.i("INTRACANRS") && !reader.i("INTERCANRS");
+  notFound=!reader.HasElement("INTRACANRS") && !reader.HasElement("INTERCANRS");
   if(!(notFound)){
-    notFound=!reader.i("INTRACANRS");
+    notFound=!reader.HasElement("INTRACANRS");
     if(!(notFound)){
-      reader.TM("INTRACANRS");
+      reader.MoveTo("INTRACANRS");
       }
     else {
-      reader.TM("INTERCANRS");
+      reader.MoveTo("INTERCANRS");
       }
     actionCode.SetText("CANCELLED");
     transferProcessCode.SetText("CANCELLED");
     OfxFieldHelpers.ReadRequiredField(reader, "SRVRTID", serverTransactionId);
     }
   }
-reader.TM("..");
+reader.MoveTo("..");
 return;
 }
 private OfxConnection connection=null;

@@ -250,7 +250,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
           // engine's thread.
           OnError(this, eea);
         }
-        obj.ReportException(cex);
+        obj.ReportError(cex);
       }
 
     }
@@ -279,7 +279,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
         }
       } catch (Exception ex) {
         App.Banking.EngineException cex = new App.Banking.EngineException(ex, -1, "External application error: " + ex.Message);
-        obj.ReportException(cex);
+        obj.ReportError(cex);
       }
 
     }
@@ -318,7 +318,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
           eea._Description = cex.GetDescription();
           OnError(this, eea);
         }
-        obj.ReportException(cex);
+        obj.ReportError(cex);
       }
       // Written back even when the handler threw, so a handler that changed Accept before failing
       // still decides the outcome.
@@ -354,7 +354,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
           eea._Description = cex.GetDescription();
           OnError(this, eea);
         }
-        obj.ReportException(cex);
+        obj.ReportError(cex);
       }
 
     }
@@ -429,7 +429,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
   public Certificate SSLAcceptServerCert {
     get {
       try {
-        App.Banking.CertificateHandle ret = obj.GetSslAcceptServerCert();
+        App.Banking.CertificateHandle ret = obj.GetAcceptServerCert();
         return (ret==null) ? null : new Certificate(ret);
       } catch (App.Banking.EngineException ex) {
         throw new InEBankAccountException(ex);
@@ -437,7 +437,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
     }
     set {
       try {
-        obj.SetSslAcceptServerCert( ((value != null) ? value.Unwrap() : null));
+        obj.SetAcceptServerCert( ((value != null) ? value.Unwrap() : null));
       } catch (App.Banking.EngineException ex) {
         throw new InEBankAccountException(ex);
       }
@@ -455,7 +455,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
   public Certificate SSLCert {
     get {
       try {
-        App.Banking.CertificateHandle ret = obj.GetSslCert();
+        App.Banking.CertificateHandle ret = obj.GetClientCert();
         return (ret==null) ? null : new Certificate(ret);
       } catch (App.Banking.EngineException ex) {
         throw new InEBankAccountException(ex);
@@ -463,7 +463,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
     }
     set {
       try {
-        obj.SetSslCert( ((value != null) ? value.Unwrap() : null));
+        obj.SetClientCert( ((value != null) ? value.Unwrap() : null));
       } catch (App.Banking.EngineException ex) {
         throw new InEBankAccountException(ex);
       }
@@ -481,7 +481,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
   public Certificate SSLServerCert {
     get {
       try {
-        App.Banking.CertificateHandle ret = obj.GetSslServerCert();
+        App.Banking.CertificateHandle ret = obj.GetServerCert();
         // Null when the engine has no server certificate.
         return (ret==null) ? null : new Certificate(ret);
       } catch (App.Banking.EngineException ex) {

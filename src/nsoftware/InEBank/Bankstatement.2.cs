@@ -1110,7 +1110,7 @@ namespace nsoftware.InEBank {
 			try {
 				// Any other setting is passed to the engine as is, and its answer is returned
 				// unchanged.
-				return ((IEngineAccess) obj).Configure(configurationString);
+				return ((IEngineAccess) obj).Config(configurationString);
             } catch (EngineException e) {
 				throw new nsoftware.InEBank.InEBankBankstatementException(e);
             }

@@ -472,7 +472,7 @@ namespace nsoftware.InEBank{
 			get {
 				try {
 					CertificateHandle sc;
-					sc = obj.GetSslCert();
+					sc = obj.GetClientCert();
 					return sc != null ? new nsoftware.InEBank.Certificate(sc) : null;
 				} catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBanktransferException(e);
@@ -480,7 +480,7 @@ namespace nsoftware.InEBank{
 			}
 			set {
 				try {
-					obj.SetSslCert(value != null ? value.Unwrap() : null);
+					obj.SetClientCert(value != null ? value.Unwrap() : null);
 				} catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBanktransferException(e);
 				}

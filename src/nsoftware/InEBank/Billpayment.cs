@@ -306,7 +306,7 @@ namespace nsoftware.InEBank {
 						err_args._Description = ex.GetDescription();
 						this.OnError(this, err_args);
 					}
-					obj.ReportException(ex);
+					obj.ReportError(ex);
 				}
 			}
 		}
@@ -339,7 +339,7 @@ namespace nsoftware.InEBank {
 					// failing handler is OnError itself. Raising it again could repeat the same
 					// failure without end.
 					EngineException ex = new EngineException(_ex, -1, "External application error: " + _ex.Message);
-					obj.ReportException(ex);
+					obj.ReportError(ex);
 				}
 			}
 		}
@@ -379,7 +379,7 @@ namespace nsoftware.InEBank {
 						err_args._Description = ex.GetDescription();
 						this.OnError(this, err_args);
 					}
-					obj.ReportException(ex);
+					obj.ReportError(ex);
 				}
 				// The handler's choice is copied back even when the handler threw, so a failed
 				// handler leaves whatever value e._Accept held at that point, starting from the
@@ -415,7 +415,7 @@ namespace nsoftware.InEBank {
 						err_args._Description = ex.GetDescription();
 						this.OnError(this, err_args);
 					}
-					obj.ReportException(ex);
+					obj.ReportError(ex);
 				}
 			}
 		}
@@ -461,7 +461,7 @@ namespace nsoftware.InEBank {
 						err_args._Description = ex.GetDescription();
 						this.OnError(this, err_args);
 					}
-					obj.ReportException(ex);
+					obj.ReportError(ex);
 				}
 			}
 		}
@@ -503,7 +503,7 @@ namespace nsoftware.InEBank {
 						err_args._Description = ex.GetDescription();
 						this.OnError(this, err_args);
 					}
-					obj.ReportException(ex);
+					obj.ReportError(ex);
 				}
 			}
 		}
@@ -619,7 +619,7 @@ namespace nsoftware.InEBank {
 		public Certificate SSLAcceptServerCert {
 			get {
 				try {
-					CertificateHandle objectValue = obj.GetSslAcceptServerCert();
+					CertificateHandle objectValue = obj.GetAcceptServerCert();
 					return objectValue == null ? null : new Certificate(objectValue);
 				} catch (EngineException ex) {
 					throw new InEBankBillpaymentException(ex);
@@ -627,7 +627,7 @@ namespace nsoftware.InEBank {
 			}
 			set {
 				try {
-					obj.SetSslAcceptServerCert(value == null ? null : value.Unwrap());
+					obj.SetAcceptServerCert(value == null ? null : value.Unwrap());
 				} catch (EngineException ex) {
 					throw new InEBankBillpaymentException(ex);
 				}
@@ -651,7 +651,7 @@ namespace nsoftware.InEBank {
 		public Certificate SSLCert {
 			get {
 				try {
-					CertificateHandle objectValue = obj.GetSslCert();
+					CertificateHandle objectValue = obj.GetClientCert();
 					return objectValue == null ? null : new Certificate(objectValue);
 				} catch (EngineException ex) {
 					throw new InEBankBillpaymentException(ex);
@@ -659,7 +659,7 @@ namespace nsoftware.InEBank {
 			}
 			set {
 				try {
-					obj.SetSslCert(value == null ? null : value.Unwrap());
+					obj.SetClientCert(value == null ? null : value.Unwrap());
 				} catch (EngineException ex) {
 					throw new InEBankBillpaymentException(ex);
 				}
@@ -683,7 +683,7 @@ namespace nsoftware.InEBank {
 		public Certificate SSLServerCert {
 			get {
 				try {
-					CertificateHandle objectValue = obj.GetSslServerCert();
+					CertificateHandle objectValue = obj.GetServerCert();
 					return objectValue == null ? null : new Certificate(objectValue);
 				} catch (EngineException ex) {
 					throw new InEBankBillpaymentException(ex);

@@ -122,7 +122,7 @@ namespace nsoftware.InEBank {
 				obj.ValidateStartDate("");
 				// Starts Timeout at 60 seconds, which matches the DefaultValue(60) attribute on
 				// Timeout.
-				obj.z(60);
+				obj.SetTimeout(60);
 			}
 			catch(EngineException) {}
 			// The license path is chosen in this order: an engine-level pass, then an explicit
@@ -303,8 +303,8 @@ namespace nsoftware.InEBank {
 		public object SyncRoot {
 			// The get and set go to the engine, so the lock object that callers see is the one the
 			// engine holds.
-			get { return ((IEngineAccess) obj).g(); }
-			set { ((ISyncRootSetter) obj).l(value); }
+			get { return ((IEngineAccess) obj).GetSyncRoot(); }
+			set { ((ISyncRootSetter) obj).SetSyncRoot(value); }
 		}
 		/// <summary>Fires the OnConnectionStatus event.</summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -313,7 +313,7 @@ namespace nsoftware.InEBank {
 				CcstatementConnectionStatusEventArgs e = new CcstatementConnectionStatusEventArgs();
 				// Every event args object carries the engine's current charset so that handlers
 				// can interpret the strings.
-				e.Charset = ((IEngineAccess) obj).m();
+				e.Charset = ((IEngineAccess) obj).GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -346,7 +346,7 @@ namespace nsoftware.InEBank {
 						// on the engine thread.
 						errorHandler(this,ee);
 					}
-					obj.T(se);
+					obj.ReportError(se);
 				}
 			}
 		}
@@ -355,7 +355,7 @@ namespace nsoftware.InEBank {
 		public void FireError(int errorCode, string description) {
 			if (errorHandler != null) {
 				CcstatementErrorEventArgs e = new CcstatementErrorEventArgs();
-				e.Charset = ((IEngineAccess) obj).m();
+				e.Charset = ((IEngineAccess) obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -372,7 +372,7 @@ namespace nsoftware.InEBank {
 					else errorHandler(this,e);
 				} catch (Exception ex) {
 					EngineException se = new EngineException(ex, -1, "External application error: " + ex.Message);
-					obj.T(se);
+					obj.ReportError(se);
 				}
 			}
 			
@@ -383,7 +383,7 @@ namespace nsoftware.InEBank {
 		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
 			if (sslServerAuthenticationHandler != null) {
 				CcstatementSSLServerAuthenticationEventArgs e = new CcstatementSSLServerAuthenticationEventArgs();
-				e.Charset = ((IEngineAccess) obj).m();
+				e.Charset = ((IEngineAccess) obj).GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -411,7 +411,7 @@ namespace nsoftware.InEBank {
 						ee._Description = se.GetDescription();
 						errorHandler(this,ee);
 					}
-					obj.T(se);
+					obj.ReportError(se);
 				}
 				// Written back even when the handler threw, so the last value the handler set is
 				// kept.
@@ -423,7 +423,7 @@ namespace nsoftware.InEBank {
 		public void FireSSLStatus(string message) {
 			if (sslStatusHandler != null) {
 				CcstatementSSLStatusEventArgs e = new CcstatementSSLStatusEventArgs();
-				e.Charset = ((IEngineAccess) obj).m();
+				e.Charset = ((IEngineAccess) obj).GetCharset();
 				e._Message = message;
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
@@ -445,7 +445,7 @@ namespace nsoftware.InEBank {
 						ee._Description = se.GetDescription();
 						errorHandler(this,ee);
 					}
-					obj.T(se);
+					obj.ReportError(se);
 				}
 			}
 		}
@@ -470,7 +470,7 @@ namespace nsoftware.InEBank {
 			} else
 			{
 				try {
-					return ((IEngineAccess) obj).O(configurationString);
+					return ((IEngineAccess) obj).Config(configurationString);
 				}
 				catch(EngineException e) { throw new InEBankCcstatementException(e); }
 			}
@@ -590,7 +590,7 @@ namespace nsoftware.InEBank {
 			// not as an empty object.
 			get {
 				try {
-					FirewallSettings ret = obj.Cw();
+					FirewallSettings ret = obj.GetFirewall();
 					return ret != null ? new Firewall( ret ) : null;
 				}
 				catch( EngineException ex ) {
@@ -601,7 +601,7 @@ namespace nsoftware.InEBank {
 				try {
 					// Null is passed through to the engine. Otherwise the wrapper is unwrapped
 					// back to the engine's own type.
-					obj.ql( (value == null) ? null : (FirewallSettings) value.Unwrap() );
+					obj.SetFirewall( (value == null) ? null : (FirewallSettings) value.Unwrap() );
 				}
 				catch( EngineException ex ) {
 					throw new InEBankCcstatementException( ex );
@@ -627,7 +627,7 @@ namespace nsoftware.InEBank {
 			get {
 				try {
 					// Each read wraps the engine handle in a new Certificate object.
-					CertificateHandle ret = obj.CC();
+					CertificateHandle ret = obj.GetAcceptServerCert();
 					return ret != null ? new Certificate( ret ) : null;
 				}
 				catch( EngineException ex ) {
@@ -638,7 +638,7 @@ namespace nsoftware.InEBank {
 				try {
 					// Null clears the pinned certificate. Otherwise the wrapper must unwrap to a
 					// CertificateHandle, or the cast throws.
-					obj.m( (value == null) ? null : (CertificateHandle) value.Unwrap() );
+					obj.SetAcceptServerCert( (value == null) ? null : (CertificateHandle) value.Unwrap() );
 				}
 				catch( EngineException ex ) {
 					throw new InEBankCcstatementException( ex );
@@ -663,7 +663,7 @@ namespace nsoftware.InEBank {
 		public Certificate SSLCert {
 			get {
 				try {
-					CertificateHandle ret = obj.AN();
+					CertificateHandle ret = obj.GetClientCert();
 					return ret != null ? new Certificate( ret ) : null;
 				}
 				catch( EngineException ex ) {
@@ -674,7 +674,7 @@ namespace nsoftware.InEBank {
 				try {
 					// Null removes the client certificate. Otherwise the handle is passed to the
 					// engine.
-					obj.AF( (value == null) ? null : (CertificateHandle) value.Unwrap() );
+					obj.SetClientCert( (value == null) ? null : (CertificateHandle) value.Unwrap() );
 				}
 				catch( EngineException ex ) {
 					throw new InEBankCcstatementException( ex );
@@ -698,7 +698,7 @@ namespace nsoftware.InEBank {
 		public Certificate SSLServerCert {
 			get {
 				try {
-					CertificateHandle ret = obj.Cp();
+					CertificateHandle ret = obj.GetServerCert();
 					return ret != null ? new Certificate( ret ) : null;
 				}
 				catch( EngineException ex ) {
@@ -1296,7 +1296,7 @@ namespace nsoftware.InEBank {
 				try {
 					// Read through the ITimeoutSettings view of the engine. The default of 60
 					// comes from the constructor.
-					return ((ITimeoutSettings) obj).w();
+					return ((ITimeoutSettings) obj).GetTimeout();
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);
@@ -1306,7 +1306,7 @@ namespace nsoftware.InEBank {
 				try {
 					// Passed straight to the engine. Zero and negative values keep whatever
 					// meaning the engine gives them.
-					obj.z( value );
+					obj.SetTimeout( value );
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);

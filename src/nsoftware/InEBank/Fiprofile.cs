@@ -556,7 +556,7 @@ namespace nsoftware.InEBank
 		public Certificate SSLCert {
 			get {
 				try {
-					CertificateHandle ic = obj.GetSslCert();
+					CertificateHandle ic = obj.GetClientCert();
 					return ic == null ? null : new Certificate(ic);
 				}
 				catch (EngineException ex) {
@@ -565,7 +565,7 @@ namespace nsoftware.InEBank
 			}
 			set {
 				try {
-					obj.SetSslCert(value == null ? null : value.Unwrap());
+					obj.SetClientCert(value == null ? null : value.Unwrap());
 				}
 				catch (EngineException ex) {
 					throw new InEBankFiprofileException(ex);

@@ -87,7 +87,7 @@ using System.Drawing.Design;
 				obj.SetOfxVersion("");
 				// The 60 matches the DefaultValue on Timeout, so a fresh component does not show
 				// Timeout as changed.
-				obj.z(60);
+				obj.SetTimeout(60);
 			}
 			catch (EngineException)
 			{
@@ -270,8 +270,8 @@ using System.Drawing.Design;
 		public object SyncRoot {
 			// SyncRoot is kept by the engine, not in syncObj, so replacing it does not change the
 			// object the event marshalling locks on.
-			get { return ((IEngineAccess)obj).g(); }
-			set { ((ISyncRootSetter)obj).l(value); }
+			get { return ((IEngineAccess)obj).GetSyncRoot(); }
+			set { ((ISyncRootSetter)obj).SetSyncRoot(value); }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -281,7 +281,7 @@ using System.Drawing.Design;
 				InvstatementConnectionStatusEventArgs e = new InvstatementConnectionStatusEventArgs();
 				// Charset is copied from the engine so that string members of the event args
 				// decode with the component's current encoding.
-				e.Charset = ((IEngineAccess)obj).m();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -306,7 +306,7 @@ using System.Drawing.Design;
 					} else OnConnectionStatus(this, e);
 				}
 
-				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message); if (OnError != null) { InvstatementErrorEventArgs err = new InvstatementErrorEventArgs(); err._ErrorCode = e2.GetCode(); err._Description = e2.GetDescription(); OnError(this, err); } request.T(e2); }
+				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message); if (OnError != null) { InvstatementErrorEventArgs err = new InvstatementErrorEventArgs(); err._ErrorCode = e2.GetCode(); err._Description = e2.GetDescription(); OnError(this, err); } request.ReportError(e2); }
 
 			}
 		}
@@ -318,7 +318,7 @@ using System.Drawing.Design;
 			// else.
 			if (OnError != null) {
 				InvstatementErrorEventArgs e = new InvstatementErrorEventArgs();
-				e.Charset = ((IEngineAccess)obj).m();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -335,7 +335,7 @@ using System.Drawing.Design;
 					} else OnError(this, e);
 				}
 
-				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message);request.T(e2); }
+				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message);request.ReportError(e2); }
 
 			}
 		}
@@ -345,7 +345,7 @@ using System.Drawing.Design;
 		{
 			if (OnSSLServerAuthentication != null) {
 				InvstatementSSLServerAuthenticationEventArgs e = new InvstatementSSLServerAuthenticationEventArgs();
-				e.Charset = ((IEngineAccess)obj).m();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -365,7 +365,7 @@ using System.Drawing.Design;
 					} else OnSSLServerAuthentication(this, e);
 				}
 
-				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message); if (OnError != null) { InvstatementErrorEventArgs err = new InvstatementErrorEventArgs(); err._ErrorCode = e2.GetCode(); err._Description = e2.GetDescription(); OnError(this, err); } request.T(e2); }
+				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message); if (OnError != null) { InvstatementErrorEventArgs err = new InvstatementErrorEventArgs(); err._ErrorCode = e2.GetCode(); err._Description = e2.GetDescription(); OnError(this, err); } request.ReportError(e2); }
 
 				// The verdict is written back even when the handler threw, so a handler that set
 				// Accept before failing still has its choice kept.
@@ -378,7 +378,7 @@ using System.Drawing.Design;
 		{
 			if (OnSSLStatus != null) {
 				InvstatementSSLStatusEventArgs e = new InvstatementSSLStatusEventArgs();
-				e.Charset = ((IEngineAccess)obj).m();
+				e.Charset = ((IEngineAccess)obj).GetCharset();
 				e._Message = message;
 
 				try
@@ -392,7 +392,7 @@ using System.Drawing.Design;
 					} else OnSSLStatus(this, e);
 				}
 
-				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message); if (OnError != null) { InvstatementErrorEventArgs err = new InvstatementErrorEventArgs(); err._ErrorCode = e2.GetCode(); err._Description = e2.GetDescription(); OnError(this, err); } request.T(e2); }
+				catch (Exception ex) { InvestmentStatementRequest request = obj; EngineException e2 = new EngineException(ex, -1, "External application error: " + ex.Message); if (OnError != null) { InvstatementErrorEventArgs err = new InvstatementErrorEventArgs(); err._ErrorCode = e2.GetCode(); err._Description = e2.GetDescription(); OnError(this, err); } request.ReportError(e2); }
 
 			}
 		}
@@ -446,7 +446,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				FirewallSettings retval = obj.Cw();
+				FirewallSettings retval = obj.GetFirewall();
 				// A null engine handle becomes a null property, and ShouldSerializeFirewall relies
 				// on this to skip serialization.
 				return (retval == null) ? null : new Firewall(retval);
@@ -457,7 +457,7 @@ using System.Drawing.Design;
 				try {
 				// Null is passed to the engine unchanged, and setting null clears the firewall
 				// settings held there.
-				obj.ql((value == null) ? null : value.Unwrap());
+				obj.SetFirewall((value == null) ? null : value.Unwrap());
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -536,7 +536,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				CertificateHandle retval = obj.CC();
+				CertificateHandle retval = obj.GetAcceptServerCert();
 				return (retval == null) ? null : new Certificate(retval);
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
@@ -545,7 +545,7 @@ using System.Drawing.Design;
 				try {
 				// Setting null removes the pinned certificate, and normal SSLServerAuthentication
 				// handling applies again.
-				obj.m((value == null) ? null : value.Unwrap());
+				obj.SetAcceptServerCert((value == null) ? null : value.Unwrap());
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -571,14 +571,14 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				CertificateHandle retval = obj.AN();
+				CertificateHandle retval = obj.GetClientCert();
 				return (retval == null) ? null : new Certificate(retval);
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
 			set {
 				try {
-				obj.AF((value == null) ? null : value.Unwrap());
+				obj.SetClientCert((value == null) ? null : value.Unwrap());
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -604,7 +604,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				CertificateHandle retval = obj.Cp();
+				CertificateHandle retval = obj.GetServerCert();
 				return (retval == null) ? null : new Certificate(retval);
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
@@ -1225,7 +1225,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return ((ITimeoutSettings)obj).w();
+				return ((ITimeoutSettings)obj).GetTimeout();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -1233,7 +1233,7 @@ using System.Drawing.Design;
 				try {
 				// Writes through z, the same call the constructor uses to set 60, and reads back
 				// through the ITimeoutSettings view.
-				obj.z(value);
+				obj.SetTimeout(value);
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -1256,7 +1256,7 @@ using System.Drawing.Design;
 		 		try {
 				// All other configuration strings go to the engine, and an engine failure is
 				// rethrown as InEBankInvstatementException.
-				return ((IEngineAccess)obj).O(configurationString);
+				return ((IEngineAccess)obj).Config(configurationString);
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }

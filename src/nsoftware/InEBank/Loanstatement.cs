@@ -163,7 +163,7 @@ namespace nsoftware.InEBank {
             OnError(this, error);
           }
 
-          obj.ReportException(exAsync);
+          obj.ReportError(exAsync);
         }
       }
     }
@@ -200,7 +200,7 @@ namespace nsoftware.InEBank {
           // handler itself throws. That prevents endless recursion, so the failure is only
           // reported to the engine.
           EngineException exAsync = new EngineException(ex, -1, "External application error: " + ex.Message);
-          obj.ReportException(exAsync);
+          obj.ReportError(exAsync);
         }
       }
     }
@@ -248,7 +248,7 @@ namespace nsoftware.InEBank {
             OnError(this, error);
           }
 
-          obj.ReportException(exAsync);
+          obj.ReportError(exAsync);
         }
 
         // The handler's choice is copied back into the caller's array even when the handler threw,
@@ -295,7 +295,7 @@ namespace nsoftware.InEBank {
             OnError(this, error);
           }
 
-          obj.ReportException(exAsync);
+          obj.ReportError(exAsync);
         }
       }
     }
@@ -501,7 +501,7 @@ namespace nsoftware.InEBank {
     {
       get {
         try {
-          CertificateHandle retVal = obj.GetSslCert();
+          CertificateHandle retVal = obj.GetClientCert();
           return (retVal == null) ? null : new nsoftware.InEBank.Certificate(retVal);
           }
         catch(EngineException ex) {
@@ -510,7 +510,7 @@ namespace nsoftware.InEBank {
       }
       set {
         try {
-          obj.SetSslCert(value == null ? null : value.Unwrap());
+          obj.SetClientCert(value == null ? null : value.Unwrap());
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);

@@ -307,7 +307,7 @@ namespace nsoftware.InEBank
                     errorArgs._Description = error.GetDescription();
                     errorHandler(this, errorArgs);
                 }
-                obj.ReportException(error);
+                obj.ReportError(error);
             }
         }
 
@@ -345,7 +345,7 @@ namespace nsoftware.InEBank
                 // OnError's own failures are not routed back into OnError, which would recurse;
                 // they go only to the engine.
                 EngineException error = new EngineException(ex, -1, "External application error: " + ex.Message);
-                obj.ReportException(error);
+                obj.ReportError(error);
             }
         }
 
@@ -392,7 +392,7 @@ namespace nsoftware.InEBank
                     errorArgs._Description = error.GetDescription();
                     errorHandler(this, errorArgs);
                 }
-                obj.ReportException(error);
+                obj.ReportError(error);
             }
             // The handler's choice is copied back even when the handler threw, so the value is
             // whatever args._Accept held at that point.
@@ -436,7 +436,7 @@ namespace nsoftware.InEBank
                     errorArgs._Description = error.GetDescription();
                     errorHandler(this, errorArgs);
                 }
-                obj.ReportException(error);
+                obj.ReportError(error);
             }
         }
 
@@ -590,7 +590,7 @@ namespace nsoftware.InEBank
             {
                 try
                 {
-                    CertificateHandle handle = obj.GetSslCert();
+                    CertificateHandle handle = obj.GetClientCert();
                     return handle != null ? new Certificate(handle) : null;
                 }
                 catch (EngineException ex)
@@ -602,7 +602,7 @@ namespace nsoftware.InEBank
             {
                 try
                 {
-                    obj.SetSslCert(value != null ? value.Unwrap() : null);
+                    obj.SetClientCert(value != null ? value.Unwrap() : null);
                 }
                 catch (EngineException ex)
                 {

@@ -13,40 +13,33 @@ namespace App.Banking {
 	/* The engine as the components see it. Its static licence checks are in IEngineAccess.Licensing.cs. */
 	internal abstract partial class IEngineAccess {
 		/* The length of a text; 0 for none. */
-		public int g(string text) { return text == null ? 0 : text.Length; }
-		public int GetTextLength(string text) { return g(text); }
+		public int GetTextLength(string text) { return text == null ? 0 : text.Length; }
 
 		/* The leading integer of a text; 0 when there is none. */
-		public int r(string text) { return new TextBuffer(text).ToInt(); }
+		public int ParseInt(string text) { return new TextBuffer(text).ToInt(); }
 
 		/* The charset the event args decode byte fields with. The engine sets none, so they show as base64. */
 		public string GetCharset() { return null; }
-		public string m() { return GetCharset(); }
 
 		/* The object that callers lock on to synchronize with the component. */
 		public abstract object GetSyncRoot();
-		public object g() { return GetSyncRoot(); }
 
 		/* A setting, "name" to read it or "name=value" to set it. */
 		public abstract string Config(string setting);
-		public string O(string setting) { return Config(setting); }
-		public string Configure(string setting) { return Config(setting); }
 	}
 
 	internal interface ISyncRootSetter {
 		void SetSyncRoot(object value);
-		void l(object value);
 	}
 
 	internal interface ITimeoutSettings {
 		/* The timeout in seconds; 0 for none. */
 		int GetTimeout();
-		int w();
 	}
 
 	/* Posts the request data to a URL and keeps the answer. */
-	internal interface HI {
-		void K(string url);
+	internal interface IRequestPoster {
+		void Post(string url);
 	}
 
 	/* A Config string taken apart: a name, with an optional index ("Name[3]"), and a value when it sets. */
@@ -68,31 +61,26 @@ namespace App.Banking {
 		}
 
 		/* Whether the setting has this name (case ignored). */
-		public bool w(string settingName) { return string.Equals(name, settingName, StringComparison.OrdinalIgnoreCase); }
-		public bool IsNamed(string settingName) { return w(settingName); }
-		public bool IsProperty(string settingName) { return w(settingName); }
+		public bool IsNamed(string settingName) { return string.Equals(name, settingName, StringComparison.OrdinalIgnoreCase); }
+		public bool IsProperty(string settingName) { return IsNamed(settingName); }
 
 		/* Whether the setting is read (no "="). */
-		public bool i() { return value == null; }
-		public bool IsGet() { return i(); }
-		public bool IsIndexed() { return i(); }
+		public bool IsGet() { return value == null; }
 
 		/* The value, as text, as a number and as a boolean. */
-		public string D() { return value ?? ""; }
-		public int c() {
+		public string GetValue() { return value ?? ""; }
+		public int GetIntValue() {
 			int number;
-			if (!int.TryParse(D().Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out number)) throw new EngineException(202, "Invalid value for " + name + ": " + D());
+			if (!int.TryParse(GetValue().Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out number)) throw new EngineException(202, "Invalid value for " + name + ": " + GetValue());
 			return number;
 		}
-		public int GetIntValue() { return c(); }
-		public bool X() {
-			string text = D().Trim();
+		public bool GetBoolValue() {
+			string text = GetValue().Trim();
 			return string.Equals(text, "True", StringComparison.OrdinalIgnoreCase) || (text.Length > 0 && text != "0" && char.IsDigit(text[0]));
 		}
 
 		/* The index in brackets; -1 for none. */
-		public int E() { return index; }
-		public int GetIndex() { return E(); }
+		public int GetIndex() { return index; }
 	}
 
 	/* The firewall a connection goes through. FirewallType: "0" none (direct), "1" an HTTP tunnel (CONNECT),
@@ -125,7 +113,7 @@ namespace App.Banking {
 	 * Errors: the HTTP status for an error answer, the socket error for a failed connection,
 	 * 301 timeout, 270 TLS failure, 151 an answer or firewall reply that is not HTTP/SOCKS, 155 a bad URL.
 	 */
-	internal class Pj : IEngineAccess, ISyncRootSetter, ITimeoutSettings, HI {
+	internal class HttpConnection : IEngineAccess, ISyncRootSetter, ITimeoutSettings, IRequestPoster {
 		private Fs owner;
 		private object syncRoot;
 		private int timeout = 0;
@@ -143,14 +131,13 @@ namespace App.Banking {
 		private TcpClient connection;
 		private EngineException reported;
 
-		public Pj(object component, object context) {
+		public HttpConnection(object component, object context) {
 			owner = component as Fs;
 			syncRoot = context;
 		}
 
 		public override object GetSyncRoot() { return syncRoot; }
 		public void SetSyncRoot(object value) { syncRoot = value; }
-		public void l(object value) { SetSyncRoot(value); }
 
 		public override string Config(string setting) {
 			RequestContext property = new RequestContext(setting);
@@ -161,9 +148,9 @@ namespace App.Banking {
 
 		/* The settings this engine answers; null for a setting it does not know. */
 		protected internal virtual string HandleProperty(RequestContext property) {
-			if (property.w("GuiAvailable")) {
-				if (property.i()) return guiAvailable ? "True" : "False";
-				guiAvailable = property.X();
+			if (property.IsNamed("GuiAvailable")) {
+				if (property.IsGet()) return guiAvailable ? "True" : "False";
+				guiAvailable = property.GetBoolValue();
 				return "";
 			}
 			return null;
@@ -178,9 +165,6 @@ namespace App.Banking {
 		public void ReportError(EngineException error) {
 			if (reported == null) reported = error;
 		}
-		public void ReportException(EngineException error) { ReportError(error); }
-		public void T(EngineException error) { ReportError(error); }
-		public void HandleException(EngineException error) { ReportError(error); }
 
 		private void ThrowReported() {
 			EngineException error = reported;
@@ -189,18 +173,13 @@ namespace App.Banking {
 		}
 
 		/* Text compare, case ignored: 0 when equal. */
-		public int p(string first, string second) { return string.Compare(first, second, StringComparison.OrdinalIgnoreCase); }
-		public int CompareText(string first, string second) { return p(first, second); }
+		public int CompareText(string first, string second) { return string.Compare(first, second, StringComparison.OrdinalIgnoreCase); }
 
 		public int GetTimeout() { return timeout; }
-		public int w() { return GetTimeout(); }
 		public void SetTimeout(int seconds) { timeout = seconds; }
-		public void z(int seconds) { SetTimeout(seconds); }
 
 		public FirewallSettings GetFirewall() { return firewall; }
 		public void SetFirewall(FirewallSettings value) { firewall = value ?? new FirewallSettings(); }
-		public FirewallSettings Cw() { return GetFirewall(); }
-		public void ql(FirewallSettings value) { SetFirewall(value); }
 
 		public IProxySettings GetProxy() { return proxy; }
 		public void SetProxy(IProxySettings value) { proxy = value ?? new ProxySettings(); }
@@ -208,46 +187,36 @@ namespace App.Banking {
 		/* A server certificate equal to this one is accepted without asking. */
 		public CertificateHandle GetAcceptServerCert() { return acceptServerCert; }
 		public void SetAcceptServerCert(CertificateHandle value) { acceptServerCert = value; }
-		public CertificateHandle GetSslAcceptServerCert() { return GetAcceptServerCert(); }
-		public void SetSslAcceptServerCert(CertificateHandle value) { SetAcceptServerCert(value); }
-		public CertificateHandle CC() { return GetAcceptServerCert(); }
-		public void m(CertificateHandle value) { SetAcceptServerCert(value); }
 
 		/* The client certificate sent when the server asks for one. */
 		public CertificateHandle GetClientCert() { return clientCert; }
 		public void SetClientCert(CertificateHandle value) { clientCert = value; }
-		public CertificateHandle GetSslCert() { return GetClientCert(); }
-		public void SetSslCert(CertificateHandle value) { SetClientCert(value); }
-		public CertificateHandle AN() { return GetClientCert(); }
-		public void AF(CertificateHandle value) { SetClientCert(value); }
 
 		/* The certificate the server presented in the last exchange. */
 		public CertificateHandle GetServerCert() { return serverCert; }
-		public CertificateHandle GetSslServerCert() { return GetServerCert(); }
-		public CertificateHandle Cp() { return GetServerCert(); }
 
 		/* The answer's bytes and content type; the request's content type and data. */
-		public byte[] lI() { return responseData; }
-		public string lO() { return responseContentType; }
-		public void aN(string contentType) { requestContentType = contentType ?? ""; }
-		public void ar(byte[] data) { postData = data ?? new byte[0]; }
+		public byte[] GetResponseData() { return responseData; }
+		public string GetResponseContentType() { return responseContentType; }
+		public void SetRequestContentType(string contentType) { requestContentType = contentType ?? ""; }
+		public void SetPostData(byte[] data) { postData = data ?? new byte[0]; }
 
 		/* The count of bytes moved in the last exchange. */
-		public void @as(long count) { bytesTransferred = count; }
+		public void SetBytesTransferred(long count) { bytesTransferred = count; }
 
 		/* Clears what the last exchange left: request and answer data, content types, server certificate. */
-		public void aE(int parts) {
+		public void ClearExchange(int parts) {
 			Disconnect();
 			postData = new byte[0];
 			requestContentType = "";
 			responseData = new byte[0];
 			responseContentType = "";
 			serverCert = null;
-			@as(0L);
+			SetBytesTransferred(0L);
 		}
 
 		/* The connection state: false closes a connection still open. */
-		public void qx(bool connected) {
+		public void SetConnected(bool connected) {
 			if (!connected) Disconnect();
 		}
 
@@ -261,7 +230,7 @@ namespace App.Banking {
 			if (open != null) open.Close();
 		}
 
-		public void K(string url) {
+		public void Post(string url) {
 			Uri uri;
 			if (!Uri.TryCreate(url ?? "", UriKind.Absolute, out uri) || (uri.Scheme != "http" && uri.Scheme != "https")) throw new EngineException(155, "Invalid URL: " + url);
 			bool secure = uri.Scheme == "https";
@@ -451,9 +420,9 @@ namespace App.Banking {
 					if (colon < 0) continue;
 					string name = header.Substring(0, colon).Trim();
 					string value = header.Substring(colon + 1).Trim();
-					if (p(name, "Content-Type") == 0) contentType = value;
-					else if (p(name, "Content-Length") == 0) long.TryParse(value, out length);
-					else if (p(name, "Transfer-Encoding") == 0) chunked = value.IndexOf("chunked", StringComparison.OrdinalIgnoreCase) >= 0;
+					if (CompareText(name, "Content-Type") == 0) contentType = value;
+					else if (CompareText(name, "Content-Length") == 0) long.TryParse(value, out length);
+					else if (CompareText(name, "Transfer-Encoding") == 0) chunked = value.IndexOf("chunked", StringComparison.OrdinalIgnoreCase) >= 0;
 				}
 			} while (status >= 100 && status < 200);
 			MemoryStream body = new MemoryStream();
@@ -470,7 +439,7 @@ namespace App.Banking {
 			}
 			responseData = body.ToArray();
 			responseContentType = contentType;
-			@as(postData.Length + responseData.Length);
+			SetBytesTransferred(postData.Length + responseData.Length);
 			if (status < 200 || status > 299) throw new EngineException(status, "HTTP protocol error. " + statusLine.Substring(Math.Min(statusLine.Length, 9)));
 		}
 
