@@ -209,7 +209,7 @@ namespace InEBank.Tests {
 				Assert.Equal(Answer, engine.ReadResponseText());
 				Assert.Equal(2, owner.AuthCount);
 				Assert.Contains("SSL", owner.Events);
-				Assert.Equal(ServerPfx.Subject, engine.GetServerCert().lc());
+				Assert.Equal(ServerPfx.Subject, engine.GetServerCert().GetSubject());
 			}
 			owner.Accept = false;
 			using (OneShotServer server = new OneShotServer("200 OK", "application/x-ofx", Answer, certificate)) {

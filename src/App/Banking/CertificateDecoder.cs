@@ -11,7 +11,5 @@ namespace App.Banking {
 			return encoding.GetString(encoded);
 		}
 
-		public static string GetString(byte[] encoded, string charset) { return Decode(encoded, charset); }
-		public static string a(byte[] encoded, string charset) { return Decode(encoded, charset); }
 	}
 }

@@ -24,7 +24,7 @@ namespace App.Banking {
 		private byte[] encoded = new byte[0];
 		private X509Certificate2 certificate;
 
-		public CertificateHandle(int storeType, string store, string storePassword, string subject) : this(storeType, CertificateConverter.VV(store), storePassword, subject) { }
+		public CertificateHandle(int storeType, string store, string storePassword, string subject) : this(storeType, CertificateConverter.TextToBytes(store), storePassword, subject) { }
 
 		public CertificateHandle(int storeType, byte[] store, string storePassword, string subject) {
 			this.storeType = storeType;
@@ -40,17 +40,17 @@ namespace App.Banking {
 		/* An encoded certificate (DER, PEM, or base64 text). */
 		public CertificateHandle(byte[] data) : this(9, data, "", "*") { }
 
-		public int V() { return storeType; }
-		public byte[] O() { return store; }
-		public string p() { return storePassword; }
-		public string lc() { return subject; }
-		public string lO() { return issuer; }
+		public int GetStoreType() { return storeType; }
+		public byte[] GetStore() { return store; }
+		public string GetStorePassword() { return storePassword; }
+		public string GetSubject() { return subject; }
+		public string GetIssuer() { return issuer; }
 		/* The expiry, as "dd-MMM-yyyy HH:mm:ss". */
-		public string lG() { return expires; }
+		public string GetExpiry() { return expires; }
 		/* The encoded certificate as base64 text, or an SSH key's text. */
-		public byte[] u() { return encoded; }
+		public byte[] GetEncoded() { return encoded; }
 		/* The PEM-encoded private key a PEM or PPK file holds, else "". */
-		public string ly() { return privateKey; }
+		public string GetPrivateKey() { return privateKey; }
 
 		/* The certificate this handle denotes, with its private key where the source holds one. */
 		internal X509Certificate2 GetCertificate() {
@@ -59,7 +59,7 @@ namespace App.Banking {
 		}
 
 		private void Load() {
-			string location = CertificateConverter.Z(store);
+			string location = CertificateConverter.BytesToText(store);
 			try {
 				switch (storeType) {
 				case 0:
@@ -102,7 +102,7 @@ namespace App.Banking {
 		/* The certificate of the given subject in a collection, or the first for "*". */
 		private X509Certificate2 Find(X509Certificate2Collection certificates) {
 			foreach (X509Certificate2 candidate in certificates) {
-				if (subject == "*" || CertificateConverter.J(subject, candidate.Subject)) return candidate;
+				if (subject == "*" || CertificateConverter.SameSubject(subject, candidate.Subject)) return candidate;
 			}
 			throw new EngineException(281, "Certificate not found: " + subject);
 		}

@@ -1017,23 +1017,23 @@ namespace App.Banking {
 		/// PPK, 8 and 9 public key or certificate, 10 and 13 SSH public key. Only these kinds move
 		/// to a tab or restore a selection.
 		/// </summary>
-		void ICertificateCallback.s( byte[] data, string subject, string issuer, string serialNumber, int code, int index ) {}
+		void ICertificateCallback.OnCertificate( byte[] data, string subject, string issuer, string serialNumber, int code, int index ) {}
 		/// <summary>
 		/// Called once per certificate while the source enumerates a store. In private-key mode,
 		/// entries without a private key are dropped, so the lists never show them.
 		/// </summary>
-		void ICertificateCallback.s( byte[] data, string subject, string issuer, string serialNumber, bool hasPrivateKey ) {
+		void ICertificateCallback.OnCertificate( byte[] data, string subject, string issuer, string serialNumber, bool hasPrivateKey ) {
 			if ( !privateKeyMode || hasPrivateKey ) {
-				certificates.Add( new CertificateHandle( certificateSource.V(), certificateSource.E(), certificateSource.a(), subject ) );
+				certificates.Add( new CertificateHandle( certificateSource.GetStoreType(), certificateSource.GetStore(), certificateSource.GetStorePassword(), subject ) );
 			}
 		}
-		void ICertificateCallback.s( string text, int code, string description, int index ) {}
-		void ICertificateCallback.s( int code, string description ) {}
+		void ICertificateCallback.OnStatus( string text, int code, string description, int index ) {}
+		void ICertificateCallback.OnError( int code, string description ) {}
 		/// <summary>
 		/// Collects store names during enumeration. LoadStores clears this list before and after,
 		/// so names never leak between the user and system combos.
 		/// </summary>
-		void ICertificateCallback.s( string storeName ) {
+		void ICertificateCallback.OnStoreName( string storeName ) {
 			storeNames.Add( storeName );
 		}
 		protected CertificateHandle GetSelectedEntry() {
@@ -1045,7 +1045,7 @@ namespace App.Banking {
 					// The first switch only picks the tab. The selection is restored after
 					// OnTabChanged, because that handler reloads the store combo and would
 					// otherwise wipe the list that was just selected.
-					switch ( entry.V() ) {
+					switch ( entry.GetStoreType() ) {
 					case 0:
 						MainTabControl.SelectedTab = UserStoreTab;
 						break;
@@ -1076,20 +1076,20 @@ namespace App.Banking {
 				}
 				OnTabChanged( null, null );
 				if ( entry != null ) {
-					switch ( entry.V() ) {
+					switch ( entry.GetStoreType() ) {
 					case 0:
 						// Choosing the entry's store (the first when it is not listed) lists that store
 						// before the selection is made.
-						UserStoreCombo.SelectedIndex = Math.Max( 0, UserStoreCombo.Items.IndexOf( CertificateConverter.Z( entry.O() ) ) );
+						UserStoreCombo.SelectedIndex = Math.Max( 0, UserStoreCombo.Items.IndexOf( CertificateConverter.BytesToText( entry.GetStore() ) ) );
 						SelectCertificate( UserCertificateList, entry );
 						break;
 					case 1:
-						SystemStoreCombo.SelectedIndex = Math.Max( 0, SystemStoreCombo.Items.IndexOf( CertificateConverter.Z( entry.O() ) ) );
+						SystemStoreCombo.SelectedIndex = Math.Max( 0, SystemStoreCombo.Items.IndexOf( CertificateConverter.BytesToText( entry.GetStore() ) ) );
 						SelectCertificate( SystemCertificateList, entry );
 						break;
 					case 2:
-						PfxPathText.Text = CertificateConverter.Z( entry.O() );
-						PfxPasswordText.Text = entry.p();
+						PfxPathText.Text = CertificateConverter.BytesToText( entry.GetStore() );
+						PfxPasswordText.Text = entry.GetStorePassword();
 						// A PFX entry is reopened with its saved path and password before listing.
 						// If that throws, the catch below reports it instead of prompting again.
 						OpenStore( 2, PfxPathText.Text, PfxPasswordText.Text );
@@ -1131,13 +1131,13 @@ namespace App.Banking {
 			// Cleared first so names left from an earlier enumeration are not added twice.
 			storeNames.Clear();
 			combo.Items.Clear();
-			certificateSource.V( storeType );
+			certificateSource.SetStoreType( storeType );
 			switch ( storeType ) {
 			case 0:
-				certificateSource.EV();
+				certificateSource.ListUserStores();
 				break;
 			case 1:
-				certificateSource.EE();
+				certificateSource.ListSystemStores();
 				break;
 			}
 			foreach ( string storeName in storeNames ) {
@@ -1151,9 +1151,9 @@ namespace App.Banking {
 			storeNames.Clear();
 		}
 		private void OpenStore( int storeType, string store, string password ) {
-			certificateSource.V( storeType );
-			certificateSource.m( password );
-			certificateSource.p( CertificateConverter.VV( store ) );
+			certificateSource.SetStoreType( storeType );
+			certificateSource.SetStorePassword( password );
+			certificateSource.OpenStore( CertificateConverter.TextToBytes( store ) );
 		}
 		private void OnUserStoreChanged( object sender, EventArgs e ) {
 			// Store tabs always open without a password. An empty combo selection passes null as
@@ -1171,14 +1171,14 @@ namespace App.Banking {
 			// Cleared before EG so the callback fills it fresh. It is cleared again afterwards
 			// because the ListView items keep the handles in Tag.
 			certificates.Clear();
-			certificateSource.EG();
+			certificateSource.ListCertificates();
 			foreach ( CertificateHandle entry in certificates ) {
 				ListViewItem item = new ListViewItem();
-				item.Text = entry.lc();
-				item.SubItems.Add( entry.lO() );
+				item.Text = entry.GetSubject();
+				item.SubItems.Add( entry.GetIssuer() );
 				// Expiry text must match "dd-MMM-yyyy HH:mm:ss" in the invariant culture. Any
 				// other shape makes ParseExact throw and stops the listing.
-				item.SubItems.Add( FormatDate( entry.lG() ) );
+				item.SubItems.Add( FormatDate( entry.GetExpiry() ) );
 				item.Tag = entry;
 				list.Items.Add( item );
 			}
@@ -1194,7 +1194,7 @@ namespace App.Banking {
 			if ( list != null && list.SelectedItems.Count > 0 ) {
 				selectedEntry = (CertificateHandle) list.SelectedItems[0].Tag;
 				// The source is told of the pick at once, before OK is pressed.
-				certificateSource.i( selectedEntry );
+				certificateSource.UsePicked( selectedEntry );
 				ClearBtn.Enabled = OkBtn.Enabled = true;
 			}
 		}
@@ -1205,7 +1205,7 @@ namespace App.Banking {
 				CertificateHandle candidate = (CertificateHandle) item.Tag;
 				// Matching compares only the lc values, so every row that matches is selected. The
 				// last match wins selectedEntry.
-				if ( CertificateConverter.J( target.lc(), candidate.lc() ) ) {
+				if ( CertificateConverter.SameSubject( target.GetSubject(), candidate.GetSubject() ) ) {
 					item.Selected = true;
 					item.Focused = true;
 					selectedEntry = candidate;
@@ -1249,7 +1249,7 @@ namespace App.Banking {
 			while ( !opened ) {
 				try {
 					if ( DialogResult.OK == dialog.ShowDialog( this ) ) {
-						OpenStore( 2, PfxPathText.Text, dialog.i() );
+						OpenStore( 2, PfxPathText.Text, dialog.GetPassword() );
 						ListCertificates( PfxCertificateList );
 						opened = true;
 					} else {
@@ -1261,7 +1261,7 @@ namespace App.Banking {
 			}
 			// The password box is only updated after a successful open, so a cancelled prompt
 			// keeps the old text.
-			if ( opened ) PfxPasswordText.Text = dialog.i();
+			if ( opened ) PfxPasswordText.Text = dialog.GetPassword();
 			dialog.Dispose();
 		}
 		private bool BrowseForFile( TextBox target, string filter ) {
@@ -1274,10 +1274,10 @@ namespace App.Banking {
 			return false;
 		}
 		private void ShowPemEntry( CertificateHandle entry ) {
-			PemPathText.Text = CertificateConverter.Z( entry.O() );
-			PemPasswordText.Text = entry.p();
-			PemKeyText.Text = entry.ly();
-			string publicKey = CertificateConverter.Z( entry.u() );
+			PemPathText.Text = CertificateConverter.BytesToText( entry.GetStore() );
+			PemPasswordText.Text = entry.GetStorePassword();
+			PemKeyText.Text = entry.GetPrivateKey();
+			string publicKey = CertificateConverter.BytesToText( entry.GetEncoded() );
 			// When a public part is present, it is shown under the private key on a new line.
 			if ( publicKey.Length > 0 ) {
 				PemKeyText.Text += "\r\n" + publicKey;
@@ -1286,10 +1286,10 @@ namespace App.Banking {
 			ClearBtn.Enabled = OkBtn.Enabled = true;
 		}
 		private void ShowPpkEntry( CertificateHandle entry ) {
-			PpkPathText.Text = CertificateConverter.Z( entry.O() );
-			PpkPasswordText.Text = entry.p();
-			PpkKeyText.Text = entry.ly();
-			string publicKey = CertificateConverter.Z( entry.u() );
+			PpkPathText.Text = CertificateConverter.BytesToText( entry.GetStore() );
+			PpkPasswordText.Text = entry.GetStorePassword();
+			PpkKeyText.Text = entry.GetPrivateKey();
+			string publicKey = CertificateConverter.BytesToText( entry.GetEncoded() );
 			if ( publicKey.Length > 0 ) {
 				PpkKeyText.Text += "\r\n" + publicKey;
 			}
@@ -1306,7 +1306,7 @@ namespace App.Banking {
 					if ( data.Length == 0 ) {
 						ShowPublicKeyEntry( null );
 					} else {
-						ShowPublicKeyEntry( new CertificateHandle( CertificateConverter.VV( data ) ) );
+						ShowPublicKeyEntry( new CertificateHandle( CertificateConverter.TextToBytes( data ) ) );
 					}
 				} catch ( Exception ex ) {
 					MessageBox.Show( this, ex.Message, "Error Parsing Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand );
@@ -1317,12 +1317,12 @@ namespace App.Banking {
 			if ( entry != null ) {
 				// Kind 8 came from a file, so the path and the public data are both shown. Other
 				// kinds came from pasted data, so the path is blanked.
-				if ( entry.V() == 8 ) {
-					PublicKeyPathText.Text = CertificateConverter.Z( entry.O() );
-					PublicKeyDataText.Text = CertificateConverter.Z( entry.u() );
+				if ( entry.GetStoreType() == 8 ) {
+					PublicKeyPathText.Text = CertificateConverter.BytesToText( entry.GetStore() );
+					PublicKeyDataText.Text = CertificateConverter.BytesToText( entry.GetEncoded() );
 				} else {
 					PublicKeyPathText.Text = "";
-					PublicKeyDataText.Text = CertificateConverter.Z( entry.O() );
+					PublicKeyDataText.Text = CertificateConverter.BytesToText( entry.GetStore() );
 				}
 				ClearBtn.Enabled = OkBtn.Enabled = true;
 			} else {
@@ -1340,7 +1340,7 @@ namespace App.Banking {
 					} else {
 						// Pasted SSH text becomes kind 10; an SSH file opened from disk becomes
 						// kind 13.
-						ShowSshKeyEntry( new CertificateHandle( 10, CertificateConverter.VV( data ), "", "*" ) );
+						ShowSshKeyEntry( new CertificateHandle( 10, CertificateConverter.TextToBytes( data ), "", "*" ) );
 					}
 				} catch ( Exception ex ) {
 					MessageBox.Show( this, ex.Message, "Error Parsing SSH Public Key Data", MessageBoxButtons.OK, MessageBoxIcon.Hand );
@@ -1349,7 +1349,7 @@ namespace App.Banking {
 		}
 		private void ShowSshKeyEntry( CertificateHandle entry ) {
 			if ( entry != null ) {
-				SshKeyText.Text = CertificateConverter.Z( entry.u() );
+				SshKeyText.Text = CertificateConverter.BytesToText( entry.GetEncoded() );
 				ClearBtn.Enabled = OkBtn.Enabled = true;
 			} else {
 				ClearBtn.Enabled = OkBtn.Enabled = false;
@@ -1377,14 +1377,14 @@ namespace App.Banking {
 		private void OnChangeUserClick( object sender, EventArgs e ) {
 			try {
 				UserAccountDialog dialog = new UserAccountDialog();
-				dialog.S( GetResources() );
+				dialog.SetResources( GetResources() );
 				if ( dialog.ShowDialog( this ) == DialogResult.OK ) {
-					userStore.p( dialog.E(), dialog.p() );
+					userStore.SetUser( dialog.GetUser(), dialog.GetPassword() );
 					LoadUserStores();
 				}
 			} catch ( Exception ex ) {
 				// On any failure the user store is reset with J before the error is shown.
-				userStore.J();
+				userStore.ResetUser();
 				MessageBox.Show( this, ex.Message, "Failed User Change", MessageBoxButtons.OK, MessageBoxIcon.Hand );
 			}
 		}

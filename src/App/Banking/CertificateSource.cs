@@ -23,11 +23,11 @@ namespace App.Banking {
 			this.owner = owner;
 		}
 
-		public int V() { return storeType; }
-		public void V(int storeType) { this.storeType = storeType; }
-		public byte[] E() { return store; }
-		public string a() { return storePassword; }
-		public void m(string storePassword) { this.storePassword = storePassword ?? ""; }
+		public int GetStoreType() { return storeType; }
+		public void SetStoreType(int storeType) { this.storeType = storeType; }
+		public byte[] GetStore() { return store; }
+		public string GetStorePassword() { return storePassword; }
+		public void SetStorePassword(string storePassword) { this.storePassword = storePassword ?? ""; }
 
 		/* The certificates of a user (0) or system (1) store, opened with the flags given, or of a PFX file (2). */
 		internal static X509Certificate2Collection Read(int storeType, string location, string password, OpenFlags flags) {
@@ -47,9 +47,9 @@ namespace App.Banking {
 		}
 
 		/* Opens the store and reads its certificates; a missing store or a wrong password throws. */
-		public void p(byte[] store) {
+		public void OpenStore(byte[] store) {
 			this.store = store;
-			string location = CertificateConverter.Z(store);
+			string location = CertificateConverter.BytesToText(store);
 			X509Certificate2Collection found;
 			try {
 				if (storeType < 0 || storeType > 2) throw new EngineException(280, "Unknown certificate store type: " + storeType);
@@ -64,27 +64,27 @@ namespace App.Banking {
 		}
 
 		/* The user's store names. */
-		public void EV() { ListStores(); }
+		public void ListUserStores() { ListStores(); }
 		/* The system's store names. */
-		public void EE() { ListStores(); }
+		public void ListSystemStores() { ListStores(); }
 
 		private void ListStores() {
-			foreach (string name in storeNames) callback.s(name);
+			foreach (string name in storeNames) callback.OnStoreName(name);
 		}
 
 		/* Each certificate of the open store. */
-		public void EG() {
+		public void ListCertificates() {
 			foreach (X509Certificate2 certificate in certificates) {
-				callback.s(certificate.RawData, certificate.Subject, certificate.Issuer, certificate.SerialNumber, certificate.HasPrivateKey);
+				callback.OnCertificate(certificate.RawData, certificate.Subject, certificate.Issuer, certificate.SerialNumber, certificate.HasPrivateKey);
 			}
 		}
 
 		/* The pick: the source now stands where the picked certificate lives. */
-		public void i(CertificateHandle picked) {
+		public void UsePicked(CertificateHandle picked) {
 			if (picked == null) return;
-			storeType = picked.V();
-			store = picked.O();
-			storePassword = picked.p();
+			storeType = picked.GetStoreType();
+			store = picked.GetStore();
+			storePassword = picked.GetStorePassword();
 		}
 	}
 }

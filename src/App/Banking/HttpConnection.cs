@@ -114,7 +114,7 @@ namespace App.Banking {
 	 * 301 timeout, 270 TLS failure, 151 an answer or firewall reply that is not HTTP/SOCKS, 155 a bad URL.
 	 */
 	internal class HttpConnection : IEngineAccess, ISyncRootSetter, ITimeoutSettings, IRequestPoster {
-		private Fs owner;
+		private IEventSink owner;
 		private object syncRoot;
 		private int timeout = 0;
 		private bool guiAvailable = true;
@@ -132,7 +132,7 @@ namespace App.Banking {
 		private EngineException reported;
 
 		public HttpConnection(object component, object context) {
-			owner = component as Fs;
+			owner = component as IEventSink;
 			syncRoot = context;
 		}
 
@@ -386,9 +386,9 @@ namespace App.Banking {
 			byte[] encoded = certificate.GetRawCertData();
 			serverCert = new CertificateHandle(encoded);
 			FireSslStatus("Server certificate received: " + certificate.Subject);
-			if (acceptServerCert != null && TextBuffer.Latin1.GetString(acceptServerCert.u()) == Convert.ToBase64String(encoded)) return true;
+			if (acceptServerCert != null && TextBuffer.Latin1.GetString(acceptServerCert.GetEncoded()) == Convert.ToBase64String(encoded)) return true;
 			bool[] accept = new bool[] { errors == SslPolicyErrors.None };
-			if (owner != null) owner.FireSSLServerAuthentication(serverCert.u(), certificate.Subject, certificate.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
+			if (owner != null) owner.FireSSLServerAuthentication(serverCert.GetEncoded(), certificate.Subject, certificate.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
 			return accept[0] && reported == null;
 		}
 

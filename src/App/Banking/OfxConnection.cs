@@ -12,9 +12,9 @@ namespace App.Banking
 		public OfxConnection(object component, object context) : base(component, context)
 		{
 			Document = new OfxTagWriter(null, context);
-			if (component is Fs)
+			if (component is IEventSink)
 			{
-				owner = (Fs) component;
+				owner = (IEventSink) component;
 			}
 			SetOfxDateFormat("YYYYMMddHHmmss.xxx[G:Z]");
 			SetBytesTransferred(0L);
@@ -47,7 +47,7 @@ namespace App.Banking
 
 		private EscapedTemplate imageTemplate = new EscapedTemplate();
 
-		private Fs owner = null;
+		private IEventSink owner = null;
 
 		public TextBuffer OfxVersion = new TextBuffer();
 
@@ -137,7 +137,7 @@ namespace App.Banking
 
 		internal static long GetTimestamp()
 		{
-			return sq.J();
+			return Clock.GetMilliseconds();
 		}
 
 		private static long NextSequence()
@@ -582,7 +582,7 @@ namespace App.Banking
 											skip = !property.IsGet();
 											if (!skip)
 											{
-												return CertificateConverter.Z(base.GetResponseData());
+												return CertificateConverter.BytesToText(base.GetResponseData());
 											}
 											ProcessOfxData(property.GetValue());
 										}
@@ -923,11 +923,11 @@ namespace App.Banking
 
 		public void WriteOfxFile(string path)
 		{
-			IO file = null;
+			OutputFile file = null;
 			try
 			{
-				file = new IO(path, false);
-				file.G(base.GetResponseData());
+				file = new OutputFile(path, false);
+				file.Write(base.GetResponseData());
 			}
 			catch (System.IO.IOException)
 			{
@@ -938,7 +938,7 @@ namespace App.Banking
 				try
 				{
 					if (file != null)
-						file.v();
+						file.Close();
 				}
 				catch (System.IO.IOException)
 				{
@@ -978,7 +978,7 @@ namespace App.Banking
 			System.IO.TextWriter writer = null;
 			try
 			{
-				writer = ThreadWaiter.V(new IO(ofxLogPath.GetText(), false));
+				writer = ThreadWaiter.GetWriter(new OutputFile(ofxLogPath.GetText(), false));
 				writer.Write("================= BEGIN OFX REQUEST =================\r\n\r\n");
 				writer.Write(request.GetText());
 				writer.Write("\r\n\r\n================== END OFX REQUEST ==================\r\n\r\n");
@@ -1007,7 +1007,7 @@ namespace App.Banking
 			System.IO.TextWriter writer = null;
 			try
 			{
-				writer = ThreadWaiter.V(new IO(ofxLogPath.GetText(), true));
+				writer = ThreadWaiter.GetWriter(new OutputFile(ofxLogPath.GetText(), true));
 				writer.Write("\r\n\r\n================ BEGIN OFX RESPONSE =================\r\n\r\n");
 				writer.Write(ReadResponseText());
 				writer.Write("\r\n\r\n================= END OFX RESPONSE ==================");
@@ -1335,14 +1335,14 @@ namespace App.Banking
 		public void SaveDownload(string fileName, TextBuffer data)
 		{
 			byte[] bytes = data.GetBytes();
-			sn file;
+			WritableFile file;
 			EngineException error;
 			bool exists;
 			bool skip = fileName.Length != 0 && bytes != null;
 			if (!skip) return;
 			file = null;
 			error = null;
-			exists = new se(fileName).q();
+			exists = new DiskPath(fileName).Exists();
 			skip = Overwrite || !exists;
 			if (!skip)
 			{
@@ -1350,7 +1350,7 @@ namespace App.Banking
 			}
 			try
 			{
-				file = new IO(fileName);
+				file = new OutputFile(fileName);
 			}
 			catch (System.IO.IOException)
 			{
@@ -1362,7 +1362,7 @@ namespace App.Banking
 			{
 				try
 				{
-					file.G(bytes);
+					file.Write(bytes);
 				}
 				catch (System.IO.IOException)
 				{
@@ -1374,7 +1374,7 @@ namespace App.Banking
 			{
 				try
 				{
-					file.v();
+					file.Close();
 				}
 				catch (System.IO.IOException)
 				{
@@ -2126,7 +2126,7 @@ namespace App.Banking
 
 		public string ReadResponseText()
 		{
-			return B.m(base.GetResponseData());
+			return ByteText.GetString(base.GetResponseData());
 		}
 
 		public override void OnConnectionStatus(string eventName, int code, string description, string extra)

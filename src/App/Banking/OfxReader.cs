@@ -88,7 +88,7 @@ namespace App.Banking {
 			EndDocument();
 		}
 		/* Parse the file of that name (ReadOFXDataFile) as a new document. */
-		public void ParseFile(string fileName) { Parse(B.m(System.IO.File.ReadAllBytes(fileName))); }
+		public void ParseFile(string fileName) { Parse(ByteText.GetString(System.IO.File.ReadAllBytes(fileName))); }
 
 		/* Begin a new document. */
 		public virtual void StartDocument() {

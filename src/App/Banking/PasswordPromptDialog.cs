@@ -59,7 +59,7 @@ namespace App.Banking {
 		}
 
 		/* The password entered. */
-		public string i() {
+		public string GetPassword() {
 			return PasswordText.Text;
 		}
 	}

@@ -41,17 +41,17 @@ namespace App.Banking {
 		}
 
 		/* The selector's resources, kept with the dialog. */
-		public void S( ResourceManager resources ) {
+		public void SetResources( ResourceManager resources ) {
 			this.resources = resources;
 		}
 
 		/* The user entered. */
-		public string E() {
+		public string GetUser() {
 			return UserText.Text;
 		}
 
 		/* The password entered. */
-		public string p() {
+		public string GetPassword() {
 			return PasswordText.Text;
 		}
 	}

@@ -9,18 +9,18 @@ namespace App.Banking {
 		private string user = Environment.UserName;
 
 		/* Chooses the account; the password is not needed for the process's own account. */
-		public void p(string user, string password) {
+		public void SetUser(string user, string password) {
 			string name = user ?? "";
 			int slash = name.LastIndexOf('\\');
 			if (slash >= 0) name = name.Substring(slash + 1);
-			if (!CertificateConverter.J(name, Environment.UserName)) {
+			if (!CertificateConverter.SameSubject(name, Environment.UserName)) {
 				throw new EngineException(282, "The stores of user '" + user + "' cannot be opened: this process runs as '" + Environment.UserName + "'.");
 			}
 			this.user = name;
 		}
 
 		/* Back to the process's own account. */
-		public void J() {
+		public void ResetUser() {
 			user = Environment.UserName;
 		}
 	}

@@ -20,7 +20,7 @@ String text;
 
   encoded=CertEncodedB;
   charset=Charset;
-  text=App.Banking.CertificateDecoder.a(encoded, charset);
+  text=App.Banking.CertificateDecoder.Decode(encoded, charset);
   return text;
   }
 }

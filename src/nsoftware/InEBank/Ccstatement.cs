@@ -328,7 +328,7 @@ namespace nsoftware.InEBank {
 						lock (syncObj) {
 							r = invoker.BeginInvoke(connectionStatusHandler, new object[] {this,e});
 							while (!r.IsCompleted) {
-								ThreadWaiter.a(syncObj, 10);
+								ThreadWaiter.Wait(syncObj, 10);
 							}
 							// EndInvoke rethrows any exception from the handler on the UI thread,
 							// and the catch below then handles it.
@@ -364,7 +364,7 @@ namespace nsoftware.InEBank {
 						lock (syncObj) {
 							r = invoker.BeginInvoke(errorHandler, new object[] {this,e});
 							while (!r.IsCompleted) {
-								ThreadWaiter.a(syncObj, 10);
+								ThreadWaiter.Wait(syncObj, 10);
 							}
 							invoker.EndInvoke(r);
 						}
@@ -397,7 +397,7 @@ namespace nsoftware.InEBank {
 						lock (syncObj) {
 							r = invoker.BeginInvoke(sslServerAuthenticationHandler, new object[] {this,e});
 							while (!r.IsCompleted) {
-								ThreadWaiter.a(syncObj, 10);
+								ThreadWaiter.Wait(syncObj, 10);
 							}
 							invoker.EndInvoke(r);
 						}
@@ -431,7 +431,7 @@ namespace nsoftware.InEBank {
 						lock (syncObj) {
 							r = invoker.BeginInvoke(sslStatusHandler, new object[] {this,e});
 							while (!r.IsCompleted) {
-								ThreadWaiter.a(syncObj, 10);
+								ThreadWaiter.Wait(syncObj, 10);
 							}
 							invoker.EndInvoke(r);
 						}

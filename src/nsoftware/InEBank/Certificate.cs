@@ -55,7 +55,7 @@ namespace nsoftware.InEBank {
 	/// </summary>
 	[Description("The certificate (base64-encoded).")]
 	public string Encoded {
-	  get { return App.Banking.CertificateConverter.Z(objCertificate.u()); }
+	  get { return App.Banking.CertificateConverter.BytesToText(objCertificate.GetEncoded()); }
 	}
 
 	/// <summary>
@@ -63,7 +63,7 @@ namespace nsoftware.InEBank {
 	/// </summary>
 	[Description("The subject of the certificate.")]
 	public string Subject {
-	  get { return objCertificate.lc(); }
+	  get { return objCertificate.GetSubject(); }
 	}
 
 	/// <summary>
@@ -71,7 +71,7 @@ namespace nsoftware.InEBank {
 	/// </summary>
 	[Description("The issuer of the certificate.")]
 	public string Issuer {
-	  get { return objCertificate.lO(); }
+	  get { return objCertificate.GetIssuer(); }
 	}
 
 	/// <summary>
@@ -79,7 +79,7 @@ namespace nsoftware.InEBank {
 	/// </summary>
 	[Description("The type of the certificate's store.")]
 	public int StoreType {
-	  get { return objCertificate.V(); }
+	  get { return objCertificate.GetStoreType(); }
 	}
 
 	/// <summary>
@@ -87,7 +87,7 @@ namespace nsoftware.InEBank {
 	/// </summary>
 	[Description("The name of the certificate's store, or the path of its file.")]
 	public string Store {
-	  get { return App.Banking.CertificateConverter.Z(objCertificate.O()); }
+	  get { return App.Banking.CertificateConverter.BytesToText(objCertificate.GetStore()); }
 	}
 
 	/// <summary>
@@ -95,7 +95,7 @@ namespace nsoftware.InEBank {
 	/// </summary>
 	[Description("The password of the certificate's store.")]
 	public string StorePassword {
-	  get { return objCertificate.p(); }
+	  get { return objCertificate.GetStorePassword(); }
 	}
 
   }

@@ -298,7 +298,7 @@ using System.Drawing.Design;
 						// thread may block until this poll ends.
 						lock (syncObj) {
 							IAsyncResult ar = invoker.BeginInvoke(OnConnectionStatus, new object[] {this, e});
-							while (!ar.IsCompleted) ThreadWaiter.a(syncObj, 10);
+							while (!ar.IsCompleted) ThreadWaiter.Wait(syncObj, 10);
 							// EndInvoke rethrows any exception the handler raised on the UI
 							// thread, so it reaches the catch below like a direct-call failure.
 							invoker.EndInvoke(ar);
@@ -329,7 +329,7 @@ using System.Drawing.Design;
 					if (invoker != null && invoker.InvokeRequired) {
 						lock (syncObj) {
 							IAsyncResult ar = invoker.BeginInvoke(OnError, new object[] {this, e});
-							while (!ar.IsCompleted) ThreadWaiter.a(syncObj, 10);
+							while (!ar.IsCompleted) ThreadWaiter.Wait(syncObj, 10);
 							invoker.EndInvoke(ar);
 						}
 					} else OnError(this, e);
@@ -359,7 +359,7 @@ using System.Drawing.Design;
 					if (invoker != null && invoker.InvokeRequired) {
 						lock (syncObj) {
 							IAsyncResult ar = invoker.BeginInvoke(OnSSLServerAuthentication, new object[] {this, e});
-							while (!ar.IsCompleted) ThreadWaiter.a(syncObj, 10);
+							while (!ar.IsCompleted) ThreadWaiter.Wait(syncObj, 10);
 							invoker.EndInvoke(ar);
 						}
 					} else OnSSLServerAuthentication(this, e);
@@ -386,7 +386,7 @@ using System.Drawing.Design;
 					if (invoker != null && invoker.InvokeRequired) {
 						lock (syncObj) {
 							IAsyncResult ar = invoker.BeginInvoke(OnSSLStatus, new object[] {this, e});
-							while (!ar.IsCompleted) ThreadWaiter.a(syncObj, 10);
+							while (!ar.IsCompleted) ThreadWaiter.Wait(syncObj, 10);
 							invoker.EndInvoke(ar);
 						}
 					} else OnSSLStatus(this, e);

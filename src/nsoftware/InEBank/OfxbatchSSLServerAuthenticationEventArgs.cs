@@ -11,7 +11,7 @@ namespace nsoftware.InEBank {
  /// <summary>
  /// Decoded again on each read from the raw bytes, using Charset.
  /// </summary>
- public string CertEncoded {get { return CertificateDecoder.GetString(CertEncodedB, Charset); } } 
+ public string CertEncoded {get { return CertificateDecoder.Decode(CertEncodedB, Charset); } } 
  public string CertSubject {get { return _CertSubject; } } 
    internal string _CertSubject = null;
  public string CertIssuer {get { return _CertIssuer; } } 

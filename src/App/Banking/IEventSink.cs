@@ -1,6 +1,6 @@
 namespace App.Banking {
 	/* The event sink the engines call on the component that owns them. */
-	internal interface Fs {
+	internal interface IEventSink {
 		void FireConnectionStatus(string connectionEvent, int statusCode, string description);
 		void FireError(int errorCode, string description);
 		void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept);
@@ -8,20 +8,20 @@ namespace App.Banking {
 	}
 
 	/* The names each component and its engine know the sink by. */
-	internal interface IInteropComponent : Fs { }
-	internal interface IBankstatementComponent : Fs { }
-	internal interface IComponentBase : Fs { }
-	internal interface IComponentHost : Fs { }
-	internal interface IComponentLicense : Fs { }
-	internal interface IProfileComponent : Fs { }
-	internal interface IOfxComponent : Fs { }
+	internal interface IInteropComponent : IEventSink { }
+	internal interface IBankstatementComponent : IEventSink { }
+	internal interface IComponentBase : IEventSink { }
+	internal interface IComponentHost : IEventSink { }
+	internal interface IComponentLicense : IEventSink { }
+	internal interface IProfileComponent : IEventSink { }
+	internal interface IOfxComponent : IEventSink { }
 	internal interface IAggregateComponent { }
 
-	internal interface IEngineComponent : Fs {
+	internal interface IEngineComponent : IEventSink {
 		void FireSyncTransfers(string transferAggregate, string transferTxType, string transferId, string transferAmount, string fromAccountId, string toAccountId, string transferStatus, string transferDatePosted);
 	}
 
-	internal interface IBillpaymentHost : Fs {
+	internal interface IBillpaymentHost : IEventSink {
 		void FireSyncPayees(string payeeAggregate, string payeeTxType, string payeeId, string payeeIdScope, string payeeListId, string payeeAccount, string payeeName, string payeeAddr1, string payeeAddr2, string payeeAddr3, string payeeCity, string payeeState, string payeePostalCode, string payeeCountry, string payeePhone);
 		void FireSyncPayments(string paymentAggregate, string paymentTxType, string paymentId, string payeeId, string payeeListId, string payeeAccount, string payeeAggregate, string paymentAmount, string fromAccountId, string paymentStatus, string paymentDate);
 	}
