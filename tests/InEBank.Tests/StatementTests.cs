@@ -9,7 +9,7 @@ namespace InEBank.Tests {
 	/* Bankstatement and Ccstatement against the stand-in. Their methods stop at the licence check, so each
 	   test calls the engine method the component's method calls after it and reads the component. Hidden
 	   response paths stop the reading of answers, so the tests read what the jobs reach: the request
-	   posted (engine.RequestBody), the answer, events, files, and what StatementRequest3 reads. */
+	   posted (engine.RequestBody), the answer, events, files, and what CreditCardStatementRequest reads. */
 	public class StatementTests : IDisposable {
 		private readonly OfxServer.Server server = StandIn.Start();
 		private readonly List<string> events = new List<string>();
@@ -37,9 +37,9 @@ namespace InEBank.Tests {
 		}
 
 		private static StatementRequest Of(Bankstatement bank) { return StandIn.Engine<StatementRequest>(bank); }
-		private static StatementRequest3 Of(Ccstatement card) { return StandIn.Engine<StatementRequest3>(card); }
+		private static CreditCardStatementRequest Of(Ccstatement card) { return StandIn.Engine<CreditCardStatementRequest>(card); }
 
-		/* StatementRequest3 reads CCSTMTRS/CURDEF (CCSTMTENDRS/CURDEF) at the root OFX, where its hidden moves
+		/* CreditCardStatementRequest reads CCSTMTRS/CURDEF (CCSTMTENDRS/CURDEF) at the root OFX, where its hidden moves
 		   leave it, so reading a server's answer stops there. */
 		private static void StopsAtCurdef(Action job) {
 			Assert.Equal("Expected element missing from server response.", Assert.Throws<EngineException>(job).Message);
@@ -120,7 +120,7 @@ namespace InEBank.Tests {
 			Assert.Equal(16512, Assert.Throws<EngineException>(() => Of(card).DownloadImage("IMG-NONE", "")).GetCode());
 		}
 
-		/* A status where StatementRequest3 reads it (at the root, where its hidden moves leave it; a server puts
+		/* A status where CreditCardStatementRequest reads it (at the root, where its hidden moves leave it; a server puts
 		   it in the transaction wrapper): ERROR is an error, WARN an Error event. */
 		[Fact]
 		public void AStatusCodeIsAnErrorOrAnErrorEvent() {
@@ -210,7 +210,7 @@ namespace InEBank.Tests {
 			Assert.Contains("<BANKID></BANKID>", Of(bank).RequestBody.GetText());
 		}
 
-		/* Settings StatementRequest3 does not know go down the chain: OFXLog logs request and answer. */
+		/* Settings CreditCardStatementRequest does not know go down the chain: OFXLog logs request and answer. */
 		[Fact]
 		public void CcstatementConfigOFXLog() {
 			Ccstatement card = Card();
@@ -230,7 +230,7 @@ namespace InEBank.Tests {
 			Bankstatement bank = Bank("202");
 			bank.AccountType = BankstatementAccountTypes.atSavings;
 			Of(bank).PrepareStatement();
-			Of(bank).GetClosingEntries().Add(new AccountInfo2());
+			Of(bank).GetClosingEntries().Add(new ClosingInfo());
 			Of(bank).Reset();
 			Assert.Equal("", bank.AccountId);
 			Assert.Equal("", bank.BankId);

@@ -389,12 +389,12 @@ namespace App.Banking
 			InvestmentPosition position;
 			CustomBalance newBalance;
 			CustomBalance balance;
-			InvestmentTransaction2 newOrder;
-			InvestmentTransaction2 order;
+			OpenOrder newOrder;
+			OpenOrder order;
 			SecurityInfo newSecurity;
 			SecurityInfo security;
-			AccountInfo2 newClosing;
-			AccountInfo2 closing;
+			ClosingInfo newClosing;
+			ClosingInfo closing;
 			bool missing;
 			missing = !Document.HasElement("");
 			if(!missing)
@@ -530,9 +530,9 @@ namespace App.Banking
 						{
 							break;
 						}
-						newOrder = new InvestmentTransaction2();
+						newOrder = new OpenOrder();
 						this.openOrders.Add(newOrder);
-						order = (InvestmentTransaction2)this.openOrders.GetLast();
+						order = (OpenOrder)this.openOrders.GetLast();
 						Document.MoveTo(path.GetText());
 						order.Write(Document, this);
 						Document.MoveTo("..");
@@ -588,9 +588,9 @@ namespace App.Banking
 						{
 							break;
 						}
-						newClosing = new AccountInfo2();
+						newClosing = new ClosingInfo();
 						this.closingEntries.Add(newClosing);
-						closing = (AccountInfo2)this.closingEntries.GetLast();
+						closing = (ClosingInfo)this.closingEntries.GetLast();
 						Document.MoveTo(path.GetText());
 						closing.ReadAccount(Document, this);
 						Document.MoveTo("..");

@@ -261,8 +261,8 @@ namespace App.Banking
 			TextBuffer path;
 			StatementTransaction newTransaction;
 			StatementTransaction transaction;
-			AccountInfo2 newClosing;
-			AccountInfo2 closing = null;
+			ClosingInfo newClosing;
+			ClosingInfo closing = null;
 			int index;
 			bool missing;
 			missing = !Document.HasElement("");
@@ -378,9 +378,9 @@ namespace App.Banking
 						{
 							break;
 						}
-						newClosing = new AccountInfo2();
+						newClosing = new ClosingInfo();
 						this.closings.Add(newClosing);
-						closing = (AccountInfo2)this.closings.GetLast();
+						closing = (ClosingInfo)this.closings.GetLast();
 						Document.MoveTo(path.GetText());
 						closing.ReadAccount(Document, this);
 						Document.MoveTo("..");

@@ -41,7 +41,7 @@ namespace App.Banking
 
 		private EscapedTemplate challengeTemplate = new EscapedTemplate();
 
-		internal StatementRequest2 CurrentTransaction = new StatementRequest2();
+		internal BatchRequest CurrentTransaction = new BatchRequest();
 
 		internal MfaPhrase CurrentChallenge = new MfaPhrase();
 
@@ -425,7 +425,7 @@ namespace App.Banking
 
 		private int Initialize()
 		{
-			this.CurrentTransaction = new StatementRequest2();
+			this.CurrentTransaction = new BatchRequest();
 			bool skip = !OfxVersion.StartsWith("1");
 			if (!skip)
 			{
@@ -1390,11 +1390,11 @@ namespace App.Banking
 			for (int typeIndex = 0; typeIndex < 9; typeIndex++)
 			{
 				bool found = false;
-				StatementRequest2 request = null;
+				BatchRequest request = null;
 				for (int index = 0; index < transactions.GetCount(); index++)
 				{
-					request = (StatementRequest2)transactions.GetItem(index);
-					if (CompareText(request.GetTransactionId(), requestTypes[typeIndex]) == 0)
+					request = (BatchRequest)transactions.GetItem(index);
+					if (CompareText(request.GetRequestType(), requestTypes[typeIndex]) == 0)
 					{
 						found = true;
 						break;
@@ -1410,16 +1410,16 @@ namespace App.Banking
 				output.Append(">\r\n");
 				for (int index = 0; index < transactions.GetCount(); index++)
 				{
-					request = (StatementRequest2)transactions.GetItem(index);
-					bool skip = !(((IEngineAccess)this).GetTextLength(request.GetStatementId()) == 0);
+					request = (BatchRequest)transactions.GetItem(index);
+					bool skip = !(((IEngineAccess)this).GetTextLength(request.GetTransactionId()) == 0);
 					if (!skip)
 					{
 						throw new EngineException(2000, "Missing required field: OFXRequest must contain a valid transaction id (TRNUID).");
 					}
-					skip = !(CompareText(request.GetTransactionId(), requestTypes[typeIndex]) == 0);
+					skip = !(CompareText(request.GetRequestType(), requestTypes[typeIndex]) == 0);
 					if (!skip)
 					{
-						output.Append(request.GetAccountInfo());
+						output.Append(request.GetRequest());
 					}
 				}
 				output.Append("</");
@@ -1651,8 +1651,8 @@ namespace App.Banking
 			TextBuffer combined = new TextBuffer();
 			TextBuffer transactionUid, elementName;
 			bool found;
-			StatementRequest2 request;
-			StatementRequest2 added;
+			BatchRequest request;
+			BatchRequest added;
 			bool skip = !Document.HasElement("");
 			if (!skip)
 			{
@@ -1693,27 +1693,27 @@ namespace App.Banking
 							request = null;
 							for (int index = 0; index < transactions.GetCount() && !found; index++)
 							{
-								request = (StatementRequest2)transactions.GetItem(index);
-								found = CompareText(transactionUid.GetText(), request.GetStatementId()) == 0;
+								request = (BatchRequest)transactions.GetItem(index);
+								found = CompareText(transactionUid.GetText(), request.GetTransactionId()) == 0;
 							}
 							skip = found;
 							if (!skip)
 							{
-								added = new StatementRequest2();
+								added = new BatchRequest();
 								transactions.Add(added);
-								request = (StatementRequest2)transactions.GetLast();
+								request = (BatchRequest)transactions.GetLast();
 							}
-							request.SetBankId(Document.GetMarkup());
-							request.SetStatementId(transactionUid.GetText());
+							request.SetResponse(Document.GetMarkup());
+							request.SetTransactionId(transactionUid.GetText());
 							skip = !elementName.StartsWith("");
 							if (!skip)
 							{
 								combined.SetText("<INVSECLIST>");
-								combined.Append(request.GetBankId());
+								combined.Append(request.GetResponse());
 								combined.Append(securityList.GetText());
 								combined.Append("</INVSECLIST>");
-								request.SetBankId(combined.GetText());
-								request.SetTag(securityList.GetText());
+								request.SetResponse(combined.GetText());
+								request.SetSecurityList(securityList.GetText());
 							}
 						}
 						Document.MoveTo("..");

@@ -420,10 +420,10 @@ namespace App.Banking {
 							break;
 						}
 
-						AccountInfo2 closing = new AccountInfo2();
+						ClosingInfo closing = new ClosingInfo();
 						closings.Add(closing);
 
-						AccountInfo2 current = (AccountInfo2)closings.GetLast();
+						ClosingInfo current = (ClosingInfo)closings.GetLast();
 
 						Document.MoveTo(path.GetText());
 						current.ReadAccount(Document, this);

@@ -30,7 +30,7 @@ namespace nsoftware.InEBank {
 		/// The engine object that does all the work. Every property and method below forwards to it
 		/// and turns its EngineException into a component exception.
 		/// </summary>
-		private StatementRequest3 obj;
+		private CreditCardStatementRequest obj;
 
 		/// <summary>
 		/// Shared with the engine at construction and locked while a marshaled event is waited on,
@@ -102,7 +102,7 @@ namespace nsoftware.InEBank {
 				syncObj = new object();
 				// The engine gets this component as its event sink and the same sync object that
 				// the Fire methods lock.
-				obj = new StatementRequest3(this, syncObj);
+				obj = new CreditCardStatementRequest(this, syncObj);
 				// Initialize internal properties
 				obj.SetClientReference("");
 				obj.ValidateEndDate("");

@@ -56,8 +56,8 @@ namespace nsoftware.InEBank {
 
 	/// <summary>An open order of an investment account.</summary>
 	public class OpenOrderDetail {
-		private InvestmentTransaction2 obj;
-		internal OpenOrderDetail(InvestmentTransaction2 obj) { this.obj = obj; }
+		private OpenOrder obj;
+		internal OpenOrderDetail(OpenOrder obj) { this.obj = obj; }
 
 		/// <summary>The order's whole OFX aggregate.</summary>
 		public string Aggregate { get { return obj.GetAccountId(); } }
@@ -80,7 +80,7 @@ namespace nsoftware.InEBank {
 
 	public class OpenOrderDetailList : EngineItemList<OpenOrderDetail> {
 		internal OpenOrderDetailList(ItemList items, bool readOnly) : base(items, readOnly) { }
-		internal override OpenOrderDetail Wrap(object record) { return new OpenOrderDetail((InvestmentTransaction2)record); }
+		internal override OpenOrderDetail Wrap(object record) { return new OpenOrderDetail((OpenOrder)record); }
 	}
 
 	/// <summary>A balance of an investment account's balance list.</summary>

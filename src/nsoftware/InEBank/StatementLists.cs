@@ -34,8 +34,8 @@ namespace nsoftware.InEBank {
 
 	/// <summary>A statement closing of a bank, credit card, loan or investment account.</summary>
 	public class ClosingDetail {
-		private AccountInfo2 obj;
-		internal ClosingDetail(AccountInfo2 obj) { this.obj = obj; }
+		private ClosingInfo obj;
+		internal ClosingDetail(ClosingInfo obj) { this.obj = obj; }
 
 		/// <summary>The closing's whole OFX aggregate.</summary>
 		public string Aggregate { get { return obj.GetAccountKey(); } }
@@ -60,6 +60,6 @@ namespace nsoftware.InEBank {
 
 	public class ClosingDetailList : EngineItemList<ClosingDetail> {
 		internal ClosingDetailList(ItemList items, bool readOnly) : base(items, readOnly) { }
-		internal override ClosingDetail Wrap(object record) { return new ClosingDetail((AccountInfo2)record); }
+		internal override ClosingDetail Wrap(object record) { return new ClosingDetail((ClosingInfo)record); }
 	}
 }

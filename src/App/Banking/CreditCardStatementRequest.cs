@@ -2,9 +2,9 @@ namespace App.Banking {
     using System;
     
     /// <summary>
-    /// The OFX Download component.
+    /// The credit card statement engine.
     /// </summary>
-    internal sealed class StatementRequest3 : OfxConnection  {
+    internal sealed class CreditCardStatementRequest : OfxConnection  {
         
         private int statementIndex;
         
@@ -36,7 +36,7 @@ namespace App.Banking {
         
         private TextBuffer currency = new TextBuffer();
         
-        internal AccountInfo2 AccountInfo = new AccountInfo2();
+        internal ClosingInfo AccountInfo = new ClosingInfo();
         
         private IComponentBase component = null;
         
@@ -45,9 +45,9 @@ namespace App.Banking {
         private ItemList closings = new ItemList();
         
         /// <summary>
-        /// Creates a new StatementRequest3.
+        /// Creates a new CreditCardStatementRequest.
         /// </summary>
-        public StatementRequest3(object owner, object context) : base(owner, context) {
+        public CreditCardStatementRequest(object owner, object context) : base(owner, context) {
             if ((owner is IComponentBase)) {
                 component = ((IComponentBase)(owner));
             }
@@ -432,9 +432,9 @@ namespace App.Banking {
                         if (skip) {
                             break;
                         }
-                        AccountInfo2 added = new AccountInfo2();
+                        ClosingInfo added = new ClosingInfo();
                         this.closings.Add(added);
-                        AccountInfo2 closing = ((AccountInfo2)(this.closings.GetLast()));
+                        ClosingInfo closing = ((ClosingInfo)(this.closings.GetLast()));
                         Document.MoveTo(path.GetText());
                         closing.ReadAccount(Document, this);
                         Document.MoveTo("..");

@@ -1,9 +1,9 @@
 namespace App.Banking {
     
     /// <summary>
-    /// The CreditBalance XML element.
+    /// A statement's closing information.
     /// </summary>
-    internal sealed class AccountInfo2 : OfxFieldHelpers  {
+    internal sealed class ClosingInfo : OfxFieldHelpers  {
         
         internal static byte[] CachedBytes;
         
@@ -64,9 +64,9 @@ namespace App.Banking {
         private OfxConnection connection = null;
         
         /// <summary>
-        /// Creates a new AccountInfo2.
+        /// Creates a new ClosingInfo.
         /// </summary>
-        public AccountInfo2() {
+        public ClosingInfo() {
         }
         
         /// <summary>

@@ -1,6 +1,6 @@
 namespace App.Banking
 {
-	internal sealed class InvestmentTransaction2 : OfxFieldHelpers
+	internal sealed class OpenOrder : OfxFieldHelpers
 	{
 		private TextBuffer _accountId = new TextBuffer();
 		private TextBuffer _buyType = new TextBuffer();
@@ -18,7 +18,7 @@ namespace App.Banking
 		private int _typeIndex = 255;
 		private OfxConnection _connection = null;
 
-		public InvestmentTransaction2()
+		public OpenOrder()
 		{
 			int index = 0;
 			_typeTags[index] = "OOBUYDEBT";

@@ -2,16 +2,16 @@ using System;
 
 namespace App.Banking
 {
-	internal sealed class StatementRequest2 : OfxFieldHelpers, ICloneable
+	internal sealed class BatchRequest : OfxFieldHelpers, ICloneable
 	{
-		private TextBuffer _accountInfo = new TextBuffer();
+		private TextBuffer _request = new TextBuffer();
+		private TextBuffer _requestType = new TextBuffer();
 		private TextBuffer _transactionId = new TextBuffer();
-		private TextBuffer _statementId = new TextBuffer();
-		private TextBuffer _bankId = new TextBuffer();
-		private TextBuffer _tag = new TextBuffer();
+		private TextBuffer _response = new TextBuffer();
+		private TextBuffer _securityList = new TextBuffer();
 		private OfxTagWriter _tagWriter = new OfxTagWriter(null, new object());
 
-		public StatementRequest2()
+		public BatchRequest()
 		{
 			int index = 0;
 			_messageTypes[index++] = "ACCTINFO";
@@ -24,11 +24,11 @@ namespace App.Banking
 			_messageTypes[index++] = "BILLPAY";
 			_messageTypes[index++] = "PROF";
 
-			_accountInfo.Clear();
+			_request.Clear();
+			_requestType.Clear();
 			_transactionId.Clear();
-			_statementId.Clear();
-			_bankId.Clear();
-			_tag.Clear();
+			_response.Clear();
+			_securityList.Clear();
 			_tagWriter.Reset();
 
 			_tagWriter.SetTrimText(true);
@@ -37,9 +37,14 @@ namespace App.Banking
 			_tagWriter.RegisterKnownTags();
 		}
 
-		public string GetAccountInfo()
+		public string GetRequest()
 		{
-			return _accountInfo.GetText();
+			return _request.GetText();
+		}
+
+		public string GetRequestType()
+		{
+			return _requestType.GetText();
 		}
 
 		public string GetTransactionId()
@@ -47,27 +52,22 @@ namespace App.Banking
 			return _transactionId.GetText();
 		}
 
-		public string GetStatementId()
+		public string GetResponse()
 		{
-			return _statementId.GetText();
+			return _response.GetText();
 		}
 
-		public string GetBankId()
+		public int SetRequest(string request)
 		{
-			return _bankId.GetText();
-		}
-
-		public int ProcessResponse(string response)
-		{
-			if (GetTextLength(response) == 0) return 0;
+			if (GetTextLength(request) == 0) return 0;
 
 			_tagWriter.SetTrimText(true);
 			_tagWriter.SetOptionalEndTags(true);
 			_tagWriter.SetReadNamespaces(true);
 
 			TextBuffer buffer = new TextBuffer();
-			_accountInfo.SetText(response);
-			((OfxReader)_tagWriter).Parse(response);
+			_request.SetText(request);
+			((OfxReader)_tagWriter).Parse(request);
 			_tagWriter.MoveTo("/");
 			buffer.SetText(_tagWriter.GetElementName());
 			for (int index = 0; index < 9; index++)
@@ -75,27 +75,27 @@ namespace App.Banking
 				if (buffer.StartsWith(_messageTypes[index]))
 				{
 					_tagWriter.MoveTo("TRNUID");
-					_statementId.SetText(_tagWriter.GetText());
-					_transactionId.SetText(_messageTypes[index]);
+					_transactionId.SetText(_tagWriter.GetText());
+					_requestType.SetText(_messageTypes[index]);
 				}
 			}
 
 			return 0;
 		}
 
-		public void SetStatementId(string text)
+		public void SetTransactionId(string text)
 		{
-			_statementId.SetText(text);
+			_transactionId.SetText(text);
 		}
 
-		public void SetBankId(string text)
+		public void SetResponse(string text)
 		{
-			_bankId.SetText(text);
+			_response.SetText(text);
 		}
 
-		public void SetTag(string text)
+		public void SetSecurityList(string text)
 		{
-			_tag.SetText(text);
+			_securityList.SetText(text);
 		}
 
 		static private string[] _messageTypes = new string [9];
