@@ -67,7 +67,7 @@ namespace InEBank.Tests {
 		public void ModifyTransferChangesTheAmount() {
 			string id = Srvrtid(Answer(() => engine.AddTransfer()));
 			component.Transfer.Amount = "30.00";
-			string answer = Answer(() => engine.SetUserId(id));
+			string answer = Answer(() => engine.ModifyTransfer(id));
 			Assert.Contains("<INTRAMODRQ>\r\n<SRVRTID>" + id, trace[0]);
 			Assert.Contains("<INTRAMODRS>", answer);
 			Assert.Contains("<TRNAMT>30.00", answer);
@@ -78,8 +78,8 @@ namespace InEBank.Tests {
 		public void CancelTransferNeedsNoAccountsAndCancelsOnce() {
 			string id = Srvrtid(Answer(() => engine.AddTransfer()));
 			component.Transfer = new TransferDetail();
-			Assert.Contains("<INTRACANRS>", Answer(() => engine.SetAppId(id)));
-			Assert.Contains("<CODE>2017", Answer(() => engine.SetAppId(id)));
+			Assert.Contains("<INTRACANRS>", Answer(() => engine.CancelTransfer(id)));
+			Assert.Contains("<CODE>2017", Answer(() => engine.CancelTransfer(id)));
 		}
 
 		[Fact]
@@ -99,7 +99,7 @@ namespace InEBank.Tests {
 			component.Transfer.Amount = "";
 			Assert.Contains("Transfer Amount", Assert.Throws<EngineException>(() => engine.AddTransfer()).Message);
 			component.Transfer = new TransferDetail("021000021", "1000123456", 0);
-			Assert.Contains("Destination Account", Assert.Throws<EngineException>(() => engine.SetUserId("XI1")).Message);
+			Assert.Contains("Destination Account", Assert.Throws<EngineException>(() => engine.ModifyTransfer("XI1")).Message);
 			component.Transfer = new TransferDetail();
 			EngineException e = Assert.Throws<EngineException>(() => engine.SynchronizeTransfer("REFRESH"));
 			Assert.Equal(2000, e.GetCode());
@@ -140,7 +140,7 @@ namespace InEBank.Tests {
 			((IEngineAccess)engine).Config("TransferType=2");
 			engine.AppendToken("7");
 			engine.Reset();
-			Assert.Equal("0", engine.GetRequestUrl());
+			Assert.Equal("0", engine.GetToken());
 			Assert.Equal("0", ((IEngineAccess)engine).Config("TransferType"));
 			Assert.Equal("", component.FIUrl);
 		}
@@ -163,7 +163,7 @@ namespace InEBank.Tests {
 			component.OFXResponse = SyncAnswer("Y", "XI1", "XI2");
 			Assert.Equal(new[] { "CANCELLED XI1 CANCELLED     True", "CANCELLED XI2 CANCELLED     True" }, events);
 			Assert.Equal("XI2", component.SyncTransfers[1].ServerTransactionId);
-			Assert.Equal("7", engine.GetRequestUrl());
+			Assert.Equal("7", engine.GetToken());
 			Assert.True(component.LostSync);
 			events.Clear();
 			component.OFXResponse = SyncAnswer("N", "XI3");

@@ -21,13 +21,13 @@ namespace App.Banking {
 		// Methods
 
 		/* Set the account update date. */
-		public int SetEncoding(string date) {
+		public int SetLastUpdate(string date) {
 			ParseDate(lastUpdate, date);
 			return 0;
 		}
 
 		/* Get the account update date. */
-		public String GetAccessKey() {
+		public String GetLastUpdate() {
 			return FormatDateText(lastUpdateText, lastUpdate.GetText());
 		}
 
@@ -45,7 +45,7 @@ namespace App.Banking {
 		}
 
 		/* Get the list of account information. */
-		public ItemList GetTimestamp() {
+		public ItemList GetAccounts() {
 			return accounts;
 		}
 
@@ -84,7 +84,7 @@ namespace App.Banking {
 
 		/* Reset the request fields. */
 		private int ResetRequest() {
-			SetEncoding("");
+			SetLastUpdate("");
 			ClearRequest();
 
 			return 0;
@@ -179,8 +179,8 @@ namespace App.Banking {
 			}
 		}
 
-		/* Query the OFX server for profile information. */
-		public int GetAppId() {
+		/* Query the OFX server for account information. */
+		public int GetAccountInfo() {
 			SetRequestType(0);
 			Validate();
 

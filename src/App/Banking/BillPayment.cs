@@ -171,7 +171,7 @@ namespace App.Banking
 			SetDestinationAccountType(destinationAccountType);
 			SetAmount(amount);
 			SetDueDate(dueDate);
-			GetTextLength(memo);
+			SetMemo(memo);
 		}
 
 		public BillPayment(string serverTxId, string bankId, string accountId, int originAccountType, string originRouting, string destinationRouting, int destinationAccountType, string amount, string dueDate, string memo)
@@ -185,7 +185,7 @@ namespace App.Banking
 			SetDestinationAccountType(destinationAccountType);
 			SetAmount(amount);
 			SetDueDate(dueDate);
-			GetTextLength(memo);
+			SetMemo(memo);
 		}
 
 		public BillPayment(string bankId, string accountId, int originAccountType, string amount, string dueDate, string memo)
@@ -195,7 +195,7 @@ namespace App.Banking
 			SetOriginAccountType(originAccountType);
 			SetAmount(amount);
 			SetDueDate(dueDate);
-			GetTextLength(memo);
+			SetMemo(memo);
 		}
 
 		public BillPayment(string bankId, string accountId, int originAccountType, string amount, string dueDate)
@@ -231,7 +231,7 @@ namespace App.Banking
 		{
 			return _dueDate.SetText(text);
 		}
-		public int GetTextLength(string text)
+		public int SetMemo(string text)
 		{
 			return _memo.SetText(text);
 		}

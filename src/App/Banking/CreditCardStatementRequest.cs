@@ -62,7 +62,7 @@ namespace App.Banking {
         /// <summary>
         /// The account to request statements for.
         /// </summary>
-        public void SetClientReference(string value) {
+        public void SetAccountId(string value) {
             this.accountId.SetText(value);
         }
         
@@ -90,7 +90,7 @@ namespace App.Banking {
         /// <summary>
         /// The index of the current statement.
         /// </summary>
-        public int GetClientUid() {
+        public int GetStatementIndex() {
             return this.statementIndex;
         }
         
@@ -101,7 +101,7 @@ namespace App.Banking {
         /// <summary>
         /// The AccountId of the account.
         /// </summary>
-        public string GetFiOrganization() {
+        public string GetAccountId() {
             return this.accountId.GetText();
         }
         
@@ -115,14 +115,14 @@ namespace App.Banking {
         /// <summary>
         /// Requested end date.
         /// </summary>
-        public string GetOfxVersion() {
+        public string GetEndDate() {
             return this.FormatDate(this.endDateText, this.endDate);
         }
         
         /// <summary>
         /// ISO 4217 code for the three-letter currency symbol.
         /// </summary>
-        public string GetRequestUrl() {
+        public string GetCurrency() {
             return this.currency.GetText();
         }
         
@@ -136,14 +136,14 @@ namespace App.Banking {
         /// <summary>
         /// Balance representing money actually on deposit at the financial institution.
         /// </summary>
-        public string GetSessionCookie() {
+        public string GetLedgerBalance() {
             return this.FormatAmount(this.ledgerBalance.GetText());
         }
         
         /// <summary>
         /// "As-of" date for available funds balance.
         /// </summary>
-        public string GetTimestamp() {
+        public string GetAvailableBalanceDate() {
             return this.FormatDate(this.availableBalanceDateText, this.availableBalanceDate);
         }
         
@@ -157,14 +157,14 @@ namespace App.Banking {
         /// <summary>
         /// The list of transactions in the current statement.
         /// </summary>
-        public ItemList GetFiId() {
+        public ItemList GetTransactions() {
             return this.transactions;
         }
 
         /// <summary>
         /// The list of closing statements.
         /// </summary>
-        public ItemList GetAccessKey() {
+        public ItemList GetClosings() {
             return this.closings;
         }
         
@@ -206,7 +206,7 @@ namespace App.Banking {
         
         private int ResetState() {
             this.statementCount = 0;
-            this.SetClientReference(System.Convert.ToString(""));
+            this.SetAccountId(System.Convert.ToString(""));
             this.ValidateEndDate(System.Convert.ToString(""));
             this.ValidateStartDate(System.Convert.ToString(""));
             this.SetStatementIndex(0);
@@ -231,7 +231,7 @@ namespace App.Banking {
         }
         
         private void ValidateRequest() {
-            bool skip = !(((IEngineAccess)(this)).GetTextLength(this.GetFiOrganization()) == 0);
+            bool skip = !(((IEngineAccess)(this)).GetTextLength(this.GetAccountId()) == 0);
             if (!skip) {
                 throw new EngineException(2000, "Missing required field: CC Account Number is missing in the request.");
             }
@@ -246,7 +246,7 @@ namespace App.Banking {
             string[] parts = new string[5];
             this.GenerateUuid(this.RandomNonce);
             parts[0] = this.RandomNonce.GetText();
-            parts[1] = this.GetFiOrganization();
+            parts[1] = this.GetAccountId();
             TextBuffer startElement = new TextBuffer();
             bool skip = (this.startDate.GetLength() <= 0);
             if (!skip) {
@@ -315,10 +315,10 @@ namespace App.Banking {
             if (!skip) {
                 this.SetStatementType(0);
                 this.CountStatements();
-                skip = !(this.GetClientUid() > 0);
+                skip = !(this.GetStatementIndex() > 0);
                 if (!skip) {
                     path.SetText("[");
-                    path.AppendInt((this.GetClientUid() + 1));
+                    path.AppendInt((this.GetStatementIndex() + 1));
                     path.Append("]");
                     try {
                         Document.MoveTo(path.GetText());
@@ -344,11 +344,11 @@ namespace App.Banking {
                 skip = !(this.CompareText(Document.GetElementName(), "") == 0);
                 if (!skip) {
                     this.CheckStatus("");
-                    skip = !(this.GetClientUid() > 0);
+                    skip = !(this.GetStatementIndex() > 0);
                     if (!skip) {
                         Document.MoveTo("..");
                         path.SetText("[");
-                        path.AppendInt((this.GetClientUid() + 1));
+                        path.AppendInt((this.GetStatementIndex() + 1));
                         path.Append("]");
                         Document.MoveTo(path.GetText());
                     }

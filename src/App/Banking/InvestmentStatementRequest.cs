@@ -55,7 +55,7 @@ namespace App.Banking
 				ReportError(ex);
 			}
 		}
-		public int SetFiOrganization(string value)
+		public int SetAccountId(string value)
 		{
 			accountId.SetText(value);
 			return 0;
@@ -70,7 +70,7 @@ namespace App.Banking
 			this.ParseDate(dateEnd, value);
 			return 0;
 		}
-		public int SetOfxVersion(string value)
+		public int SetStartDate(string value)
 		{
 			this.ParseDate(dateStart, value);
 			return 0;
@@ -85,7 +85,7 @@ namespace App.Banking
 			includePositions = value;
 			return 0;
 		}
-		public int SetClientReference(string value)
+		public int SetPositionsAsOf(string value)
 		{
 			this.ParseDate(positionsAsOf, value);
 			return 0;
@@ -112,23 +112,23 @@ namespace App.Banking
 		{
 			return includeTransactions;
 		}
-		public bool GetFiOrganization()
+		public bool GetIncludePositions()
 		{
 			return includePositions;
 		}
-		public bool GetAccessKey()
+		public bool GetIncludeOpenOrders()
 		{
 			return includeOpenOrders;
 		}
-		public bool GetOfxVersion()
+		public bool GetIncludeBalances()
 		{
 			return this.includeBalances;
 		}
-		public string GetUserPass()
+		public string GetMarketingInfo()
 		{
 			return marketingInfo.GetText();
 		}
-		public string GetRequestUrl()
+		public string GetCurrency()
 		{
 			return currency.GetText();
 		}
@@ -136,11 +136,11 @@ namespace App.Banking
 		{
 			return FormatDate( dateStartFormatted, dateStart );
 		}
-		public string GetUserCred2()
+		public string GetEndDate()
 		{
 			return FormatDate( dateEndFormatted, dateEnd );
 		}
-		public string GetTimestamp()
+		public string GetPositionsAsOf()
 		{
 			return FormatDate( positionsAsOfFormatted, positionsAsOf );
 		}
@@ -233,13 +233,13 @@ namespace App.Banking
 		}
 		private int ResetProperties()
 		{
-			this.SetFiOrganization("");
+			this.SetAccountId("");
 			this.SetBrokerId("");
-			this.SetOfxVersion("");
+			this.SetStartDate("");
 			this.SetDateEnd("");
 			this.SetIncludeTransactions(true);
 			this.SetIncludePositions(true);
-			this.SetClientReference("");
+			this.SetPositionsAsOf("");
 			this.SetIncludeOpenOrders(true);
 			this.SetIncludeBalances(true);
 			this.ClearRequest();
@@ -281,9 +281,9 @@ namespace App.Banking
 			values[1] = this.BrokerId();
 			values[2] = this.AccountId();
 			values[5] = ( this.IncludeTransactions() ? "Y" : "N" );
-			values[6] = ( this.GetFiOrganization() ? "Y" : "N" );
-			values[8] = ( this.GetAccessKey() ? "Y" : "N" );
-			values[9] = ( this.GetOfxVersion() ? "Y" : "N" );
+			values[6] = ( this.GetIncludePositions() ? "Y" : "N" );
+			values[8] = ( this.GetIncludeOpenOrders() ? "Y" : "N" );
+			values[9] = ( this.GetIncludeBalances() ? "Y" : "N" );
 			startTag = new TextBuffer();
 			skip = dateStart.GetLength() <= 0;
 			if(!skip)

@@ -43,7 +43,7 @@ namespace App.Banking
 				ReportError(ex);
 			}
 		}
-		public void SetUserPass(string value)
+		public void SetAccountId(string value)
 		{ 
 			accountId.SetText(value); 
 		}
@@ -59,7 +59,7 @@ namespace App.Banking
 				accountType = value;
 			}
 		}
-		public int SetRequestUrl(string value)
+		public int SetEndDate(string value)
 		{ 
 			this.ParseDate(dateEnd,value); 
 			return 0; 
@@ -73,12 +73,12 @@ namespace App.Banking
 		{ 
 			return accountType; 
 		}
-		public string GetAuthToken()
+		public string GetAccountId()
 		{ 
 			return accountId.GetText(); 
 		}
 		
-		public string GetAccessKey()
+		public string GetEndDate()
 		{ 
 			return this.FormatDateText(dateEndFormatted,dateEnd.GetText()); 
 		}
@@ -91,27 +91,27 @@ namespace App.Banking
 		{ 
 			return currency.GetText(); 
 		}
-		public string GetUserCred1()
+		public string GetMarketingInfo()
 		{ 
 			return marketingInfo.GetText(); 
 		}
-		public string GetAppId()
+		public string GetPrincipalBalance()
 		{ 
 			return this.FormatAmount(principalBalance.GetText()); 
 		}
-		public string GetUserId()
+		public string GetPrincipalYtd()
 		{ 
 			return this.FormatAmount(principalYtd.GetText()); 
 		}
-		public string GetAppVersion()
+		public string GetPrincipalLtd()
 		{ 
 			return this.FormatAmount(principalLtd.GetText()); 
 		}
-		public string GetUserCred2()
+		public string GetAvailableBalance()
 		{ 
 			return this.FormatAmount(availableBalance.GetText()); 
 		}
-		public string GetClientUid()
+		public string GetBalanceAsOf()
 		{ 
 			return this.FormatDateText(balanceAsOfFormatted,balanceAsOf.GetText()); 
 		}
@@ -147,9 +147,9 @@ namespace App.Banking
 		}
 		private void ResetProperties()
 		{
-			this.SetUserPass("");
+			this.SetAccountId("");
 			this.SetAccountType(0);
-			this.SetRequestUrl("");
+			this.SetEndDate("");
 			this.SetDateStart("");
 			this.ClearRequest();
 		}
@@ -174,7 +174,7 @@ namespace App.Banking
 		}
 		private void ValidateRequest()
 		{
-			if(((IEngineAccess)this).GetTextLength(this.GetAuthToken()) == 0)
+			if(((IEngineAccess)this).GetTextLength(this.GetAccountId()) == 0)
 				throw new EngineException(2000, "Missing required field: Loan Account Number is missing in the request.");
 		}
 		public override void WriteRequestTransactions(TextBuffer output, bool includeWrapper)
@@ -186,7 +186,7 @@ namespace App.Banking
 			string[] values = new string[6];
 			this.GenerateUuid(this.RandomNonce);
 			values[0] = RandomNonce.GetText();
-			values[1] = this.GetAuthToken();
+			values[1] = this.GetAccountId();
 			values[2] = accountTypeNames[accountType];
 			bool skip;
 			startTag = new TextBuffer();
@@ -407,7 +407,7 @@ namespace App.Banking
 			{
 				skip = !property.IsGet();
 				if(!skip)
-					return this.GetUserCred1();
+					return this.GetMarketingInfo();
 			}
 			else
 			{

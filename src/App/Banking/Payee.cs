@@ -166,7 +166,7 @@ namespace App.Banking
 			SetCity(city);
 			SetState(state);
 			SetPostalCode(postalCode);
-			GetTextLength(country);
+			SetCountry(country);
 			SetPhone(phone);
 			SetPayAccount(payAccount);
 		}
@@ -199,7 +199,7 @@ namespace App.Banking
 		{
 			return _postalCode.SetText(text);
 		}
-		public int GetTextLength(string text)
+		public int SetCountry(string text)
 		{
 			return _country.SetText(text);
 		}

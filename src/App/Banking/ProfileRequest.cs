@@ -125,35 +125,35 @@ namespace App.Banking {
         /// <summary>
         /// First address line of financial institution.
         /// </summary>
-        public string GetTimestamp() {
+        public string GetAddress1() {
             return this.address1.GetText();
         }
         
         /// <summary>
         /// Second address line of financial institution.
         /// </summary>
-        public string GetUserCred1() {
+        public string GetAddress2() {
             return this.address2.GetText();
         }
         
         /// <summary>
         /// Third address line of financial institution.
         /// </summary>
-        public string GetUserPass() {
+        public string GetAddress3() {
             return this.address3.GetText();
         }
         
         /// <summary>
         /// City of financial institution.
         /// </summary>
-        public string GetAppId() {
+        public string GetCity() {
             return this.city.GetText();
         }
         
         /// <summary>
         /// Country of financial institution.
         /// </summary>
-        public string GetAuthToken() {
+        public string GetCountry() {
             return this.country.GetText();
         }
         
@@ -167,7 +167,7 @@ namespace App.Banking {
         /// <summary>
         /// State/province of financial institution.
         /// </summary>
-        public string GetUserId() {
+        public string GetState() {
             return this.state.GetText();
         }
         
@@ -181,7 +181,7 @@ namespace App.Banking {
         /// <summary>
         /// Email address of financial institution.
         /// </summary>
-        public string GetRequestUrl() {
+        public string GetEmail() {
             return this.email.GetText();
         }
         

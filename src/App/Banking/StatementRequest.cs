@@ -30,7 +30,7 @@ namespace App.Banking {
 		}
 
 		/* Set the bank ID. */
-		public void SetRequestUrl(string id) {
+		public void SetBankId(string id) {
 			bankId.SetText(id);
 		}
 
@@ -75,7 +75,7 @@ namespace App.Banking {
 		}
 
 		/* Get the bank ID. */
-		public string GetSessionCookie() {
+		public string GetBankId() {
 			return bankId.GetText();
 		}
 
@@ -85,17 +85,17 @@ namespace App.Banking {
 		}
 
 		/* Get the start date. */
-		public string GetUserCred1() {
+		public string GetStartDate() {
 			return FormatDateText(startDateText, startDate.GetText());
 		}
 
 		/* Get the currency type of the balance. */
-		public string GetOfxVersion() {
+		public string GetCurrency() {
 			return currency.GetText();
 		}
 
 		/* Get the ledger balance. */
-		public string GetAccessKey() {
+		public string GetLedgerBalance() {
 			return FormatAmount(ledgerBalance.GetText());
 		}
 
@@ -105,12 +105,12 @@ namespace App.Banking {
 		}
 
 		/* Get the as of date of the ledger balance. */
-		public string GetClientUid() {
+		public string GetLedgerBalanceDate() {
 			return FormatDateText(ledgerDateText, ledgerBalanceDate.GetText());
 		}
 
 		/* Get the as of date of the available balance. */
-		public string GetAppVersion() {
+		public string GetAvailableBalanceDate() {
 			return FormatDateText(availableDateText, availableBalanceDate.GetText());
 		}
 
@@ -120,7 +120,7 @@ namespace App.Banking {
 		}
 
 		/* Get the count of statement in response. */
-		public int GetUserId() {
+		public int GetStatementCount() {
 			return statementCount;
 		}
 
@@ -164,7 +164,7 @@ namespace App.Banking {
 
 			SetAccountNumber("");
 			SetAccountType(0);
-			SetRequestUrl("");
+			SetBankId("");
 			SetEndDate("");
 			SetStartDate("");
 			SetStatementIndex(0);
@@ -193,7 +193,7 @@ namespace App.Banking {
 
 		/* Validation the statement request. */
 		private void Validate() {
-			if(((IEngineAccess)this).GetTextLength(GetSessionCookie()) == 0 && IsBankIdPresent()) {
+			if(((IEngineAccess)this).GetTextLength(GetBankId()) == 0 && IsBankIdPresent()) {
 				throw new EngineException(2000, "Missing required field: Bank Id is missing in the request.");
 			}
 			if(((IEngineAccess)this).GetTextLength(GetAccountNumber()) == 0) {
@@ -209,7 +209,7 @@ namespace App.Banking {
 
 			GenerateUuid(RandomNonce);
 			values[0] = RandomNonce.GetText();
-			values[1] = GetSessionCookie();
+			values[1] = GetBankId();
 			values[2] = GetAccountNumber();
 			values[3] = AccountTypes[accountType];
 
@@ -394,7 +394,7 @@ namespace App.Banking {
 						}
 					}
 
-					if(GetUserId() == 0) {
+					if(GetStatementCount() == 0) {
 						while(!Document.HasElement("") && Document.HasElement("..")) {
 							Document.MoveTo("..");
 						}

@@ -66,17 +66,17 @@ namespace App.Banking
 			requestType = bb;
 		}
 
-		public int GetAccessKey()
+		public int GetBatchTransferType()
 		{
 			return batchTransferType;
 		}
 
-		public int GetAppId()
+		public int GetRequestType()
 		{
 			return requestType;
 		}
 
-		public string GetRequestUrl()
+		public string GetToken()
 		{
 			return token.GetText();
 		}
@@ -86,7 +86,7 @@ namespace App.Banking
 			return lostSync;
 		}
 
-		public ItemList GetUserCred1()
+		public ItemList GetSyncedTransfers()
 		{
 			return syncedTransfers;
 		}
@@ -575,7 +575,7 @@ namespace App.Banking
 
 		public override int ClearRequest()
 		{
-			if (GetAppId() != 4) {
+			if (GetRequestType() != 4) {
 				token.SetText("0");
 			}
 			return base.ClearRequest();
@@ -589,21 +589,21 @@ namespace App.Banking
 
 		private void ValidateRequest()
 		{
-			bool bb = ((IEngineAccess)this).GetTextLength(transfer.GetSourceBankId()) != 0 || GetAppId() == 3;
+			bool bb = ((IEngineAccess)this).GetTextLength(transfer.GetSourceBankId()) != 0 || GetRequestType() == 3;
 			if (!bb) throw new EngineException(2000, "Missing required field: Origin Bank Id is missing in the request.");
-			bb = ((IEngineAccess)this).GetTextLength(transfer.GetSourceAccountId()) != 0 || GetAppId() == 3;
+			bb = ((IEngineAccess)this).GetTextLength(transfer.GetSourceAccountId()) != 0 || GetRequestType() == 3;
 			if (!bb) throw new EngineException(2000, "Missing required field: Origin Account Number is missing in the request.");
-			bb = ((IEngineAccess)this).GetTextLength(transfer.GetOriginAccountId()) != 0 || (GetAppId() != 1 && GetAppId() != 2);
+			bb = ((IEngineAccess)this).GetTextLength(transfer.GetOriginAccountId()) != 0 || (GetRequestType() != 1 && GetRequestType() != 2);
 			if (!bb) throw new EngineException(2000, "Missing required field: Destination Account Number is missing in the request.");
-			bb = ((IEngineAccess)this).GetTextLength(transfer.GetAmount()) != 0 || (GetAppId() != 1 && GetAppId() != 2);
+			bb = ((IEngineAccess)this).GetTextLength(transfer.GetAmount()) != 0 || (GetRequestType() != 1 && GetRequestType() != 2);
 			if (!bb) throw new EngineException(2000, "Missing required field: Transfer Amount is missing in the request.");
 		}
 
 		public override void WriteRequestTransactions(TextBuffer bb, bool by)
 		{
 			string[] ca = new string[7];
-			if (GetAppId() == 0 && GetAccessKey() != 0) {
-				SetRequestType(GetAccessKey());
+			if (GetRequestType() == 0 && GetBatchTransferType() != 0) {
+				SetRequestType(GetBatchTransferType());
 				BuildTemplate();
 				ValidateRequest();
 			}
@@ -728,7 +728,7 @@ namespace App.Banking
 			ca[2] = cl.GetText();
 			TextBuffer @do;
 			@do = new TextBuffer();
-			if (GetAppId() == 1 || GetAppId() == 2) {
+			if (GetRequestType() == 1 || GetRequestType() == 2) {
 				if (((IEngineAccess)this).GetTextLength(transfer.GetDueDate()) == 0) {
 					dueDateText.SetText("");
 					OfxDateTime.FormatWith(dueDateText, GetOfxDateFormat());
@@ -768,7 +768,7 @@ namespace App.Banking
 			return SendRequest();
 		}
 
-		public int SetUserId(string bb)
+		public int ModifyTransfer(string bb)
 		{
 			SetRequestType(2);
 			transfer.SetServerTransactionId(bb);
@@ -777,7 +777,7 @@ namespace App.Banking
 			return SendRequest();
 		}
 
-		public int SetAppId(string bb)
+		public int CancelTransfer(string bb)
 		{
 			SetRequestType(3);
 			transfer.SetServerTransactionId(bb);
@@ -793,13 +793,13 @@ namespace App.Banking
 			BuildTemplate();
 			ValidateRequest();
 			SendRequest();
-			return GetRequestUrl();
+			return GetToken();
 		}
 
 		public override int CollectInvestmentLists()
 		{
 			int bb = 0;
-			if (GetAppId() == 0) {
+			if (GetRequestType() == 0) {
 				if (Document.HasNode("") == true) {
 					Document.MoveTo("");
 				} else if (Document.HasNode("") == true) {
@@ -818,7 +818,7 @@ namespace App.Banking
 			}
 			TextBuffer by;
 			by = new TextBuffer();
-			if (GetAppId() == 1 || GetAppId() == 2 || GetAppId() == 3) {
+			if (GetRequestType() == 1 || GetRequestType() == 2 || GetRequestType() == 3) {
 				if (Document.HasNode("") == true) {
 					Document.MoveTo("");
 				} else if (Document.HasNode("") == true) {
@@ -838,7 +838,7 @@ namespace App.Banking
 					}
 				}
 				transfer.ReadTransfer(Document, this);
-			} else if (GetAppId() == 4) {
+			} else if (GetRequestType() == 4) {
 				TextBuffer ca;
 				ca = new TextBuffer();
 				syncedTransfers.Clear();

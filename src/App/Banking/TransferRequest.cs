@@ -189,7 +189,7 @@ SetSourceAccountId(sourceAccountId);
 SetOriginAccountType(originAccountType);
 SetSourceAccountKey(sourceAccountKey);
 SetOriginBankId(originBankId);
-GetTextLength(originBranchId);
+SetOriginBranchId(originBranchId);
 SetOriginAccountId(originAccountId);
 SetDestinationAccountType(destinationAccountType);
 SetOriginAccountKey(originAccountKey);
@@ -204,7 +204,7 @@ SetSourceAccountId(sourceAccountId);
 SetOriginAccountType(originAccountType);
 SetSourceAccountKey(sourceAccountKey);
 SetOriginBankId(originBankId);
-GetTextLength(originBranchId);
+SetOriginBranchId(originBranchId);
 SetOriginAccountId(originAccountId);
 SetDestinationAccountType(destinationAccountType);
 SetOriginAccountKey(originAccountKey);
@@ -299,7 +299,7 @@ public int SetOriginBankId(string value) {
 originBankId.SetText(value);
 return 0;
 }
-public int GetTextLength(string value) {
+public int SetOriginBranchId(string value) {
 
 originBranchId.SetText(value);
 return 0;

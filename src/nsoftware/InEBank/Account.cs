@@ -68,7 +68,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
       obj.SetFiId( "");
       obj.SetFiOrganization( "");
       obj.SetRequestUrl( "");
-      obj.SetEncoding( "");
+      obj.SetLastUpdate( "");
       obj.SetAccessKey( "");
       obj.SetAppId( "");
       obj.SetAppVersion( "");
@@ -381,7 +381,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
       try {
         // Builds a new list on each read from the engine's current timestamp, so it reflects state
         // at read time rather than a cached copy.
-        return new AccountDetailList(obj.GetTimestamp(), true);
+        return new AccountDetailList(obj.GetAccounts(), true);
       } catch (App.Banking.EngineException ex) {
         throw new InEBankException(ex);
       }
@@ -560,14 +560,14 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
   public string LastUpdate {
     get {
       try {
-        return obj.GetAccessKey();
+        return obj.GetLastUpdate();
       } catch (App.Banking.EngineException ex) {
         throw new InEBankAccountException(ex);
       }
     }
     set {
       try {
-        obj.SetEncoding(value);
+        obj.SetLastUpdate(value);
       } catch (App.Banking.EngineException ex) {
         throw new InEBankAccountException(ex);
       }
@@ -790,7 +790,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
         rtk_pass = true;
     }
     try {
-      obj.GetAppId();
+      obj.GetAccountInfo();
     } catch (App.Banking.EngineException ex) {
       throw new InEBankAccountException(ex);
     }

@@ -66,7 +66,7 @@ namespace nsoftware.InEBank {
 				this.obj = new StatementRequest(this, this.syncObj);
 				obj.SetAccountNumber("");
 				obj.SetAccountType(0);
-				obj.SetRequestUrl("");
+				obj.SetBankId("");
 				obj.SetEndDate("");
 				obj.SetFiId("");
 				obj.SetFiOrganization("");
@@ -623,7 +623,7 @@ namespace nsoftware.InEBank {
 		public string AvailableBalanceDate {
 			get {
                 try {
-                    return obj.GetAppVersion();
+                    return obj.GetAvailableBalanceDate();
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }
@@ -640,14 +640,14 @@ namespace nsoftware.InEBank {
 		public string BankId {
 			get {
                 try {
-                    return obj.GetSessionCookie();
+                    return obj.GetBankId();
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }
 			}
 			set {
 				try {
-					obj.SetRequestUrl(value);
+					obj.SetBankId(value);
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }
@@ -663,7 +663,7 @@ namespace nsoftware.InEBank {
 		public string CurrencyCode {
 			get {
                 try {
-                    return obj.GetOfxVersion();
+                    return obj.GetCurrency();
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }
@@ -826,7 +826,7 @@ namespace nsoftware.InEBank {
 		public string LedgerBalance {
 			get {
                 try {
-                    return obj.GetAccessKey();
+                    return obj.GetLedgerBalance();
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }
@@ -845,7 +845,7 @@ namespace nsoftware.InEBank {
 		public string LedgerBalanceDate {
 			get {
                 try {
-                    return obj.GetClientUid();
+                    return obj.GetLedgerBalanceDate();
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }
@@ -1052,7 +1052,7 @@ namespace nsoftware.InEBank {
 		public string StartDate {
 			get {
                 try {
-                    return obj.GetUserCred1();
+                    return obj.GetStartDate();
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }

@@ -521,7 +521,7 @@ namespace nsoftware.InEBank{
 			get {
 				try {
 					// A new list wrapper is built on each read.
-					return new nsoftware.InEBank.TransferDetailList(obj.GetUserCred1(), true);
+					return new nsoftware.InEBank.TransferDetailList(obj.GetSyncedTransfers(), true);
 				} catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankException(e);
 				}
@@ -845,7 +845,7 @@ namespace nsoftware.InEBank{
 				rtk_pass = true;
 			}
 			try {
-				obj.SetAppId(transferId);
+				obj.CancelTransfer(transferId);
 			} catch (EngineException e) {
 				throw new nsoftware.InEBank.InEBankBanktransferException(e);
 			}
@@ -874,7 +874,7 @@ namespace nsoftware.InEBank{
 				rtk_pass = true;
 			}
 			try {
-				obj.SetUserId(transferId);
+				obj.ModifyTransfer(transferId);
 			} catch (EngineException e) {
 				throw new nsoftware.InEBank.InEBankBanktransferException(e);
 			}

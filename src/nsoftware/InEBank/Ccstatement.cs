@@ -104,7 +104,7 @@ namespace nsoftware.InEBank {
 				// the Fire methods lock.
 				obj = new CreditCardStatementRequest(this, syncObj);
 				// Initialize internal properties
-				obj.SetClientReference("");
+				obj.SetAccountId("");
 				obj.ValidateEndDate("");
 				obj.SetFiId("");
 				obj.SetFiOrganization("");
@@ -568,7 +568,7 @@ namespace nsoftware.InEBank {
 			// equality between reads.
 			get {
 				try {
-					return new ClosingDetailList(obj.GetAccessKey(), true);
+					return new ClosingDetailList(obj.GetClosings(), true);
 				}
 				catch(EngineException e) {
 					// Throws the general InEBankException type here, while most properties throw
@@ -726,7 +726,7 @@ namespace nsoftware.InEBank {
 			get {
 				try {
 					// Each read builds a new list wrapper around engine state.
-					return new TransactionDetailList(obj.GetFiId(), true);
+					return new TransactionDetailList(obj.GetTransactions(), true);
 				}
 				catch(EngineException e) {
 					throw new InEBankException(e);
@@ -768,7 +768,7 @@ namespace nsoftware.InEBank {
 		public string AvailableBalanceDate {
 			get {
 				try {
-					return obj.GetTimestamp();
+					return obj.GetAvailableBalanceDate();
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);
@@ -787,7 +787,7 @@ namespace nsoftware.InEBank {
 		public string CardNumber {
 			get {
 				try {
-					return obj.GetFiOrganization();
+					return obj.GetAccountId();
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);
@@ -797,7 +797,7 @@ namespace nsoftware.InEBank {
 				try {
 					// The getter and setter call differently named engine members, so a written
 					// value may not read back the same.
-					obj.SetClientReference( value );
+					obj.SetAccountId( value );
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);
@@ -818,7 +818,7 @@ namespace nsoftware.InEBank {
 		public string CurrencyCode {
 			get {
 				try {
-					return obj.GetRequestUrl();
+					return obj.GetCurrency();
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);
@@ -837,7 +837,7 @@ namespace nsoftware.InEBank {
 		public string EndDate {
 			get {
 				try {
-					return obj.GetOfxVersion();
+					return obj.GetEndDate();
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);
@@ -1004,7 +1004,7 @@ namespace nsoftware.InEBank {
 		public string LedgerBalance {
 			get {
 				try {
-					return obj.GetSessionCookie();
+					return obj.GetLedgerBalance();
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);

@@ -642,7 +642,7 @@ namespace nsoftware.InEBank
 		public string FIAddress1 {
 			get {
 				try {
-					return obj.GetTimestamp();
+					return obj.GetAddress1();
 				}
 				catch (EngineException ex) {
 					throw new InEBankFiprofileException(ex);
@@ -661,7 +661,7 @@ namespace nsoftware.InEBank
 		public string FIAddress2 {
 			get {
 				try {
-					return obj.GetUserCred1();
+					return obj.GetAddress2();
 				}
 				catch (EngineException ex) {
 					throw new InEBankFiprofileException(ex);
@@ -680,7 +680,7 @@ namespace nsoftware.InEBank
 		public string FIAddress3 {
 			get {
 				try {
-					return obj.GetUserPass();
+					return obj.GetAddress3();
 				}
 				catch (EngineException ex) {
 					throw new InEBankFiprofileException(ex);
@@ -699,7 +699,7 @@ namespace nsoftware.InEBank
 		public string FICity {
 			get {
 				try {
-					return obj.GetAppId();
+					return obj.GetCity();
 				}
 				catch (EngineException ex) {
 					throw new InEBankFiprofileException(ex);
@@ -718,7 +718,7 @@ namespace nsoftware.InEBank
 		public string FICountry {
 			get {
 				try {
-					return obj.GetAuthToken();
+					return obj.GetCountry();
 				}
 				catch (EngineException ex) {
 					throw new InEBankFiprofileException(ex);
@@ -756,7 +756,7 @@ namespace nsoftware.InEBank
 		public string FIEmailAddress {
 			get {
 				try {
-					return obj.GetRequestUrl();
+					return obj.GetEmail();
 				}
 				catch (EngineException ex) {
 					throw new InEBankFiprofileException(ex);
@@ -900,7 +900,7 @@ namespace nsoftware.InEBank
 		public string FIState {
 			get {
 				try {
-					return obj.GetUserId();
+					return obj.GetState();
 				}
 				catch (EngineException ex) {
 					throw new InEBankFiprofileException(ex);

@@ -65,8 +65,8 @@ using System.Drawing.Design;
 			{
 				syncObj = new object();
 				obj = new InvestmentStatementRequest(this, syncObj);
-				obj.SetFiOrganization("");
-				obj.SetClientReference("");
+				obj.SetAccountId("");
+				obj.SetPositionsAsOf("");
 				obj.SetBrokerId("");
 				obj.SetDateEnd("");
 				obj.SetFiId("");
@@ -84,7 +84,7 @@ using System.Drawing.Design;
 				obj.SetUserPass("");
 				obj.SetUserId("");
 				((OfxConnection)obj).SetOfxVersion("102");
-				obj.SetOfxVersion("");
+				obj.SetStartDate("");
 				// The 60 matches the DefaultValue on Timeout, so a fresh component does not show
 				// Timeout as changed.
 				obj.SetTimeout(60);
@@ -651,7 +651,7 @@ using System.Drawing.Design;
 			} }
 			set {
 				try {
-				obj.SetFiOrganization(value);
+				obj.SetAccountId(value);
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -666,13 +666,13 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return obj.GetTimestamp();
+				return obj.GetPositionsAsOf();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
 			set {
 				try {
-				obj.SetClientReference(value);
+				obj.SetPositionsAsOf(value);
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -744,7 +744,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return obj.GetRequestUrl();
+				return obj.GetCurrency();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -759,7 +759,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return obj.GetUserCred2();
+				return obj.GetEndDate();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -864,7 +864,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return obj.GetOfxVersion();
+				return obj.GetIncludeBalances();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -906,7 +906,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return obj.GetAccessKey();
+				return obj.GetIncludeOpenOrders();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -927,7 +927,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return obj.GetFiOrganization();
+				return obj.GetIncludePositions();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -988,7 +988,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return obj.GetUserPass();
+				return obj.GetMarketingInfo();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -1193,7 +1193,7 @@ using System.Drawing.Design;
 			} }
 			set {
 				try {
-				obj.SetOfxVersion(value);
+				obj.SetStartDate(value);
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }

@@ -342,9 +342,9 @@ namespace nsoftware.InEBank {
         syncObj = new System.Object();
 
         obj = new LoanStatementRequest(this, syncObj);
-        obj.SetUserPass("");
+        obj.SetAccountId("");
         obj.SetAccountType(0);
-        obj.SetRequestUrl("");
+        obj.SetEndDate("");
         obj.SetFiId("");
         obj.SetFiOrganization("");
         ((OfxConnection)obj).SetRequestUrl("");
@@ -596,7 +596,7 @@ namespace nsoftware.InEBank {
     {
       get {
         try {
-          return obj.GetAuthToken();
+          return obj.GetAccountId();
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -604,7 +604,7 @@ namespace nsoftware.InEBank {
       }
       set {
         try {
-          obj.SetUserPass(value);
+          obj.SetAccountId(value);
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -648,7 +648,7 @@ namespace nsoftware.InEBank {
     {
       get {
         try {
-          return obj.GetUserCred2();
+          return obj.GetAvailableBalance();
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -703,7 +703,7 @@ namespace nsoftware.InEBank {
     {
       get {
         try {
-          return obj.GetAccessKey();
+          return obj.GetEndDate();
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -711,7 +711,7 @@ namespace nsoftware.InEBank {
       }
       set {
         try {
-          obj.SetRequestUrl(value);
+          obj.SetEndDate(value);
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -1052,7 +1052,7 @@ namespace nsoftware.InEBank {
     {
       get {
         try {
-          return obj.GetAppId();
+          return obj.GetPrincipalBalance();
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -1071,7 +1071,7 @@ namespace nsoftware.InEBank {
     {
       get {
         try {
-          return obj.GetClientUid();
+          return obj.GetBalanceAsOf();
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -1140,7 +1140,7 @@ namespace nsoftware.InEBank {
     {
       get {
         try {
-          return obj.GetAppVersion();
+          return obj.GetPrincipalLtd();
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -1159,7 +1159,7 @@ namespace nsoftware.InEBank {
     {
       get {
         try {
-          return obj.GetUserId();
+          return obj.GetPrincipalYtd();
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);

@@ -26,7 +26,7 @@ namespace nsoftware.InEBank {
 		public string State { get { return obj.GetState(); } set { obj.SetState(value); } }
 		public string PostalCode { get { return obj.GetPostalCode(); } set { obj.SetPostalCode(value); } }
 		/* The record sets the country under the name GetTextLength. */
-		public string Country { get { return obj.GetCountry(); } set { obj.GetTextLength(value); } }
+		public string Country { get { return obj.GetCountry(); } set { obj.SetCountry(value); } }
 		public string Phone { get { return obj.GetPhone(); } set { obj.SetPhone(value); } }
 		/// <summary>The user's account number at the payee.</summary>
 		public string PayeeAccount { get { return obj.GetPayAccount(); } set { obj.SetPayAccount(value); } }
@@ -83,7 +83,7 @@ namespace nsoftware.InEBank {
 		public string Amount { get { return obj.GetAmount(); } set { obj.SetAmount(value); } }
 		public string DueDate { get { return obj.GetDueDate(); } set { obj.SetDueDate(value); } }
 		/* The record sets the memo under the name GetTextLength. */
-		public string Memo { get { return obj.GetMemo(); } set { obj.GetTextLength(value); } }
+		public string Memo { get { return obj.GetMemo(); } set { obj.SetMemo(value); } }
 		public string BillRef { get { return obj.GetBillRef(); } set { obj.SetBillRef(value); } }
 		public string ServerTransactionId { get { return obj.GetServerTxId(); } set { obj.SetServerTxId(value); } }
 		public string Currency { get { return obj.GetCurrency(); } }

@@ -39,7 +39,7 @@ namespace nsoftware.InEBank {
 		}
 		public string ToBankId { get { return obj.GetOriginBankId(); } set { obj.SetOriginBankId(value); } }
 		/* The record sets the to-branch under the name GetTextLength. */
-		public string ToBranchId { get { return obj.GetOriginBranchId(); } set { obj.GetTextLength(value); } }
+		public string ToBranchId { get { return obj.GetOriginBranchId(); } set { obj.SetOriginBranchId(value); } }
 		public string ToAccountId { get { return obj.GetOriginAccountId(); } set { obj.SetOriginAccountId(value); } }
 		public string ToAccountKey { get { return obj.GetOriginAccountKey(); } set { obj.SetOriginAccountKey(value); } }
 		public int ToAccountType {
