@@ -7,9 +7,9 @@ using Xunit;
 
 namespace InEBank.Tests {
 	/* Banktransfer's jobs against the stand-in server. The component's methods stop at the licence check, so each
-	   test calls the engine method the component's method calls after it (TransferFunds AddTransfer, ModifyTransfer
-	   SetUserId, CancelTransfer SetAppId, SynchronizeTransfers SynchronizeTransfer, Config, Reset).
-	   CollectInvestmentLists moves to hidden (empty) paths where the message set and the ...TRNRS were meant, so the
+	   test calls the engine method the component's method calls after it (TransferFunds AddTransfer, ModifyTransfer and
+	   CancelTransfer under their own names, SynchronizeTransfers SynchronizeTransfer, Config, Reset).
+	   ReadResponseMessages moves to hidden (empty) paths where the message set and the ...TRNRS were meant, so the
 	   reader stays at the root: CheckStatus("") finds no STATUS there, ReadTransfer finds no INTRARS and its last
 	   TM("..") leaves the root (207), which SendRequest turns into 2002. The sync answer stops at TOKEN (2000).
 	   DebugTrace hands the request and the server's answer to ConnectionStatus, which shows what the server did. */

@@ -10,7 +10,7 @@ namespace InEBank.Tests {
 	/* Invstatement's and Loanstatement's jobs. Their methods stop at the licence check, so each test calls the engine
 	   method the component's method calls after it (GetStatement SubmitRequest, GetClosingInfo SubmitClosingRequest,
 	   GetImage DownloadImage, ReadOFXDataFile ProcessRawResponse, WriteOFXDataFile WriteOfxFile, Config, Reset).
-	   CollectInvestmentLists stays at the root where hidden (empty) paths were to lead to the ...TRNRS, so a server's
+	   ReadResponseMessages stays at the root where hidden (empty) paths were to lead to the ...TRNRS, so a server's
 	   whole answer stops at the first statement value (2000); an answer that begins at the ...TRNRS is read on, but loan
 	   transactions and securities stay empty (hidden paths). The closing templates are hidden: GetClosingInfo posts the
 	   signon only. ESCRWAMT and LOANCLOSING are no known aggregates: without ExtraTags their answers fail (2003). */

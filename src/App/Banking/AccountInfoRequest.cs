@@ -188,7 +188,7 @@ namespace App.Banking {
 		}
 
 		/* Process the response. */
-		public override int CollectInvestmentLists() {
+		public override int ReadResponseMessages() {
 			int result = 0;
 
 			if(Document.HasElement("")) {

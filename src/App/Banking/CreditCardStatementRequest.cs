@@ -303,7 +303,7 @@ namespace App.Banking {
             return this.SendRequest();
         }
         
-        public override int CollectInvestmentLists() {
+        public override int ReadResponseMessages() {
             int result = 0;
             TextBuffer path = new TextBuffer();
             this.statementCount = 0;

@@ -379,7 +379,7 @@ namespace App.Banking
 			ValidateRequest();
 			return SendRequest();
 		}
-		public override int CollectInvestmentLists()
+		public override int ReadResponseMessages()
 		{
 			int result = 0;
 			TextBuffer path;

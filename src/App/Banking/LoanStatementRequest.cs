@@ -254,7 +254,7 @@ namespace App.Banking
 			ValidateRequest();
 			return SendRequest();
 		}
-		public override int CollectInvestmentLists()
+		public override int ReadResponseMessages()
 		{
 			int result = 0;
 			TextBuffer accountTypeText = new TextBuffer();

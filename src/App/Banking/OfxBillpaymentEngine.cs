@@ -406,7 +406,7 @@ namespace App.Banking
 			return token.GetText();
 		}
 
-		public override int CollectInvestmentLists()
+		public override int ReadResponseMessages()
 		{
 			Document.MoveTo("/OFX");
 			if (Document.HasNode("BILLPAYMSGSRSV1") == false) {

@@ -1645,7 +1645,7 @@ namespace App.Banking
 			return status;
 		}
 
-		public virtual int CollectInvestmentLists()
+		public virtual int ReadResponseMessages()
 		{
 			TextBuffer securityList = new TextBuffer();
 			TextBuffer combined = new TextBuffer();
@@ -1787,7 +1787,7 @@ namespace App.Banking
 				}
 			}
 			skip = !MfaRequired;
-			if (!skip) return 0; else return CollectInvestmentLists();
+			if (!skip) return 0; else return ReadResponseMessages();
 		}
 
 		public void SendBytes(TextBuffer request)

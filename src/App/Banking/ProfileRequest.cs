@@ -334,7 +334,7 @@ namespace App.Banking {
             return this.SendRequest();
         }
         
-        public override int CollectInvestmentLists() {
+        public override int ReadResponseMessages() {
             int result = 0;
             TextBuffer path;
             bool skip = !Document.HasElement("");

@@ -47,7 +47,7 @@ namespace App.Banking {
 		}
 
 		/* Set the flag that requires the bank ID in the request. */
-		public int SetIncludeTransactions(bool present) {
+		public int SetBankIdPresent(bool present) {
 			bankIdPresent = present;
 			return 0;
 		}
@@ -125,7 +125,7 @@ namespace App.Banking {
 		}
 
 		/* Get the transactions. */
-		public ItemList GetCorrections() {
+		public ItemList GetTransactions() {
 			return transactions;
 		}
 
@@ -168,7 +168,7 @@ namespace App.Banking {
 			SetEndDate("");
 			SetStartDate("");
 			SetStatementIndex(0);
-			SetIncludeTransactions(true);
+			SetBankIdPresent(true);
 			ClearRequest();
 		}
 
@@ -283,7 +283,7 @@ namespace App.Banking {
 
 
 		/* Process the response. */
-		public override int CollectInvestmentLists() {
+		public override int ReadResponseMessages() {
 			int result = 0;
 
 			TextBuffer path = new TextBuffer();

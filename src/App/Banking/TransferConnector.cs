@@ -796,7 +796,7 @@ namespace App.Banking
 			return GetToken();
 		}
 
-		public override int CollectInvestmentLists()
+		public override int ReadResponseMessages()
 		{
 			int bb = 0;
 			if (GetRequestType() == 0) {

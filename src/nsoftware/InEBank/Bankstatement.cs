@@ -537,7 +537,7 @@ namespace nsoftware.InEBank {
 			get {
                 try {
 					// A new list wrapper is built on every get, as with ClosingDetails.
-					return new nsoftware.InEBank.TransactionDetailList(obj.GetCorrections(), true);
+					return new nsoftware.InEBank.TransactionDetailList(obj.GetTransactions(), true);
                 } catch (EngineException e) {
                     throw new nsoftware.InEBank.InEBankException(e);
                 }
