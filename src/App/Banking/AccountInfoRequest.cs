@@ -105,37 +105,37 @@ namespace App.Banking {
 		/* Validate the request information. */
 		private void Validate() {
 			if(GetRequestType() == 1) {
-				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetLanguageCode()) == 0) {
+				if(GetTextLength(CustomerProfile.GetLanguageCode()) == 0) {
 					throw new EngineException(2000, "Missing required field: First Name is missing in the request.");
 				}
-				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetFiId()) == 0) {
+				if(GetTextLength(CustomerProfile.GetFiId()) == 0) {
 					throw new EngineException(2000, "Missing required field: Last Name is missing in the request.");
 				}
-				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetBankId()) == 0) {
+				if(GetTextLength(CustomerProfile.GetBankId()) == 0) {
 					throw new EngineException(2000, "Missing required field: Address line 1 is missing in the request.");
 				}
-				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetUserPassword()) == 0) {
+				if(GetTextLength(CustomerProfile.GetUserPassword()) == 0) {
 					throw new EngineException(2000, "Missing required field: City is missing in the request.");
 				}
-				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetAppId()) == 0) {
+				if(GetTextLength(CustomerProfile.GetAppId()) == 0) {
 					throw new EngineException(2000, "Missing required field: State is missing in the request.");
 				}
-				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetAppVersion()) == 0) {
+				if(GetTextLength(CustomerProfile.GetAppVersion()) == 0) {
 					throw new EngineException(2000, "Missing required field: Postal Code is missing in the request.");
 				}
-				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetCountry()) == 0) {
+				if(GetTextLength(CustomerProfile.GetCountry()) == 0) {
 					throw new EngineException(2000, "Missing required field: Country is missing in the request.");
 				}
-				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetAccountNumber()) == 0) {
+				if(GetTextLength(CustomerProfile.GetAccountNumber()) == 0) {
 					throw new EngineException(2000, "Missing required field: Day Phone is missing in the request.");
 				}
-				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetMessageSetVersion()) == 0) {
+				if(GetTextLength(CustomerProfile.GetMessageSetVersion()) == 0) {
 					throw new EngineException(2000, "Missing required field: Evening Phone is missing in the request.");
 				}
-				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetClientPreference()) == 0) {
+				if(GetTextLength(CustomerProfile.GetClientPreference()) == 0) {
 					throw new EngineException(2000, "Missing required field: Security Name is missing in the request.");
 				}
-				if(((IEngineAccess)this).GetTextLength(CustomerProfile.GetClientUid()) == 0) {
+				if(GetTextLength(CustomerProfile.GetClientUid()) == 0) {
 					throw new EngineException(2000, "Missing required field: Email Address is missing in the request.");
 				}
 			}

@@ -67,7 +67,7 @@ namespace App.Banking
 
 			TextBuffer buffer = new TextBuffer();
 			_request.SetText(request);
-			((OfxReader)_tagWriter).Parse(request);
+			_tagWriter.Parse(request);
 			_tagWriter.MoveTo("/");
 			buffer.SetText(_tagWriter.GetElementName());
 			for (int index = 0; index < 9; index++)

@@ -231,7 +231,7 @@ namespace App.Banking {
         }
         
         private void ValidateRequest() {
-            bool skip = !(((IEngineAccess)(this)).GetTextLength(this.GetAccountId()) == 0);
+            bool skip = !(GetTextLength(this.GetAccountId()) == 0);
             if (!skip) {
                 throw new EngineException(2000, "Missing required field: CC Account Number is missing in the request.");
             }

@@ -360,10 +360,10 @@ namespace App.Banking
 		private void ValidateRequest()
 		{
 			bool present;
-			present = !(((IEngineAccess)this).GetTextLength(this.BrokerId()) == 0);
+			present = !(GetTextLength(this.BrokerId()) == 0);
 			if(!present)
 				throw new EngineException(2000, "Missing required field: Broker Id is missing in the request.");
-			present = !(((IEngineAccess)this).GetTextLength(this.AccountId()) == 0);
+			present = !(GetTextLength(this.AccountId()) == 0);
 			if(!present)
 				throw new EngineException(2000, "Missing required field: Account Number is missing in the request.");
 		}

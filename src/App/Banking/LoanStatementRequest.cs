@@ -174,7 +174,7 @@ namespace App.Banking
 		}
 		private void ValidateRequest()
 		{
-			if(((IEngineAccess)this).GetTextLength(this.GetAccountId()) == 0)
+			if(GetTextLength(this.GetAccountId()) == 0)
 				throw new EngineException(2000, "Missing required field: Loan Account Number is missing in the request.");
 		}
 		public override void WriteRequestTransactions(TextBuffer output, bool includeWrapper)

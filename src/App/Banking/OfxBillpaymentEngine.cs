@@ -209,13 +209,13 @@ namespace App.Banking
 
 		private void ValidateRequest()
 		{
-			bool present = ((IEngineAccess)this).GetTextLength(payment.GetBankId()) != 0 || (requestType != 1 && requestType != 2 && requestType != 9);
+			bool present = GetTextLength(payment.GetBankId()) != 0 || (requestType != 1 && requestType != 2 && requestType != 9);
 			if (!present) throw new EngineException(2000, "Missing required field: Bank Id is missing in the request.");
-			present = ((IEngineAccess)this).GetTextLength(payment.GetAccountId()) != 0 || (requestType != 1 && requestType != 2 && requestType != 9);
+			present = GetTextLength(payment.GetAccountId()) != 0 || (requestType != 1 && requestType != 2 && requestType != 9);
 			if (!present) throw new EngineException(2000, "Missing required field: Account Number is missing in the request.");
-			present = ((IEngineAccess)this).GetTextLength(payee.GetPayeeId()) != 0 || ((IEngineAccess)this).GetTextLength(payee.GetName()) != 0 || (requestType != 1 && requestType != 2 && requestType != 5 && requestType != 6);
+			present = GetTextLength(payee.GetPayeeId()) != 0 || GetTextLength(payee.GetName()) != 0 || (requestType != 1 && requestType != 2 && requestType != 5 && requestType != 6);
 			if (!present) throw new EngineException(2000, "Missing required field: Payee is missing in the request.");
-			present = ((IEngineAccess)this).GetTextLength(payment.GetAmount()) != 0 || (requestType != 1 && requestType != 2);
+			present = GetTextLength(payment.GetAmount()) != 0 || (requestType != 1 && requestType != 2);
 			if (!present) throw new EngineException(2000, "Missing required field: Payment Amount is missing in the request.");
 		}
 
@@ -258,36 +258,36 @@ namespace App.Banking
 			AppendElement(field, "TRNAMT", payment.GetAmount());
 			values[2] = field.GetText();
 			field = new TextBuffer();
-			if (((IEngineAccess)this).GetTextLength(payee.GetPayeeId()) > 0 && requestType != 6) {
+			if (GetTextLength(payee.GetPayeeId()) > 0 && requestType != 6) {
 				AppendElement(field, "PAYEEID", payee.GetPayeeId());
 			} else {
 				field.SetText("<PAYEE>\r\n");
 				AppendElement(field, "NAME", payee.GetName());
 				AppendElement(field, "ADDR1", payee.GetAddress1());
-				if (((IEngineAccess)this).GetTextLength(payee.GetAddress2()) > 0)
+				if (GetTextLength(payee.GetAddress2()) > 0)
 					AppendElement(field, "ADDR2", payee.GetAddress2());
-				if (((IEngineAccess)this).GetTextLength(payee.GetAddress3()) > 0)
+				if (GetTextLength(payee.GetAddress3()) > 0)
 					AppendElement(field, "ADDR3", payee.GetAddress3());
 				AppendElement(field, "CITY", payee.GetCity());
 				AppendElement(field, "STATE", payee.GetState());
 				AppendElement(field, "POSTALCODE", payee.GetPostalCode());
-				if (((IEngineAccess)this).GetTextLength(payee.GetCountry()) > 0)
+				if (GetTextLength(payee.GetCountry()) > 0)
 					AppendElement(field, "COUNTRY", payee.GetCountry());
 				AppendElement(field, "PHONE", payee.GetPhone());
 				field.Append("</PAYEE>\r\n");
 			}
 			values[3] = field.GetText();
 			field = new TextBuffer();
-			if (((IEngineAccess)this).GetTextLength(payment.GetOriginRouting()) > 0 && ((IEngineAccess)this).GetTextLength(payment.GetDestinationRouting()) > 0) {
+			if (GetTextLength(payment.GetOriginRouting()) > 0 && GetTextLength(payment.GetDestinationRouting()) > 0) {
 				AppendAccount(field, "BANKACCTTO", payment.GetOriginRouting(), payment.GetDestinationRouting(), payment.GetDestinationAccountType());
 			}
 			values[4] = field.GetText();
 			field = new TextBuffer();
-			if (((IEngineAccess)this).GetTextLength(payee.GetPayAccount()) > 0)
+			if (GetTextLength(payee.GetPayAccount()) > 0)
 				AppendElement(field, "PAYACCT", payee.GetPayAccount());
 			values[5] = field.GetText();
 			field = new TextBuffer();
-			if (((IEngineAccess)this).GetTextLength(payment.GetDueDate()) == 0) {
+			if (GetTextLength(payment.GetDueDate()) == 0) {
 				dueDateText.SetText("");
 				OfxDateTime.FormatWith(dueDateText, GetOfxDateFormat());
 			} else {
@@ -296,9 +296,9 @@ namespace App.Banking
 			AppendElement(field, "DTDUE", dueDateText.GetText());
 			values[6] = field.GetText();
 			field = new TextBuffer();
-			if (((IEngineAccess)this).GetTextLength(payment.GetMemo()) > 0)
+			if (GetTextLength(payment.GetMemo()) > 0)
 				AppendElement(field, "MEMO", payment.GetMemo());
-			if (((IEngineAccess)this).GetTextLength(payment.GetBillRef()) > 0)
+			if (GetTextLength(payment.GetBillRef()) > 0)
 				AppendElement(field, "BILLREFINFO", payment.GetBillRef());
 			values[7] = field.GetText();
 			field = new TextBuffer();
@@ -313,7 +313,7 @@ namespace App.Banking
 			AppendElement(field, "REJECTIFMISSING", "N");
 			values[9] = field.GetText();
 			field = new TextBuffer();
-			if (((IEngineAccess)this).GetTextLength(payee.GetPayeeListId()) > 0)
+			if (GetTextLength(payee.GetPayeeListId()) > 0)
 				AppendElement(field, "PAYEELSTID", payee.GetPayeeListId());
 			values[10] = field.GetText();
 			if (forSending) {
@@ -448,11 +448,11 @@ namespace App.Banking
 			syncedPayees.Clear();
 			syncedPayments.Clear();
 			CheckStatus(syncName);
-			CopyResponseValue(token, (OfxReader) Document, "TOKEN", true);
-			CopyResponseValue(lost, (OfxReader) Document, "../LOSTSYNC", false);
+			CopyResponseValue(token, Document, "TOKEN", true);
+			CopyResponseValue(lost, Document, "../LOSTSYNC", false);
 			lostSync = lost.EqualsIgnoreCase("Y");
 			Document.MoveTo("..");
-			int first = FindResponseIndex((OfxReader) Document, Document.GetCurrentPath(), transactionName);
+			int first = FindResponseIndex(Document, Document.GetCurrentPath(), transactionName);
 			if (first > 0) {
 				TextBuffer path = new TextBuffer();
 				for (int index = first; ; index++) {
@@ -465,11 +465,11 @@ namespace App.Banking
 					Document.MoveTo(path.GetText());
 					if (requestType == 8) {
 						Payee record = new Payee();
-						syncedPayees.Add((Object) record);
+						syncedPayees.Add(record);
 						record.WritePayeeChange(Document);
 					} else {
 						BillPayment record = new BillPayment();
-						syncedPayments.Add((Object) record);
+						syncedPayments.Add(record);
 						record.WritePayment(Document, this);
 					}
 					Document.MoveTo("..");

@@ -399,7 +399,7 @@ namespace App.Banking
 		public int ReceiveResponse(string response)
 		{
 			ResetFields();
-			if (((IEngineAccess)this).GetTextLength(response) == 0)
+			if (GetTextLength(response) == 0)
 			{
 				throw new EngineException(508, "No response available from the server.");
 			}
@@ -693,7 +693,7 @@ namespace App.Banking
 																		skip = !property.IsNamed("GetResponseVar") || property.IsGet();
 																		if (!skip)
 																		{
-																			CopyResponseValue(responseVar, (OfxReader)Document, property.GetValue(), false);
+																			CopyResponseValue(responseVar, Document, property.GetValue(), false);
 																			return responseVar.GetText();
 																		}
 																		return base.HandleProperty(property);
@@ -1080,17 +1080,17 @@ namespace App.Banking
 
 		private void ValidateRequest()
 		{
-			bool skip = !(((IEngineAccess)this).GetTextLength(GetUserId()) == 0);
+			bool skip = !(GetTextLength(GetUserId()) == 0);
 			if (!skip) throw new EngineException(2000, "Missing required field: OFX User Id is missing in the request.");
-			skip = !(((IEngineAccess)this).GetTextLength(GetUserPass()) == 0);
+			skip = !(GetTextLength(GetUserPass()) == 0);
 			if (!skip) throw new EngineException(2000, "Missing required field: OFX Password is missing in the request.");
-			skip = !(((IEngineAccess)this).GetTextLength(GetAppId()) == 0);
+			skip = !(GetTextLength(GetAppId()) == 0);
 			if (!skip) throw new EngineException(2000, "Missing required field: OFX Application Id is missing in the request.");
-			skip = !(((IEngineAccess)this).GetTextLength(GetAppVersion()) == 0);
+			skip = !(GetTextLength(GetAppVersion()) == 0);
 			if (!skip) throw new EngineException(2000, "Missing required field: OFX Application Version is missing in the request.");
-			skip = !(((IEngineAccess)this).GetTextLength(GetFiOrganization()) == 0);
+			skip = !(GetTextLength(GetFiOrganization()) == 0);
 			if (!skip) throw new EngineException(2000, "Missing required field: FI Organization Name is missing in the request.");
-			skip = !(((IEngineAccess)this).GetTextLength(GetUserId()) == 0);
+			skip = !(GetTextLength(GetUserId()) == 0);
 			if (!skip) throw new EngineException(2000, "Missing required field: OFX User Id is missing in the request.");
 			skip = !IsIncludeImages() || !OfxVersion.StartsWith("1");
 			if (!skip) throw new EngineException(202, "Transaction Images are not available for OFX Version(s) 1.x.");
@@ -1411,7 +1411,7 @@ namespace App.Banking
 				for (int index = 0; index < transactions.GetCount(); index++)
 				{
 					request = (BatchRequest)transactions.GetItem(index);
-					bool skip = !(((IEngineAccess)this).GetTextLength(request.GetTransactionId()) == 0);
+					bool skip = !(GetTextLength(request.GetTransactionId()) == 0);
 					if (!skip)
 					{
 						throw new EngineException(2000, "Missing required field: OFXRequest must contain a valid transaction id (TRNUID).");
@@ -1471,7 +1471,7 @@ namespace App.Banking
 			this.ValidateRequest();
 			int code;
 			TextBuffer message;
-			bool skip = !(((IEngineAccess)this).GetTextLength(imageType) == 0);
+			bool skip = !(GetTextLength(imageType) == 0);
 			if (!skip) imageType = "OPAQUE";
 			skip = !(CompareText(imageType, "OPAQUE") == 0);
 			if (!skip)
@@ -1731,7 +1731,7 @@ namespace App.Banking
 			Document.SetOptionalEndTags(true);
 			Document.SetReadNamespaces(true);
 			Document.RegisterKnownTags();
-			((OfxReader)Document).Parse(response);
+			Document.Parse(response);
 			Document.MoveTo("/");
 			TextBuffer element;
 			MfaPhrase phrase, challenge;
@@ -1739,8 +1739,8 @@ namespace App.Banking
 			if (!skip)
 			{
 				ProcessStatus("", true);
-				CopyResponseValue(fiOrganization, (OfxReader)Document, "SIGNONMSGSRSV1/SONRS/FI/ORG", false);
-				CopyResponseValue(fiId, (OfxReader)Document, "../FID", false);
+				CopyResponseValue(fiOrganization, Document, "SIGNONMSGSRSV1/SONRS/FI/ORG", false);
+				CopyResponseValue(fiId, Document, "../FID", false);
 				skip = fiOrganization.GetLength() <= 0 && !(fiId.GetLength() > 0);
 				if (!skip)
 				{
@@ -1749,10 +1749,10 @@ namespace App.Banking
 				skip = !Document.HasElement("");
 				if (!skip)
 				{
-					CopyResponseValue(sessionCookie, (OfxReader)Document, "SIGNONMSGSRSV1/SONRS/SESSCOOKIE", false);
+					CopyResponseValue(sessionCookie, Document, "SIGNONMSGSRSV1/SONRS/SESSCOOKIE", false);
 					Document.MoveTo("/OFX");
 				}
-				CopyResponseValue(accessKey, (OfxReader)Document, "SIGNONMSGSRSV1/SONRS/ACCESSKEY", false);
+				CopyResponseValue(accessKey, Document, "SIGNONMSGSRSV1/SONRS/ACCESSKEY", false);
 				skip = accessKey.GetLength() <= 0;
 				if (!skip)
 				{
@@ -1782,7 +1782,7 @@ namespace App.Banking
 					ChallengeAnswers.Add(phrase);
 					challenge = (MfaPhrase)ChallengeAnswers.GetLast();
 					Document.MoveTo(element.GetText());
-					challenge.ReadMfaPhrase((OfxReader)Document);
+					challenge.ReadMfaPhrase(Document);
 					Document.MoveTo("..");
 				}
 			}
@@ -1807,7 +1807,7 @@ namespace App.Banking
 			int code;
 			string message;
 			TextBuffer severity, text;
-			bool skip = ((IEngineAccess)this).GetTextLength(path) <= 0;
+			bool skip = GetTextLength(path) <= 0;
 			if (!skip)
 			{
 				Document.MoveTo(path);
@@ -1825,7 +1825,7 @@ namespace App.Banking
 			if (!skip)
 			{
 				Document.MoveTo("STATUS/CODE");
-				code = ((IEngineAccess)this).ParseInt(Document.GetText());
+				code = ParseInt(Document.GetText());
 			}
 			skip = !Document.HasElement("../SEVERITY");
 			if (!skip)

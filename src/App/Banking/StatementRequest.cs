@@ -193,10 +193,10 @@ namespace App.Banking {
 
 		/* Validation the statement request. */
 		private void Validate() {
-			if(((IEngineAccess)this).GetTextLength(GetBankId()) == 0 && IsBankIdPresent()) {
+			if(GetTextLength(GetBankId()) == 0 && IsBankIdPresent()) {
 				throw new EngineException(2000, "Missing required field: Bank Id is missing in the request.");
 			}
-			if(((IEngineAccess)this).GetTextLength(GetAccountNumber()) == 0) {
+			if(GetTextLength(GetAccountNumber()) == 0) {
 				throw new EngineException(2000, "Missing required field: Account Number is missing in the request.");
 			}
 		}

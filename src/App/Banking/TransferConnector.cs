@@ -101,7 +101,7 @@ namespace App.Banking
 		{
 			if (OfxVersion.StartsWith("1")) {
 				if (requestType == 1) {
-					if (((IEngineAccess)this).GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
+					if (GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
 						template.Load
 			                                (
 			                                        "<INTRATRNRQ>\r\n" +
@@ -164,7 +164,7 @@ namespace App.Banking
 						);
 					}
 				} else if (requestType == 2) {
-					if (((IEngineAccess)this).GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
+					if (GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
 						template.Load
 				                (
 				                        "<INTRATRNRQ>\r\n" +
@@ -231,7 +231,7 @@ namespace App.Banking
 						);
 					}
 				} else if (requestType == 3) {
-					if (((IEngineAccess)this).GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
+					if (GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
 						template.Load
 				                (
 				                        "<INTRATRNRQ>\r\n" +
@@ -274,7 +274,7 @@ namespace App.Banking
 						);
 					}
 				} else if (requestType == 4) {
-					if (((IEngineAccess)this).GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
+					if (GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
 						template.Load
 				                (
 				                        "<INTRASYNCRQ>\r\n" +
@@ -316,7 +316,7 @@ namespace App.Banking
 			} else {
 				if (OfxVersion.StartsWith("2")) {
 					if (requestType == 1) {
-						if (((IEngineAccess)this).GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
+						if (GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
 							template.Load
 				                        (
 				                                "<INTRATRNRQ>\r\n" +
@@ -387,7 +387,7 @@ namespace App.Banking
 							);
 						}
 					} else if (requestType == 2) {
-						if (((IEngineAccess)this).GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
+						if (GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
 							template.Load
 				                        (
 				                                "<INTRATRNRQ>\r\n" +
@@ -466,7 +466,7 @@ namespace App.Banking
 							);
 						}
 					} else if (requestType == 3) {
-						if (((IEngineAccess)this).GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
+						if (GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
 							template.Load
 				                        (
 				                                "<INTRATRNRQ>\r\n" +
@@ -517,7 +517,7 @@ namespace App.Banking
 							);
 						}
 					} else if (requestType == 4) {
-						if (((IEngineAccess)this).GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
+						if (GetTextLength(transfer.GetOriginBankId()) == 0 || CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
 							template.Load
 				                        (
 				                                "<INTRASYNCRQ>\r\n" +
@@ -589,13 +589,13 @@ namespace App.Banking
 
 		private void ValidateRequest()
 		{
-			bool bb = ((IEngineAccess)this).GetTextLength(transfer.GetSourceBankId()) != 0 || GetRequestType() == 3;
+			bool bb = GetTextLength(transfer.GetSourceBankId()) != 0 || GetRequestType() == 3;
 			if (!bb) throw new EngineException(2000, "Missing required field: Origin Bank Id is missing in the request.");
-			bb = ((IEngineAccess)this).GetTextLength(transfer.GetSourceAccountId()) != 0 || GetRequestType() == 3;
+			bb = GetTextLength(transfer.GetSourceAccountId()) != 0 || GetRequestType() == 3;
 			if (!bb) throw new EngineException(2000, "Missing required field: Origin Account Number is missing in the request.");
-			bb = ((IEngineAccess)this).GetTextLength(transfer.GetOriginAccountId()) != 0 || (GetRequestType() != 1 && GetRequestType() != 2);
+			bb = GetTextLength(transfer.GetOriginAccountId()) != 0 || (GetRequestType() != 1 && GetRequestType() != 2);
 			if (!bb) throw new EngineException(2000, "Missing required field: Destination Account Number is missing in the request.");
-			bb = ((IEngineAccess)this).GetTextLength(transfer.GetAmount()) != 0 || (GetRequestType() != 1 && GetRequestType() != 2);
+			bb = GetTextLength(transfer.GetAmount()) != 0 || (GetRequestType() != 1 && GetRequestType() != 2);
 			if (!bb) throw new EngineException(2000, "Missing required field: Transfer Amount is missing in the request.");
 		}
 
@@ -637,7 +637,7 @@ namespace App.Banking
 					cf.Append("</BANKID>");
 				}
 				cf.Append("\r\n");
-				if (((IEngineAccess)this).GetTextLength(transfer.GetSourceBranchId()) > 0) {
+				if (GetTextLength(transfer.GetSourceBranchId()) > 0) {
 					cf.Append("<BRANCHID>");
 					cf.Append(transfer.GetSourceBranchId());
 					if (OfxVersion.StartsWith("2")) {
@@ -661,7 +661,7 @@ namespace App.Banking
 				}
 				cf.Append("\r\n");
 			}
-			if (((IEngineAccess)this).GetTextLength(transfer.GetSourceAccountKey()) > 0) {
+			if (GetTextLength(transfer.GetSourceAccountKey()) > 0) {
 				cf.Append("<ACCTKEY>");
 				cf.Append(transfer.GetSourceAccountKey());
 				if (OfxVersion.StartsWith("2")) {
@@ -680,14 +680,14 @@ namespace App.Banking
 			if (transfer.GetDestinationAccountType() != 4) {
 				cl.SetText("<BANKACCTTO>\r\n");
 				cl.Append("<BANKID>");
-				if (((IEngineAccess)this).GetTextLength(transfer.GetOriginBankId()) == 0)
+				if (GetTextLength(transfer.GetOriginBankId()) == 0)
 					transfer.SetOriginBankId(transfer.GetSourceBankId());
 				cl.Append(transfer.GetOriginBankId());
 				if (OfxVersion.StartsWith("2")) {
 					cl.Append("</BANKID>");
 				}
 				cl.Append("\r\n");
-				if (((IEngineAccess)this).GetTextLength(transfer.GetOriginBranchId()) > 0) {
+				if (GetTextLength(transfer.GetOriginBranchId()) > 0) {
 					cl.Append("<BRANCHID>");
 					cl.Append(transfer.GetOriginBranchId());
 					if (OfxVersion.StartsWith("2")) {
@@ -712,7 +712,7 @@ namespace App.Banking
 				}
 				cl.Append("\r\n");
 			}
-			if (((IEngineAccess)this).GetTextLength(transfer.GetOriginAccountKey()) > 0) {
+			if (GetTextLength(transfer.GetOriginAccountKey()) > 0) {
 				cl.Append("<ACCTKEY>");
 				cl.Append(transfer.GetOriginAccountKey());
 				if (OfxVersion.StartsWith("2")) {
@@ -729,7 +729,7 @@ namespace App.Banking
 			TextBuffer @do;
 			@do = new TextBuffer();
 			if (GetRequestType() == 1 || GetRequestType() == 2) {
-				if (((IEngineAccess)this).GetTextLength(transfer.GetDueDate()) == 0) {
+				if (GetTextLength(transfer.GetDueDate()) == 0) {
 					dueDateText.SetText("");
 					OfxDateTime.FormatWith(dueDateText, GetOfxDateFormat());
 				} else {
@@ -854,14 +854,14 @@ namespace App.Banking
 				} else if (Document.HasNode("INTERSYNCRS") == true) {
 					CheckStatus("INTERSYNCRS");
 				}
-				CopyResponseValue(token, (OfxReader) Document, "TOKEN", true);
-				CopyResponseValue(ca, (OfxReader) Document, "../LOSTSYNC", false);
+				CopyResponseValue(token, Document, "TOKEN", true);
+				CopyResponseValue(ca, Document, "../LOSTSYNC", false);
 				lostSync = ca.EqualsIgnoreCase("Y");
 				Document.MoveTo("../");
 				int cf;
-				cf = FindResponseIndex((OfxReader) Document, Document.GetCurrentPath(), "INTRATRNRS");
+				cf = FindResponseIndex(Document, Document.GetCurrentPath(), "INTRATRNRS");
 				if (cf == 0)
-					cf = FindResponseIndex((OfxReader) Document, Document.GetCurrentPath(), "INTERTRNRS");
+					cf = FindResponseIndex(Document, Document.GetCurrentPath(), "INTERTRNRS");
 				if (cf > 0) {
 					TextBuffer cd;
 					cd = new TextBuffer();
@@ -873,7 +873,7 @@ namespace App.Banking
 							break;
 						} TransferRequest cl;
 						cl = new TransferRequest();
-						syncedTransfers.Add((Object) cl);
+						syncedTransfers.Add(cl);
 						TransferRequest @do;
 						@do = (TransferRequest) syncedTransfers.GetLast();
 						Document.MoveTo(cd.GetText());

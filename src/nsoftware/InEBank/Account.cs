@@ -210,15 +210,15 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
   [Browsable(false)]
   public object SyncRoot {
     // Routes through the engine so callers lock the same object the engine uses.
-    get { return ((App.Banking.IEngineAccess)obj).GetSyncRoot(); }
-    set { ((App.Banking.ISyncRootSetter)obj).SetSyncRoot(value); }
+    get { return obj.GetSyncRoot(); }
+    set { obj.SetSyncRoot(value); }
   }
   [EditorBrowsable(EditorBrowsableState.Never)]
   public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
     if (OnConnectionStatus != null) {
       AccountConnectionStatusEventArgs e = new AccountConnectionStatusEventArgs();
 
-      e.Charset = ((App.Banking.IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._ConnectionEvent = connectionEvent;
       e._StatusCode = statusCode;
       e._Description = description;
@@ -262,7 +262,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
     if (OnError != null) {
       AccountErrorEventArgs e = new AccountErrorEventArgs();
 
-      e.Charset = ((App.Banking.IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._ErrorCode = errorCode;
       e._Description = description;
       try {
@@ -291,7 +291,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
     if (OnSSLServerAuthentication != null) {
       AccountSSLServerAuthenticationEventArgs e = new AccountSSLServerAuthenticationEventArgs();
 
-      e.Charset = ((App.Banking.IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._CertEncodedB = certEncoded;
       e._CertSubject = certSubject;
       e._CertIssuer = certIssuer;
@@ -332,7 +332,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
     if (OnSSLStatus != null) {
       AccountSSLStatusEventArgs e = new AccountSSLStatusEventArgs();
 
-      e.Charset = ((App.Banking.IEngineAccess)obj).GetCharset();
+      e.Charset = obj.GetCharset();
       e._Message = message;
       try {
         if ((invoker != null) && (invoker.InvokeRequired)) {
@@ -583,7 +583,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
       try {
         // The getter reads through the OfxConnection view of the engine while the setter uses the
         // engine's own method.
-        return ((App.Banking.OfxConnection)obj).GetAccessKey();
+        return obj.GetAccessKey();
       } catch (App.Banking.EngineException ex) {
         throw new InEBankAccountException(ex);
       }
@@ -604,7 +604,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
   public string OFXAppId {
     get {
       try {
-        return ((App.Banking.OfxConnection)obj).GetAppId();
+        return obj.GetAppId();
       } catch (App.Banking.EngineException ex) {
         throw new InEBankAccountException(ex);
       }
@@ -750,7 +750,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
       try {
         // Read through the ITimeoutSettings view of the engine; the constructor sets 60 by
         // default.
-        return ((App.Banking.ITimeoutSettings)obj).GetTimeout();
+        return obj.GetTimeout();
       } catch (App.Banking.EngineException ex) {
         throw new InEBankAccountException(ex);
       }
@@ -779,7 +779,7 @@ public class Account : System.ComponentModel.Component, App.Banking.IInteropComp
       return App.Banking.NodeIdentity.GetNodeId();
     }
     try {
-      return ((App.Banking.IEngineAccess)obj).Config(configurationString);
+      return obj.Config(configurationString);
     } catch (App.Banking.EngineException ex) {
       throw new InEBankAccountException(ex);
     }

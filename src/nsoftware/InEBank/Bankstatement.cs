@@ -70,7 +70,7 @@ namespace nsoftware.InEBank {
 				obj.SetEndDate("");
 				obj.SetFiId("");
 				obj.SetFiOrganization("");
-				((OfxConnection)obj).SetRequestUrl("");
+				obj.SetRequestUrl("");
 				obj.SetPendingText("");
 				obj.SetIncludeImages(false);
 				obj.SetAccessKey("");
@@ -256,8 +256,8 @@ namespace nsoftware.InEBank {
 		public object SyncRoot {
 			// The getter reads the engine's current sync root, and the setter replaces it. The
 			// component does not keep its own copy.
-			get { return ((IEngineAccess) obj).GetSyncRoot(); }
-			set { ((ISyncRootSetter) obj).SetSyncRoot(value); }
+			get { return obj.GetSyncRoot(); }
+			set { obj.SetSyncRoot(value); }
 		}
         #endregion
 
@@ -266,7 +266,7 @@ namespace nsoftware.InEBank {
         public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
             if (OnConnectionStatus != null) {
                 BankstatementConnectionStatusEventArgs e = new BankstatementConnectionStatusEventArgs();
-                e.Charset = ((IEngineAccess) obj).GetCharset();
+                e.Charset = obj.GetCharset();
                 e._ConnectionEvent = connectionEvent;
                 e._StatusCode = statusCode;
                 e._Description = description;
@@ -311,7 +311,7 @@ namespace nsoftware.InEBank {
         public void FireError(int errorCode, string description) {
             if (OnError != null) {
                 BankstatementErrorEventArgs e = new BankstatementErrorEventArgs();
-                e.Charset = ((IEngineAccess) obj).GetCharset();
+                e.Charset = obj.GetCharset();
                 e._ErrorCode = errorCode;
                 e._Description = description;
                 try {
@@ -336,7 +336,7 @@ namespace nsoftware.InEBank {
         public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
             if (OnSSLServerAuthentication != null) {
                 BankstatementSSLServerAuthenticationEventArgs e = new BankstatementSSLServerAuthenticationEventArgs();
-                e.Charset = ((IEngineAccess) obj).GetCharset();
+                e.Charset = obj.GetCharset();
                 e._CertEncodedB = certEncoded;
                 e._CertSubject = certSubject;
                 e._CertIssuer = certIssuer;
@@ -376,7 +376,7 @@ namespace nsoftware.InEBank {
         public void FireSSLStatus(string message) {
             if (OnSSLStatus != null) {
                 BankstatementSSLStatusEventArgs e = new BankstatementSSLStatusEventArgs();
-                e.Charset = ((IEngineAccess) obj).GetCharset();
+                e.Charset = obj.GetCharset();
                 e._Message = message;
                 try {
                     if (invoker != null && invoker.InvokeRequired) { // invoke if a control is assigned, and we're on a different thread
@@ -728,7 +728,7 @@ namespace nsoftware.InEBank {
 		public string FIOrganization {
 			get {
                 try {
-                    return ((OfxConnection)obj).GetFiOrganization();
+                    return obj.GetFiOrganization();
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }
@@ -759,7 +759,7 @@ namespace nsoftware.InEBank {
 			}
 			set {
 				try {
-					((OfxConnection)obj).SetRequestUrl(value);
+					obj.SetRequestUrl(value);
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }
@@ -862,7 +862,7 @@ namespace nsoftware.InEBank {
 		public string OFXAccessKey {
 			get {
                 try {
-                    return ((OfxConnection)obj).GetAccessKey();
+                    return obj.GetAccessKey();
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }
@@ -910,7 +910,7 @@ namespace nsoftware.InEBank {
 		public string OFXAppVersion {
 			get {
                 try {
-                    return ((OfxConnection)obj).GetAppVersion();
+                    return obj.GetAppVersion();
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }
@@ -1004,7 +1004,7 @@ namespace nsoftware.InEBank {
 		public string OFXUser {
 			get {
                 try {
-                    return ((OfxConnection)obj).GetUserId();
+                    return obj.GetUserId();
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }
@@ -1028,7 +1028,7 @@ namespace nsoftware.InEBank {
 		public string OFXVersion {
 			get {
                 try {
-                    return ((OfxConnection)obj).GetOfxVersion();
+                    return obj.GetOfxVersion();
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }
@@ -1076,7 +1076,7 @@ namespace nsoftware.InEBank {
 		public int Timeout {
 			get {
                 try {
-                    return ((ITimeoutSettings)obj).GetTimeout();
+                    return obj.GetTimeout();
                 } catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBankstatementException(e);
                 }
@@ -1110,7 +1110,7 @@ namespace nsoftware.InEBank {
 			try {
 				// Any other setting is passed to the engine as is, and its answer is returned
 				// unchanged.
-				return ((IEngineAccess) obj).Config(configurationString);
+				return obj.Config(configurationString);
             } catch (EngineException e) {
 				throw new nsoftware.InEBank.InEBankBankstatementException(e);
             }

@@ -52,11 +52,11 @@ namespace nsoftware.InEBank{
 		public delegate void OnSSLStatusHandler(Object sender,BanktransferSSLStatusEventArgs e);
 		public delegate void OnSyncTransfersHandler(Object sender,BanktransferSyncTransfersEventArgs e);
 		
-		public Banktransfer(): this(null, (string)null) { }
+		public Banktransfer(): this(null, null) { }
 
 		public Banktransfer(string rtk): this(null, rtk) { }
 
-		public Banktransfer(System.ComponentModel.IContainer container): this(container, (string)null) { }
+		public Banktransfer(System.ComponentModel.IContainer container): this(container, null) { }
 
 		private bool rtk_pass = false;
 
@@ -74,10 +74,10 @@ namespace nsoftware.InEBank{
 				obj.SetFiOrganization("");
 				obj.SetRequestUrl("");
 				obj.SetAccessKey("");
-				((OfxConnection)obj).SetAppId("");
+				obj.SetAppId("");
 				obj.SetAppVersion("");
 				obj.SetUserPass("");
-				((OfxConnection)obj).SetUserId("");
+				obj.SetUserId("");
 				// These defaults match the DefaultValue attributes on OFXVersion ("102") and
 				// Timeout (60). If they drift apart, the designer will serialize values that were
 				// never changed.
@@ -219,8 +219,8 @@ namespace nsoftware.InEBank{
 		public Object SyncRoot {
 			// Setting SyncRoot changes the object the engine locks on. It does not change syncObj,
 			// which event marshalling uses.
-			get { return ((IEngineAccess)obj).GetSyncRoot(); }
-			set { ((ISyncRootSetter)obj).SetSyncRoot(value); }
+			get { return obj.GetSyncRoot(); }
+			set { obj.SetSyncRoot(value); }
 		}
 		
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -228,7 +228,7 @@ namespace nsoftware.InEBank{
 		{
 			if (OnConnectionStatus != null) {
 				BanktransferConnectionStatusEventArgs e = new BanktransferConnectionStatusEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -266,7 +266,7 @@ namespace nsoftware.InEBank{
 		{
 			if (OnError != null) {
 				BanktransferErrorEventArgs e = new BanktransferErrorEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -293,7 +293,7 @@ namespace nsoftware.InEBank{
 		{
 			if (OnSSLServerAuthentication != null) {
 				BanktransferSSLServerAuthenticationEventArgs e = new BanktransferSSLServerAuthenticationEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -332,7 +332,7 @@ namespace nsoftware.InEBank{
 		{
 			if (OnSSLStatus != null) {
 				BanktransferSSLStatusEventArgs e = new BanktransferSSLStatusEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Message = message;
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
@@ -368,7 +368,7 @@ namespace nsoftware.InEBank{
 		{
 			if (OnSyncTransfers != null) {
 				BanktransferSyncTransfersEventArgs e = new BanktransferSyncTransfersEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._TransferAggregate = transferAggregate;
 				e._TransferTxType = transferTxType;
 				e._TransferId = transferId;
@@ -584,7 +584,7 @@ namespace nsoftware.InEBank{
 		public string FIOrganization {
 			get {
 				try {
-					return ((OfxConnection)obj).GetFiOrganization();
+					return obj.GetFiOrganization();
 				} catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBanktransferException(e);
 				}
@@ -606,7 +606,7 @@ namespace nsoftware.InEBank{
 		public string FIUrl {
 			get {
 				try {
-					return ((OfxConnection)obj).GetRequestUrl();
+					return obj.GetRequestUrl();
 				} catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBanktransferException(e);
 				}
@@ -647,7 +647,7 @@ namespace nsoftware.InEBank{
 		public string OFXAccessKey {
 			get {
 				try {
-					return ((OfxConnection)obj).GetAccessKey();
+					return obj.GetAccessKey();
 				} catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBanktransferException(e);
 				}
@@ -669,14 +669,14 @@ namespace nsoftware.InEBank{
 		public string OFXAppId {
 			get {
 				try {
-					return ((OfxConnection)obj).GetAppId();
+					return obj.GetAppId();
 				} catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBanktransferException(e);
 				}
 			}
 			set {
 				try {
-					((OfxConnection)obj).SetAppId(value);
+					obj.SetAppId(value);
 				} catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBanktransferException(e);
 				}
@@ -713,7 +713,7 @@ namespace nsoftware.InEBank{
 		public string OFXPassword {
 			get {
 				try {
-					return ((OfxConnection)obj).GetUserPass();
+					return obj.GetUserPass();
 				} catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBanktransferException(e);
 				}
@@ -783,7 +783,7 @@ namespace nsoftware.InEBank{
 			}
 			set {
 				try {
-					((OfxConnection)obj).SetUserId(value);
+					obj.SetUserId(value);
 				} catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBanktransferException(e);
 				}
@@ -820,7 +820,7 @@ namespace nsoftware.InEBank{
 		public int Timeout {
 			get {
 				try {
-					return ((ITimeoutSettings)obj).GetTimeout();
+					return obj.GetTimeout();
 				} catch (EngineException e) {
 					throw new nsoftware.InEBank.InEBankBanktransferException(e);
 				}
@@ -861,7 +861,7 @@ namespace nsoftware.InEBank{
 			if (configurationString == "NodeID")
 				return NodeIdentity.GetNodeId();
 			try {
-				return ((IEngineAccess)obj).Config(configurationString);
+				return obj.Config(configurationString);
 			} catch (EngineException e) {
 				throw new nsoftware.InEBank.InEBankBanktransferException(e);
 			}

@@ -257,10 +257,10 @@ namespace nsoftware.InEBank {
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		[Description("Gets or sets an object that can be used to synchronize access to this component.")]
 		public object SyncRoot {
-			get { return ((IEngineAccess)obj).GetSyncRoot(); }
+			get { return obj.GetSyncRoot(); }
 			// Replacing the sync root changes only the engine's lock. The syncObj used by the Fire
 			// methods stays the one created in the constructor.
-			set { ((ISyncRootSetter)obj).SetSyncRoot(value); }
+			set { obj.SetSyncRoot(value); }
 		}
 
 		/// <summary>
@@ -270,7 +270,7 @@ namespace nsoftware.InEBank {
 		public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
 			if(OnConnectionStatus != null) {
 				BillpaymentConnectionStatusEventArgs e = new BillpaymentConnectionStatusEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -318,7 +318,7 @@ namespace nsoftware.InEBank {
 		public void FireError(int errorCode, string description) {
 			if(OnError != null) {
 				BillpaymentErrorEventArgs e = new BillpaymentErrorEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -349,7 +349,7 @@ namespace nsoftware.InEBank {
 			string certIssuer, string status, bool[] accept) {
 			if(OnSSLServerAuthentication != null) {
 				BillpaymentSSLServerAuthenticationEventArgs e = new BillpaymentSSLServerAuthenticationEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -392,7 +392,7 @@ namespace nsoftware.InEBank {
 		public void FireSSLStatus(string message) {
 			if(OnSSLStatus != null) {
 				BillpaymentSSLStatusEventArgs e = new BillpaymentSSLStatusEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Message = message;
 
 				try {
@@ -424,7 +424,7 @@ namespace nsoftware.InEBank {
 		public void FireSyncPayees(string payeeAggregate, string payeeTxType, string payeeId, string payeeIdScope, string payeeListId, string payeeAccount, string payeeName, string payeeAddr1, string payeeAddr2, string payeeAddr3, string payeeCity, string payeeState, string payeePostalCode, string payeeCountry, string payeePhone) {
 			if(OnSyncPayees != null) {
 				BillpaymentSyncPayeesEventArgs e = new BillpaymentSyncPayeesEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._PayeeAggregate = payeeAggregate;
 				e._PayeeTxType = payeeTxType;
 				e._PayeeId = payeeId;
@@ -470,7 +470,7 @@ namespace nsoftware.InEBank {
 		public void FireSyncPayments(string paymentAggregate, string paymentTxType, string paymentId, string payeeId, string payeeListId, string payeeAccount, string payeeAggregate, string paymentAmount, string fromAccountId, string paymentStatus, string paymentDate) {
 			if(OnSyncPayments != null) {
 				BillpaymentSyncPaymentsEventArgs e = new BillpaymentSyncPaymentsEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._PaymentAggregate = paymentAggregate;
 				e._PaymentTxType = paymentTxType;
 				e._PaymentId = paymentId;
@@ -1033,7 +1033,7 @@ namespace nsoftware.InEBank {
 					// The getter goes through the ITimeoutSettings interface, while the setter
 					// calls the engine directly. Both read and write the same engine value, whose
 					// default is 60.
-					return ((ITimeoutSettings)obj).GetTimeout();
+					return obj.GetTimeout();
 				} catch (EngineException ex) {
 					throw new InEBankBillpaymentException(ex);
 				}
@@ -1095,7 +1095,7 @@ namespace nsoftware.InEBank {
          return NodeIdentity.GetNodeId();
 			else {
 				try {
-					return ((IEngineAccess)obj).Config(configurationString);
+					return obj.Config(configurationString);
 				} catch (EngineException ex) {
 					throw new InEBankBillpaymentException(ex);
 				}

@@ -303,8 +303,8 @@ namespace nsoftware.InEBank {
 		public object SyncRoot {
 			// The get and set go to the engine, so the lock object that callers see is the one the
 			// engine holds.
-			get { return ((IEngineAccess) obj).GetSyncRoot(); }
-			set { ((ISyncRootSetter) obj).SetSyncRoot(value); }
+			get { return obj.GetSyncRoot(); }
+			set { obj.SetSyncRoot(value); }
 		}
 		/// <summary>Fires the OnConnectionStatus event.</summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -313,7 +313,7 @@ namespace nsoftware.InEBank {
 				CcstatementConnectionStatusEventArgs e = new CcstatementConnectionStatusEventArgs();
 				// Every event args object carries the engine's current charset so that handlers
 				// can interpret the strings.
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -355,7 +355,7 @@ namespace nsoftware.InEBank {
 		public void FireError(int errorCode, string description) {
 			if (errorHandler != null) {
 				CcstatementErrorEventArgs e = new CcstatementErrorEventArgs();
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -383,7 +383,7 @@ namespace nsoftware.InEBank {
 		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
 			if (sslServerAuthenticationHandler != null) {
 				CcstatementSSLServerAuthenticationEventArgs e = new CcstatementSSLServerAuthenticationEventArgs();
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -423,7 +423,7 @@ namespace nsoftware.InEBank {
 		public void FireSSLStatus(string message) {
 			if (sslStatusHandler != null) {
 				CcstatementSSLStatusEventArgs e = new CcstatementSSLStatusEventArgs();
-				e.Charset = ((IEngineAccess) obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Message = message;
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
@@ -470,7 +470,7 @@ namespace nsoftware.InEBank {
 			} else
 			{
 				try {
-					return ((IEngineAccess) obj).Config(configurationString);
+					return obj.Config(configurationString);
 				}
 				catch(EngineException e) { throw new InEBankCcstatementException(e); }
 			}
@@ -601,7 +601,7 @@ namespace nsoftware.InEBank {
 				try {
 					// Null is passed through to the engine. Otherwise the wrapper is unwrapped
 					// back to the engine's own type.
-					obj.SetFirewall( (value == null) ? null : (FirewallSettings) value.Unwrap() );
+					obj.SetFirewall( (value == null) ? null : value.Unwrap() );
 				}
 				catch( EngineException ex ) {
 					throw new InEBankCcstatementException( ex );
@@ -638,7 +638,7 @@ namespace nsoftware.InEBank {
 				try {
 					// Null clears the pinned certificate. Otherwise the wrapper must unwrap to a
 					// CertificateHandle, or the cast throws.
-					obj.SetAcceptServerCert( (value == null) ? null : (CertificateHandle) value.Unwrap() );
+					obj.SetAcceptServerCert( (value == null) ? null : value.Unwrap() );
 				}
 				catch( EngineException ex ) {
 					throw new InEBankCcstatementException( ex );
@@ -674,7 +674,7 @@ namespace nsoftware.InEBank {
 				try {
 					// Null removes the client certificate. Otherwise the handle is passed to the
 					// engine.
-					obj.SetClientCert( (value == null) ? null : (CertificateHandle) value.Unwrap() );
+					obj.SetClientCert( (value == null) ? null : value.Unwrap() );
 				}
 				catch( EngineException ex ) {
 					throw new InEBankCcstatementException( ex );
@@ -867,7 +867,7 @@ namespace nsoftware.InEBank {
 			get {
 				try {
 					// The cast picks the OfxConnection form of this member on the engine.
-					return ((OfxConnection) obj).GetFiId();
+					return obj.GetFiId();
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);
@@ -894,7 +894,7 @@ namespace nsoftware.InEBank {
 		public string FIOrganization {
 			get {
 				try {
-					return ((OfxConnection) obj).GetFiOrganization();
+					return obj.GetFiOrganization();
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);
@@ -921,7 +921,7 @@ namespace nsoftware.InEBank {
 		public string FIUrl {
 			get {
 				try {
-					return ((OfxConnection) obj).GetRequestUrl();
+					return obj.GetRequestUrl();
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);
@@ -1044,7 +1044,7 @@ namespace nsoftware.InEBank {
 		public string OFXAccessKey {
 			get {
 				try {
-					return ((OfxConnection) obj).GetAccessKey();
+					return obj.GetAccessKey();
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);
@@ -1125,7 +1125,7 @@ namespace nsoftware.InEBank {
 		public string OFXPassword {
 			get {
 				try {
-					return ((OfxConnection) obj).GetUserPass();
+					return obj.GetUserPass();
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);
@@ -1232,7 +1232,7 @@ namespace nsoftware.InEBank {
 		public string OFXVersion {
 			get {
 				try {
-					return ((OfxConnection) obj).GetOfxVersion();
+					return obj.GetOfxVersion();
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);
@@ -1296,7 +1296,7 @@ namespace nsoftware.InEBank {
 				try {
 					// Read through the ITimeoutSettings view of the engine. The default of 60
 					// comes from the constructor.
-					return ((ITimeoutSettings) obj).GetTimeout();
+					return obj.GetTimeout();
 				}
 				catch(EngineException e) {
 					throw new InEBankCcstatementException(e);

@@ -58,9 +58,9 @@ namespace nsoftware.InEBank
 			}
 		}
 
-		public Fiprofile() : this((System.ComponentModel.IContainer)null, null) {}
+		public Fiprofile() : this(null, null) {}
 
-		public Fiprofile(string rtk) : this((System.ComponentModel.IContainer)null, rtk) {}
+		public Fiprofile(string rtk) : this(null, rtk) {}
 
 		public Fiprofile(System.ComponentModel.IContainer container) : this(container, null) {}
 
@@ -243,8 +243,8 @@ namespace nsoftware.InEBank
 		public object SyncRoot {
 			// The sync root lives in the engine, so setting it here changes what the engine locks
 			// on.
-			get { return ((IEngineAccess)obj).GetSyncRoot(); }
-			set { ((ISyncRootSetter)obj).SetSyncRoot(value); }
+			get { return obj.GetSyncRoot(); }
+			set { obj.SetSyncRoot(value); }
 		}
 
 
@@ -256,7 +256,7 @@ namespace nsoftware.InEBank
 				FiprofileConnectionStatusEventArgs e = new FiprofileConnectionStatusEventArgs();
 				// The engine's charset is copied onto every event args object before the handler
 				// sees it.
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -312,7 +312,7 @@ namespace nsoftware.InEBank
 		{
 			if (errorEvent != null) {
 				FiprofileErrorEventArgs e = new FiprofileErrorEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -355,7 +355,7 @@ namespace nsoftware.InEBank
 		{
 			if (sslServerAuthenticationEvent != null) {
 				FiprofileSSLServerAuthenticationEventArgs e = new FiprofileSSLServerAuthenticationEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -409,7 +409,7 @@ namespace nsoftware.InEBank
 		{
 			if (sslStatusEvent != null) {
 				FiprofileSSLStatusEventArgs e = new FiprofileSSLStatusEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Message = message;
 				try {
 					if (invoker != null && invoker.InvokeRequired) {
@@ -937,7 +937,7 @@ namespace nsoftware.InEBank
 			get {
 				try {
 					// FIUrl is both set and read through the engine's request URL.
-					return ((OfxConnection)obj).GetRequestUrl();
+					return obj.GetRequestUrl();
 				}
 				catch (EngineException ex) {
 					throw new InEBankFiprofileException(ex);
@@ -1015,7 +1015,7 @@ namespace nsoftware.InEBank
 		public string OFXAppId {
 			get {
 				try {
-					return ((OfxConnection)obj).GetAppId();
+					return obj.GetAppId();
 				}
 				catch (EngineException ex) {
 					throw new InEBankFiprofileException(ex);
@@ -1065,7 +1065,7 @@ namespace nsoftware.InEBank
 		public string OFXPassword {
 			get {
 				try {
-					return ((OfxConnection)obj).GetUserPass();
+					return obj.GetUserPass();
 				}
 				catch (EngineException ex) {
 					throw new InEBankFiprofileException(ex);
@@ -1135,7 +1135,7 @@ namespace nsoftware.InEBank
 		public string OFXUser {
 			get {
 				try {
-					return ((OfxConnection)obj).GetUserId();
+					return obj.GetUserId();
 				}
 				catch (EngineException ex) {
 					throw new InEBankFiprofileException(ex);
@@ -1192,7 +1192,7 @@ namespace nsoftware.InEBank
 			get {
 				try {
 					// The value is in seconds, per the documented default of 60.
-					return ((ITimeoutSettings)obj).GetTimeout();
+					return obj.GetTimeout();
 				}
 				catch (EngineException ex) {
 					throw new InEBankFiprofileException(ex);
@@ -1221,7 +1221,7 @@ namespace nsoftware.InEBank
 			if (configurationString == "NodeID")
 				return NodeIdentity.GetNodeId();
 			try {
-				return ((IEngineAccess)obj).Config(configurationString);
+				return obj.Config(configurationString);
 			}
 			catch (EngineException ex) {
 				throw new InEBankFiprofileException(ex);

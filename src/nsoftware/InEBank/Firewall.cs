@@ -17,7 +17,7 @@ namespace nsoftware.InEBank {
     /// Each assignment goes through the property setters, so the engine's checks apply; an engine
     /// error throws InEBankAccountException mid-way and leaves the fields set so far.
     /// </summary>
-    public Firewall(string pFirewallType, string pFirewallHost, int pFirewallPort, string pFirewallUser, string pFirewallPassword) : this((App.Banking.FirewallSettings)null)
+    public Firewall(string pFirewallType, string pFirewallHost, int pFirewallPort, string pFirewallUser, string pFirewallPassword) : this(null)
     {
         FirewallType = pFirewallType;
         FirewallHost = pFirewallHost;
@@ -26,7 +26,7 @@ namespace nsoftware.InEBank {
         FirewallPassword = pFirewallPassword;
     }
 
-    public Firewall() : this((App.Banking.FirewallSettings)null) { }
+    public Firewall() : this(null) { }
 
 	/// <summary>
 	/// A null argument gets fresh engine settings, so objFirewall is never null after construction.

@@ -38,15 +38,15 @@ using System.Drawing.Design;
 		    }
 		}
 
-		public Invstatement() : this((System.ComponentModel.IContainer)null, (string)null)
+		public Invstatement() : this(null, null)
 		{
 		}
 
-		public Invstatement(string rtk) : this((System.ComponentModel.IContainer)null, rtk)
+		public Invstatement(string rtk) : this(null, rtk)
 		{
 		}
 
-		public Invstatement(System.ComponentModel.IContainer container) : this(container, (string)null)
+		public Invstatement(System.ComponentModel.IContainer container) : this(container, null)
 		{
 		}
 
@@ -70,7 +70,7 @@ using System.Drawing.Design;
 				obj.SetBrokerId("");
 				obj.SetDateEnd("");
 				obj.SetFiId("");
-				((OfxConnection)obj).SetFiOrganization("");
+				obj.SetFiOrganization("");
 				obj.SetRequestUrl("");
 				obj.SetPendingText("");
 				obj.SetIncludeBalances(true);
@@ -83,7 +83,7 @@ using System.Drawing.Design;
 				obj.SetAppVersion("");
 				obj.SetUserPass("");
 				obj.SetUserId("");
-				((OfxConnection)obj).SetOfxVersion("102");
+				obj.SetOfxVersion("102");
 				obj.SetStartDate("");
 				// The 60 matches the DefaultValue on Timeout, so a fresh component does not show
 				// Timeout as changed.
@@ -270,8 +270,8 @@ using System.Drawing.Design;
 		public object SyncRoot {
 			// SyncRoot is kept by the engine, not in syncObj, so replacing it does not change the
 			// object the event marshalling locks on.
-			get { return ((IEngineAccess)obj).GetSyncRoot(); }
-			set { ((ISyncRootSetter)obj).SetSyncRoot(value); }
+			get { return obj.GetSyncRoot(); }
+			set { obj.SetSyncRoot(value); }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -281,7 +281,7 @@ using System.Drawing.Design;
 				InvstatementConnectionStatusEventArgs e = new InvstatementConnectionStatusEventArgs();
 				// Charset is copied from the engine so that string members of the event args
 				// decode with the component's current encoding.
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -318,7 +318,7 @@ using System.Drawing.Design;
 			// else.
 			if (OnError != null) {
 				InvstatementErrorEventArgs e = new InvstatementErrorEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -345,7 +345,7 @@ using System.Drawing.Design;
 		{
 			if (OnSSLServerAuthentication != null) {
 				InvstatementSSLServerAuthenticationEventArgs e = new InvstatementSSLServerAuthenticationEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -378,7 +378,7 @@ using System.Drawing.Design;
 		{
 			if (OnSSLStatus != null) {
 				InvstatementSSLStatusEventArgs e = new InvstatementSSLStatusEventArgs();
-				e.Charset = ((IEngineAccess)obj).GetCharset();
+				e.Charset = obj.GetCharset();
 				e._Message = message;
 
 				try
@@ -801,13 +801,13 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return ((OfxConnection)obj).GetFiOrganization();
+				return obj.GetFiOrganization();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
 			set {
 				try {
-				((OfxConnection)obj).SetFiOrganization(value);
+				obj.SetFiOrganization(value);
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -822,7 +822,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return ((OfxConnection)obj).GetRequestUrl();
+				return obj.GetRequestUrl();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -1003,7 +1003,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return ((OfxConnection)obj).GetAccessKey();
+				return obj.GetAccessKey();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -1066,7 +1066,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return ((OfxConnection)obj).GetUserPass();
+				return obj.GetUserPass();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -1149,13 +1149,13 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return ((OfxConnection)obj).GetOfxVersion();
+				return obj.GetOfxVersion();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
 			set {
 				try {
-				((OfxConnection)obj).SetOfxVersion(value);
+				obj.SetOfxVersion(value);
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -1225,7 +1225,7 @@ using System.Drawing.Design;
 		{
 			get {
 				try {
-				return ((ITimeoutSettings)obj).GetTimeout();
+				return obj.GetTimeout();
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }
@@ -1256,7 +1256,7 @@ using System.Drawing.Design;
 		 		try {
 				// All other configuration strings go to the engine, and an engine failure is
 				// rethrown as InEBankInvstatementException.
-				return ((IEngineAccess)obj).Config(configurationString);
+				return obj.Config(configurationString);
 			} catch (EngineException e) {
 				throw new InEBankInvstatementException(e);
 			} }

@@ -102,8 +102,8 @@ namespace nsoftware.InEBank {
                  // The sync root belongs to the engine. Setting it replaces the object that
                  // callers lock on, so it should be set before the component is shared between
                  // threads.
-                 get { return ((IEngineAccess)obj).GetSyncRoot(); }
-                 set { ((ISyncRootSetter)obj).SetSyncRoot(value); }
+                 get { return obj.GetSyncRoot(); }
+                 set { obj.SetSyncRoot(value); }
          }
 
     // component-specific events
@@ -113,7 +113,7 @@ namespace nsoftware.InEBank {
       // nothing. The same pattern is repeated in each Fire method below.
       if (OnConnectionStatus != null) {
         LoanstatementConnectionStatusEventArgs e = new LoanstatementConnectionStatusEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
 
         e._ConnectionEvent = connectionEvent;
         e._StatusCode = statusCode;
@@ -172,7 +172,7 @@ namespace nsoftware.InEBank {
     public void FireError(int errorCode, string description) {
       if (OnError != null) {
         LoanstatementErrorEventArgs e = new LoanstatementErrorEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
 
         e._ErrorCode = errorCode;
         e._Description = description;
@@ -209,7 +209,7 @@ namespace nsoftware.InEBank {
     public void FireSSLServerAuthentication(byte [] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
       if (OnSSLServerAuthentication != null) {
         LoanstatementSSLServerAuthenticationEventArgs e = new LoanstatementSSLServerAuthenticationEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
 
         e._CertEncodedB = certEncoded;
         e._CertSubject = certSubject;
@@ -262,7 +262,7 @@ namespace nsoftware.InEBank {
     public void FireSSLStatus(string message) {
       if (OnSSLStatus != null) {
         LoanstatementSSLStatusEventArgs e = new LoanstatementSSLStatusEventArgs();
-        e.Charset = ((IEngineAccess)obj).GetCharset();
+        e.Charset = obj.GetCharset();
 
         e._Message = message;
 
@@ -347,13 +347,13 @@ namespace nsoftware.InEBank {
         obj.SetEndDate("");
         obj.SetFiId("");
         obj.SetFiOrganization("");
-        ((OfxConnection)obj).SetRequestUrl("");
+        obj.SetRequestUrl("");
         obj.SetPendingText("");
         obj.SetIncludeImages(false);
         obj.SetAccessKey("");
         obj.SetAppId("");
         obj.SetAppVersion("");
-        ((OfxConnection)obj).SetUserPass("");
+        obj.SetUserPass("");
         obj.SetUserId("");
         // This "102" and the timeout of 60 seconds below must stay in step with the DefaultValue
         // attributes on OFXVersion and Timeout. Otherwise the designer will serialize, or fail to
@@ -786,7 +786,7 @@ namespace nsoftware.InEBank {
       }
       set {
         try {
-          ((OfxConnection)obj).SetRequestUrl(value);
+          obj.SetRequestUrl(value);
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -853,7 +853,7 @@ namespace nsoftware.InEBank {
     {
       get {
         try {
-          return ((OfxConnection)obj).GetAccessKey();
+          return obj.GetAccessKey();
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -878,7 +878,7 @@ namespace nsoftware.InEBank {
     {
       get {
         try {
-          return ((OfxConnection)obj).GetAppId();
+          return obj.GetAppId();
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -903,7 +903,7 @@ namespace nsoftware.InEBank {
     {
       get {
         try {
-          return ((OfxConnection)obj).GetAppVersion();
+          return obj.GetAppVersion();
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -936,7 +936,7 @@ namespace nsoftware.InEBank {
       }
       set {
         try {
-          ((OfxConnection)obj).SetUserPass(value);
+          obj.SetUserPass(value);
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -1000,7 +1000,7 @@ namespace nsoftware.InEBank {
     {
       get {
         try {
-          return ((OfxConnection)obj).GetUserId();
+          return obj.GetUserId();
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -1113,7 +1113,7 @@ namespace nsoftware.InEBank {
     {
       get {
         try {
-          return ((ITimeoutSettings)obj).GetTimeout();
+          return obj.GetTimeout();
         }
         catch(EngineException ex) {
           throw new InEBankLoanstatementException(ex);
@@ -1189,7 +1189,7 @@ namespace nsoftware.InEBank {
       try {
         // Other configuration strings go to the engine unchanged, and its errors are converted to
         // the component's exception type.
-        return ((IEngineAccess)obj).Config(configurationString);
+        return obj.Config(configurationString);
       }
       catch (EngineException ex) {
         throw new InEBankLoanstatementException(ex);

@@ -250,7 +250,7 @@ public class Ofxaggregate : System.ComponentModel.Component,IAggregateComponent 
           catch(EngineException e) { throw new InEBankOfxaggregateException(e);} }
    // Setting the text submits it to the engine; engine errors come back as
    // InEBankOfxaggregateException.
-   set { try { obj.Submit((string)value); }
+   set { try { obj.Submit(value); }
           catch(EngineException e) { throw new InEBankOfxaggregateException(e); } }
   }
 
@@ -301,7 +301,7 @@ public class Ofxaggregate : System.ComponentModel.Component,IAggregateComponent 
           catch(EngineException e) { throw new InEBankOfxaggregateException(e);} }
    // XElement, XNamespace, XParent, XPrefix and XText all describe the element this path points
    // to.
-   set { try { obj.SetXPath((string)value); }
+   set { try { obj.SetXPath(value); }
           catch(EngineException e) { throw new InEBankOfxaggregateException(e); } }
   }
 
@@ -346,7 +346,7 @@ public string Config(string configurationString) {
   if (configurationString == "NodeID")
       return NodeIdentity.Compute();
 
-  try { return obj.Config((string)configurationString);}
+  try { return obj.Config(configurationString);}
   catch(EngineException __ex__) { 
     throw new InEBankOfxaggregateException(__ex__);} }
 
@@ -364,7 +364,7 @@ public string Config(string configurationString) {
 
 
     // Asks the engine whether the path is set, without moving the current XPath.
-    try { return obj.IsSet((string)XPath); }
+    try { return obj.IsSet(XPath); }
     catch(EngineException e) { throw new InEBankOfxaggregateException(e);} }
 
 private static object GetHttpContextBase() {

@@ -41,15 +41,15 @@ namespace nsoftware.InEBank
             }
         }
 
-        public Ofxbatch() : this((IContainer)null, (string)null)
+        public Ofxbatch() : this(null, null)
         {
         }
 
-        public Ofxbatch(string rtk) : this((IContainer)null, rtk)
+        public Ofxbatch(string rtk) : this(null, rtk)
         {
         }
 
-        public Ofxbatch(IContainer container) : this(container, (string)null)
+        public Ofxbatch(IContainer container) : this(container, null)
         {
         }
 
@@ -255,7 +255,7 @@ namespace nsoftware.InEBank
         {
             // Both accessors go to the engine, so the sync root it uses is the one this property
             // reports.
-            get { return ((IEngineAccess)obj).GetSyncRoot(); }
+            get { return obj.GetSyncRoot(); }
             set { ((ISyncRootSetter)obj).SetSyncRoot(value); }
         }
 
@@ -266,7 +266,7 @@ namespace nsoftware.InEBank
             if (connectionStatusHandler == null) return;
 
             OfxbatchConnectionStatusEventArgs args = new OfxbatchConnectionStatusEventArgs();
-            args.Charset = ((IEngineAccess)obj).GetCharset();
+            args.Charset = obj.GetCharset();
             args._ConnectionEvent = connectionEvent;
             args._StatusCode = statusCode;
             args._Description = description;
@@ -318,7 +318,7 @@ namespace nsoftware.InEBank
             if (errorHandler == null) return;
 
             OfxbatchErrorEventArgs args = new OfxbatchErrorEventArgs();
-            args.Charset = ((IEngineAccess)obj).GetCharset();
+            args.Charset = obj.GetCharset();
             args._ErrorCode = errorCode;
             args._Description = description;
             try
@@ -355,7 +355,7 @@ namespace nsoftware.InEBank
             if (sslServerAuthenticationHandler == null) return;
 
             OfxbatchSSLServerAuthenticationEventArgs args = new OfxbatchSSLServerAuthenticationEventArgs();
-            args.Charset = ((IEngineAccess)obj).GetCharset();
+            args.Charset = obj.GetCharset();
             args._CertEncodedB = certEncoded;
             args._CertSubject = certSubject;
             args._CertIssuer = certIssuer;
@@ -405,7 +405,7 @@ namespace nsoftware.InEBank
             if (sslStatusHandler == null) return;
 
             OfxbatchSSLStatusEventArgs args = new OfxbatchSSLStatusEventArgs();
-            args.Charset = ((IEngineAccess)obj).GetCharset();
+            args.Charset = obj.GetCharset();
             args._Message = message;
             try
             {
@@ -903,7 +903,7 @@ namespace nsoftware.InEBank
             }
             try
             {
-                return ((IEngineAccess)obj).Config(configurationString);
+                return obj.Config(configurationString);
             }
             catch (EngineException ex)
             {

@@ -26,7 +26,7 @@ namespace nsoftware.InEBank {
   set { _Accept = value; }
   get { return _Accept; }
  }
-   internal bool _Accept = (bool)false;
+   internal bool _Accept = false;
 
    // end of class OfxbatchSSLServerAuthenticationEventArgs
    }

@@ -11,7 +11,7 @@ namespace nsoftware.InEBank {
   public class Proxy {
 	private App.Banking.IProxySettings objProxy;
 
-    public Proxy(string pServer, int pPort, string pUser, string pPassword) : this((App.Banking.IProxySettings)null)
+    public Proxy(string pServer, int pPort, string pUser, string pPassword) : this(null)
     {
         Server = pServer;
         Port = pPort;
@@ -19,7 +19,7 @@ namespace nsoftware.InEBank {
         Password = pPassword;
     }
 
-    public Proxy() : this((App.Banking.IProxySettings)null) { }
+    public Proxy() : this(null) { }
 
 	/// <summary>
 	/// A null argument gets fresh engine settings; a non-null argument is shared, not copied.
