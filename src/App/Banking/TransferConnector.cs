@@ -32,14 +32,14 @@ namespace App.Banking
 
 		private TextBuffer dueDateText = new TextBuffer();
 
-		public TransferConnector(object bb, object by) : base(bb, by)
+		public TransferConnector(object component, object context) : base(component, context)
 		{
-			if (bb is IEngineComponent)
-				eventSink = (IEngineComponent) bb;
+			if (component is IEngineComponent)
+				eventSink = (IEngineComponent) component;
 			try {
 				Initialize();
-			} catch(EngineException ca) {
-				ReportError(ca);
+			} catch(EngineException ex) {
+				ReportError(ex);
 			}
 		}
 
@@ -48,22 +48,22 @@ namespace App.Banking
 			return transfer;
 		}
 
-		public void SetTransfer(TransferRequest bb)
+		public void SetTransfer(TransferRequest request)
 		{
-			transfer = bb;
+			transfer = request;
 		}
 
-		public int AppendToken(string bb)
+		public int AppendToken(string value)
 		{
-			token.SetText(bb);
+			token.SetText(value);
 			return 0;
 		}
 
-		public void SetRequestType(int bb)
+		public void SetRequestType(int type)
 		{
-			if (bb < 0 || bb >= 5)
+			if (type < 0 || type >= 5)
 				throw new EngineException(202, "RequestType is invalid.");
-			requestType = bb;
+			requestType = type;
 		}
 
 		public int GetBatchTransferType()
@@ -589,145 +589,145 @@ namespace App.Banking
 
 		private void ValidateRequest()
 		{
-			bool bb = GetTextLength(transfer.GetSourceBankId()) != 0 || GetRequestType() == 3;
-			if (!bb) throw new EngineException(2000, "Missing required field: Origin Bank Id is missing in the request.");
-			bb = GetTextLength(transfer.GetSourceAccountId()) != 0 || GetRequestType() == 3;
-			if (!bb) throw new EngineException(2000, "Missing required field: Origin Account Number is missing in the request.");
-			bb = GetTextLength(transfer.GetOriginAccountId()) != 0 || (GetRequestType() != 1 && GetRequestType() != 2);
-			if (!bb) throw new EngineException(2000, "Missing required field: Destination Account Number is missing in the request.");
-			bb = GetTextLength(transfer.GetAmount()) != 0 || (GetRequestType() != 1 && GetRequestType() != 2);
-			if (!bb) throw new EngineException(2000, "Missing required field: Transfer Amount is missing in the request.");
+			bool present = GetTextLength(transfer.GetSourceBankId()) != 0 || GetRequestType() == 3;
+			if (!present) throw new EngineException(2000, "Missing required field: Origin Bank Id is missing in the request.");
+			present = GetTextLength(transfer.GetSourceAccountId()) != 0 || GetRequestType() == 3;
+			if (!present) throw new EngineException(2000, "Missing required field: Origin Account Number is missing in the request.");
+			present = GetTextLength(transfer.GetOriginAccountId()) != 0 || (GetRequestType() != 1 && GetRequestType() != 2);
+			if (!present) throw new EngineException(2000, "Missing required field: Destination Account Number is missing in the request.");
+			present = GetTextLength(transfer.GetAmount()) != 0 || (GetRequestType() != 1 && GetRequestType() != 2);
+			if (!present) throw new EngineException(2000, "Missing required field: Transfer Amount is missing in the request.");
 		}
 
-		public override void WriteRequestTransactions(TextBuffer bb, bool by)
+		public override void WriteRequestTransactions(TextBuffer output, bool forSending)
 		{
-			string[] ca = new string[7];
+			string[] fields = new string[7];
 			if (GetRequestType() == 0 && GetBatchTransferType() != 0) {
 				SetRequestType(GetBatchTransferType());
 				BuildTemplate();
 				ValidateRequest();
 			}
 			GenerateUuid(RandomNonce);
-			ca[0] = RandomNonce.GetText();
-			ca[3] = transfer.GetAmount();
-			ca[5] = transfer.GetServerTransactionId();
-			TextBuffer cd;
-			cd = new TextBuffer();
+			fields[0] = RandomNonce.GetText();
+			fields[3] = transfer.GetAmount();
+			fields[5] = transfer.GetServerTransactionId();
+			TextBuffer syncElement;
+			syncElement = new TextBuffer();
 			if (token.EqualsIgnoreCase("REFRESH")) {
-				cd.SetText("<REFRESH>Y");
+				syncElement.SetText("<REFRESH>Y");
 				if (OfxVersion.StartsWith("2")) {
-					cd.Append("</REFRESH>");
+					syncElement.Append("</REFRESH>");
 				}
 			} else {
-				cd.SetText("<TOKEN>");
-				cd.Append(token.GetText());
+				syncElement.SetText("<TOKEN>");
+				syncElement.Append(token.GetText());
 				if (OfxVersion.StartsWith("2")) {
-					cd.Append("</TOKEN>");
+					syncElement.Append("</TOKEN>");
 				}
 			}
-			cd.Append("\r\n");
-			ca[6] = cd.GetText();
-			TextBuffer cf;
-			cf = new TextBuffer();
+			syncElement.Append("\r\n");
+			fields[6] = syncElement.GetText();
+			TextBuffer fromAccount;
+			fromAccount = new TextBuffer();
 			if (transfer.GetOriginAccountType() != 4) {
-				cf.SetText("");
-				cf.Append("<BANKID>");
-				cf.Append(transfer.GetSourceBankId());
+				fromAccount.SetText("");
+				fromAccount.Append("<BANKID>");
+				fromAccount.Append(transfer.GetSourceBankId());
 				if (OfxVersion.StartsWith("2")) {
-					cf.Append("</BANKID>");
+					fromAccount.Append("</BANKID>");
 				}
-				cf.Append("\r\n");
+				fromAccount.Append("\r\n");
 				if (GetTextLength(transfer.GetSourceBranchId()) > 0) {
-					cf.Append("<BRANCHID>");
-					cf.Append(transfer.GetSourceBranchId());
+					fromAccount.Append("<BRANCHID>");
+					fromAccount.Append(transfer.GetSourceBranchId());
 					if (OfxVersion.StartsWith("2")) {
-						cf.Append("</BRANCHID>");
+						fromAccount.Append("</BRANCHID>");
 					}
-					cf.Append("\r\n");
+					fromAccount.Append("\r\n");
 				}
 			} else
-				cf.SetText("");
-			cf.Append("<ACCTID>");
-			cf.Append(transfer.GetSourceAccountId());
+				fromAccount.SetText("");
+			fromAccount.Append("<ACCTID>");
+			fromAccount.Append(transfer.GetSourceAccountId());
 			if (OfxVersion.StartsWith("2")) {
-				cf.Append("</ACCTID>");
+				fromAccount.Append("</ACCTID>");
 			}
-			cf.Append("\r\n");
+			fromAccount.Append("\r\n");
 			if (transfer.GetOriginAccountType() != 4) {
-				cf.Append("<ACCTTYPE>");
-				cf.Append(accountTypes[transfer.GetOriginAccountType()]);
+				fromAccount.Append("<ACCTTYPE>");
+				fromAccount.Append(accountTypes[transfer.GetOriginAccountType()]);
 				if (OfxVersion.StartsWith("2")) {
-					cf.Append("</ACCTTYPE>");
+					fromAccount.Append("</ACCTTYPE>");
 				}
-				cf.Append("\r\n");
+				fromAccount.Append("\r\n");
 			}
 			if (GetTextLength(transfer.GetSourceAccountKey()) > 0) {
-				cf.Append("<ACCTKEY>");
-				cf.Append(transfer.GetSourceAccountKey());
+				fromAccount.Append("<ACCTKEY>");
+				fromAccount.Append(transfer.GetSourceAccountKey());
 				if (OfxVersion.StartsWith("2")) {
-					cf.Append("</ACCTKEY>");
+					fromAccount.Append("</ACCTKEY>");
 				}
-				cf.Append("\r\n");
+				fromAccount.Append("\r\n");
 			}
 			if (transfer.GetOriginAccountType() != 4) {
-				cf.Append("");
+				fromAccount.Append("");
 			} else {
-				cf.Append("");
+				fromAccount.Append("");
 			}
-			ca[1] = cf.GetText();
-			TextBuffer cl;
-			cl = new TextBuffer();
+			fields[1] = fromAccount.GetText();
+			TextBuffer toAccount;
+			toAccount = new TextBuffer();
 			if (transfer.GetDestinationAccountType() != 4) {
-				cl.SetText("<BANKACCTTO>\r\n");
-				cl.Append("<BANKID>");
+				toAccount.SetText("<BANKACCTTO>\r\n");
+				toAccount.Append("<BANKID>");
 				if (GetTextLength(transfer.GetOriginBankId()) == 0)
 					transfer.SetOriginBankId(transfer.GetSourceBankId());
-				cl.Append(transfer.GetOriginBankId());
+				toAccount.Append(transfer.GetOriginBankId());
 				if (OfxVersion.StartsWith("2")) {
-					cl.Append("</BANKID>");
+					toAccount.Append("</BANKID>");
 				}
-				cl.Append("\r\n");
+				toAccount.Append("\r\n");
 				if (GetTextLength(transfer.GetOriginBranchId()) > 0) {
-					cl.Append("<BRANCHID>");
-					cl.Append(transfer.GetOriginBranchId());
+					toAccount.Append("<BRANCHID>");
+					toAccount.Append(transfer.GetOriginBranchId());
 					if (OfxVersion.StartsWith("2")) {
-						cl.Append("</BRANCHID>");
+						toAccount.Append("</BRANCHID>");
 					}
-					cl.Append("\r\n");
+					toAccount.Append("\r\n");
 				}
 			} else {
-				cl.SetText("<CCACCTTO>\r\n");
+				toAccount.SetText("<CCACCTTO>\r\n");
 			}
-			cl.Append("<ACCTID>");
-			cl.Append(transfer.GetOriginAccountId());
+			toAccount.Append("<ACCTID>");
+			toAccount.Append(transfer.GetOriginAccountId());
 			if (OfxVersion.StartsWith("2")) {
-				cl.Append("</ACCTID>");
+				toAccount.Append("</ACCTID>");
 			}
-			cl.Append("\r\n");
+			toAccount.Append("\r\n");
 			if (transfer.GetDestinationAccountType() != 4) {
-				cl.Append("<ACCTTYPE>");
-				cl.Append(accountTypes[transfer.GetDestinationAccountType()]);
+				toAccount.Append("<ACCTTYPE>");
+				toAccount.Append(accountTypes[transfer.GetDestinationAccountType()]);
 				if (OfxVersion.StartsWith("2")) {
-					cl.Append("</ACCTTYPE>");
+					toAccount.Append("</ACCTTYPE>");
 				}
-				cl.Append("\r\n");
+				toAccount.Append("\r\n");
 			}
 			if (GetTextLength(transfer.GetOriginAccountKey()) > 0) {
-				cl.Append("<ACCTKEY>");
-				cl.Append(transfer.GetOriginAccountKey());
+				toAccount.Append("<ACCTKEY>");
+				toAccount.Append(transfer.GetOriginAccountKey());
 				if (OfxVersion.StartsWith("2")) {
-					cl.Append("</ACCTKEY>");
+					toAccount.Append("</ACCTKEY>");
 				}
-				cl.Append("\r\n");
+				toAccount.Append("\r\n");
 			}
 			if (transfer.GetDestinationAccountType() != 4) {
-				cl.Append("</BANKACCTTO>\r\n");
+				toAccount.Append("</BANKACCTTO>\r\n");
 			} else {
-				cl.Append("</CCACCTTO>\r\n");
+				toAccount.Append("</CCACCTTO>\r\n");
 			}
-			ca[2] = cl.GetText();
-			TextBuffer @do;
-			@do = new TextBuffer();
+			fields[2] = toAccount.GetText();
+			TextBuffer dueDate;
+			dueDate = new TextBuffer();
 			if (GetRequestType() == 1 || GetRequestType() == 2) {
 				if (GetTextLength(transfer.GetDueDate()) == 0) {
 					dueDateText.SetText("");
@@ -735,27 +735,27 @@ namespace App.Banking
 				} else {
 					ParseDate(dueDateText, transfer.GetDueDate());
 				}
-				@do.SetText("<DTDUE>");
-				@do.Append(dueDateText.GetText());
+				dueDate.SetText("<DTDUE>");
+				dueDate.Append(dueDateText.GetText());
 				if (OfxVersion.StartsWith("2")) {
-					@do.Append("</DTDUE>");
+					dueDate.Append("</DTDUE>");
 				}
-				@do.Append("\r\n");
+				dueDate.Append("\r\n");
 			}
-			ca[4] = @do.GetText();
-			if (by) {
+			fields[4] = dueDate.GetText();
+			if (forSending) {
 				if (CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
-					bb.Append("");
+					output.Append("");
 				} else {
-					bb.Append("");
+					output.Append("");
 				}
 			}
-			template.Expand(bb, ca, 7, false);
-			if (by) {
+			template.Expand(output, fields, 7, false);
+			if (forSending) {
 				if (CompareText(transfer.GetSourceBankId(), transfer.GetOriginBankId()) == 0) {
-					bb.Append("");
+					output.Append("");
 				} else {
-					bb.Append("");
+					output.Append("");
 				}
 			}
 		}
@@ -768,28 +768,28 @@ namespace App.Banking
 			return SendRequest();
 		}
 
-		public int ModifyTransfer(string bb)
+		public int ModifyTransfer(string transferId)
 		{
 			SetRequestType(2);
-			transfer.SetServerTransactionId(bb);
+			transfer.SetServerTransactionId(transferId);
 			BuildTemplate();
 			ValidateRequest();
 			return SendRequest();
 		}
 
-		public int CancelTransfer(string bb)
+		public int CancelTransfer(string transferId)
 		{
 			SetRequestType(3);
-			transfer.SetServerTransactionId(bb);
+			transfer.SetServerTransactionId(transferId);
 			BuildTemplate();
 			ValidateRequest();
 			return SendRequest();
 		}
 
-		public string SynchronizeTransfer(string bb)
+		public string SynchronizeTransfer(string syncToken)
 		{
 			SetRequestType(4);
-			AppendToken(bb);
+			AppendToken(syncToken);
 			BuildTemplate();
 			ValidateRequest();
 			SendRequest();
@@ -798,7 +798,7 @@ namespace App.Banking
 
 		public override int ReadResponseMessages()
 		{
-			int bb = 0;
+			int result = 0;
 			if (GetRequestType() == 0) {
 				if (Document.HasNode("") == true) {
 					Document.MoveTo("");
@@ -816,8 +816,6 @@ namespace App.Banking
 				}
 				Document.MoveTo("..");
 			}
-			TextBuffer by;
-			by = new TextBuffer();
 			if (GetRequestType() == 1 || GetRequestType() == 2 || GetRequestType() == 3) {
 				if (Document.HasNode("") == true) {
 					Document.MoveTo("");
@@ -839,8 +837,8 @@ namespace App.Banking
 				}
 				transfer.ReadTransfer(Document, this);
 			} else if (GetRequestType() == 4) {
-				TextBuffer ca;
-				ca = new TextBuffer();
+				TextBuffer lostSyncText;
+				lostSyncText = new TextBuffer();
 				syncedTransfers.Clear();
 				if (Document.HasNode("") == true) {
 					Document.MoveTo("");
@@ -855,74 +853,74 @@ namespace App.Banking
 					CheckStatus("INTERSYNCRS");
 				}
 				CopyResponseValue(token, Document, "TOKEN", true);
-				CopyResponseValue(ca, Document, "../LOSTSYNC", false);
-				lostSync = ca.EqualsIgnoreCase("Y");
+				CopyResponseValue(lostSyncText, Document, "../LOSTSYNC", false);
+				lostSync = lostSyncText.EqualsIgnoreCase("Y");
 				Document.MoveTo("../");
-				int cf;
-				cf = FindResponseIndex(Document, Document.GetCurrentPath(), "INTRATRNRS");
-				if (cf == 0)
-					cf = FindResponseIndex(Document, Document.GetCurrentPath(), "INTERTRNRS");
-				if (cf > 0) {
-					TextBuffer cd;
-					cd = new TextBuffer();
+				int firstIndex;
+				firstIndex = FindResponseIndex(Document, Document.GetCurrentPath(), "INTRATRNRS");
+				if (firstIndex == 0)
+					firstIndex = FindResponseIndex(Document, Document.GetCurrentPath(), "INTERTRNRS");
+				if (firstIndex > 0) {
+					TextBuffer path;
+					path = new TextBuffer();
 					while (true) {
-						cd.SetText("[");
-						cd.AppendInt(cf + syncedTransfers.GetCount());
-						cd.Append("]");
-						if (Document.HasNode(cd.GetText()) == false) {
+						path.SetText("[");
+						path.AppendInt(firstIndex + syncedTransfers.GetCount());
+						path.Append("]");
+						if (Document.HasNode(path.GetText()) == false) {
 							break;
-						} TransferRequest cl;
-						cl = new TransferRequest();
-						syncedTransfers.Add(cl);
-						TransferRequest @do;
-						@do = (TransferRequest) syncedTransfers.GetLast();
-						Document.MoveTo(cd.GetText());
-						@do.ReadTransfer(Document, this);
+						} TransferRequest added;
+						added = new TransferRequest();
+						syncedTransfers.Add(added);
+						TransferRequest record;
+						record = (TransferRequest) syncedTransfers.GetLast();
+						Document.MoveTo(path.GetText());
+						record.ReadTransfer(Document, this);
                                                 Document.MoveTo("..");
 					}
 				}
-				for (int eo = 0; eo < syncedTransfers.GetCount(); eo++) {
-					TransferRequest ep;
-					ep = (TransferRequest) syncedTransfers.GetItem(eo);
-					RaiseSyncTransfers(ep.GetTransactionId(), ep.GetActionCode(), ep.GetServerTransactionId(), ep.GetAmount(), ep.GetSourceAccountId(), ep.GetOriginAccountId(), ep.GetTransferProcessCode(), ep.GetPostedDateText());
+				for (int index = 0; index < syncedTransfers.GetCount(); index++) {
+					TransferRequest synced;
+					synced = (TransferRequest) syncedTransfers.GetItem(index);
+					RaiseSyncTransfers(synced.GetTransactionId(), synced.GetActionCode(), synced.GetServerTransactionId(), synced.GetAmount(), synced.GetSourceAccountId(), synced.GetOriginAccountId(), synced.GetTransferProcessCode(), synced.GetPostedDateText());
 				}
 			}
-			return bb;
+			return result;
 		}
 
-		public override void OnConnectionStatus(string bb, int by, string ca, string cd)
+		public override void OnConnectionStatus(string connectionEvent, int statusCode, string description, string detail)
 		{
 			if (eventSink != null) {
-				eventSink.FireConnectionStatus(bb, by, ca);
+				eventSink.FireConnectionStatus(connectionEvent, statusCode, description);
 			}
 		}
 
-		public override void RaiseError(int bb, string by)
+		public override void RaiseError(int code, string message)
 		{
 			if (eventSink != null) {
-				eventSink.FireError(bb, by);
+				eventSink.FireError(code, message);
 			}
 		}
 
-		public void RaiseSyncTransfers(string bb, string by, string ca, string cd, string cf, string cl, string @do, string eo)
+		public void RaiseSyncTransfers(string transferAggregate, string transferTxType, string transferId, string transferAmount, string fromAccountId, string toAccountId, string transferStatus, string transferDatePosted)
 		{
 			if (eventSink == null) return;
-			eventSink.FireSyncTransfers(bb, by, ca, cd, cf, cl, @do, eo);
+			eventSink.FireSyncTransfers(transferAggregate, transferTxType, transferId, transferAmount, fromAccountId, toAccountId, transferStatus, transferDatePosted);
 		}
 
-		protected internal override string HandleProperty(RequestContext bb)
+		protected internal override string HandleProperty(RequestContext property)
 		{
-			if (bb.IsProperty("BatchTransferType")) {
-				if (bb.IsGet()) {
+			if (property.IsProperty("BatchTransferType")) {
+				if (property.IsGet()) {
 					return "" + batchTransferType;
 				}
-				batchTransferType = bb.GetIntValue();
-			} else if (bb.IsProperty("TransferType")) {
-				if (bb.IsGet()) {
+				batchTransferType = property.GetIntValue();
+			} else if (property.IsProperty("TransferType")) {
+				if (property.IsGet()) {
 					return "" + transferType;
 				}
-				transferType = bb.GetIntValue();
-			} else return base.HandleProperty(bb);
+				transferType = property.GetIntValue();
+			} else return base.HandleProperty(property);
 			return "";
 		}
 	}
