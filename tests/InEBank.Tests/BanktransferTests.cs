@@ -11,7 +11,7 @@ namespace InEBank.Tests {
 	   CancelTransfer under their own names, SynchronizeTransfers SynchronizeTransfer, Config, Reset).
 	   ReadResponseMessages moves to hidden (empty) paths where the message set and the ...TRNRS were meant, so the
 	   reader stays at the root: CheckStatus("") finds no STATUS there, ReadTransfer finds no INTRARS and its last
-	   TM("..") leaves the root (207), which SendRequest turns into 2002. The sync answer stops at TOKEN (2000).
+	   MoveTo("..") leaves the root (207), which SendRequest turns into 2002. The sync answer stops at TOKEN (2000).
 	   DebugTrace hands the request and the server's answer to ConnectionStatus, which shows what the server did. */
 	public class BanktransferTests : IDisposable {
 		private readonly OfxServer.Server server = StandIn.Start();

@@ -62,7 +62,6 @@ namespace App.Banking {
 
 		/* Whether the setting has this name (case ignored). */
 		public bool IsNamed(string settingName) { return string.Equals(name, settingName, StringComparison.OrdinalIgnoreCase); }
-		public bool IsProperty(string settingName) { return IsNamed(settingName); }
 
 		/* Whether the setting is read (no "="). */
 		public bool IsGet() { return value == null; }

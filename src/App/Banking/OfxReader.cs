@@ -350,7 +350,6 @@ namespace App.Banking {
 
 		/* The current element's text. */
 		public string GetText() { return current == null ? "" : TextOf(current); }
-		public string GetNodeText() { return GetText(); }
 
 		private string TextOf(Node node) {
 			string value = node.Text.ToString();

@@ -822,13 +822,13 @@ namespace App.Banking
 				} else if (Document.HasNode("") == true) {
 					Document.MoveTo("");
 				}
-				if (Document.HasNode("") == true || CompareText(Document.GetNodeText(), "") == 0) {
+				if (Document.HasNode("") == true || CompareText(Document.GetText(), "") == 0) {
 					if (Document.HasNode("") == true) {
 						CheckStatus("");
 					} else {
 						CheckStatus("");
 					}
-				} else if (Document.HasNode("") == true || CompareText(Document.GetNodeText(), "") == 0) {
+				} else if (Document.HasNode("") == true || CompareText(Document.GetText(), "") == 0) {
 					if (Document.HasNode("") == true) {
 						CheckStatus("");
 					} else {
@@ -910,12 +910,12 @@ namespace App.Banking
 
 		protected internal override string HandleProperty(RequestContext property)
 		{
-			if (property.IsProperty("BatchTransferType")) {
+			if (property.IsNamed("BatchTransferType")) {
 				if (property.IsGet()) {
 					return "" + batchTransferType;
 				}
 				batchTransferType = property.GetIntValue();
-			} else if (property.IsProperty("TransferType")) {
+			} else if (property.IsNamed("TransferType")) {
 				if (property.IsGet()) {
 					return "" + transferType;
 				}
