@@ -13,7 +13,7 @@ using Xunit;
 
 namespace InEBank.Tests {
 	/* The component side of an engine: records its events; Accept, when set, answers SSLServerAuthentication. */
-	internal class RecordingOwner : IInteropComponent {
+	internal class RecordingOwner : IAccountComponent {
 		public readonly List<string> Events = new List<string>();
 		public bool? Accept;
 		public int AuthCount;

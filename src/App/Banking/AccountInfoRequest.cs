@@ -5,8 +5,8 @@ namespace App.Banking {
 		// Class constructor
 
 		public AccountInfoRequest(Object owner, Object context) : base(owner, context) {
-			if(owner is IInteropComponent) {
-				listener = (IInteropComponent)owner;
+			if(owner is IAccountComponent) {
+				listener = (IAccountComponent)owner;
 			}
 
 			try {
@@ -261,7 +261,7 @@ namespace App.Banking {
 		private TextBuffer lastUpdateText = new TextBuffer();
 		private TextBuffer lastUpdate = new TextBuffer();
 		internal AccountProfile CustomerProfile = new AccountProfile();
-		private IInteropComponent listener = null;
+		private IAccountComponent listener = null;
 		private ItemList accounts = new ItemList();
 	}
 }

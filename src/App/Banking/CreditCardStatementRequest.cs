@@ -38,7 +38,7 @@ namespace App.Banking {
         
         internal ClosingInfo AccountInfo = new ClosingInfo();
         
-        private IComponentBase component = null;
+        private ICcstatementComponent component = null;
         
         private ItemList transactions = new ItemList();
         
@@ -48,8 +48,8 @@ namespace App.Banking {
         /// Creates a new CreditCardStatementRequest.
         /// </summary>
         public CreditCardStatementRequest(object owner, object context) : base(owner, context) {
-            if ((owner is IComponentBase)) {
-                component = ((IComponentBase)(owner));
+            if ((owner is ICcstatementComponent)) {
+                component = ((ICcstatementComponent)(owner));
             }
             try {
                 this.Initialize();

@@ -8,16 +8,16 @@ namespace App.Banking {
 	}
 
 	/* The names each component and its engine know the sink by. */
-	internal interface IInteropComponent : IEventSink { }
+	internal interface IAccountComponent : IEventSink { }
 	internal interface IBankstatementComponent : IEventSink { }
-	internal interface IComponentBase : IEventSink { }
-	internal interface IComponentHost : IEventSink { }
-	internal interface IComponentLicense : IEventSink { }
+	internal interface ICcstatementComponent : IEventSink { }
+	internal interface IInvstatementComponent : IEventSink { }
+	internal interface ILoanstatementComponent : IEventSink { }
 	internal interface IProfileComponent : IEventSink { }
-	internal interface IOfxComponent : IEventSink { }
+	internal interface IOfxbatchComponent : IEventSink { }
 	internal interface IAggregateComponent { }
 
-	internal interface IEngineComponent : IEventSink {
+	internal interface IBanktransferComponent : IEventSink {
 		void FireSyncTransfers(string transferAggregate, string transferTxType, string transferId, string transferAmount, string fromAccountId, string toAccountId, string transferStatus, string transferDatePosted);
 	}
 

@@ -29,7 +29,7 @@ namespace App.Banking
 		#endregion
 		#region Facade/InvestmentServer Properties and Variables
 
-		private IComponentHost host = null;
+		private IInvstatementComponent host = null;
 		private ItemList closingEntries = new ItemList();
 
 		private ItemList transactions = new ItemList();
@@ -42,9 +42,9 @@ namespace App.Banking
 		#region InvestmentStatementRequest Methods
 		public InvestmentStatementRequest(object owner, object context): base(owner, context)
 		{
-			if( owner is IComponentHost )
+			if( owner is IInvstatementComponent )
 			{
-				host = ( IComponentHost ) owner;
+				host = ( IInvstatementComponent ) owner;
 			}
 			try
 			{

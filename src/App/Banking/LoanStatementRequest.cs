@@ -25,15 +25,15 @@ namespace App.Banking
 		private static string[] accountTypeNames = new string[]{"AUTO","CONSUMER","MORTGAGE","COMMERCIAL","STUDENT","MILITARY","SMB","CONSTR","HOMEEQUITY"};
 		#endregion
 		#region Facade/StatementServer Propertie and Variables
-		private IComponentLicense listener = null;
+		private ILoanstatementComponent listener = null;
 		private ItemList transactions = new ItemList();
 		private ItemList closings = new ItemList();
 		#endregion
 		#region LoanStatementRequest Methods
 		public LoanStatementRequest(object owner, object context): base(owner, context)
 		{
-			if(owner is IComponentLicense)
-				listener = (IComponentLicense)owner;
+			if(owner is ILoanstatementComponent)
+				listener = (ILoanstatementComponent)owner;
 			try
 			{
 				Initialize();

@@ -26,7 +26,7 @@ namespace App.Banking
 
 		internal TransferRequest transfer = new TransferRequest();
 
-		private IEngineComponent eventSink = null;
+		private IBanktransferComponent eventSink = null;
 
 		private ItemList syncedTransfers = new ItemList();
 
@@ -34,8 +34,8 @@ namespace App.Banking
 
 		public TransferConnector(object component, object context) : base(component, context)
 		{
-			if (component is IEngineComponent)
-				eventSink = (IEngineComponent) component;
+			if (component is IBanktransferComponent)
+				eventSink = (IBanktransferComponent) component;
 			try {
 				Initialize();
 			} catch(EngineException ex) {

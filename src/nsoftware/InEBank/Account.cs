@@ -16,7 +16,7 @@ namespace nsoftware.InEBank {
 /// </remarks>
 [DefaultEvent("OnSSLStatus")]
 [LicenseProviderAttribute(typeof(AccountExtraValues))]
-public class Account : System.ComponentModel.Component, App.Banking.IInteropComponent, App.Banking.IConfigurable {
+public class Account : System.ComponentModel.Component, App.Banking.IAccountComponent, App.Banking.IConfigurable {
   /// <summary>
   /// Engine object behind every property and method; each call passes through it, and it is created
   /// with this component and the shared syncObj.

@@ -12,7 +12,7 @@ namespace nsoftware.InEBank{
 	/// </summary>
 	[LicenseProvider(typeof(BanktransferExtraValues))]
 	[DefaultEvent("OnSyncTransfers")]
-	public class Banktransfer : System.ComponentModel.Component, IEngineComponent, IConfigurable {
+	public class Banktransfer : System.ComponentModel.Component, IBanktransferComponent, IConfigurable {
 	/// <summary>
 	/// The engine that does all the work. Every property and method below forwards to it and
 	/// rethrows its EngineException as a component exception.

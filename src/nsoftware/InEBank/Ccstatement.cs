@@ -17,7 +17,7 @@ namespace nsoftware.InEBank {
 	/// </summary>
 	[DefaultEvent("OnSSLStatus")]
 	[LicenseProvider(typeof(CcstatementExtraValues))]
-	public class Ccstatement : System.ComponentModel.Component,IComponentBase,IConfigurable {
+	public class Ccstatement : System.ComponentModel.Component,ICcstatementComponent,IConfigurable {
 
 		#region Event Handler Delegates
 		public delegate void OnConnectionStatusHandler(object sender, CcstatementConnectionStatusEventArgs e);

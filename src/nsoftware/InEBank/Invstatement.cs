@@ -14,7 +14,7 @@ using System.Drawing.Design;
 	/// </summary>
 	[DefaultEvent("OnSSLStatus")]
 	[LicenseProvider(typeof(InvstatementExtraValues))]
-	public class Invstatement : System.ComponentModel.Component, IComponentHost,
+	public class Invstatement : System.ComponentModel.Component, IInvstatementComponent,
 		IConfigurable
 	{
 		InvestmentStatementRequest obj;

@@ -10,7 +10,7 @@ using App.Banking;
 namespace nsoftware.InEBank {
   [DefaultEvent("OnSSLStatus")]
   [LicenseProvider(typeof(nsoftware.InEBank.LoanstatementExtraValues))]
-  public class Loanstatement : System.ComponentModel.Component, IComponentLicense, IConfigurable {
+  public class Loanstatement : System.ComponentModel.Component, ILoanstatementComponent, IConfigurable {
     private static readonly Object licenseManagerLock = new Object();
 
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]

@@ -12,7 +12,7 @@ namespace nsoftware.InEBank
 {
     [LicenseProvider(typeof(OfxbatchExtraValues))]
     [DefaultEvent("OnSSLStatus")]
-    public class Ofxbatch : Component, IOfxComponent, IConfigurable
+    public class Ofxbatch : Component, IOfxbatchComponent, IConfigurable
     {
         private OfxConnection obj;
         private object syncObj;
