@@ -14,11 +14,11 @@ namespace App.Banking
 
 		public MfaPhrase()
 		{
-			int num = 0;
-			CharacterTypes[num++] = "ALPHAONLY";
-			CharacterTypes[num++] = "NUMERICONLY";
-			CharacterTypes[num++] = "ALPHAORNUMERIC";
-			CharacterTypes[num++] = "ALPHAANDNUMERIC";
+			int index = 0;
+			CharacterTypes[index++] = "ALPHAONLY";
+			CharacterTypes[index++] = "NUMERICONLY";
+			CharacterTypes[index++] = "ALPHAORNUMERIC";
+			CharacterTypes[index++] = "ALPHAANDNUMERIC";
 			phraseType.Clear();
 			phraseId.Clear();
 			phraseLabel.Clear();
