@@ -7,7 +7,8 @@ namespace App.Banking {
 		protected FileStream stream;
 		public void Write(byte[] data) { stream.Write(data, 0, data.Length); }
 		public void Close() { stream.Close(); }
-		internal Stream GetStream() { return stream; }
+		/* A text writer on the file. */
+		public TextWriter GetWriter() { return new StreamWriter(stream, TextBuffer.Latin1); }
 	}
 
 	/* A file created anew, or appended to. */
@@ -36,8 +37,5 @@ namespace App.Banking {
 	internal static class ThreadWaiter {
 		/* Waits on a locked object for at most the given milliseconds. */
 		public static void Wait(object syncObj, int milliseconds) { System.Threading.Monitor.Wait(syncObj, milliseconds); }
-
-		/* A text writer on a file. */
-		public static TextWriter GetWriter(WritableFile file) { return new StreamWriter(file.GetStream(), TextBuffer.Latin1); }
 	}
 }

@@ -978,7 +978,7 @@ namespace App.Banking
 			System.IO.TextWriter writer = null;
 			try
 			{
-				writer = ThreadWaiter.GetWriter(new OutputFile(ofxLogPath.GetText(), false));
+				writer = new OutputFile(ofxLogPath.GetText(), false).GetWriter();
 				writer.Write("================= BEGIN OFX REQUEST =================\r\n\r\n");
 				writer.Write(request.GetText());
 				writer.Write("\r\n\r\n================== END OFX REQUEST ==================\r\n\r\n");
@@ -1007,7 +1007,7 @@ namespace App.Banking
 			System.IO.TextWriter writer = null;
 			try
 			{
-				writer = ThreadWaiter.GetWriter(new OutputFile(ofxLogPath.GetText(), true));
+				writer = new OutputFile(ofxLogPath.GetText(), true).GetWriter();
 				writer.Write("\r\n\r\n================ BEGIN OFX RESPONSE =================\r\n\r\n");
 				writer.Write(ReadResponseText());
 				writer.Write("\r\n\r\n================= END OFX RESPONSE ==================");
